@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+
+namespace MelsaLix.Models
+{
+    /// <summary>
+    /// Flattened current weather. Every value is kept as text, so callers must parse numbers
+    /// themselves and handle empty or missing fields.
+    /// </summary>
+    public class WeatherModel
+    {
+        public string City { get; set; }
+        public string Region { get; set; }
+        public string Country { get; set; }
+        public string TimeZone { get; set; }
+
+        public string Current_Observation_Wind_Chill { get; set; }
+        public string Current_Observation_Wind_Direction { get; set; }
+        public string Current_Observation_Wind_Speed { get; set; }
+
+        public string Current_Observation_Atmosphere_Humidity { get; set; }
+        public string Current_Observation_Atmosphere_Visibility { get; set; }
+        public string Current_Observation_Atmosphere_Pressure { get; set; }
+        public string Current_Observation_Atmosphere_Rising { get; set; }
+
+        public string Current_Observation_Astronomy_Sunrise { get; set; }
+        public string Current_Observation_Astronomy_Sunset { get; set; }
+
+        public string Current_Observation_Condition_Text { get; set; }
+        public string Current_Observation_Condition_Code { get; set; }
+        /// <summary>
+        /// The spelling "Temprature" is part of the member names; renaming these properties breaks
+        /// every caller that binds to them.
+        /// </summary>
+        public string Current_Observation_Condition_Temprature { get; set; }
+        public string Current_Observation_Condition_MAXTemprature { get; set; }
+        public string Current_Observation_Condition_MINTemprature { get; set; }
+    }
+
+    /// <summary>
+    /// The classes from here down mirror a JSON weather response. Their property names must match
+    /// the JSON keys exactly, because deserialization binds by name.
+    /// </summary>
+    public class Coord
+    {
+        public double lon { get; set; }
+        public double lat { get; set; }
+    }
+
+    public class Weather
+    {
+        public int id { get; set; }
+        public string main { get; set; }
+        public string description { get; set; }
+        public string icon { get; set; }
+    }
+
+    public class Main
+    {
+        /// <summary>
+        /// These are strings rather than numbers, so decimals or missing values deserialize without
+        /// error. Convert them before doing any arithmetic.
+        /// </summary>
+        public string temp { get; set; }
+        public string pressure { get; set; }
+        public string humidity { get; set; }
+        public string temp_min { get; set; }
+        public string temp_max { get; set; }
+    }
+
+    public class Wind
+    {
+        public string speed { get; set; }
+        public string deg { get; set; }
+    }
+
+    public class Clouds
+    {
+        public string all { get; set; }
+    }
+
+    public class Sys
+    {
+        public string type { get; set; }
+        public string id { get; set; }
+        public string message { get; set; }
+        public string country { get; set; }
+        public string sunrise { get; set; }
+        public string sunset { get; set; }
+    }
+
+    public class OpenWeatherModel
+    {
+        public Coord coord { get; set; }
+        public List<Weather> weather { get; set; }
+        /// <summary>
+        /// The @ prefix is needed because "base" is a C# keyword; the JSON key is still "base".
+        /// </summary>
+        public string @base { get; set; }
+        public Main main { get; set; }
+        public string visibility { get; set; }
+        public Wind wind { get; set; }
+        public Clouds clouds { get; set; }
+        /// <summary>
+        /// Kept as text; convert it before treating it as a timestamp.
+        /// </summary>
+        public string dt { get; set; }
+        public Sys sys { get; set; }
+        public string id { get; set; }
+        public string name { get; set; }
+        public string cod { get; set; }
+    }
+}

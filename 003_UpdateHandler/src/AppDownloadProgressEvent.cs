@@ -1,0 +1,4 @@
+using UpdateHandler.Models;
+namespace UpdateHandler{
+	public delegate void AppDownloadProgressEvent(object source, DownloadProgressEvent e);
+}

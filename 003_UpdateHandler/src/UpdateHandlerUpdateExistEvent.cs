@@ -1,0 +1,4 @@
+namespace UpdateHandler
+{
+    public delegate void UpdateHandlerUpdateExistEvent(object source, ServerResponseEvent e);
+}
