@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Threading;
-using static UAPDataTools;
+using static MelsaLix.UAPDataTools;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using MelsaLix.Models;
+using PropertyModel = MelsaLix.Models.PropertyModel;
+using OperatingModel = MelsaLix.Models.OperatingModel;
 
 namespace MelsaLix
 {

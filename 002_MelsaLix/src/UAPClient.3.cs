@@ -3,7 +3,7 @@ using System.Collections;
 using System.Linq;
 using MelsaLix.Models.OperatingModel;
 using MelsaLix.Models.PropertyModel;
-using static UAPDataTools;
+using static MelsaLix.UAPDataTools;
 
 namespace MelsaLix
 {

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using MelsaLix.Models;
 using MelsaLix.Models.OperatingModel;
 using MelsaLix.Models.PropertyModel;
-using RalroNiaSocket.UDP;
 using NetMQ;
 using NetMQ.Sockets;
 using System;

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 using MelsaLix.Models;
-using UAPDataTools;
+using static MelsaLix.UAPDataTools;
 using MelsaLix.Models.PropertyModel;
-using D2xx;
-using Android.Bluetooth;
 using Android.Util;
 using Java.Util;
 using System.Threading;
@@ -29,7 +27,7 @@ namespace MelsaLix
             NetworkSettingModel networkSettingModel = new NetworkSettingModel();
             // The source address is reversed before it is turned into hex, so the device ID reads
             // most significant byte first on a little-endian host.
-            networkSettingModel.deviceID = UAPDataTools.UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
+            networkSettingModel.deviceID = UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
             try
             {
                 if (pac._AdditionalCommand.Substring(0, 2).ToLower() == "00")
@@ -55,10 +53,10 @@ namespace MelsaLix
                         // empty and the password starts two characters early.
                         var _indextSSID = _result.IndexOf("00");
                         if (_indextSSID % 2 != 0) _indextSSID++;
-                        networkSettingModel.SSID = Encoding.ASCII.GetString((UAPDataTools.UAPDataTools.StringToByteArray(_result.Substring(0, _indextSSID))));
+                        networkSettingModel.SSID = Encoding.ASCII.GetString((UAPDataTools.StringToByteArray(_result.Substring(0, _indextSSID))));
                         // +2 skips the one-byte zero terminator. Everything that follows is the
                         // password.
-                        networkSettingModel.Password = Encoding.ASCII.GetString((UAPDataTools.UAPDataTools.StringToByteArray(_result.Substring(_indextSSID + 2))));
+                        networkSettingModel.Password = Encoding.ASCII.GetString((UAPDataTools.StringToByteArray(_result.Substring(_indextSSID + 2))));
                     }
                 }
                 if (pac._AdditionalCommand.Substring(2, 2).ToLower() == "01")
@@ -83,8 +81,8 @@ namespace MelsaLix
                                 if (_indexPassword % 2 != 0) _indexPassword++;
                                 var _resultBSSID = _resultPassword.Substring(_indexPassword + 2);
 
-                                networkSettingModel.YwaveSSID = Encoding.ASCII.GetString(UAPDataTools.UAPDataTools.StringToByteArray(_resultSSID.Substring(0, _indextSSID)));
-                                networkSettingModel.YwavePassword = Encoding.ASCII.GetString(UAPDataTools.UAPDataTools.StringToByteArray(_resultPassword.Substring(0, _indexPassword)));
+                                networkSettingModel.YwaveSSID = Encoding.ASCII.GetString(UAPDataTools.StringToByteArray(_resultSSID.Substring(0, _indextSSID)));
+                                networkSettingModel.YwavePassword = Encoding.ASCII.GetString(UAPDataTools.StringToByteArray(_resultPassword.Substring(0, _indexPassword)));
                                 // The BSSID is kept as its raw hex text. The last byte is the user
                                 // count.
                                 networkSettingModel.YwaveBSSID = _resultBSSID.Substring(0, _resultBSSID.Length - 2);
@@ -115,7 +113,7 @@ namespace MelsaLix
         private OtherProtocolSettingModel AnalyzeOtherProtocolSettingResponse(UAPModel uapgram, Packet pac)
         {
             OtherProtocolSettingModel otherProtocolSettingModel = new OtherProtocolSettingModel();
-            otherProtocolSettingModel.deviceID = UAPDataTools.UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
+            otherProtocolSettingModel.deviceID = UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
             try
             {
                 if (pac._AdditionalCommand.Substring(0, 2).ToLower() == "00")
@@ -139,7 +137,7 @@ namespace MelsaLix
                     otherProtocolSettingModel.SBUS_Brand = (OtherProtocolSettingModel.SBUSBrands)Convert.ToInt32(pac._AdditionalCommand.Substring(12, 2), 16);
                     // Everything after the brand byte is taken as ASCII remark text, up to the end
                     // of the payload.
-                    otherProtocolSettingModel.SBUS_Remark = Encoding.ASCII.GetString((UAPDataTools.UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(14))));
+                    otherProtocolSettingModel.SBUS_Remark = Encoding.ASCII.GetString((UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(14))));
                 }
             }
             catch (Exception)
@@ -157,7 +155,7 @@ namespace MelsaLix
         private MemoryBackUpRestoreModel AnalyzeMemoryBackupRestoreResponse(UAPModel uapgram, Packet pac)
         {
             MemoryBackUpRestoreModel memoryBackupRestoreModel = new MemoryBackUpRestoreModel();
-            memoryBackupRestoreModel.deviceID = UAPDataTools.UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
+            memoryBackupRestoreModel.deviceID = UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
             try
             {
                 if (pac._AdditionalCommand.Substring(0, 2) == "00")
@@ -168,20 +166,20 @@ namespace MelsaLix
                     // The eight-byte address arrives big-endian, and BitConverter reads in host
                     // order. The bytes are reversed first so that "0000000000000100" gives 256 on
                     // a little-endian device.
-                    memoryBackupRestoreModel.StartAddress = BitConverter.ToInt64(UAPDataTools.UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(4, 16)).Reverse().ToArray(), 0);
+                    memoryBackupRestoreModel.StartAddress = BitConverter.ToInt64(UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(4, 16)).Reverse().ToArray(), 0);
                     // The length is two bytes, so four hex characters. Each data byte takes two
                     // hex characters, which is why the slice below is length * 2 characters long.
                     memoryBackupRestoreModel.lenght = Convert.ToInt16(pac._AdditionalCommand.Substring(20, 4), 16);
                     // If the payload is shorter than the declared length, Substring throws. The
                     // catch below then returns the model without Data.
-                    memoryBackupRestoreModel.Data = UAPDataTools.UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(24, (memoryBackupRestoreModel.lenght * 2)));
+                    memoryBackupRestoreModel.Data = UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(24, (memoryBackupRestoreModel.lenght * 2)));
                 }
                 else if (pac._AdditionalCommand.Substring(0, 2) == "01")
                 {
                     memoryBackupRestoreModel.TypeOfSetting = MemoryBackUpRestoreModel.MemoryBackUpAndRestoreTypeOfSetting.Modify;
 
                     memoryBackupRestoreModel.MemoryID = Convert.ToInt32(pac._AdditionalCommand.Substring(2, 2), 16);
-                    memoryBackupRestoreModel.StartAddress = BitConverter.ToInt64(UAPDataTools.UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(4, 16)).Reverse().ToArray(), 0);
+                    memoryBackupRestoreModel.StartAddress = BitConverter.ToInt64(UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(4, 16)).Reverse().ToArray(), 0);
                     memoryBackupRestoreModel.lenght = Convert.ToInt16(pac._AdditionalCommand.Substring(20, 4), 16);
                     // In this reply, an f8 byte straight after the length field marks a successful
                     // write. Any other value counts as a failure.
@@ -197,7 +195,7 @@ namespace MelsaLix
                     memoryBackupRestoreModel.MemoryID = Convert.ToInt32(pac._AdditionalCommand.Substring(2, 2), 16);
                     // This is the same big-endian-to-host reversal as the start address, applied
                     // here to the total memory size.
-                    memoryBackupRestoreModel.MemorySize = BitConverter.ToInt64(UAPDataTools.UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(4, 16)).Reverse().ToArray(), 0);
+                    memoryBackupRestoreModel.MemorySize = BitConverter.ToInt64(UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(4, 16)).Reverse().ToArray(), 0);
                     // The version is kept as its raw four hex characters and is not converted to a
                     // number.
                     memoryBackupRestoreModel.MemoryVersion = pac._AdditionalCommand.Substring(20, 4);
@@ -217,7 +215,7 @@ namespace MelsaLix
         private ActionButtonInterfaceModeModel AnalyzeActionButtonInterfaceResponse(UAPModel uapgram, Packet pac)
         {
             ActionButtonInterfaceModeModel actionButtonInterfaceModeModel = new ActionButtonInterfaceModeModel();
-            actionButtonInterfaceModeModel.deviceID = UAPDataTools.UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
+            actionButtonInterfaceModeModel.deviceID = UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
             try
             {
                 if (pac._AdditionalCommand.Substring(0, 2) == "00")
@@ -237,7 +235,7 @@ namespace MelsaLix
                         // keeps the type as Read or Modify.
                         if (pac._AdditionalCommand.Substring(6, 2).ToLower() != "f8" && pac._AdditionalCommand.Substring(6, 2).ToLower() != "f5")
                         {
-                            var _resultButtons = UAPDataTools.UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(6));
+                            var _resultButtons = UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(6));
                             foreach (var item in _resultButtons)
                             {
                                 // There is one byte per button. Only 0 and 1 are mapped. Other
@@ -278,7 +276,7 @@ namespace MelsaLix
                         actionButtonInterfaceModeModel.ButtonModes = new List<ActionButtonInterfaceModeModel.ActionButtonMode>();
                         if (pac._AdditionalCommand.Substring(6, 2).ToLower() != "f8" && pac._AdditionalCommand.Substring(6, 2).ToLower() != "f5")
                         {
-                            var _resultButtons = UAPDataTools.UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(6));
+                            var _resultButtons = UAPDataTools.StringToByteArray(pac._AdditionalCommand.Substring(6));
                             foreach (var item in _resultButtons)
                             {
                                 if (item == 0)
@@ -326,7 +324,7 @@ namespace MelsaLix
         private DigitalOutputRelaySetting AnalyzeDigitalOutputRelayResponse(UAPModel uapgram, Packet pac)
         {
             DigitalOutputRelaySetting digitalOutputRelaySetting = new DigitalOutputRelaySetting();
-            digitalOutputRelaySetting.deviceID = UAPDataTools.UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
+            digitalOutputRelaySetting.deviceID = UAPDataTools.ByteArrayToString(BitConverter.GetBytes(uapgram.src).Reverse().ToArray());
             try
             {
                 digitalOutputRelaySetting.TypeOfSetting = (DigitalOutputRelaySetting.DigitalOutputTypeOfSetting)Convert.ToInt32(pac._AdditionalCommand.Substring(0, 2), 16);

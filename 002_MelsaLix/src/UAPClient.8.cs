@@ -6,11 +6,9 @@ using System.Text;
 using Newtonsoft.Json;
 using MelsaLix.Models;
 using MelsaLix.Models.DbModel;
-using MelsaLix.Models.IndoorNavigation;
 using MelsaLix.Models.OperatingModel;
 using MelsaLix.Models.PropertyModel;
-using MelsaLix.Models.PropertyModel.DeviceScenarioModel;
-using MelsaLix.Models.PropertyModel.DevicesProperty;
+using static MelsaLix.Models.PropertyModel.DeviceScenarioModel;
 
 
 namespace MelsaLix

@@ -232,6 +232,22 @@ namespace MelsaLix
         static List<String> recieveAck = new List<string>();
         
         static AutoResetEvent autoReset = new AutoResetEvent(false);
+        /// <summary>
+        /// Local transport of the waiting-ack senders: puts the encrypted packet on the network; the
+        /// caller waits for its ack key to leave recieveAck.
+        /// </summary>
+        private void AddPacketToWaitingAck(byte[] encrypPacket)
+        {
+            UdpSendClient.Send(encrypPacket, encrypPacket.Length, netwrokModule);
+            autoReset.Set();
+        }
+        /// <summary>
+        /// Remembers where a device last answered from, so the next commands to it go unicast.
+        /// </summary>
+        private void AddRemoteIPToTable(System.Net.IPEndPoint ip, UAPModel uapgram)
+        {
+            IPTable[uapgram.src] = ip;
+        }
         public static bool CloudEnable = false;
 
         public static int CloudConnectionestablished = 0;

@@ -8,6 +8,10 @@ namespace UpdateHandler.Helpers
     using Newtonsoft.Json;
     using Models;
     using System.Linq;
+    using Org.BouncyCastle.Crypto.Engines;
+    using Org.BouncyCastle.Crypto.Modes;
+    using Org.BouncyCastle.Crypto.Paddings;
+    using Org.BouncyCastle.Crypto.Parameters;
 
     public static class UpdateCrypto
     {
@@ -15,13 +19,15 @@ namespace UpdateHandler.Helpers
 
         private const int DerivationIterations = 500;
 
+        public const string PassPhrase = "<your-passphrase>";
+
         public static string Encrypt(CryptoModel model)
         {
             try
             {
                 model.VariationTime = DateTime.UtcNow;
                 var text = JsonConvert.SerializeObject(model);
-                return Encrypt(text, "<your-passphrase>");
+                return Encrypt(text, PassPhrase);
             }
             catch (Exception)
             {
@@ -33,7 +39,7 @@ namespace UpdateHandler.Helpers
         {
             try
             {
-                var text = Decrypt(cryptoString, "<your-passphrase>");
+                var text = Decrypt(cryptoString, PassPhrase);
                 CryptoModel resultModel = JsonConvert.DeserializeObject<CryptoModel>(text);
                 if (resultModel.VariationTime.AddSeconds(10) > DateTime.UtcNow)
                 {
@@ -47,7 +53,11 @@ namespace UpdateHandler.Helpers
             }
         }
 
-        private static string Encrypt(string plainText, string passPhrase)
+        /// <summary>
+        /// base64(salt ‖ iv ‖ Rijndael CBC/PKCS7 with a 256-bit block); .NET's RijndaelManaged
+        /// refuses that block size, so BouncyCastle's engine does the cipher. RalroNiaCrypto uses it too.
+        /// </summary>
+        public static string Encrypt(string plainText, string passPhrase)
         {
             byte[] array = Generate256BitsOfRandomEntropy();
             byte[] array2 = Generate256BitsOfRandomEntropy();
@@ -55,33 +65,14 @@ namespace UpdateHandler.Helpers
             using (Rfc2898DeriveBytes rfc2898DeriveBytes = new Rfc2898DeriveBytes(passPhrase, array, DerivationIterations))
             {
                 byte[] bytes2 = rfc2898DeriveBytes.GetBytes(Keysize / 8);
-                using (RijndaelManaged rijndaelManaged = new RijndaelManaged())
-                {
-                    rijndaelManaged.BlockSize = Keysize;
-                    rijndaelManaged.Mode = CipherMode.CBC;
-                    rijndaelManaged.Padding = PaddingMode.PKCS7;
-                    using (ICryptoTransform transform = rijndaelManaged.CreateEncryptor(bytes2, array2))
-                    {
-                        using (MemoryStream memoryStream = new MemoryStream())
-                        {
-                            using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write))
-                            {
-                                cryptoStream.Write(bytes, 0, bytes.Length);
-                                cryptoStream.FlushFinalBlock();
-                                byte[] array3 = array;
-                                array3 = array3.Concat(array2).ToArray<byte>();
-                                array3 = array3.Concat(memoryStream.ToArray()).ToArray<byte>();
-                                memoryStream.Close();
-                                cryptoStream.Close();
-                                return Convert.ToBase64String(array3);
-                            }
-                        }
-                    }
-                }
+                byte[] array3 = array;
+                array3 = array3.Concat(array2).ToArray<byte>();
+                array3 = array3.Concat(Rijndael256(true, bytes2, array2, bytes)).ToArray<byte>();
+                return Convert.ToBase64String(array3);
             }
         }
 
-        private static string Decrypt(string cipherText, string passPhrase)
+        public static string Decrypt(string cipherText, string passPhrase)
         {
             byte[] array = Convert.FromBase64String(cipherText);
             byte[] salt = array.Take(Keysize / 8).ToArray<byte>();
@@ -90,27 +81,16 @@ namespace UpdateHandler.Helpers
             using (Rfc2898DeriveBytes rfc2898DeriveBytes = new Rfc2898DeriveBytes(passPhrase, salt, DerivationIterations))
             {
                 byte[] bytes = rfc2898DeriveBytes.GetBytes(Keysize / 8);
-                using (RijndaelManaged rijndaelManaged = new RijndaelManaged())
-                {
-                    rijndaelManaged.BlockSize = Keysize;
-                    rijndaelManaged.Mode = CipherMode.CBC;
-                    rijndaelManaged.Padding = PaddingMode.PKCS7;
-                    using (ICryptoTransform transform = rijndaelManaged.CreateDecryptor(bytes, rgbIV))
-                    {
-                        using (MemoryStream memoryStream = new MemoryStream(array2))
-                        {
-                            using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Read))
-                            {
-                                byte[] array3 = new byte[array2.Length];
-                                int count = cryptoStream.Read(array3, 0, array3.Length);
-                                memoryStream.Close();
-                                cryptoStream.Close();
-                                return Encoding.UTF8.GetString(array3, 0, count);
-                            }
-                        }
-                    }
-                }
+                byte[] array3 = Rijndael256(false, bytes, rgbIV, array2);
+                return Encoding.UTF8.GetString(array3, 0, array3.Length);
             }
+        }
+
+        private static byte[] Rijndael256(bool forEncryption, byte[] key, byte[] iv, byte[] input)
+        {
+            var cipher = new PaddedBufferedBlockCipher(new CbcBlockCipher(new RijndaelEngine(Keysize)), new Pkcs7Padding());
+            cipher.Init(forEncryption, new ParametersWithIV(new KeyParameter(key), iv));
+            return cipher.DoFinal(input);
         }
 
         private static byte[] Generate256BitsOfRandomEntropy()

@@ -1,4 +1,3 @@
-using NEX.Yrm.Uap.Uapkit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -179,6 +178,13 @@ namespace MelsaLix.Models.OperatingModel
 
             return password.ToString("D8");
         }
+    }
+
+    /// <summary>
+    /// Validity kind of a schedule, carried as its number on the wire; no member is named by the code.
+    /// </summary>
+    public enum ValidTime
+    {
     }
 
     public class AccessControlScheduleModel

@@ -17,3 +17,17 @@ namespace MelsaLix.Models.OperatingModel
         public DigitalOutputFeedbackType FeedbackType { get; set; }
     }
 }
+
+namespace MelsaLix.Models.OperatingModel
+{
+    /// <summary>
+    /// ActResponse: one channel acted (ActChannelStatus); StatusResponsePercentage: every channel's level.
+    /// </summary>
+    public enum DigitalOutputFeedbackType
+    {
+        ActResponse,
+        StatusResponsePercentage,
+        ActChannelStatus = ActResponse,
+        ChannelsStatus = StatusResponsePercentage
+    }
+}

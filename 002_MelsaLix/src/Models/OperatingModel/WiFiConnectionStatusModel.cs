@@ -18,3 +18,17 @@ namespace MelsaLix.Models.OperatingModel
         public WiFiConnectionStatusEnum Mode { get; set; }
     }
 }
+
+namespace MelsaLix.Models.OperatingModel
+{
+    /// <summary>
+    /// Connection mode as the device sends it (first byte of the answer) and as it is sent back.
+    /// </summary>
+    public enum WiFiConnectionStatusEnum
+    {
+        Greeting = 0,
+        Online = 1,
+        Disconnect = 2,
+        DeviceIsInState = Greeting
+    }
+}

@@ -14,3 +14,16 @@ namespace MelsaLix.Models.PropertyModel
         public int percent { get; set; }
     }
 }
+
+namespace MelsaLix.Models.PropertyModel
+{
+    public enum DeviceUpdateStatus
+    {
+        inprogress,
+        done,
+        failed,
+        Start = inprogress,
+        Success = done,
+        Fail = failed
+    }
+}
