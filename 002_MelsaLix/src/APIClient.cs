@@ -105,7 +105,7 @@ namespace MelsaLix
 	        if (DateTime.Now < UAPDataTools.workingTime)
 	        {
 				restClient = new HttpClient();
-                APIUri = new Uri("https://api.server.example/Api/io");
+                APIUri = new Uri(Environment.GetEnvironmentVariable("RALRONIA_API_URL") ?? "https://api.server.example/Api/io");
 	        }
 	        }
         #endregion

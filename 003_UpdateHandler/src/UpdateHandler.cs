@@ -94,7 +94,7 @@ namespace UpdateHandler
         void Initilize()
         {
             restClient = new HttpClient();
-            APIUri = new Uri("https://updates.example/Api/CheckAppUpdate");
+            APIUri = new Uri(GetEnvironmentVariable("RALRONIA_UPDATE_URL") ?? "https://updates.example/Api/CheckAppUpdate");
         }
 
         /// <summary>
