@@ -1219,5 +1219,15 @@ namespace MelsaLix
         }
 		#endregion
 		#endregion
+        /// <summary>
+        /// DeviceExtra numbers of a lock's schedule list and of its sync state ("Pending",
+        /// "Synced"). The lock's user list is extra 10; the timeline reads the schedule list as
+        /// NordaDor.ServerSmartDeviceExtra.load_custom_schedule_list.
+        /// </summary>
+        public enum MessageExtraType
+        {
+            Schedule = 11,
+            ScheduleSynced = 12
+        }
 	}
 }

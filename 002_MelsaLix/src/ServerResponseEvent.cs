@@ -155,7 +155,8 @@ namespace MelsaLix
         public enum ExtraActionType
         {
             Get,
-            Set
+            Set,
+            Load = Get
         }
 
         ServerMessageModel EventInfo;

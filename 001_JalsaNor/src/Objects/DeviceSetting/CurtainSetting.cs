@@ -60,7 +60,7 @@ namespace JalsaNor.Objects.DeviceSetting
                     userIsOwner = true;
                     ReadSetting();
                     break;
-                case ServerMessageModel.ServerResponseCode.error://no owner
+                case ServerMessageModel.ServerResponseCode.notOwner://no owner
                     // When F_Extra11 is -1 the device is treated as owned even though the server
                     // reported no owner, so the settings are still read.
                     if (device.F_Extra11 == -1) {

@@ -82,7 +82,7 @@ namespace JalsaNor.Objects.DeviceSetting
                     userIsOwner = true;
                     ReadSetting();
                     break;
-                case ServerMessageModel.ServerResponseCode.error://no owner
+                case ServerMessageModel.ServerResponseCode.notOwner://no owner
                     if (device.F_Extra11 == -1) {
                         userIsOwner = true;
                         ReadSetting();

@@ -34,6 +34,18 @@ namespace MelsaLix.Models.APIModel
             TouchBell,//19
             TouchIntercom,//20
             TouchAlert,//21
+            // The touch panel timeline's names for the values above.
+            TYPE_OPEN = DoorContactOpen,
+            TYPE_CLOSE = DoorContactClose,
+            TYPE_SET_ON = TouchSecurityActivated,
+            TYPE_SET_OFF = TouchSecurityDisabled,
+            TYPE_ALARM = TouchSecurityAlert,
+            // New kinds start after SMDLModel's 22 to 37, so one number means one kind in both.
+            TYPE_CONNECT = 38,
+            TYPE_ALARM_CLOSE,//39
+            TYPE_ALARM_OPEN,//40
+            TYPE_ALARM_TEST,//41
+            TYPE_ALARM_CANCLE,//42
         }
         #endregion
         #region Properties

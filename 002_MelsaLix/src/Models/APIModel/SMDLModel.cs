@@ -27,6 +27,29 @@ namespace MelsaLix.Models.APIModel
             DoorLockUnlockByApp,//13
             DoorLockUnknownAttemp,//14
             DoorLockDoorBell,//15
+            // The sensor screen's names for the values above.
+            DISCONNECTDOORSENSOR = DoorContactOpen,
+            CONNECTDOORSENSOR = DoorContactClose,
+            FLOODWARNING = Water,
+            DRYNESSWARNING = Dryness,
+            MOTIONAED = MotionAlert,
+            // New kinds start after SMDLMModel's 16 to 21, so one number means one kind in both.
+            Clean = 22,
+            Flush,//23
+            Low,//24
+            High,//25
+            Normal,//26
+            SensorState,//27
+            Lock,//28
+            MODUPDATE,//29
+            Trigger_opened_by_botton,//30
+            Trigger_bypassing,//31
+            Pass_Locked,//32
+            Pass_Blocked,//33
+            Pass_Overridden,//34
+            Pass_Opened,//35
+            Trigger_dectivated,//36
+            Door_opened_too_long,//37
         }
         #endregion
         #region Properties

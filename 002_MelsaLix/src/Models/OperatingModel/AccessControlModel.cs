@@ -20,12 +20,20 @@ namespace MelsaLix.Models.OperatingModel
         {
             Read = 0x00,
             Modify = 0x01,
+            // The lock screens' names: a read answer, the schedule list written, the remote unlock sent.
+            Command = Read,
+            DynamicPassword = Modify,
+            RemoteSetting = Modify
         }
 
         public enum ModeOfSetting
         {
             Schedule = 0x00,
             Unlock = 0x01,
+            // The lock screens' names: the schedule list, the remote unlock (the touch panel's door).
+            Add = Schedule,
+            ReadAccessControl = Unlock,
+            Secondary = Unlock
         }
         //Indicator for Unlock Success or not
         public int IsSuccess { get; set; }

@@ -28,7 +28,10 @@ namespace MelsaLix.Models.OperatingModel
         public enum CommandModeType
         {
             status = 0x00,
-            setting = 0x01
+            setting = 0x01,
+            // The curtain screens' names: the open/stop/close command, the motor-type setting.
+            OpenOrClose = status,
+            _2WayAnd3Way = setting
         }
 
         public enum MotorStatus
@@ -36,13 +39,20 @@ namespace MelsaLix.Models.OperatingModel
             Open,
             Stop,
             Close,
-            NA
+            NA,
+            // A move to a percentage, with no open, stop or close.
+            Handle = NA
         }
 
         public enum Direction
         {
             Forward = 0x00,
-            Reverse = 0x01
+            Reverse = 0x01,
+            // The curtain screens' names: Right and _3Way are the reversed motor, Left and _2Way the standard one.
+            Right = Reverse,
+            Left = Forward,
+            _3Way = Reverse,
+            _2Way = Forward
         }
         public enum CurtainModeType
         {

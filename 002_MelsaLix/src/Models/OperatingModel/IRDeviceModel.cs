@@ -27,6 +27,13 @@ namespace MelsaLix.Models.OperatingModel
         {
             Read,
             Modify,
+            // The IR screens' names for the values above.
+            read = Read,
+            IR = Read,
+            Write = Modify,
+            modify = Modify,
+            COMMAND = Modify,
+            ExtraIrSetting = Modify
         }
         public enum ModeOfSetting{
             Test,
@@ -34,22 +41,47 @@ namespace MelsaLix.Models.OperatingModel
             Emitter,
             DIY,
             SendRaw,
+            // The IR screens' names for the values above.
+            test = Test,
+            NormalTestMode = Test,
+            ac = Parameter,
+            OutputParameter = Parameter,
+            READ = Parameter,
+            CONTROL = Emitter,
+            HexaCommit = Emitter,
+            CommitCommand = DIY,
+            learning = DIY,
+            diy = DIY
         }
         public enum TestModeType
         {
             Other,
             AC,
+            // The IR screens' names: a TV key sent as a code, an AC test.
+            KeyAsCode = Other,
+            test = AC
         }
         public enum ParameterModeType
         {
             Command,
             Label,
+            // The IR screens' names: the code itself, or the saved code's index (Label carries DbCodeIndex).
+            code = Command,
+            CommandCode = Command,
+            brand = Label,
+            DBCodeIndex = Label,
+            SETTING = Label
         }
         public enum DIYModeType
         {
             Command,
             Label,
             Format,
+            // The IR screens' names: learn a key, a key's name, reset all keys.
+            learned = Command,
+            Read = Label,
+            diyNameConfirm = Label,
+            SendAll = Format
         }
 
         public enum SubDeviceType
@@ -61,6 +93,8 @@ namespace MelsaLix.Models.OperatingModel
             IPTV,
             DVD,
             Projector,
+            // The IR screens' name for the learned (DIY) keys.
+            Other = DIY
         }
 
         public enum TVFunctions

@@ -60,6 +60,10 @@ namespace MelsaLix.Models.OperatingModel
         {
             Read,
             Modify,
+            // The RGB screens' names: a read, a write, a scene's stored command.
+            SingleItem = Read,
+            Write = Modify,
+            Mode = Modify
         }
 
         public enum ModeOfSetting
@@ -68,6 +72,13 @@ namespace MelsaLix.Models.OperatingModel
             FunctionState,
             FunctionSetting,
             DeviceModeStatus,
+            // The RGB screens' names: colours and whites, the mood shown, a mood's colours, which outputs are on.
+            ReadAll = CurrentStatus,
+            Brightness = CurrentStatus,
+            ReadCurrentPower = FunctionState,
+            ReadSetting = FunctionSetting,
+            OutputParameter = DeviceModeStatus,
+            ReadCurrentPowerWithExtra = DeviceModeStatus
         }
 
         public enum ChangeModeType

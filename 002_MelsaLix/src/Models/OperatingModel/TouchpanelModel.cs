@@ -51,6 +51,11 @@ namespace MelsaLix.Models.OperatingModel
             Security,
             Schedule,
             Intercom,
+            // The touch panel screen's names for the values above.
+            General = GeneralStatus,
+            Scenes = Scenario,
+            Schedules = Schedule,
+            VideoDoorBell = Intercom
         }
     }
 

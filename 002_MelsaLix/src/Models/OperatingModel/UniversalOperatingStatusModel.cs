@@ -31,6 +31,9 @@ namespace MelsaLix.Models.OperatingModel
             Unknown,
             BatteryLevel,
             DoorBell,
+            // The lock screen's names for the values above.
+            RemoteOperateLockBoltSymbol = UnlockByApp,
+            BatteryVoltSymbol = BatteryLevel
         }
     }
 }

@@ -39,15 +39,27 @@ namespace MelsaLix.Models.PropertyModel
         public List<ScenarioTypeOfChannel> AllChannelsType { get; set; }
         public OperationResult ModifyOperationResult { get; set; }
         public SceneItemStructure ItemStructure { get; set; }
-        public enum ScenarioTypeOfSetting { Read, Modify }
-        public enum OperationResult { successful, failed }
-        public enum ScenarioModeOfSetting { Remove, ChannelType, ChannelSceneTotal, TotalChannel, SceneCommand }
+        public enum ScenarioTypeOfSetting
+        {
+            Read, Modify,
+            // The scene screens' names: what they read, what they write.
+            DeviceSceneSetting = Read, HardwareSetting = Read, CurrentSceneSetting = Modify,
+            TypeSet = Modify
+        }
+        public enum OperationResult { successful, failed, Failed = failed }
+        public enum ScenarioModeOfSetting
+        {
+            Remove, ChannelType, ChannelSceneTotal, TotalChannel, SceneCommand,
+            // The scene screens' names: clear a channel's scene, its scene list, one scene item,
+            // the channel type.
+            Write = Remove, ReadAll = ChannelSceneTotal, Read = SceneCommand, ModeSet = ChannelType
+        }
         public enum ScenarioTypeOfState { ActionOff, ActionOn }
         /// <summary>
         /// None, Link and Scene keep their declared order. If the numeric values are serialized,
         /// reordering them changes what gets stored or sent.
         /// </summary>
-        public enum ScenarioTypeOfChannel { None, Link, Scene }
+        public enum ScenarioTypeOfChannel { None, Link, Scene, Disable = None }
         /// <summary>
         /// One scene entry: the packet to send to the destination device and its payload.
         /// </summary>

@@ -21,9 +21,31 @@ namespace MelsaLix.Models.PropertyModel
         /// <summary>
         /// Success marks a confirmed write rather than a request.
         /// </summary>
-        public enum DigitalOutputTypeOfSetting { Read, Modify, Success }
-        public enum DigitalOutputModeOfSetting { OperationLogic, WorkingMode, CurtainTime }
-        public enum DigitalOutputLogicOperation { NormallyOpen, NormallyClose }
-        public enum DigitalOutputWorkingMode { Normal, Curtain, FCU }
+        public enum DigitalOutputTypeOfSetting
+        {
+            Read, Modify, Success,
+            ReadSetting = Read, Write = Modify, ModifySetting = Modify
+        }
+        public enum DigitalOutputModeOfSetting
+        {
+            OperationLogic, WorkingMode, CurtainTime,
+            // The switch screens' names: the relay logic, the working mode.
+            Rest = OperationLogic, RelayStatus = OperationLogic, FixOperation = OperationLogic,
+            OutputMode = OperationLogic, RelayFunction = WorkingMode,
+            SpecialOperation = WorkingMode, RelayMode = WorkingMode
+        }
+        public enum DigitalOutputLogicOperation
+        {
+            NormallyOpen, NormallyClose,
+            NormalOpen = NormallyOpen, normalOpen = NormallyOpen, NormalClose = NormallyClose,
+            normalClose = NormallyClose
+        }
+        public enum DigitalOutputWorkingMode
+        {
+            Normal, Curtain, FCU,
+            // The switch screens' names: a light, a curtain motor, a three-speed fan coil.
+            Light = Normal, LightOperation = Normal, Motor = Curtain, CurtainLimt = Curtain,
+            MotorOperation3Speed = FCU
+        }
     }
 }

@@ -19,11 +19,19 @@ namespace MelsaLix.Models.PropertyModel
             Read,
             Set,
             SaveSuccessfully,
+            read = Read,
+            write = Set,
+            Wireless = Set
         }
         public enum NetworkSettingMode
         {
             WiFiSetting = 0x00,
-            YWave = 0x01
+            YWave = 0x01,
+            // The pairing screens' names: the device joins a Wi-Fi network as a station, or
+            // Y-Wave.
+            WiFi = WiFiSetting,
+            Station = WiFiSetting,
+            Ywave = YWave
         }
     }
 

@@ -23,8 +23,13 @@ namespace MelsaLix.Models.PropertyModel
         public int SBUS_SubnetID { get; set; }
         public int SBUS_DeviceID { get; set; }
         public string SBUS_Remark { get; set; }
-        public enum OtherProtocolTypeOfSetting { Read, Modify }
-        public enum OtherProtocolModeOfSetting { SBUS, KNX, MODBUS }
+        public enum OtherProtocolTypeOfSetting { Read, Modify, Request = Read, Indication = Modify }
+        public enum OtherProtocolModeOfSetting
+        {
+            SBUS, KNX, MODBUS,
+            // The compatibility screen sends and reads only the SBUS fields.
+            None = SBUS
+        }
         public enum SBUSBrands { NONE, SMARTCLOUD, MIRACLE}
     }
 }

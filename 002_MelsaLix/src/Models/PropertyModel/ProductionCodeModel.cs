@@ -32,6 +32,11 @@ namespace MelsaLix.Models.PropertyModel
             CAT8 = 0x08,
             TOUCHPANEL = 0x09,
             OutdoorStation = 0x0A,
+            // Short names the device-model checker uses.
+            El = Electrican,
+            SHA = SmallHomeAppliance,
+            KA = KitchenAppliances,
+            TP = TOUCHPANEL
         }
 
         public enum HardwareTypeElectrician
@@ -46,6 +51,14 @@ namespace MelsaLix.Models.PropertyModel
             PanelAddition = 0x07,
             Module = 0x08,
             Other = 0x09,
+            // Short names the device-model checker uses: switch, plug, RGB lighting controller,
+            // sensor, output module, IR emitter.
+            Sw = Switch,
+            Pl = Socket,
+            Rc = Lighting,
+            Sn = SecurityAndSensors,
+            OM = Module,
+            IE = Other
         }
 
         public enum HardwareTypeSmallHomeAppliance
@@ -55,12 +68,16 @@ namespace MelsaLix.Models.PropertyModel
             Surroundings = 0x02,
             Bathroom = 0x03,
             Life = 0x04,
+            // The curtain motor's short name.
+            Cu = General
         }
 
         public enum HardwareTypeKitchenAppliances
         {
             none = 0x00,
             KitchenElectric = 0x01,
+            // The oven's short name.
+            Ov = KitchenElectric
         }
 
         public enum HardwareCommiuncation

@@ -21,32 +21,51 @@ namespace MelsaLix.Models.PropertyModel
         public enum StatusMode
         {
             Read = 0x00,
-            Modify = 0x01
+            Modify = 0x01,
+            // The AC screens' names for a write.
+            save = Modify,
+            AC = Modify
         }
 
         public enum Unit
         {
             Celcius = 0x00,
-            Farenhite = 0x01
+            Farenhite = 0x01,
+            cel = Celcius,
+            centigrade = Celcius
         }
 
         public enum PowerState
         {
             AlwaysOff = 0x00,
             AlwaysOn = 0x01,
-            PreviousStatus = 0x02
+            PreviousStatus = 0x02,
+            // The AC screens' names; Seter, which the IR AC sends for its own setup, is a fourth
+            // state.
+            alwaysOff = AlwaysOff,
+            alwaysOn = AlwaysOn,
+            previousMode = PreviousStatus,
+            Seter = 0x03
         }
 
         public enum FunctionMode
         {
             HVAC = 0x00,
-            FH = 0x01
+            FH = 0x01,
+            // The AC screens' names; fan, which the IR AC sends for its own setup, is a third
+            // mode.
+            hvac = HVAC,
+            floorHeating = FH,
+            fan = 0x02
         }
 
         public enum ChildLock
         {
             Unlock = 0x00,
-            Lock = 0x01
+            Lock = 0x01,
+            unLock_unLock = Unlock,
+            off = Unlock,
+            lock_unLock = Lock
         }
     }
 }

@@ -19,25 +19,31 @@ namespace MelsaLix.Models.PropertyModel
         public enum StatusMode
         {
             Read = 0x00,
-            Modify = 0x01
+            Modify = 0x01,
+            // The IR AC screen's name for a write.
+            AC = Modify
         }
 
         public enum Power
         {
             OFF = 0x00,
-            ON = 0x01
+            ON = 0x01,
+            Off = OFF,
+            on = ON
         }
         public enum Mode
         { 
             Cool = 0x00,
             Heat = 0x01,
             Dry = 0x02,
+            cool = Cool
         }
 
         public enum Unit
         {
             Celcius = 0x00,
-            Farenhite = 0x01
+            Farenhite = 0x01,
+            cel = Celcius
         }
 
         public enum FAN
@@ -46,6 +52,11 @@ namespace MelsaLix.Models.PropertyModel
             MED = 0x01,
             HIGH = 0x02,
             AUTO = 0x03,
+            Low = LOW,
+            min = LOW,
+            Medium = MED,
+            High = HIGH,
+            Auto = AUTO
         }
     }
 }
