@@ -68,7 +68,7 @@ namespace JalsaNor.Adapter
             {
                 // This tests the selection already stored before the tap, not deviceTypeID, which
                 // is written only in the branches below.
-                if (SmartJoin.Instance.SelectedType == DeviceType.AC_NFC)
+                if (SmartJoin.Instance.SelectedType == (int)DeviceType.AC_NFC)
                 {
                     Intent nfcIntent = new Intent(mContext, typeof(QrCodeScannerActivity));
                     mContext.StartActivity(nfcIntent);

@@ -19,6 +19,7 @@ using JalsaNor.Helpers;
 using JalsaNor.Interface;
 using JalsaNor.Models;
 using JalsaNor.Objects;
+using JalsaNor.Constants;
 
 namespace JalsaNor.Controller
 {

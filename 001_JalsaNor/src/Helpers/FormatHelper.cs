@@ -3,12 +3,12 @@ using Org.W3c.Dom;
 
 namespace JalsaNor.Helpers
 {
-    public class FormatHelper
+    public static class FormatHelper
     {
         static string[] pn = { "۰", "۱", "۲", "۳", "۴", "۵", "۶", "۷", "۸", "۹" };
         static string[] en = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
 
-        public static string ToEnglishNumber(string input)
+        public static string ToEnglishNumber(this string input)
         {
             string output = input;
             for (int i = 0; i < 10; i++)
@@ -17,7 +17,7 @@ namespace JalsaNor.Helpers
             }
             return output;
         }
-        public static string toPersianNumber(string input)
+        public static string toPersianNumber(this string input)
         {
             if (string.IsNullOrEmpty(input))
                 return "";

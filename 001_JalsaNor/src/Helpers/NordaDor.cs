@@ -59,12 +59,24 @@ namespace JalsaNor.Helpers
             RGBCW = 16,
             WiFiDoorLock = 17,
             TouchPanel = 18,
+            // The scene and sensor screens' names for the types above.
+            SwitchSocket = Switch1,
+            DoubleSocket = Switch2,
+            TriSocket = Switch3,
+            ToggleSocket = Socket,
+            FourSocket = Switch4,
+            MagicSocket = OneCHRelay,
+            Blind = CurtainSwitch,
+            IR = IREmitterReceiver,
+            PIR = MotionSensor,
+            FloodDetector = FloodSensor
         }
 
         public enum DialogPosition
         {
             bottomDialog,
-            centerDialog
+            centerDialog,
+            Bottom = bottomDialog
         }
 
         public enum ErrorType
@@ -163,7 +175,43 @@ namespace JalsaNor.Helpers
             
             RmeoteUnlockRequest,
 
-            CountrySelection
+            CountrySelection,
+            // The pairing screen's names for three codes above, which its OnActivityResult
+            // handles.
+            AddDeviceError_MyWebViewClient = AddDeviceError_DeviceActivtiy,
+            DeviceActivity_SendLanguge = ChangeLanguage_deviceActivtiy,
+            DeviceActivtiy_CloseAlert = DeviceActivity_CloseProgressPage
+        }
+
+        /// <summary>
+        /// The "Login" extra after a password change: LoginActivity opens in sign-in mode.
+        /// </summary>
+        public enum Login
+        {
+            ChangePassword = (int)TargetKey.Login
+        }
+
+        /// <summary>
+        /// The "PersonalCenter" extra after a password change: the account settings screen.
+        /// </summary>
+        public enum PersonalCenter
+        {
+            ChangePassword = (int)PersonalCenterTargetKey.Security
+        }
+
+        /// <summary>
+        /// F_Extra1 of an IR scene command: 0 an AC command, 1 a TV or learned-key command.
+        /// Constants, so that they pass as the int of SenarioActivity.ClearSceneItems.
+        /// </summary>
+        public static class IrSceneType
+        {
+            public const int AC = 0;
+            public const int Senario = 1;
+        }
+
+        public enum DialogBottomIRScene
+        {
+            TV = IrSceneType.Senario
         }
 
         public enum SceneCategory

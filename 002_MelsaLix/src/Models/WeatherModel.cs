@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
+using Newtonsoft.Json;
 
 namespace MelsaLix.Models
 {
@@ -53,6 +55,34 @@ namespace MelsaLix.Models
         public string main { get; set; }
         public string description { get; set; }
         public string icon { get; set; }
+
+        /// <summary>
+        /// Current weather at a place, in metric units, from the OpenWeatherMap API; null when
+        /// the request or the reply fails. Blocks, so call it off the UI thread.
+        /// </summary>
+        public static OpenWeatherModel GetWeatherMethodByOpenWeatherMap(string lat, string lon)
+        {
+            try
+            {
+                string url = (Environment.GetEnvironmentVariable("RALRONIA_WEATHER_URL") ?? "https://api.openweathermap.org/data/2.5/weather") + "?lat=" + Uri.EscapeDataString(lat) + "&lon=" + Uri.EscapeDataString(lon) + "&units=metric";
+                using (HttpClient client = new HttpClient())
+                {
+                    return JsonConvert.DeserializeObject<OpenWeatherModel>(client.GetStringAsync(url).Result);
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Drawable name for an OpenWeatherMap icon code: "01d" gives "weather_01d".
+        /// </summary>
+        public static string GetOpenWeatherDrawable(string icon)
+        {
+            return "weather_" + icon;
+        }
     }
 
     public class Main

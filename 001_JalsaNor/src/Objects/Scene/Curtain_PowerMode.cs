@@ -48,7 +48,7 @@ namespace JalsaNor.Objects.Scene
             base.Init();
             // A device of type Curtain only gets open, stop and close, so the percent toggle and
             // the slider are hidden for it.
-            if(device.F_DeviceType == (int)DeviceType.Curtain)
+            if(device.F_DeviceType == (int)NordaDor.DeviceType.Curtain)
             {
                 llPercent.Visibility = ViewStates.Invisible;
                 rlPercentContainer.Visibility = ViewStates.Gone;

@@ -35,5 +35,15 @@ namespace MelsaLix.Models.OperatingModel
             RemoteOperateLockBoltSymbol = UnlockByApp,
             BatteryVoltSymbol = BatteryLevel
         }
+        /// <summary>
+        /// StatusNumber values the sensor screen reads: 1 the sensor's state, 3 the battery level,
+        /// 5 a motion sensor's state.
+        /// </summary>
+        public enum StatusType
+        {
+            TYPE_1 = 1,
+            TYPE_3 = 3,
+            TYPE_5 = 5
+        }
     }
 }
