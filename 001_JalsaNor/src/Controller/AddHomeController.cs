@@ -13,7 +13,7 @@ using JalsaNor.Factory;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;
 using JalsaNor.Objects;
-using JalsaNor.Objects.CustomToolbar;
+using static JalsaNor.Objects.CustomToolbar;
 using MelsaLix;
 using MelsaLix.Models.APIModel;
 using MelsaLix.Models.DbModel;

@@ -34,13 +34,13 @@ namespace JalsaNor.Controller
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            dialog = MelsaLix.DBContext.GetObjectKeeper<DialogModel>();
+            dialog = MelsaLix.Models.DbModel.DBContext.GetObjectKeeper<DialogModel>();
             // Fallback used when the keeper holds a list rather than a single model. The last
             // element that casts to DialogModel is used and then removed from the list. If no
             // element casts, index 0 is still removed. A null list would throw.
             if (dialog == null)
             {
-                List<object> objectLst = MelsaLix.DBContext.GetObjectKeeper<List<object>>();
+                List<object> objectLst = MelsaLix.Models.DbModel.DBContext.GetObjectKeeper<List<object>>();
                 int thisIndex = 0;
                 for (int i = 0; i < objectLst.Count; i++)
                 {
@@ -52,7 +52,7 @@ namespace JalsaNor.Controller
                     catch (System.Exception) { }
                 }
                 objectLst.RemoveAt(thisIndex);
-                MelsaLix.DBContext.SetObjectKeeper(objectLst);
+                MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(objectLst);
             }
             // With no model, no layout is set, so the activity shows nothing.
             if (dialog != null)

@@ -10,7 +10,7 @@ using JalsaNor.Factory;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;
 using JalsaNor.Objects;
-using JalsaNor.Objects.CustomToolbar;
+using static JalsaNor.Objects.CustomToolbar;
 using MelsaLix;
 using MelsaLix.Models;
 using MelsaLix.Models.DbModel;

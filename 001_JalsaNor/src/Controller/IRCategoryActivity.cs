@@ -4,7 +4,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using JalsaNor.Objects;
-using JalsaNor.Objects.CustomToolbar;
+using static JalsaNor.Objects.CustomToolbar;
 using MelsaLix.Models.DbModel;
 using Newtonsoft.Json;
 

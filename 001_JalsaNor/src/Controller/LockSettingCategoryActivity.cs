@@ -7,7 +7,7 @@ using JalsaNor.Controller.Base;
 using JalsaNor.Factory;
 using JalsaNor.Helpers;
 using JalsaNor.Objects;
-using JalsaNor.Objects.CustomToolbar;
+using static JalsaNor.Objects.CustomToolbar;
 using MelsaLix;
 using MelsaLix.Models.DbModel;
 using Newtonsoft.Json;

@@ -97,7 +97,7 @@ namespace JalsaNor.Controller
                     APIClient.Instance.ServerDeviceExtraItemEvent += Instance_ServerDeviceExtraItemEvent;
                     // Action List
 
-                    APIClient.Instance.DeviceExtra(HomeActivity.mobile, deviceUID, false, (int)MelsaLix.NordaDor.ServerSmartDeviceExtra.load_custom_list);
+                    APIClient.Instance.DeviceExtra(HomeActivity.mobile, deviceUID, false, (int)MelsaLix.NordaDor.ServerSmartDeviceExtra.load_custom_list, "");
                 }
                 else if (deviceInfo.F_DeviceType == 18)
                 {
@@ -138,7 +138,7 @@ namespace JalsaNor.Controller
                                 {
                                     lockUsers = new System.Collections.Generic.List<AccessControlLockUsersModel>();
                                 }
-                                APIClient.Instance.DeviceExtra(HomeActivity.mobile, deviceUID, false, (int)MelsaLix.NordaDor.ServerSmartDeviceExtra.load_custom_schedule_list);
+                                APIClient.Instance.DeviceExtra(HomeActivity.mobile, deviceUID, false, (int)MelsaLix.NordaDor.ServerSmartDeviceExtra.load_custom_schedule_list, "");
 
                             }
                             catch (System.Exception e1) { }

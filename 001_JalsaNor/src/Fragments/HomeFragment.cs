@@ -137,9 +137,9 @@ namespace JalsaNor.Fragments
                                     ((int)Convert.ToDouble(weatherInfo.main.temp_min)).ToString(),
                                     ((int)(Convert.ToDouble(weatherInfo.wind.speed) * 3.6)).ToString(),
                                     ((int)Convert.ToDouble(weatherInfo.main.humidity)).ToString()
-                                    , MelsaLix.Helper.ObjectsHelper.SmartDrawable(
+                                    , ResourceManager.SmartDrawable(
                                     Weather.GetOpenWeatherDrawable(weatherInfo.weather[0].icon)),
-                                    ObjectsHelper.SmartDrawable("b" + Weather.GetOpenWeatherDrawable(weatherInfo.weather[0].icon)));
+                                    ResourceManager.SmartDrawable("b" + Weather.GetOpenWeatherDrawable(weatherInfo.weather[0].icon)));
 
                             }
                             catch (Exception e)

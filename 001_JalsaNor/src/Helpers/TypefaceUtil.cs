@@ -22,7 +22,7 @@ namespace JalsaNor.Helpers
             mActivity = activity;
         }
 
-        public void setFontTest(bool isFragment, View fragmentLayout)
+        public void setFontTest(bool isFragment, View fragmentLayout = null)
         {
             // For an activity, starts from the first child of the content frame, which is the
             // inflated root layout.

@@ -72,10 +72,10 @@ namespace SplashScreenTest
             // The database lives in the app's private files directory, so it is removed when the
             // app is uninstalled.
             dbpath = contextWrapper.FilesDir.AbsolutePath + "/nexiiodb.db";
-            MelsaLix.DBContext.dbpath = dbpath;
+            MelsaLix.Models.DbModel.DBContext.dbpath = dbpath;
             // This keeps any existing database. MainActivity sets this flag to true when no saved
             // credentials are found.
-            MelsaLix.DBContext.forceReplaceDB = false;
+            MelsaLix.Models.DbModel.DBContext.forceReplaceDB = false;
             // Reading Instance forces the API client singleton to be created during startup; the
             // local value is not used.
             MelsaLix.APIClient apiClient = MelsaLix.APIClient.Instance;

@@ -39,7 +39,7 @@ namespace JalsaNor.Controller.Device
             toolbar.ChangeColor(NordaDor.ToolbarItems.RightIcon, "#ffffff");
             // initialize is false here, so the page is set up by the Init call made once loading
             // finishes rather than by the base loader.
-            LoadingPage(htmlFileName: "ir_tv.html", cssFileName: "ir_tv.css", jsFileName: "ir_tv.js",initialize:false);
+            LoadingPage("ir_tv.html", "ir_tv.css", null, "ir_tv.js", null, false);
         }
 
         public override void SetEvent()

@@ -31,7 +31,7 @@ namespace JalsaNor.Controller.Device
             toolbar.ChangeColor(NordaDor.ToolbarItems.Header, "#ffffff");
             toolbar.ChangeColor(NordaDor.ToolbarItems.LeftIcon, "#ffffff");
             toolbar.ChangeColor(NordaDor.ToolbarItems.RightIcon, "#ffffff");
-            LoadingPage(htmlFileName: "ir_dvd.html", cssFileName: "ir_dvd.css",jsFileName: "ir_dvd.js", initialize: false);
+            LoadingPage("ir_dvd.html", "ir_dvd.css", null, "ir_dvd.js", null, false);
         }
 
         public override void SetEvent()

@@ -45,7 +45,7 @@ namespace JalsaNor.Controller.Device
 
             // The page calls back into WebAppInterface through the exported methods below, so the
             // JavaScript names must match the Export attributes.
-            LoadingPageJsBottom("generaloven.html","behinioven.css",null,"ovenjs.js");
+            LoadingPageJsBottom("generaloven.html","behinioven.css",null,"ovenjs.js", null, false);
 
         }
         public override void SetEvent()
@@ -181,7 +181,7 @@ namespace JalsaNor.Controller.Device
                 new Thread(new ThreadStart(delegate
                 {
                     // The online check blocks, so it runs off the UI thread.
-                    var res = UAPClient.Instance.SearchForOnlineDevices(device.F_DeviceUID);
+                    var res = UAPClient.Instance.SearchForOnlineDevices(device.F_DeviceUID, false);
 
 
                     // A result of 1 means the device was found online; then its operation status

@@ -35,7 +35,7 @@ namespace JalsaNor.Controller.Device
         {
             base.OnCreate(savedInstanceState);
             LoadingPageViewPort("rgbcw.html", "rgbmain.css", "swiperbundle.css/rangesliderstyles.css",
-                "iro.js","rangeslider.js/swiperbundle.js/rgb.js");
+                "iro.js","rangeslider.js/swiperbundle.js/rgb.js", true);
 
             toolbar.ChangeColor(NordaDor.ToolbarItems.Header, "#ffffff");
             toolbar.ChangeColor(NordaDor.ToolbarItems.LeftIcon, "#ffffff");
@@ -102,7 +102,7 @@ namespace JalsaNor.Controller.Device
             {
 
                 Thread.Sleep(1000);
-                var res = UAPClient.Instance.SearchForOnlineDevices(device.F_DeviceUID);
+                var res = UAPClient.Instance.SearchForOnlineDevices(device.F_DeviceUID, false);
 
 
                 if (res == 1)

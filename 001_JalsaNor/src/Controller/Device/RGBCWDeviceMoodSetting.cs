@@ -37,7 +37,7 @@ namespace JalsaNor.Controller.Device
             moodnumber = Convert.ToInt32(Intent.GetStringExtra("paramitem"));
 
             LoadingPageViewPort("rgbcwmoodsetting.html", "rgbmain.css", "swiperbundle.css/rangesliderstyles.css",
-                "iro.js", "rangeslider.js/swiperbundle.js/rgbcwmoodedit.js");
+                "iro.js", "rangeslider.js/swiperbundle.js/rgbcwmoodedit.js", true);
 
             toolbar.ChangeColor(NordaDor.ToolbarItems.Header, "#ffffff");
             toolbar.ChangeColor(NordaDor.ToolbarItems.LeftIcon, "#ffffff");
@@ -95,7 +95,7 @@ namespace JalsaNor.Controller.Device
             {
 
                 Thread.Sleep(1000);
-                var res = UAPClient.Instance.SearchForOnlineDevices(device.F_DeviceUID);
+                var res = UAPClient.Instance.SearchForOnlineDevices(device.F_DeviceUID, false);
 
 
                 if (res == 1)

@@ -59,7 +59,7 @@ namespace JalsaNor.Controller.Device
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            LoadingPage(htmlFileName: "sensor.html", cssFileName: "sensor.css",jsFileName:"sensor.js");
+            LoadingPage("sensor.html", "sensor.css", null, "sensor.js", null, false);
         }
 
         public override void SetEvent()

@@ -74,7 +74,7 @@ namespace JalsaNor.Controller.Device
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            LoadingPage(htmlFileName: "socket.html", cssFileName: "socket.css",jsFileName:"socket.js");
+            LoadingPage("socket.html", "socket.css", null, "socket.js", null, false);
         }
 
         public override void SetEvent()

@@ -26,7 +26,7 @@ namespace JalsaNor.Controller.Device
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            LoadingPage(htmlFileName: "switch3_layout.html", cssFileName: "switch3.css",jsFileName: "switch3.js");
+            LoadingPage("switch3_layout.html", "switch3.css", null, "switch3.js", null, false);
             
         }
 

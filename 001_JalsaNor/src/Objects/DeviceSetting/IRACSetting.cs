@@ -441,7 +441,7 @@ namespace JalsaNor.Objects.DeviceSetting
                                                 // DialogActivity reads its content from this shared
                                                 // keeper, so the keeper must be set before the
                                                 // activity starts.
-                                                MelsaLix.DBContext.SetObjectKeeper(dialogModel);
+                                                MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(dialogModel);
                                                 activity.StartActivity(intent);
                                             });
                                         }

@@ -188,7 +188,7 @@ namespace JalsaNor.Objects.DeviceSetting
                                         F_ButtonType = ButtonType.Ok,
                                         F_Content = Resources.GetString(Resource.String.SaveDone)
                                     };
-                                    MelsaLix.DBContext.SetObjectKeeper(dialogModel);
+                                    MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(dialogModel);
                                     activity.StartActivity(intent);
                                 });
 
@@ -253,7 +253,7 @@ namespace JalsaNor.Objects.DeviceSetting
                     // DialogLearnActivity reads the keeper after this handler returns. Request
                     // code 42 identifies the learning result.
                     activity.StartActivityForResult(learnIntent, 42);
-                    MelsaLix.DBContext.SetObjectKeeper(learnModel);
+                    MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(learnModel);
                     break;
 
             }

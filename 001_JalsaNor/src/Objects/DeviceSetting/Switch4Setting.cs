@@ -235,7 +235,7 @@ namespace JalsaNor.Objects.DeviceSetting
                         F_ButtonType = NordaDor.ButtonType.Ok,
                         F_Content = Resources.GetString(Resource.String.SETTING_SUCCESSFUL)
                     };
-                    MelsaLix.DBContext.SetObjectKeeper(model);
+                    MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(model);
                     activity.StartActivity(intent);
                     ((DeviceSettingActivity) activity).loader.HideLoaderOrError();
                 }
@@ -259,7 +259,7 @@ namespace JalsaNor.Objects.DeviceSetting
                     F_ButtonType = NordaDor.ButtonType.Ok,
                     F_Content = Resources.GetString(Resource.String.SETTING_SUCCESSFUL)
                 };
-                MelsaLix.DBContext.SetObjectKeeper(model);
+                MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(model);
                 activity.StartActivity(intent);
             }
             else
@@ -271,7 +271,7 @@ namespace JalsaNor.Objects.DeviceSetting
                     F_ButtonType = NordaDor.ButtonType.Ok,
                     F_Content = Resources.GetString(Resource.String.SETTING_FAILED)
                 };
-                MelsaLix.DBContext.SetObjectKeeper(model);
+                MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(model);
                 activity.StartActivity(intent);
             }
 
