@@ -19,7 +19,6 @@ using Xamarin.Essentials;
 
 using MelsaLix;
 using MelsaLix.Models.DbModel;
-using MelsaLix.ViewModels;
 using JalsaNor.Helpers;
 using JalsaNor.Handlers;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V4.App;
+using FragmentManager = Android.Support.V4.App.FragmentManager;
 using Android.Views;
 using Android.Widget;
 using Java.Lang;

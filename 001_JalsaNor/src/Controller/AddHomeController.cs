@@ -9,7 +9,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using JalsaNor.Controller.Base;
-using JalsaNor.Factory;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;
 using JalsaNor.Objects;

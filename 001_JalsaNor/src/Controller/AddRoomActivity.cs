@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using JalsaNor.Controller.Pages;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;
 using MelsaLix;
@@ -13,7 +12,6 @@ using MelsaLix.Models.APIModel;
 using JalsaNor.Controller.Base;
 using JalsaNor.Objects;
 using Newtonsoft.Json;
-using JalsaNor.Controller.App;
 using Android.Text;
 using Java.Lang;
 

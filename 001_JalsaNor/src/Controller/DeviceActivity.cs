@@ -25,6 +25,7 @@ using static JalsaNor.Helpers.NordaDor;
 using MelsaLix.Models.OperatingModel;
 using MelsaLix.Models.PropertyModel;
 using MelsaLix.Models.DbModel;
+using MelsaLix.Models.APIModel;
 using System;
 using System.IO;
 using System.Threading;

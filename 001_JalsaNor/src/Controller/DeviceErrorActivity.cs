@@ -6,11 +6,8 @@ using Android.Views;
 
 using JalsaNor.Controller.Base;
 using JalsaNor.Objects;
-using JalsaNor.Objects.DialogView;
 using JalsaNor.Helpers;
-using JalsaNor.Resources.values;
 
-using static MelsaLix.Models.DbModel;
 using static JalsaNor.Objects.CustomToolbar;
 
 namespace JalsaNor.Controller

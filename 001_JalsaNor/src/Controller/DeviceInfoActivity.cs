@@ -18,7 +18,6 @@ using JalsaNor.Models;
 using JalsaNor.Objects;
 
 using static JalsaNor.Objects.CustomToolbar;
-using JalsaNor.Resources.values;
 using System.Threading;
 using MelsaLix.Models.PropertyModel;
 using MelsaLix.Models;

@@ -7,14 +7,11 @@ using Android.Views;
 using System;
 
 using JalsaNor.Controller.Base;
-using JalsaNor.Controller.DeviceSetting;
 using JalsaNor.Helpers;
 using JalsaNor.Objects;
 using JalsaNor.Objects.DeviceSetting;
-using JalsaNor.Resources.values;
 using JalsaNor.Handlers;
 
-using static MelsaLix.Models.DbModel;
 using static JalsaNor.Objects.CustomToolbar;
 
 namespace JalsaNor.Controller

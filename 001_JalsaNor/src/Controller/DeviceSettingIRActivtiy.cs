@@ -19,8 +19,6 @@ using JalsaNor.Models;
 using JalsaNor.Objects;
 using JalsaNor.Objects.Base;
 using JalsaNor.Objects.DeviceSetting;
-using JalsaNor.Objects.VoiceOperating;
-using JalsaNor.Objects.VoiceOperating.VoiceObjects;
 using static Android.Views.View;
 using static JalsaNor.Helpers.NordaDor;
 using static JalsaNor.Objects.CustomToolbar;

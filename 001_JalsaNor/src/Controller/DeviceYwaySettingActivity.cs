@@ -15,7 +15,6 @@ using Android.Widget;
 using JalsaNor.Controller.Base;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;
-using JalsaNor.Helpers.Adapter;
 using JalsaNor.Models;
 using JalsaNor.Objects;
 using MelsaLix;
@@ -29,20 +28,14 @@ using static MelsaLix.Models.PropertyModel.NetworkSettingModel;
 using Android.Util;
 using Newtonsoft.Json;
 using MelsaLix.Models.APIModel;
-using MelsaLix.Models.JsonModel;
 using System.Text.RegularExpressions;
 using static MelsaLix.Models.APIModel.ServerMessageModel;
 using System.Text;
 using Java.Util;
-using static MelsaLix.Models.PropertyModel.ScheduleSettingModel;
 using Android.Support.V4.View;
-using JalsaNor.Helpers.Notification;
 using static MelsaLix.Models.DbModel.T_Scene;
-using static MelsaLix.Models.JsonModel.jsonModel;
-using JalsaNor.Handlers.Base;
 using Android.Animation;
 using Android.Support.V4.App;
-using MelsaLix.Models.OtherModel;
 using Newtonsoft.Json.Linq;
 
 namespace JalsaNor.Controller

@@ -20,6 +20,7 @@ using MelsaLix;
 using Android.Content.Res;
 using ZXing.Common;
 using ZXing;
+using Result = Android.App.Result;
 using JalsaNor.Models;
 using JalsaNor.Objects;
 

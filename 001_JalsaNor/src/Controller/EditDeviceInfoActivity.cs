@@ -15,7 +15,6 @@ using Newtonsoft.Json;
 using MelsaLix;
 using MelsaLix.Models.APIModel;
 using MelsaLix.Models.DbModel;
-using static UpdateHandler.APIClient;
 using Android.Graphics;
 using MelsaLix.Models;
 using static Java.Util.Jar.Attributes;

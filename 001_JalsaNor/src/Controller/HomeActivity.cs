@@ -28,6 +28,7 @@ using JalsaNor.Helpers;
 using JalsaNor.Models;
 using JalsaNor.Objects;
 using UpdateHandler;
+using ServerResponseEvent = MelsaLix.ServerResponseEvent;
 using Xamarin.Essentials;
 using static Android.Support.Design.Widget.TabLayout;
 using static MelsaLix.Models.APIModel.ServerMessageModel;

@@ -6,7 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using JalsaNor.Controller.Base;
-using JalsaNor.Factory;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;
 using JalsaNor.Objects;

@@ -6,7 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using JalsaNor.Controller.Base;
-using JalsaNor.Factory;
 using JalsaNor.Helpers;
 using JalsaNor.Models;
 using JalsaNor.Objects;
@@ -52,7 +51,7 @@ namespace JalsaNor.Controller
 
             shouldExcuteOnResume = false;
             home = JsonConvert.DeserializeObject<T_Place>(Intent.GetStringExtra("CurrentHome"));
-            toolbar = new CustomToolbar(this, this, toolbarType.back, Resource.String.Mobile_9);
+            toolbar = new CustomToolbar(this, this, NordaDor.toolbarType.back, Resource.String.Mobile_9);
             FindView();
             Listener();
         }

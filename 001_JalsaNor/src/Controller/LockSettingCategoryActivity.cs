@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using JalsaNor.Controller.Base;
-using JalsaNor.Factory;
 using JalsaNor.Helpers;
 using JalsaNor.Objects;
 using static JalsaNor.Objects.CustomToolbar;

@@ -18,6 +18,7 @@ using JalsaNor.Controller.Base;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;
 using JalsaNor.Models;
+using WeatherModel = JalsaNor.Models.WeatherModel;
 using JalsaNor.Objects;
 using Xamarin.Essentials;
 

@@ -13,6 +13,7 @@ using JalsaNor.Helpers;
 using JalsaNor.Models;
 using JalsaNor.Objects;
 using MelsaLix;
+using MelsaLix.Models.APIModel;
 namespace JalsaNor.Controller {
     /// <summary>
     /// Sets a new account password for the number in the "MobileNumber" extra. After success it

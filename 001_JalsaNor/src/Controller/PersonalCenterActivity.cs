@@ -12,7 +12,6 @@ using Android.Views;
 using Android.Widget;
 using Newtonsoft.Json;
 using MelsaLix;
-using JalsaNor.Controller.API;
 using JalsaNor.Controller.Base;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;

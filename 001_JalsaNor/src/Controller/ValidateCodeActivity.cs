@@ -16,7 +16,6 @@ using Android.Content;
 using System.Timers;
 using Android.Views.Animations;
 using MelsaLix;
-using MelsaLix.Handler;
 
 namespace JalsaNor.Controller
 {

@@ -21,6 +21,7 @@ using JalsaNor.Controller;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;
 using JalsaNor.Models;
+using WeatherModel = JalsaNor.Models.WeatherModel;
 using JalsaNor.Objects;
 
 namespace JalsaNor.Fragments

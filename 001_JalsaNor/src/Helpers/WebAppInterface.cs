@@ -9,7 +9,6 @@ using JalsaNor.Models;
 using MelsaLix;
 using MelsaLix.Models.DbModel;
 using System.IO;
-using static MelsaLix.Models.MessageModel.MessageModel;
 
 namespace JalsaNor.Helpers
 {

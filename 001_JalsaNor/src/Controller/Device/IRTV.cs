@@ -11,7 +11,6 @@ using JalsaNor.Controller.Base;
 using MelsaLix;
 using JalsaNor.Helpers;
 using Newtonsoft.Json;
-using JalsaNor.Model;
 using System.Threading;
 using Java.Interop;
 using MelsaLix.Models.APIModel;

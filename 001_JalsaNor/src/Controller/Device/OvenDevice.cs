@@ -13,7 +13,6 @@ using MelsaLix;
 using MelsaLix.Models.DbModel;
 using MelsaLix.Models.Thirdparty.GeneralOven;
 using JalsaNor.Controller.Base;
-using JalsaNor.Controller.PopUp;
 using JalsaNor.Helpers;
 using JalsaNor.Models;
 

@@ -12,6 +12,7 @@ using JalsaNor.Controller.Base;
 using JalsaNor.Helpers;
 using MelsaLix;
 using MelsaLix.Models.DbModel;
+using MelsaLix.Models;
 using MelsaLix.Models.OperatingModel;
 using CheckBox = Refractored.Controls.CircleCheckBox;
 using JalsaNor.Models;

@@ -14,7 +14,6 @@ using JalsaNor.Helpers;
 using JalsaNor.Models;
 using JalsaNor.Objects;
 using MelsaLix;
-using MelsaLix.Handler;
 using MelsaLix.Models;
 using MelsaLix.Models.DbModel;
 using MelsaLix.Models.OperatingModel;

@@ -8,6 +8,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using static JalsaNor.Helpers.NordaDor;
+using JalsaNor.Helpers;
 
 using MelsaLix.Models.DbModel;
 using JalsaNor.Objects.Base;
@@ -15,9 +16,7 @@ using Newtonsoft.Json;
 using System.Threading;
 using MelsaLix;
 using JalsaNor.Models;
-using static JalsaNor.Helpers.NordaDor.DeviceManagment;
 using Com.Syncrase.Android.Wheelpicker;
-using MelsaLix.Helpers;
 using MelsaLix.Models.APIModel;
 using MelsaLix.Models.PropertyModel;
 using JalsaNor.Controller;

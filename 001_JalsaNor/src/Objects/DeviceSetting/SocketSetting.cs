@@ -14,9 +14,6 @@ using Newtonsoft.Json;
 using JalsaNor.Controller;
 using JalsaNor.Helpers;
 using JalsaNor.Models;
-using JalsaNor.Models.Device.Read;
-using JalsaNor.Models.Device.Write;
-using JalsaNor.Objects.Adapter;
 using JalsaNor.Objects.Base;
 namespace JalsaNor.Objects.DeviceSetting
 {

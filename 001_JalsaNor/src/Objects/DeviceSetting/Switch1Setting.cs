@@ -15,9 +15,6 @@ using MelsaLix.Models.PropertyModel;
 using JalsaNor.Controller;
 using JalsaNor.Helpers;
 using JalsaNor.Models;
-using JalsaNor.Models.Device.Read;
-using JalsaNor.Models.Device.Write;
-using JalsaNor.Objects.Adapter;
 using JalsaNor.Objects.Base;
 namespace JalsaNor.Objects.DeviceSetting
 {

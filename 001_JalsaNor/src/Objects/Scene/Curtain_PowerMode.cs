@@ -5,6 +5,7 @@ using Android.Widget;
 using Android.App;
 using Android.Graphics;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using MelsaLix;
 using MelsaLix.Models.DbModel;
 using Java.Lang;

@@ -10,7 +10,6 @@ using JalsaNor.Helpers;
 using JalsaNor.Models;
 using JalsaNor.Objects.Base;
 using MelsaLix;
-using MelsaLix.Helpers;
 using MelsaLix.Models.DbModel;
 using MelsaLix.Models.OperatingModel;
 using Newtonsoft.Json;
