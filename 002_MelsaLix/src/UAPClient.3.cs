@@ -63,7 +63,7 @@ namespace MelsaLix
                                     break;
                             }
 
-                            packet._AdditionalCommand += byteBit.ConvertToByte().ToString("x2");
+                            packet._AdditionalCommand += ConvertToByte(byteBit).ToString("x2");
 
                             // In forward direction the percentage is sent inverted (100 - value),
                             // so 30 becomes 70; 255 is passed through unchanged. This writes back
@@ -101,7 +101,7 @@ namespace MelsaLix
                                     break;
                             }
 
-                            packet._AdditionalCommand += byteBit.ConvertToByte().ToString("x2");
+                            packet._AdditionalCommand += ConvertToByte(byteBit).ToString("x2");
                             // Reverse direction sends the percentage as given, with no inversion,
                             // because the open and close codes are already swapped in the switch
                             // above.
@@ -125,7 +125,7 @@ namespace MelsaLix
                         // byte.
                         byteBit[3] = model.PullStart;
 
-                        packet._AdditionalCommand += byteBit.ConvertToByte().ToString("x2");
+                        packet._AdditionalCommand += ConvertToByte(byteBit).ToString("x2");
                     }
 
 
@@ -230,7 +230,7 @@ namespace MelsaLix
                     device[6] = device[7] = false;
                 }
 
-                packet._AdditionalCommand += device.ConvertToByte().ToString("x2");
+                packet._AdditionalCommand += ConvertToByte(device).ToString("x2");
                 #endregion
 
                 #region Bit1
@@ -259,7 +259,7 @@ namespace MelsaLix
 
                 // The trailing "00" pads the fan byte out to a two-byte field before the set
                 // point.
-                packet._AdditionalCommand += device.ConvertToByte().ToString("x2") + "00";
+                packet._AdditionalCommand += ConvertToByte(device).ToString("x2") + "00";
 
                 #endregion
 
@@ -277,7 +277,7 @@ namespace MelsaLix
 
                 if (model.FrostProtection == 1) device[0] = true; else device[0] = false;
 
-                packet._AdditionalCommand += device.ConvertToByte().ToString("x2") + "00";
+                packet._AdditionalCommand += ConvertToByte(device).ToString("x2") + "00";
 
                 #endregion
 
@@ -327,7 +327,7 @@ namespace MelsaLix
                     device[6] = device[7] = false;
                 }
 
-                packet._AdditionalCommand += device.ConvertToByte().ToString("x2");
+                packet._AdditionalCommand += ConvertToByte(device).ToString("x2");
 
 
                 #endregion
@@ -366,7 +366,7 @@ namespace MelsaLix
 
                 // The padding "00" makes this a two-byte field, like the last field of the status
                 // packet.
-                packet._AdditionalCommand += device.ConvertToByte().ToString("x2") + "00";
+                packet._AdditionalCommand += ConvertToByte(device).ToString("x2") + "00";
                 #endregion
 
                 packet._OperationCode = "4006";
@@ -454,7 +454,7 @@ namespace MelsaLix
 
                                     string str = model.DIYCommandName;
                                     Byte[] byteArray = System.Text.Encoding.UTF8.GetBytes(str);
-                                    string hexResult = byteArray.ByteArrayToString();
+                                    string hexResult = ByteArrayToString(byteArray);
 
                                     packet._AdditionalCommand += model.DIYCommandID.ToString("x2");
                                     // The length is the UTF-8 byte count, not the character count:
@@ -596,7 +596,7 @@ namespace MelsaLix
                             set1[1] = model.DeviceModeColdLightStatus;
                             set1[2] = model.DeviceModeWarmLightStatus;
 
-                            packet._AdditionalCommand += set1.ConvertToByte().ToString("x2");
+                            packet._AdditionalCommand += ConvertToByte(set1).ToString("x2");
                             return SendCommand(packet, model.deviceID, true);
                     }
                 }

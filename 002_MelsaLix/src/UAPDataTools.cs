@@ -11,7 +11,7 @@ namespace MelsaLix
     /// per byte, and every framed packet carries a big-endian length header in front and a two-byte
     /// checksum at the end.
     /// </summary>
-    internal static class UAPDataTools
+    internal class UAPDataTools
     {
         /// <summary>
         /// Builds a 16-character serial from the current local time: six two-digit hex fields (yy,
@@ -243,7 +243,7 @@ namespace MelsaLix
         /// Output is lowercase, two characters per byte, so results can be compared directly with
         /// the lowercase _OperaitonCode constants. An empty array gives an empty string.
         /// </summary>
-        public static string ByteArrayToString(this byte[] ba)
+        public static string ByteArrayToString(byte[] ba)
         {
             StringBuilder hex = new StringBuilder(ba.Length * 2);
             foreach (byte b in ba)
@@ -341,7 +341,7 @@ namespace MelsaLix
         /// Packs exactly eight bits into one byte. BitArray.CopyTo puts bits[0] in the least
         /// significant position, so bits 1,0,0,0,0,0,0,0 give 0x01. Any other count throws.
         /// </summary>
-        public static byte ConvertToByte(this BitArray bits)
+        public static byte ConvertToByte(BitArray bits)
         {
             if (bits.Count != 8)
             {
