@@ -11,6 +11,7 @@ using JalsaNor.Controller;
 using JalsaNor.Helpers;
 using JalsaNor.Models;
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using MelsaLix.Models.APIModel;
 using static JalsaNor.Helpers.NordaDor;
 

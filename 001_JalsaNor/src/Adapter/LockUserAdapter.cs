@@ -10,6 +10,7 @@ using Android.Views;
 using Android.Widget;
 using MelsaLix.Models;
 using MelsaLix.Models.OperatingModel;
+using MelsaLix.Models.DbModel;
 using JalsaNor.Controller;
 using JalsaNor.Models;
 using JalsaNor.Handlers;

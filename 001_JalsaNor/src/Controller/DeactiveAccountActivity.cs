@@ -9,6 +9,7 @@ using Firebase.Messaging;
 using JalsaNor.Helpers;
 using JalsaNor.Objects;
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using System.IO;
 using Xamarin.Essentials;
 

@@ -10,6 +10,7 @@ using Android.Views;
 using Newtonsoft.Json;
 
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 
 using JalsaNor.Controller.Base;
 using JalsaNor.Handlers;

@@ -11,6 +11,7 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using MelsaLix.Models;
 using MelsaLix.Models.APIModel;
 using JalsaNor.Adapter;

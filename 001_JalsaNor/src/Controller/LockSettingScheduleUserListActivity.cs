@@ -14,6 +14,7 @@ using Android.Support.V7.Widget;
 using Android.Content.PM;
 
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using MelsaLix.Models;
 using MelsaLix.Models.APIModel;
 using MelsaLix.Models.OperatingModel;

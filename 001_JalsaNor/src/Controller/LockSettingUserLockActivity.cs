@@ -18,6 +18,7 @@ using JalsaNor.Helpers;
 using JalsaNor.Models;
 using JalsaNor.Objects;
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using MelsaLix.Models.APIModel;
 using MelsaLix.Models.OperatingModel;
 

@@ -12,6 +12,7 @@ using Android.Views;
 using Android.Widget;
 using Newtonsoft.Json;
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using JalsaNor.Controller.Base;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;

@@ -9,6 +9,7 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using MelsaLix.Models.APIModel;
 using JalsaNor.Controller;
 using JalsaNor.Helpers;

@@ -9,6 +9,7 @@ using Android.Webkit;
 using Java.Interop;
 using Newtonsoft.Json;
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using MelsaLix.Models.PropertyModel;
 using JalsaNor.Controller.Base;
 using JalsaNor.Helpers;

@@ -9,6 +9,7 @@ using JalsaNor.Helpers;
 using JalsaNor.Models;
 using JalsaNor.Objects.Base;
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 using MelsaLix.Models.APIModel;
 using MelsaLix.Models.PropertyModel;
 
