@@ -193,10 +193,3 @@ namespace Android.Bluetooth
     {
     }
 }
-
-namespace D2xx
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
