@@ -51,11 +51,6 @@ namespace JalsaNor.Helpers
             view.RequestLayout();
         }
 
-        public override bool WillChangeBounds()
-        {
-            return true;
-        }
-
         /// <summary>
         /// Puts the checked or unchecked mark at the button's end: the right, or the left for a
         /// right-to-left layout.

@@ -36,7 +36,7 @@ namespace JalsaNor.Helpers
             webview.Settings.LoadWithOverviewMode = true;
             webview.Settings.SetLayoutAlgorithm(WebSettings.LayoutAlgorithm.SingleColumn);
             webview.Settings.CacheMode = CacheModes.NoCache;
-            webview.ScrollBarStyle = ScrollbarStyles.OutsideOverlay;
+            webview.ScrollBarStyle = Android.Views.ScrollbarStyles.OutsideOverlay;
             webview.ScrollbarFadingEnabled = true;
             webview.Settings.SetRenderPriority(WebSettings.RenderPriority.High);
             webview.Settings.DomStorageEnabled = true;

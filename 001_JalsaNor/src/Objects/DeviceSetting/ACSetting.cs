@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Android.Annotation;
 using Android.App;
 using Android.Graphics;
 using Android.Views;
