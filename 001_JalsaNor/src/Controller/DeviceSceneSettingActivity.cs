@@ -87,7 +87,7 @@ namespace JalsaNor.Controller
                 {
                     loader.HideLoaderOrError();
                     if (sceneInfo.TypeOfSetting == DeviceScenarioModel.ScenarioTypeOfSetting.HardwareSetting &&
-                        sceneInfo.ModeOfSetting == DeviceScenarioModel.ScenarioModeOfSetting.Read &&
+                        sceneInfo.ModeOfSetting == DeviceScenarioModel.ScenarioModeOfSetting.ChannelType &&
                         sceneInfo.Channel == 255)
                     {
                         // Unsubscribes after the first full read so a repeated response cannot add
@@ -209,7 +209,7 @@ namespace JalsaNor.Controller
                     DeviceScenarioModel sceneInfo = new DeviceScenarioModel();
                     sceneInfo.deviceID = device.F_DeviceUID;
                     sceneInfo.TypeOfSetting = DeviceScenarioModel.ScenarioTypeOfSetting.HardwareSetting;
-                    sceneInfo.ModeOfSetting = DeviceScenarioModel.ScenarioModeOfSetting.Read;
+                    sceneInfo.ModeOfSetting = DeviceScenarioModel.ScenarioModeOfSetting.ChannelType;
                     // 255 asks for every channel at once. The event handler accepts only this
                     // value.
                     sceneInfo.Channel = 255;
