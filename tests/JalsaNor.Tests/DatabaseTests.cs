@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using MelsaLix.Models.DbModel;
 using Xunit;
 
@@ -7,7 +8,9 @@ namespace JalsaNor.Tests
 {
     /// <summary>
     /// Homes and rooms in the local database file, and the change event that screens wait on.
+    /// DBContext is one per process on one dbpath: tests that use it join the "DBContext" collection.
     /// </summary>
+    [Collection("DBContext")]
     public class DatabaseTests
     {
         static DatabaseTests()
@@ -50,6 +53,40 @@ namespace JalsaNor.Tests
             {
                 DBContext.Instance.DbContextEvent -= handler;
             }
+        }
+
+        [Fact]
+        public void ForcedReplaceStartsAgainFromTheSeed()
+        {
+            DB_Place.AddPlace(new T_Place { F_Name = "Gone" });
+            DBContext.forceReplaceDB = true;
+            DBContext.Instance.ReInitilize();
+            DBContext.forceReplaceDB = false;
+
+            Assert.Equal(new[] { 12, 13, 14 }, DB_Place.GetAllPlaces().Select(p => p.F_ID).OrderBy(id => id));
+            Assert.Equal(new[] { 12, 12, 13, 14 }, Enumerable.Range(1, 4).Select(id => DB_Room.RoomInfo(id).F_PlaceID));
+            Assert.Equal(new[] { 1, 2, 3, 4 }, DB_DeviceCategory.GetAllCategory().Select(c => c.F_ID));
+            List<T_DeviceTypes> types = DB_DeviceType.GetAllDeviceTypes();
+            Assert.Equal(Enumerable.Range(1, 18), types.Select(t => t.F_ID));
+            Assert.All(types, t => Assert.All(new[] { t.F_LocalName, t.F_ImageResourceID, t.F_InstructionBody, t.F_InstructionBodyEN,
+                t.F_InstructionBodyAR, t.F_APInstructionBody, t.F_APInstructionBodyEN, t.F_APInstructionBodyAR, t.F_ResetInstruction },
+                field => Assert.False(string.IsNullOrEmpty(field))));
+            Assert.Equal("wifiCurtain", DB_DeviceType.GetDevicesByCategory(3).Single().F_ImageResourceID);
+        }
+
+        [Fact]
+        public void TheObjectKeeperHandsOneObjectToTheNextScreen()
+        {
+            var device = new T_Device();
+            DBContext.SetObjectKeeper(device);
+            Assert.Null(DBContext.GetObjectKeeper<List<object>>());
+            Assert.Same(device, DBContext.GetObjectKeeper<T_Device>());
+            Assert.Same(device, DBContext.GetObjectKeeper<T_Device>());
+
+            var objects = new List<object> { device, "caller" };
+            DBContext.SetObjectKeeper(objects);
+            Assert.Null(DBContext.GetObjectKeeper<T_Device>());
+            Assert.Same(objects, DBContext.GetObjectKeeper<List<object>>());
         }
     }
 }
