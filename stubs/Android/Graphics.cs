@@ -579,6 +579,7 @@ namespace Android.Graphics.Drawables
         public int Top { get; private set; }
         public int Right { get; private set; }
         public int Bottom { get; private set; }
+        public Rect Bounds => new Rect(Left, Top, Right, Bottom);
         public virtual int IntrinsicWidth => -1;
         public virtual int IntrinsicHeight => -1;
 
