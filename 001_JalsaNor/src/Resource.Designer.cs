@@ -253,7 +253,7 @@ namespace JalsaNor
 			public const int ivIcon = 0x7f0f00a2;
 			public const int ivImage = 0x7f0f00a6;
 			public const int ivInitialize = 0x7f0f000b;
-			public const int ivLeft = 0x7f0f0095;
+			public const int ivLeft = 0x7f0f0096;
 			public const int ivMessage = 0x7f0f0169;
 			public const int ivProfileImg = 0x7f0f01ae;
 			public const int ivQrCode = 0x7f0f0072;
@@ -261,8 +261,8 @@ namespace JalsaNor
 			public const int ivRemove = 0x7f0f0062;
 			public const int ivRemoveEmail = 0x7f0f0195;
 			public const int ivRemovePassword = 0x7f0f0196;
-			public const int ivRight = 0x7f0f0098;
-			public const int ivRight2 = 0x7f0f0099;
+			public const int ivRight = 0x7f0f009b;
+			public const int ivRight2 = 0x7f0f009c;
 			public const int ivSceneOff = 0x7f0f012b;
 			public const int ivSceneOn = 0x7f0f012c;
 			public const int ivServerConnection = 0x7f0f00a9;
@@ -291,7 +291,7 @@ namespace JalsaNor
 			public const int llFunction = 0x7f0f00ea;
 			public const int llKnx = 0x7f0f0077;
 			public const int llLayout = 0x7f0f0025;
-			public const int llLeft = 0x7f0f009b;
+			public const int llLeft = 0x7f0f0095;
 			public const int llLoader = 0x7f0f0011;
 			public const int llLockMenuIcon = 0x7f0f0188;
 			public const int llMain = 0x7f0f0060;
@@ -304,7 +304,7 @@ namespace JalsaNor
 			public const int llProgress = 0x7f0f0007;
 			public const int llProgressBar = 0x7f0f006a;
 			public const int llRemove = 0x7f0f00da;
-			public const int llRight = 0x7f0f009a;
+			public const int llRight = 0x7f0f0099;
 			public const int llRoot = 0x7f0f0182;
 			public const int llSceneSetting = 0x7f0f0130;
 			public const int llScheduleMenuIcon = 0x7f0f01d4;
@@ -538,7 +538,7 @@ namespace JalsaNor
 			public const int tvHeader = 0x7f0f0046;
 			public const int tvHomeName = 0x7f0f00ab;
 			public const int tvHumidity = 0x7f0f009d;
-			public const int tvLeft = 0x7f0f0096;
+			public const int tvLeft = 0x7f0f0097;
 			public const int tvLink = 0x7f0f000c;
 			public const int tvLockUserAdminMode = 0x7f0f0187;
 			public const int tvLockUserDisplay = 0x7f0f0186;
@@ -551,7 +551,7 @@ namespace JalsaNor
 			public const int tvProgress = 0x7f0f006b;
 			public const int tvProgressNO = 0x7f0f0004;
 			public const int tvRepeat = 0x7f0f011d;
-			public const int tvRight = 0x7f0f0097;
+			public const int tvRight = 0x7f0f009a;
 			public const int tvSceneCount = 0x7f0f01aa;
 			public const int tvScheduleTimeSetting = 0x7f0f01d2;
 			public const int tvScheduleUserDisplay = 0x7f0f01d1;
@@ -571,7 +571,7 @@ namespace JalsaNor
 			public const int tvTitle4 = 0x7f0f01b5;
 			public const int tvTitle5 = 0x7f0f01b6;
 			public const int tvTitle6 = 0x7f0f01b7;
-			public const int tvToolbarHeader = 0x7f0f009c;
+			public const int tvToolbarHeader = 0x7f0f0098;
 			public const int tvUserAgreement = 0x7f0f0193;
 			public const int tvUserLocksTitle = 0x7f0f0185;
 			public const int tvUserName = 0x7f0f019f;
