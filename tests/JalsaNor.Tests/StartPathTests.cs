@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using Android.Host;
+using Android.Widget;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace JalsaNor.Tests
+{
+    /// <summary>
+    /// The app's start as the host runs it: splash, then the welcome screen or the home screen.
+    /// </summary>
+    public class StartPathTests : IDisposable
+    {
+        readonly HostDriver host;
+
+        public StartPathTests()
+        {
+            Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "jalsanor-start-" + Guid.NewGuid().ToString("N")));
+            Environment.SetEnvironmentVariable("RALRONIA_API_URL", "http://127.0.0.1:9/Api/io");
+            host = new HostDriver { Output = null };
+        }
+
+        public void Dispose()
+        {
+            host.Dispose();
+        }
+
+        [Fact]
+        public void WithoutCredentialsTheWelcomeScreenOffersRegisterAndLogin()
+        {
+            host.StartMain();
+            Assert.True(host.WaitUntil(() => host.TopActivity is JalsaNor.MainActivity));
+            Assert.NotNull(host.FindView<Button>("registerButton"));
+
+            host.Click("registerButton");
+            Assert.IsType<JalsaNor.Controller.LoginActivity>(host.TopActivity);
+            string signUp = host.FindView<Button>("btnLogin").Text;
+            Assert.Equal(ViewStatesGone(), host.FindView<TextView>("tvForgetPass").Visibility);
+            host.Back();
+
+            host.Click("tVlogin");
+            Assert.IsType<JalsaNor.Controller.LoginActivity>(host.TopActivity);
+            Assert.NotEqual(signUp, host.FindView<Button>("btnLogin").Text);
+        }
+
+        [Fact]
+        public void StoredCredentialsGoOnToTheHomeScreen()
+        {
+            Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", "09120000000").Wait();
+            Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1").Wait();
+            host.StartMain();
+            Assert.True(host.WaitUntil(() => host.TopActivity is JalsaNor.Controller.HomeActivity));
+        }
+
+        [Fact]
+        public void TheChosenLanguageIsStoredAndApplied()
+        {
+            host.StartMain();
+            Assert.True(host.WaitUntil(() => host.TopActivity is JalsaNor.MainActivity));
+            host.Click("rlLanguage");
+            host.Item("lvSpinnerItem", 1);
+            Assert.True(host.WaitUntil(() => host.TopActivity is JalsaNor.MainActivity));
+            Assert.Equal("fa", JalsaNor.Helpers.StorageHelper.GetLanguage("en"));
+            Assert.Equal("fa", host.TopActivity.Resources.Configuration.Locale.Language);
+        }
+
+        static Android.Views.ViewStates ViewStatesGone() => Android.Views.ViewStates.Gone;
+    }
+}
