@@ -252,3 +252,10 @@ namespace Android.OS
         public void RemoveCallbacksAndMessages(Java.Lang.Object token) => loop.RemoveOwner(this);
     }
 }
+
+namespace Android.Annotation
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -7,8 +7,6 @@ namespace AndroidHost
     {
         public static int Main(string[] args)
         {
-            // Touch the app's parts so that their assemblies load and their activities can be found by name.
-            GC.KeepAlive(typeof(UpdateHandler.UpdateActivity));
             int code = Android.Host.HostDriver.RunConsole(args, Console.In, Console.Out);
             Console.Out.Flush();
             // The app may leave foreground threads running (sockets, timers): the phone's process ends here.

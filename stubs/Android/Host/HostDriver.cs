@@ -22,6 +22,7 @@ namespace Android.Host
     public sealed partial class HostDriver : IDisposable
     {
         static readonly object CurrentGate = new object();
+        static readonly object KnownGate = new object();
         static HostDriver current;
         static Assembly appAssembly;
         static List<Assembly> known;
@@ -35,11 +36,13 @@ namespace Android.Host
 
         public HostDriver()
         {
+            HostDriver previous;
             lock (CurrentGate)
             {
-                current?.Dispose();
+                previous = current;
                 current = this;
             }
+            previous?.Dispose();
             SharedPreferences.Reset();
             PackageData.Reset();
             UiLoop = new UiLoop { OnCrash = Crash };
@@ -173,10 +176,13 @@ namespace Android.Host
 
         // ---- assemblies and types ----
 
-        /// <summary>The program's own assemblies: the entry assembly, those loaded, and all they reference (framework ones left out).</summary>
+        /// <summary>
+        /// The program's own assemblies: the entry assembly, those loaded, all they reference, and every assembly beside the program
+        /// that references this stand-in (so an app part is found even when no code names it); framework ones are left out.
+        /// </summary>
         public static IReadOnlyList<Assembly> KnownAssemblies()
         {
-            lock (CurrentGate)
+            lock (KnownGate)
             {
                 var loaded = AppDomain.CurrentDomain.GetAssemblies();
                 if (known != null && loaded.All(known.Contains))
@@ -188,6 +194,16 @@ namespace Android.Host
                 if (Assembly.GetEntryAssembly() != null)
                 {
                     queue.Enqueue(Assembly.GetEntryAssembly());
+                }
+                foreach (var name in PartsBesideProgram())
+                {
+                    try
+                    {
+                        queue.Enqueue(Assembly.Load(name));
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
                 while (queue.Count > 0)
                 {
@@ -213,6 +229,39 @@ namespace Android.Host
                     }
                 }
                 return known = result;
+            }
+        }
+
+        /// <summary>The assemblies in the program's folder whose metadata references Android.Stub (read without loading them).</summary>
+        static IEnumerable<AssemblyName> PartsBesideProgram()
+        {
+            string stub = typeof(HostDriver).Assembly.GetName().Name;
+            foreach (var path in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                AssemblyName name = null;
+                try
+                {
+                    using (var stream = File.OpenRead(path))
+                    using (var pe = new System.Reflection.PortableExecutable.PEReader(stream))
+                    {
+                        if (!pe.HasMetadata)
+                        {
+                            continue;
+                        }
+                        var md = System.Reflection.Metadata.PEReaderExtensions.GetMetadataReader(pe);
+                        if (md.AssemblyReferences.Any(h => md.GetString(md.GetAssemblyReference(h).Name) == stub))
+                        {
+                            name = AssemblyName.GetAssemblyName(path);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                if (name != null)
+                {
+                    yield return name;
+                }
             }
         }
 
