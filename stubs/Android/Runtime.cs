@@ -86,6 +86,13 @@ namespace Android.Util
         }
     }
 
+    public class AndroidRuntimeException : Exception
+    {
+        public AndroidRuntimeException(string message) : base(message)
+        {
+        }
+    }
+
     public class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; } = 3f;

@@ -26,6 +26,9 @@ namespace Android.Host
         static HostDriver current;
         static Assembly appAssembly;
         static List<Assembly> known;
+        static readonly HashSet<Assembly> seen = new HashSet<Assembly>();
+        static Type mainLauncher;
+        static bool mainLauncherSearched;
 
         readonly List<Activity> stack = new List<Activity>();
         readonly List<PopupWindow> popups = new List<PopupWindow>();
@@ -185,10 +188,11 @@ namespace Android.Host
             lock (KnownGate)
             {
                 var loaded = AppDomain.CurrentDomain.GetAssemblies();
-                if (known != null && loaded.All(known.Contains))
+                if (known != null && loaded.All(seen.Contains))
                 {
                     return known;
                 }
+                seen.UnionWith(loaded);
                 var result = new List<Assembly>();
                 var queue = new Queue<Assembly>(loaded.Where(a => !a.IsDynamic));
                 if (Assembly.GetEntryAssembly() != null)
@@ -228,6 +232,7 @@ namespace Android.Host
                         }
                     }
                 }
+                mainLauncherSearched = false;
                 return known = result;
             }
         }
@@ -303,7 +308,16 @@ namespace Android.Host
         }
 
         /// <summary>The activity with [Activity(MainLauncher = true)] among the program's assemblies; null when there is none.</summary>
-        public static Type FindMainLauncher() => AllTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+        public static Type FindMainLauncher()
+        {
+            KnownAssemblies();
+            if (!mainLauncherSearched)
+            {
+                mainLauncher = AllTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+                mainLauncherSearched = true;
+            }
+            return mainLauncher;
+        }
 
         // ---- system services ----
 
@@ -387,6 +401,10 @@ namespace Android.Host
         {
             Type type = intent.ComponentType ?? (intent.ClassName != null ? FindType(intent.ClassName) : null);
             Activity caller = from as Activity;
+            if (caller == null && (intent.Flags & ActivityFlags.NewTask) == 0)
+            {
+                throw new AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag. Is this really what you want?");
+            }
             if (type == null)
             {
                 StartOutside(intent);
