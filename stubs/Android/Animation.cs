@@ -17,10 +17,7 @@ namespace Android.Animation
 
     public class AnimatorUpdateEventArgs : EventArgs
     {
-        public AnimatorUpdateEventArgs(ValueAnimator animation)
-        {
-            Animation = animation;
-        }
+        public AnimatorUpdateEventArgs(ValueAnimator animation) => Animation = animation;
 
         public ValueAnimator Animation { get; }
     }
@@ -31,9 +28,7 @@ namespace Android.Animation
         public virtual long Duration { get; set; } = 300;
         public bool IsRunning { get; protected set; }
 
-        public virtual void Start()
-        {
-        }
+        public virtual void Start() { }
 
         public virtual void Cancel() => IsRunning = false;
     }
@@ -67,10 +62,7 @@ namespace Android.Animation
 
         public override void Start()
         {
-            if (values.Length == 0)
-            {
-                return;
-            }
+            if (values.Length == 0) return;
             IsRunning = true;
             int current = ++run;
             var loop = HostDriver.Current.UiLoop;
@@ -92,15 +84,9 @@ namespace Android.Animation
 
         void Deliver(int current, float value)
         {
-            if (current != run)
-            {
-                return;
-            }
+            if (current != run) return;
             AnimatedValue = value;
-            foreach (var l in listeners.ToArray())
-            {
-                l.OnAnimationUpdate(this);
-            }
+            foreach (var l in listeners.ToArray()) l.OnAnimationUpdate(this);
             Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
         }
 
@@ -126,9 +112,7 @@ namespace Android.Views.Animations
         Reverse = 2
     }
 
-    public interface IInterpolator : Android.Animation.ITimeInterpolator
-    {
-    }
+    public interface IInterpolator : Android.Animation.ITimeInterpolator { }
 
     public class LinearInterpolator : Java.Lang.Object, IInterpolator
     {
@@ -164,13 +148,9 @@ namespace Android.Views.Animations
         public bool HasStarted { get; private set; }
         public bool HasEnded { get; private set; }
 
-        protected virtual void ApplyTransformation(float interpolatedTime, Transformation t)
-        {
-        }
+        protected virtual void ApplyTransformation(float interpolatedTime, Transformation t) { }
 
-        public virtual void Initialize(int width, int height, int parentWidth, int parentHeight)
-        {
-        }
+        public virtual void Initialize(int width, int height, int parentWidth, int parentHeight) { }
 
         public void Cancel()
         {
@@ -184,22 +164,13 @@ namespace Android.Views.Animations
             HasStarted = true;
             HasEnded = false;
             Initialize(view.Width, view.Height, view.ParentGroup?.Width ?? 0, view.ParentGroup?.Height ?? 0);
-            if (RepeatCount == Infinite)
-            {
-                return;
-            }
+            if (RepeatCount == Infinite) return;
             HostDriver.Current.UiLoop.Post(() =>
             {
-                if (current != run)
-                {
-                    return;
-                }
+                if (current != run) return;
                 ApplyTransformation(1f, new Transformation());
                 HasEnded = true;
-                if (view.Animation == this)
-                {
-                    view.Animation = null;
-                }
+                if (view.Animation == this) view.Animation = null;
             }, StartOffset + Duration * (RepeatCount + 1), this);
         }
 

@@ -41,25 +41,18 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        public IntentFilterAttribute(string[] actions)
-        {
-            Actions = actions;
-        }
+        public IntentFilterAttribute(string[] actions) => Actions = actions;
 
         public string[] Actions { get; }
         public string[] Categories { get; set; }
     }
 
-    public class ActionBar : Java.Lang.Object
-    {
-    }
+    public class ActionBar : Java.Lang.Object { }
 
     /// <summary>The application object: a context on the app's resources. Application.Context is the host's one instance.</summary>
     public class Application : ContextWrapper
     {
-        public Application()
-        {
-        }
+        public Application() { }
 
         public static Context Context => HostDriver.Current.Application;
 
@@ -71,13 +64,9 @@ namespace Android.App
 
     public class Service : ContextWrapper
     {
-        public virtual void OnCreate()
-        {
-        }
+        public virtual void OnCreate() { }
 
-        public virtual void OnDestroy()
-        {
-        }
+        public virtual void OnDestroy() { }
     }
 
     /// <summary>
@@ -88,9 +77,7 @@ namespace Android.App
     {
         Window window;
 
-        public Activity()
-        {
-        }
+        public Activity() { }
 
         internal ActivityAttribute Attribute;
         internal Activity Caller;
@@ -125,54 +112,32 @@ namespace Android.App
             HostDriver.Current.FinishActivity(this);
         }
 
-        protected virtual void OnCreate(Bundle savedInstanceState)
-        {
-        }
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
 
         public virtual void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState) => OnCreate(savedInstanceState);
 
-        protected virtual void OnStart()
-        {
-        }
+        protected virtual void OnStart() { }
 
-        protected virtual void OnRestart()
-        {
-        }
+        protected virtual void OnRestart() { }
 
-        protected virtual void OnResume()
-        {
-        }
+        protected virtual void OnResume() { }
 
-        protected virtual void OnPause()
-        {
-        }
+        protected virtual void OnPause() { }
 
-        protected virtual void OnStop()
-        {
-        }
+        protected virtual void OnStop() { }
 
-        protected virtual void OnDestroy()
-        {
-        }
+        protected virtual void OnDestroy() { }
 
-        protected virtual void OnNewIntent(Intent intent)
-        {
-        }
+        protected virtual void OnNewIntent(Intent intent) { }
 
-        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
-        {
-        }
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
-        {
-        }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
 
         /// <summary>Back: finishes the activity.</summary>
         public virtual void OnBackPressed() => Finish();
 
-        public virtual void OverridePendingTransition(int enterAnim, int exitAnim)
-        {
-        }
+        public virtual void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
         public virtual void Recreate() => HostDriver.Current.Recreate(this);
 
@@ -208,9 +173,7 @@ namespace Android.App
 
         internal enum Lifecycle { Create, Start, Resume, Pause, Stop, Destroy }
 
-        internal virtual void Dispatch(Lifecycle phase)
-        {
-        }
+        internal virtual void Dispatch(Lifecycle phase) { }
     }
 
     public enum NotificationImportance
@@ -291,14 +254,9 @@ namespace Android.Support.V4.App
         {
             readonly Android.App.Notification notification = new Android.App.Notification();
 
-            public Builder(Context context)
-            {
-            }
+            public Builder(Context context) { }
 
-            public Builder(Context context, string channelId)
-            {
-                notification.ChannelId = channelId;
-            }
+            public Builder(Context context, string channelId) => notification.ChannelId = channelId;
 
             public Builder SetAutoCancel(bool autoCancel) { notification.AutoCancel = autoCancel; return this; }
             public Builder SetContentIntent(Android.App.PendingIntent intent) { notification.ContentIntent = intent; return this; }
@@ -327,7 +285,5 @@ namespace Android.Support.V4.Content
 
 namespace Android.Content
 {
-    public abstract class ContentProvider : Java.Lang.Object
-    {
-    }
+    public abstract class ContentProvider : Java.Lang.Object { }
 }

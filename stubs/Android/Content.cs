@@ -85,14 +85,9 @@ namespace Android.Content
     {
         readonly Context baseContext;
 
-        public ContextWrapper(Context baseContext)
-        {
-            this.baseContext = baseContext;
-        }
+        public ContextWrapper(Context baseContext) => this.baseContext = baseContext;
 
-        protected ContextWrapper()
-        {
-        }
+        protected ContextWrapper() { }
 
         public virtual Context BaseContext => baseContext ?? this;
 
@@ -103,13 +98,9 @@ namespace Android.Content
 
     public class ContextThemeWrapper : ContextWrapper
     {
-        public ContextThemeWrapper()
-        {
-        }
+        public ContextThemeWrapper() { }
 
-        public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext)
-        {
-        }
+        public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext) { }
     }
 
     /// <summary>What CreateConfigurationContext returns: the same context read with another configuration (locale).</summary>
@@ -117,10 +108,7 @@ namespace Android.Content
     {
         readonly Configuration configuration;
 
-        internal ConfigurationContext(Context baseContext, Configuration configuration) : base(baseContext)
-        {
-            this.configuration = configuration;
-        }
+        internal ConfigurationContext(Context baseContext, Configuration configuration) : base(baseContext) => this.configuration = configuration;
 
         internal override Configuration OwnConfiguration => configuration;
     }
@@ -135,19 +123,11 @@ namespace Android.Content
 
         Bundle extras;
 
-        public Intent()
-        {
-        }
+        public Intent() { }
 
-        public Intent(Context packageContext, Type type)
-        {
-            ComponentType = type;
-        }
+        public Intent(Context packageContext, Type type) => ComponentType = type;
 
-        public Intent(string action)
-        {
-            Action = action;
-        }
+        public Intent(string action) => Action = action;
 
         public Intent(string action, Android.Net.Uri uri)
         {
@@ -163,10 +143,7 @@ namespace Android.Content
             ComponentType = other.ComponentType;
             ClassName = other.ClassName;
             Flags = other.Flags;
-            if (other.extras != null)
-            {
-                extras = new Bundle(other.extras);
-            }
+            if (other.extras != null) extras = new Bundle(other.extras);
         }
 
         public string Action { get; set; }
@@ -217,10 +194,7 @@ namespace Android.Content
             if (Type != null) parts.Add(Type);
             if (extras != null)
             {
-                foreach (var pair in extras.Map)
-                {
-                    parts.Add(pair.Key + "=" + pair.Value);
-                }
+                foreach (var pair in extras.Map) parts.Add(pair.Key + "=" + pair.Value);
             }
             return string.Join(" ", parts);
         }
@@ -273,17 +247,12 @@ namespace Android.Database
     {
         readonly string path;
 
-        internal FileCursor(string path)
-        {
-            this.path = path;
-        }
+        internal FileCursor(string path) => this.path = path;
 
         public bool MoveToFirst() => path != null;
         public int GetColumnIndex(string columnName) => columnName == "_data" ? 0 : -1;
         public string GetString(int columnIndex) => columnIndex == 0 ? path : null;
-        public void Close()
-        {
-        }
+        public void Close() { }
     }
 }
 
@@ -305,10 +274,7 @@ namespace Android.Provider
             /// <summary>android_id: setting ANDROID_ID, otherwise a random 16-hex-digit id made once and kept under ANDROID_DATA.</summary>
             public static string GetString(Android.Content.ContentResolver resolver, string name)
             {
-                if (name != AndroidId)
-                {
-                    return null;
-                }
+                if (name != AndroidId) return null;
                 return System.Environment.GetEnvironmentVariable("ANDROID_ID") ?? DataStore.KeptValue("android_id", () => Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(8)).ToLowerInvariant());
             }
         }

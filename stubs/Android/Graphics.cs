@@ -15,19 +15,11 @@ namespace Android.Graphics
     {
         readonly int argb;
 
-        public Color(int argb)
-        {
-            this.argb = argb;
-        }
+        public Color(int argb) => this.argb = argb;
 
-        public Color(int r, int g, int b) : this(r, g, b, 255)
-        {
-        }
+        public Color(int r, int g, int b) : this(r, g, b, 255) { }
 
-        public Color(int r, int g, int b, int a)
-        {
-            argb = ((a & 0xff) << 24) | ((r & 0xff) << 16) | ((g & 0xff) << 8) | (b & 0xff);
-        }
+        public Color(int r, int g, int b, int a) => argb = ((a & 0xff) << 24) | ((r & 0xff) << 16) | ((g & 0xff) << 8) | (b & 0xff);
 
         public byte A => (byte)(argb >> 24);
         public byte R => (byte)(argb >> 16);
@@ -68,10 +60,7 @@ namespace Android.Graphics
                     return new Color(unchecked((int)(hex.Length == 6 ? v | 0xff000000 : v)));
                 }
             }
-            else if (colorString != null && Names.TryGetValue(colorString.ToLowerInvariant(), out int named))
-            {
-                return new Color(named);
-            }
+            else if (colorString != null && Names.TryGetValue(colorString.ToLowerInvariant(), out int named)) return new Color(named);
             throw new Java.Lang.IllegalArgumentException("Unknown color");
         }
 
@@ -103,35 +92,23 @@ namespace Android.Graphics
         AntiAlias = 1
     }
 
-    public class ColorFilter : Java.Lang.Object
-    {
-    }
+    public class ColorFilter : Java.Lang.Object { }
 
-    public class PathEffect : Java.Lang.Object
-    {
-    }
+    public class PathEffect : Java.Lang.Object { }
 
     public class CornerPathEffect : PathEffect
     {
-        public CornerPathEffect(float radius)
-        {
-            Radius = radius;
-        }
+        public CornerPathEffect(float radius) => Radius = radius;
 
         public float Radius { get; }
     }
 
-    public sealed class ImageDecoder : Java.Lang.Object
-    {
-    }
+    public sealed class ImageDecoder : Java.Lang.Object { }
 
     /// <summary>A font: made from a font file among the assets, which must exist.</summary>
     public class Typeface : Java.Lang.Object
     {
-        Typeface(string name)
-        {
-            Name = name;
-        }
+        Typeface(string name) => Name = name;
 
         public string Name { get; }
 
@@ -139,10 +116,7 @@ namespace Android.Graphics
 
         public static Typeface CreateFromAsset(AssetManager mgr, string path)
         {
-            if (mgr.PathOf(path) == null)
-            {
-                throw new Java.Lang.IllegalArgumentException("Font asset not found " + path);
-            }
+            if (mgr.PathOf(path) == null) throw new Java.Lang.IllegalArgumentException("Font asset not found " + path);
             return new Typeface(path);
         }
 
@@ -196,14 +170,9 @@ namespace Android.Graphics
 
     public class Paint : Java.Lang.Object
     {
-        public Paint()
-        {
-        }
+        public Paint() { }
 
-        public Paint(PaintFlags flags)
-        {
-            AntiAlias = (flags & PaintFlags.AntiAlias) != 0;
-        }
+        public Paint(PaintFlags flags) => AntiAlias = (flags & PaintFlags.AntiAlias) != 0;
 
         public Paint(Paint src)
         {
@@ -230,17 +199,12 @@ namespace Android.Graphics
         public PathEffect SetPathEffect(PathEffect effect) => PathEffect = effect;
         public Typeface SetTypeface(Typeface typeface) => Typeface = typeface;
 
-        public void SetShadowLayer(float radius, float dx, float dy, Color shadowColor)
-        {
-        }
+        public void SetShadowLayer(float radius, float dx, float dy, Color shadowColor) { }
 
         /// <summary>There are no font metrics here: every character is 0.55 of the text size wide.</summary>
         public int GetTextWidths(string text, int start, int end, float[] widths)
         {
-            for (int i = start; i < end; i++)
-            {
-                widths[i - start] = TextSize * 0.55f;
-            }
+            for (int i = start; i < end; i++) widths[i - start] = TextSize * 0.55f;
             return end - start;
         }
 
@@ -248,10 +212,7 @@ namespace Android.Graphics
         {
             readonly string name;
 
-            Cap(string name)
-            {
-                this.name = name;
-            }
+            Cap(string name) => this.name = name;
 
             public static Cap Butt { get; } = new Cap("Butt");
             public static Cap Round { get; } = new Cap("Round");
@@ -263,10 +224,7 @@ namespace Android.Graphics
         {
             readonly string name;
 
-            Style(string name)
-            {
-                this.name = name;
-            }
+            Style(string name) => this.name = name;
 
             public static Style Fill { get; } = new Style("Fill");
             public static Style Stroke { get; } = new Style("Stroke");
@@ -281,9 +239,7 @@ namespace Android.Graphics
         internal readonly List<string> Ops = new List<string>();
         int saves;
 
-        public Canvas()
-        {
-        }
+        public Canvas() { }
 
         public Canvas(Bitmap bitmap)
         {
@@ -345,10 +301,7 @@ namespace Android.Graphics
                     }
                 }
             }
-            else if (x == 0 && y == 0 && width == source.Width && height == source.Height && !turn)
-            {
-                result.Encoded = source.Encoded;
-            }
+            else if (x == 0 && y == 0 && width == source.Width && height == source.Height && !turn) result.Encoded = source.Encoded;
             return result;
         }
 
@@ -363,10 +316,7 @@ namespace Android.Graphics
                     result.Pixels[i] = src.Pixels[(i / dstWidth) * src.Height / dstHeight * src.Width + (i % dstWidth) * src.Width / dstWidth];
                 }
             }
-            else if (dstWidth == src.Width && dstHeight == src.Height)
-            {
-                result.Encoded = src.Encoded;
-            }
+            else if (dstWidth == src.Width && dstHeight == src.Height) result.Encoded = src.Encoded;
             return result;
         }
 
@@ -374,10 +324,7 @@ namespace Android.Graphics
         {
             Pixels = Pixels ?? new int[Width * Height];
             Encoded = null;
-            for (int row = 0; row < height; row++)
-            {
-                Array.Copy(pixels, offset + row * stride, Pixels, (y + row) * Width + x, width);
-            }
+            for (int row = 0; row < height; row++) Array.Copy(pixels, offset + row * stride, Pixels, (y + row) * Width + x, width);
         }
 
         public int GetPixel(int x, int y) => Pixels?[y * Width + x] ?? 0;
@@ -404,28 +351,16 @@ namespace Android.Graphics
         {
             int Be16(int i) => (d[i] << 8) | d[i + 1];
             int Be32(int i) => (d[i] << 24) | (d[i + 1] << 16) | (d[i + 2] << 8) | d[i + 3];
-            if (d.Length > 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
-            {
-                return (Be32(16), Be32(20));
-            }
-            if (d.Length > 10 && d[0] == 'G' && d[1] == 'I' && d[2] == 'F')
-            {
-                return (d[6] | (d[7] << 8), d[8] | (d[9] << 8));
-            }
-            if (d.Length > 26 && d[0] == 'B' && d[1] == 'M')
-            {
-                return (BitConverter.ToInt32(d, 18), Math.Abs(BitConverter.ToInt32(d, 22)));
-            }
+            if (d.Length > 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G') return (Be32(16), Be32(20));
+            if (d.Length > 10 && d[0] == 'G' && d[1] == 'I' && d[2] == 'F') return (d[6] | (d[7] << 8), d[8] | (d[9] << 8));
+            if (d.Length > 26 && d[0] == 'B' && d[1] == 'M') return (BitConverter.ToInt32(d, 18), Math.Abs(BitConverter.ToInt32(d, 22)));
             if (d.Length > 4 && d[0] == 0xff && d[1] == 0xd8)
             {
                 int i = 2;
                 while (i + 9 < d.Length && d[i] == 0xff)
                 {
                     int marker = d[i + 1];
-                    if (marker >= 0xc0 && marker <= 0xcf && marker != 0xc4 && marker != 0xc8 && marker != 0xcc)
-                    {
-                        return (Be16(i + 7), Be16(i + 5));
-                    }
+                    if (marker >= 0xc0 && marker <= 0xcf && marker != 0xc4 && marker != 0xc8 && marker != 0xcc) return (Be16(i + 7), Be16(i + 5));
                     i += 2 + Be16(i + 2);
                 }
             }
@@ -434,9 +369,7 @@ namespace Android.Graphics
 
         public sealed class Config : Java.Lang.Object
         {
-            Config()
-            {
-            }
+            Config() { }
 
             public static Config Argb8888 { get; } = new Config();
         }
@@ -445,10 +378,7 @@ namespace Android.Graphics
         {
             readonly string name;
 
-            CompressFormat(string name)
-            {
-                this.name = name;
-            }
+            CompressFormat(string name) => this.name = name;
 
             public static CompressFormat Png { get; } = new CompressFormat("PNG");
             public static CompressFormat Jpeg { get; } = new CompressFormat("JPEG");
@@ -461,10 +391,7 @@ namespace Android.Graphics
         /// <summary>Null when the bytes are not an image, as on Android.</summary>
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
         {
-            if (data == null || length <= 0)
-            {
-                return null;
-            }
+            if (data == null || length <= 0) return null;
             var bytes = new byte[length];
             Array.Copy(data, offset, bytes, 0, length);
             return Bitmap.FromEncoded(bytes);
@@ -489,10 +416,7 @@ namespace Android.Graphics
         static readonly uint[] Table = Enumerable.Range(0, 256).Select(n =>
         {
             uint c = (uint)n;
-            for (int k = 0; k < 8; k++)
-            {
-                c = (c & 1) != 0 ? 0xedb88320u ^ (c >> 1) : c >> 1;
-            }
+            for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xedb88320u ^ (c >> 1) : c >> 1;
             return c;
         }).ToArray();
 
@@ -536,16 +460,10 @@ namespace Android.Graphics
         {
             var buffer = new byte[data.Length + 12];
             PutBe(buffer, 0, data.Length);
-            for (int i = 0; i < 4; i++)
-            {
-                buffer[4 + i] = (byte)type[i];
-            }
+            for (int i = 0; i < 4; i++) buffer[4 + i] = (byte)type[i];
             Array.Copy(data, 0, buffer, 8, data.Length);
             uint crc = 0xffffffffu;
-            for (int i = 4; i < 8 + data.Length; i++)
-            {
-                crc = Table[(crc ^ buffer[i]) & 0xff] ^ (crc >> 8);
-            }
+            for (int i = 4; i < 8 + data.Length; i++) crc = Table[(crc ^ buffer[i]) & 0xff] ^ (crc >> 8);
             PutBe(buffer, 8 + data.Length, (int)~crc);
             output.Write(buffer, 0, buffer.Length);
         }
@@ -566,9 +484,7 @@ namespace Android.Graphics.Drawables
     {
         internal string Name;
 
-        protected Drawable()
-        {
-        }
+        protected Drawable() { }
 
         public abstract int Opacity { get; }
         public abstract void Draw(Canvas canvas);
@@ -590,9 +506,7 @@ namespace Android.Graphics.Drawables
             Bottom = bottom;
         }
 
-        public void InvalidateSelf()
-        {
-        }
+        public void InvalidateSelf() { }
 
         public override string ToString() => Name ?? GetType().Name;
 
@@ -604,10 +518,7 @@ namespace Android.Graphics.Drawables
         {
             string file = table.FindFile(folder, name);
             Drawable result;
-            if (file == null)
-            {
-                result = new NamedDrawable();
-            }
+            if (file == null) result = new NamedDrawable();
             else if (file.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
             {
                 switch (XDocument.Load(file).Root.Name.LocalName)
@@ -618,10 +529,7 @@ namespace Android.Graphics.Drawables
                     default: result = new NamedDrawable(); break;
                 }
             }
-            else
-            {
-                result = new BitmapDrawable(BitmapFactory.DecodeFile(file));
-            }
+            else result = new BitmapDrawable(BitmapFactory.DecodeFile(file));
             result.Name = folder + "/" + name;
             return result;
         }
@@ -637,10 +545,7 @@ namespace Android.Graphics.Drawables
 
     public class BitmapDrawable : Drawable
     {
-        public BitmapDrawable(Bitmap bitmap)
-        {
-            Bitmap = bitmap;
-        }
+        public BitmapDrawable(Bitmap bitmap) => Bitmap = bitmap;
 
         public Bitmap Bitmap { get; }
         public override int IntrinsicWidth => Bitmap?.Width ?? -1;

@@ -11,24 +11,15 @@ namespace Java.Lang
     {
         internal object Value;
 
-        public Object()
-        {
-        }
+        public Object() { }
 
-        public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
-        {
-        }
+        public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
 
-        internal Object(object value)
-        {
-            Value = value;
-        }
+        internal Object(object value) => Value = value;
 
         public IntPtr Handle => IntPtr.Zero;
 
-        public virtual void UnregisterFromRuntime()
-        {
-        }
+        public virtual void UnregisterFromRuntime() { }
 
         public void Dispose()
         {
@@ -36,9 +27,7 @@ namespace Java.Lang
             GC.SuppressFinalize(this);
         }
 
-        protected virtual void Dispose(bool disposing)
-        {
-        }
+        protected virtual void Dispose(bool disposing) { }
 
         public override string ToString() => Value != null ? Convert.ToString(Value, CultureInfo.InvariantCulture) : base.ToString();
 
@@ -65,9 +54,7 @@ namespace Java.Lang
 
     public sealed class String : Object, ICharSequence
     {
-        public String(string value) : base(value ?? "")
-        {
-        }
+        public String(string value) : base(value ?? "") { }
 
         public char CharAt(int index) => ((string)Value)[index];
         public int Length() => ((string)Value).Length;
@@ -78,9 +65,7 @@ namespace Java.Lang
 
     public sealed class Integer : Object
     {
-        public Integer(int value) : base(value)
-        {
-        }
+        public Integer(int value) : base(value) { }
 
         public int IntValue() => (int)Value;
 
@@ -126,10 +111,7 @@ namespace Java.Lang
     {
         readonly Action action;
 
-        public Runnable(Action action)
-        {
-            this.action = action;
-        }
+        public Runnable(Action action) => this.action = action;
 
         public void Run() => action?.Invoke();
     }
@@ -139,15 +121,9 @@ namespace Java.Lang
     {
         readonly Action action;
 
-        public Thread(Action action)
-        {
-            this.action = action;
-        }
+        public Thread(Action action) => this.action = action;
 
-        public Thread(IRunnable runnable)
-        {
-            action = runnable.Run;
-        }
+        public Thread(IRunnable runnable) => action = runnable.Run;
 
         public virtual void Run() => action?.Invoke();
 
@@ -161,10 +137,7 @@ namespace Java.Lang
     {
         public string Name { get; }
 
-        Class(string name)
-        {
-            Name = name;
-        }
+        Class(string name) => Name = name;
 
         public static Class ForName(string name) => new Class(name);
 
@@ -195,9 +168,7 @@ namespace Java.Lang.Reflect
 
 namespace Java.Lang.Annotation
 {
-    internal static class NamespaceMarker
-    {
-    }
+    internal static class NamespaceMarker { }
 }
 
 namespace Java.Interop
@@ -206,14 +177,9 @@ namespace Java.Interop
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor)]
     public sealed class ExportAttribute : Attribute
     {
-        public ExportAttribute()
-        {
-        }
+        public ExportAttribute() { }
 
-        public ExportAttribute(string name)
-        {
-            Name = name;
-        }
+        public ExportAttribute(string name) => Name = name;
 
         public string Name { get; set; }
     }
@@ -223,14 +189,9 @@ namespace Java.IO
 {
     public class File : Java.Lang.Object
     {
-        public File(string path)
-        {
-            AbsolutePath = System.IO.Path.GetFullPath(path);
-        }
+        public File(string path) => AbsolutePath = System.IO.Path.GetFullPath(path);
 
-        public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child))
-        {
-        }
+        public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child)) { }
 
         public string AbsolutePath { get; }
         public string Path => AbsolutePath;
@@ -283,15 +244,9 @@ namespace Java.Util
     {
         static Locale defaultLocale;
 
-        public Locale(string language)
-        {
-            Language = language ?? "";
-        }
+        public Locale(string language) => Language = language ?? "";
 
-        public Locale(string language, string country) : this(language)
-        {
-            Country = country ?? "";
-        }
+        public Locale(string language, string country) : this(language) => Country = country ?? "";
 
         public string Language { get; }
         public string Country { get; } = "";
@@ -309,10 +264,7 @@ namespace Java.Util
     {
         internal TimeZoneInfo Info;
 
-        TimeZone(TimeZoneInfo info)
-        {
-            Info = info;
-        }
+        TimeZone(TimeZoneInfo info) => Info = info;
 
         public string ID => Info.Id;
 
@@ -321,10 +273,7 @@ namespace Java.Util
         /// <summary>Unknown ids give GMT, as in Java.</summary>
         public static TimeZone GetTimeZone(string id)
         {
-            if (id == "GMT" || id == "UTC")
-            {
-                return new TimeZone(TimeZoneInfo.Utc);
-            }
+            if (id == "GMT" || id == "UTC") return new TimeZone(TimeZoneInfo.Utc);
             try
             {
                 return new TimeZone(TimeZoneInfo.FindSystemTimeZoneById(id));
@@ -356,29 +305,21 @@ namespace Java.Util
 
     public class GregorianCalendar : Calendar
     {
-        public GregorianCalendar()
-        {
-        }
+        public GregorianCalendar() { }
     }
 }
 
 namespace Java.Util.Jar
 {
-    public class Attributes : Java.Lang.Object
-    {
-    }
+    public class Attributes : Java.Lang.Object { }
 }
 
 namespace Javax.Xml.Datatype
 {
-    internal static class NamespaceMarker
-    {
-    }
+    internal static class NamespaceMarker { }
 }
 
 namespace Org.W3c.Dom
 {
-    internal static class NamespaceMarker
-    {
-    }
+    internal static class NamespaceMarker { }
 }

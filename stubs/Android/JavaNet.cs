@@ -10,19 +10,13 @@ namespace Java.Net
     {
         internal readonly IPAddress Address;
 
-        internal InetAddress(IPAddress address)
-        {
-            Address = address;
-        }
+        internal InetAddress(IPAddress address) => Address = address;
 
         public string HostAddress => Address.ToString();
 
         public static InetAddress GetByName(string host)
         {
-            if (IPAddress.TryParse(host, out IPAddress ip))
-            {
-                return new InetAddress(ip);
-            }
+            if (IPAddress.TryParse(host, out IPAddress ip)) return new InetAddress(ip);
             return new InetAddress(Array.Find(Dns.GetHostAddresses(host), a => a.AddressFamily == AddressFamily.InterNetwork) ?? IPAddress.Loopback);
         }
 
@@ -78,9 +72,7 @@ namespace Java.Net
             packet.Port = sender.Port;
         }
 
-        public void Disconnect()
-        {
-        }
+        public void Disconnect() { }
 
         public void Close()
         {
@@ -90,18 +82,13 @@ namespace Java.Net
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing)
-            {
-                Socket.Dispose();
-            }
+            if (disposing) Socket.Dispose();
         }
     }
 
     public class MulticastSocket : DatagramSocket
     {
-        public MulticastSocket(int port) : base(port)
-        {
-        }
+        public MulticastSocket(int port) : base(port) { }
 
         public void JoinGroup(InetAddress group) => Socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(group.Address));
 

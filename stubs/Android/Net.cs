@@ -11,10 +11,7 @@ namespace Android.Net
     {
         readonly string text;
 
-        Uri(string text)
-        {
-            this.text = text;
-        }
+        Uri(string text) => this.text = text;
 
         public static Uri Parse(string uriString) => new Uri(uriString);
 
@@ -30,10 +27,7 @@ namespace Android.Net
             get
             {
                 string path = Path;
-                if (Scheme == "content" && path.StartsWith("/files/", StringComparison.Ordinal))
-                {
-                    return path.Substring(6);
-                }
+                if (Scheme == "content" && path.StartsWith("/files/", StringComparison.Ordinal)) return path.Substring(6);
                 return path;
             }
         }
@@ -154,10 +148,7 @@ namespace Android.Locations
         public Location GetLastKnownLocation(string provider)
         {
             string[] parts = (Environment.GetEnvironmentVariable("ANDROID_LOCATION") ?? "").Split(',');
-            if (parts.Length != 2)
-            {
-                return null;
-            }
+            if (parts.Length != 2) return null;
             var culture = System.Globalization.CultureInfo.InvariantCulture;
             return new Location { Latitude = double.Parse(parts[0], culture), Longitude = double.Parse(parts[1], culture) };
         }
@@ -179,9 +170,7 @@ namespace Android.Media
     {
         public const string TagOrientation = "Orientation";
 
-        public ExifInterface(string path)
-        {
-        }
+        public ExifInterface(string path) { }
 
         public int GetAttributeInt(string tag, int defaultValue) => defaultValue;
     }
@@ -189,7 +178,5 @@ namespace Android.Media
 
 namespace Android.Bluetooth
 {
-    internal static class NamespaceMarker
-    {
-    }
+    internal static class NamespaceMarker { }
 }

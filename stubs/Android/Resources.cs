@@ -23,10 +23,7 @@ namespace Android.Content.Res
     {
         readonly Context context;
 
-        internal Resources(Context context)
-        {
-            this.context = context;
-        }
+        internal Resources(Context context) => this.context = context;
 
         internal IEnumerable<ResourceTable> Tables => ResourceTable.SearchOrder(context.ResourceAssembly);
 
@@ -38,10 +35,7 @@ namespace Android.Content.Res
 
         public void UpdateConfiguration(Configuration config, DisplayMetrics metrics)
         {
-            if (config != null && config != HostDriver.Current.Configuration)
-            {
-                HostDriver.Current.Configuration.SetTo(config);
-            }
+            if (config != null && config != HostDriver.Current.Configuration) HostDriver.Current.Configuration.SetTo(config);
         }
 
         internal bool TryFind(string kind, int id, out ResourceTable table, out string name)
@@ -82,10 +76,7 @@ namespace Android.Content.Res
             int next = 0;
             return Regex.Replace(format, @"%(?:(\d+)\$)?[-#+ 0,(]*\d*(?:\.\d+)?([sdfxXc%])", m =>
             {
-                if (m.Groups[2].Value == "%")
-                {
-                    return "%";
-                }
+                if (m.Groups[2].Value == "%") return "%";
                 int index = m.Groups[1].Success ? int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) - 1 : next++;
                 return index < args.Length ? Convert.ToString(args[index], CultureInfo.InvariantCulture) : m.Value;
             });
@@ -101,10 +92,7 @@ namespace Android.Content.Res
 
         public Drawable GetDrawable(int id)
         {
-            if (TryFind("Drawable", id, out ResourceTable table, out string name))
-            {
-                return Drawable.FromResource(table, "drawable", name);
-            }
+            if (TryFind("Drawable", id, out ResourceTable table, out string name)) return Drawable.FromResource(table, "drawable", name);
             table = Find("Mipmap", id, out name);
             return Drawable.FromResource(table, "mipmap", name);
         }
@@ -114,32 +102,20 @@ namespace Android.Content.Res
         /// <summary>Name alone with a type, or "type/name", or "package:type/name"; 0 when there is no such resource.</summary>
         public int GetIdentifier(string name, string defType, string defPackage)
         {
-            if (string.IsNullOrEmpty(name))
-            {
-                return 0;
-            }
+            if (string.IsNullOrEmpty(name)) return 0;
             int colon = name.IndexOf(':');
-            if (colon >= 0)
-            {
-                name = name.Substring(colon + 1);
-            }
+            if (colon >= 0) name = name.Substring(colon + 1);
             int slash = name.IndexOf('/');
             if (slash >= 0)
             {
                 defType = name.Substring(0, slash);
                 name = name.Substring(slash + 1);
             }
-            if (defType == null)
-            {
-                return 0;
-            }
+            if (defType == null) return 0;
             string kind = ResourceTable.KindOf(defType);
             foreach (var t in Tables)
             {
-                if (t.TryGetId(kind, name, out int id))
-                {
-                    return id;
-                }
+                if (t.TryGetId(kind, name, out int id)) return id;
             }
             return 0;
         }
@@ -149,37 +125,24 @@ namespace Android.Content.Res
         /// <summary>Resolves "@type/name" references; other text is returned as it is.</summary>
         internal string ResolveText(string raw)
         {
-            if (raw == null || !raw.StartsWith("@string/", StringComparison.Ordinal))
-            {
-                return raw;
-            }
+            if (raw == null || !raw.StartsWith("@string/", StringComparison.Ordinal)) return raw;
             int id = GetIdentifier(raw.Substring(1), null, null);
             return id == 0 ? raw : GetString(id);
         }
 
         internal Color? ResolveColor(string raw)
         {
-            if (string.IsNullOrEmpty(raw))
-            {
-                return null;
-            }
-            if (raw.StartsWith("#", StringComparison.Ordinal))
-            {
-                return Color.ParseColor(raw);
-            }
+            if (string.IsNullOrEmpty(raw)) return null;
+            if (raw.StartsWith("#", StringComparison.Ordinal)) return Color.ParseColor(raw);
             int id = GetIdentifier(raw.TrimStart('@', '?'), null, null);
             return id == 0 ? (Color?)null : GetColor(id);
         }
 
-        public sealed class Theme : Java.Lang.Object
-        {
-        }
+        public sealed class Theme : Java.Lang.Object { }
 
         public class NotFoundException : Exception
         {
-            public NotFoundException(string message) : base(message)
-            {
-            }
+            public NotFoundException(string message) : base(message) { }
         }
     }
 
@@ -188,20 +151,14 @@ namespace Android.Content.Res
     {
         readonly ResourceTable table;
 
-        internal AssetManager(ResourceTable table)
-        {
-            this.table = table;
-        }
+        internal AssetManager(ResourceTable table) => this.table = table;
 
         internal string PathOf(string fileName)
         {
             foreach (var t in ResourceTable.SearchOrder(table.Assembly))
             {
                 string path = System.IO.Path.Combine(t.PartFolder, "Assets", fileName);
-                if (File.Exists(path))
-                {
-                    return path;
-                }
+                if (File.Exists(path)) return path;
             }
             return null;
         }
@@ -221,14 +178,9 @@ namespace Android.Content.Res
 
     public class Configuration : Java.Lang.Object
     {
-        public Configuration()
-        {
-        }
+        public Configuration() { }
 
-        public Configuration(Configuration other)
-        {
-            SetTo(other);
-        }
+        public Configuration(Configuration other) => SetTo(other);
 
         public Java.Util.Locale Locale { get; set; }
 
@@ -267,10 +219,7 @@ namespace Android.Content.Res
             for (int i = 0; i < states.Length; i++)
             {
                 bool match = states[i].All(s => s >= 0 ? stateSet != null && stateSet.Contains(s) : stateSet == null || !stateSet.Contains(-s));
-                if (match)
-                {
-                    return colors[i];
-                }
+                if (match) return colors[i];
             }
             return defaultColor;
         }
@@ -289,10 +238,7 @@ namespace Android.Content.Res
             for (int i = 0; i < values.Length && set != null; i++)
             {
                 string name = resources.NameOf("Attribute", attrs[i]);
-                if (name != null)
-                {
-                    values[i] = set.GetAttributeValue(null, name);
-                }
+                if (name != null) values[i] = set.GetAttributeValue(null, name);
             }
         }
 
@@ -311,10 +257,7 @@ namespace Android.Content.Res
         public int GetInteger(int index, int defValue)
         {
             string raw = resources.ResolveText(Raw(index));
-            if (raw == null)
-            {
-                return defValue;
-            }
+            if (raw == null) return defValue;
             if (raw.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
             {
                 return int.Parse(raw.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
@@ -329,10 +272,7 @@ namespace Android.Content.Res
         public int GetResourceId(int index, int defValue)
         {
             string raw = Raw(index);
-            if (raw == null || !raw.StartsWith("@", StringComparison.Ordinal))
-            {
-                return defValue;
-            }
+            if (raw == null || !raw.StartsWith("@", StringComparison.Ordinal)) return defValue;
             int id = resources.GetIdentifier(raw.Substring(1).Replace("+", ""), null, null);
             return id == 0 ? defValue : id;
         }
@@ -341,9 +281,7 @@ namespace Android.Content.Res
 
         public float GetDimension(int index, float defValue) => Dimensions.Parse(Raw(index), resources.DisplayMetrics) ?? defValue;
 
-        public void Recycle()
-        {
-        }
+        public void Recycle() { }
     }
 }
 
@@ -393,15 +331,9 @@ namespace Android.Content.PM
     {
         readonly byte[] encoded;
 
-        public Signature(byte[] encoded)
-        {
-            this.encoded = encoded;
-        }
+        public Signature(byte[] encoded) => this.encoded = encoded;
 
-        public Signature(string hex)
-        {
-            encoded = Convert.FromHexString(hex);
-        }
+        public Signature(string hex) => encoded = Convert.FromHexString(hex);
 
         public byte[] ToByteArray() => (byte[])encoded.Clone();
 
@@ -424,10 +356,7 @@ namespace Android.Content.PM
         public virtual PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
             var installed = PackageData.Installed;
-            if (packageName != installed.PackageName)
-            {
-                throw new NameNotFoundException(packageName);
-            }
+            if (packageName != installed.PackageName) throw new NameNotFoundException(packageName);
             return installed.ToPackageInfo(flags);
         }
 
@@ -445,10 +374,7 @@ namespace Android.Content.PM
                 using (var zip = ZipFile.OpenRead(archiveFilePath))
                 {
                     var manifest = zip.GetEntry("AndroidManifest.xml");
-                    if (manifest == null)
-                    {
-                        return null;
-                    }
+                    if (manifest == null) return null;
                     PackageData data;
                     using (var stream = manifest.Open())
                     {
@@ -478,9 +404,7 @@ namespace Android.Content.PM
 
         public class NameNotFoundException : Exception
         {
-            public NameNotFoundException(string name) : base(name)
-            {
-            }
+            public NameNotFoundException(string name) : base(name) { }
         }
     }
 }

@@ -13,16 +13,12 @@ namespace Android.Runtime
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property | AttributeTargets.Field)]
-    public sealed class GeneratedEnumAttribute : Attribute
-    {
-    }
+    public sealed class GeneratedEnumAttribute : Attribute { }
 
     /// <summary>Called by the generated Resource classes; the ids here are the generated constants, so nothing is to be updated.</summary>
     public static class ResourceIdManager
     {
-        public static void UpdateIdValues()
-        {
-        }
+        public static void UpdateIdValues() { }
     }
 
     public static class Extensions
@@ -88,9 +84,7 @@ namespace Android.Util
 
     public class AndroidRuntimeException : Exception
     {
-        public AndroidRuntimeException(string message) : base(message)
-        {
-        }
+        public AndroidRuntimeException(string message) : base(message) { }
     }
 
     public class DisplayMetrics : Java.Lang.Object
@@ -117,13 +111,9 @@ namespace Android.Util
 
 namespace Android.OS
 {
-    public interface IBinder
-    {
-    }
+    public interface IBinder { }
 
-    public interface IParcelable
-    {
-    }
+    public interface IParcelable { }
 
     public class BaseBundle : Java.Lang.Object
     {
@@ -147,39 +137,26 @@ namespace Android.OS
 
     public class Bundle : BaseBundle
     {
-        public Bundle()
-        {
-        }
+        public Bundle() { }
 
         public Bundle(Bundle other)
         {
-            foreach (var pair in other.Map)
-            {
-                Map[pair.Key] = pair.Value;
-            }
+            foreach (var pair in other.Map) Map[pair.Key] = pair.Value;
         }
 
         public Java.Lang.Object Get(string key)
         {
-            if (!Map.TryGetValue(key, out object v) || v == null)
-            {
-                return null;
-            }
+            if (!Map.TryGetValue(key, out object v) || v == null) return null;
             return v as Java.Lang.Object ?? (v is string s ? new Java.Lang.String(s) : v is int i ? new Java.Lang.Integer(i) : new Java.Lang.Object(v));
         }
 
         public void PutAll(Bundle other)
         {
-            foreach (var pair in other.Map)
-            {
-                Map[pair.Key] = pair.Value;
-            }
+            foreach (var pair in other.Map) Map[pair.Key] = pair.Value;
         }
     }
 
-    public sealed class PersistableBundle : BaseBundle
-    {
-    }
+    public sealed class PersistableBundle : BaseBundle { }
 
     public enum BuildVersionCodes
     {
@@ -214,10 +191,7 @@ namespace Android.OS
     {
         internal readonly UiLoop Loop;
 
-        internal Looper(UiLoop loop)
-        {
-            Loop = loop;
-        }
+        internal Looper(UiLoop loop) => Loop = loop;
 
         public static Looper MainLooper => HostDriver.Current.UiLoop.Looper;
 
@@ -231,14 +205,9 @@ namespace Android.OS
     {
         readonly UiLoop loop;
 
-        public Handler() : this(Looper.MainLooper)
-        {
-        }
+        public Handler() : this(Looper.MainLooper) { }
 
-        public Handler(Looper looper)
-        {
-            loop = looper.Loop;
-        }
+        public Handler(Looper looper) => loop = looper.Loop;
 
         public bool Post(Action action)
         {
@@ -262,7 +231,5 @@ namespace Android.OS
 
 namespace Android.Annotation
 {
-    internal static class NamespaceMarker
-    {
-    }
+    internal static class NamespaceMarker { }
 }

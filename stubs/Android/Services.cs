@@ -18,10 +18,7 @@ namespace Xamarin.Essentials
     {
         readonly string name;
 
-        DevicePlatform(string name)
-        {
-            this.name = name;
-        }
+        DevicePlatform(string name) => this.name = name;
 
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
 
@@ -134,10 +131,7 @@ namespace Android.Gms.Tasks
     {
         readonly Java.Lang.Object result;
 
-        public DoneTask(Java.Lang.Object result)
-        {
-            this.result = result;
-        }
+        public DoneTask(Java.Lang.Object result) => this.result = result;
 
         public override bool IsSuccessful => true;
         public override Java.Lang.Object Result => result;
@@ -175,10 +169,7 @@ namespace Firebase.Iid
                     made = true;
                     return Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(105)).Replace('+', '-').Replace('/', '_');
                 });
-                if (made)
-                {
-                    Firebase.Messaging.FirebaseMessagingService.NewToken(token);
-                }
+                if (made) Firebase.Messaging.FirebaseMessagingService.NewToken(token);
                 return token;
             }
         }
@@ -232,17 +223,11 @@ namespace Firebase.Messaging
     {
         static readonly Dictionary<Type, FirebaseMessagingService> Running = new Dictionary<Type, FirebaseMessagingService>();
 
-        public FirebaseMessagingService()
-        {
-        }
+        public FirebaseMessagingService() { }
 
-        public virtual void OnMessageReceived(RemoteMessage message)
-        {
-        }
+        public virtual void OnMessageReceived(RemoteMessage message) { }
 
-        public virtual void OnNewToken(string p0)
-        {
-        }
+        public virtual void OnNewToken(string p0) { }
 
         internal static IEnumerable<FirebaseMessagingService> Services()
         {
@@ -266,10 +251,7 @@ namespace Firebase.Messaging
 
         internal static void NewToken(string token)
         {
-            foreach (var service in Services())
-            {
-                System.Threading.Tasks.Task.Run(() => service.OnNewToken(token)).Wait();
-            }
+            foreach (var service in Services()) System.Threading.Tasks.Task.Run(() => service.OnNewToken(token)).Wait();
         }
 
         /// <summary>Delivers a message to the services that take com.google.firebase.MESSAGING_EVENT (to all when none says so).</summary>

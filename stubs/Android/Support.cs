@@ -19,9 +19,7 @@ namespace Android.Support.V4.App
     {
         internal int State;
 
-        public Fragment()
-        {
-        }
+        public Fragment() { }
 
         public FragmentActivity Activity { get; internal set; }
         public virtual Context Context => Activity;
@@ -60,9 +58,7 @@ namespace Android.Support.V4.App
     {
         FragmentManager manager;
 
-        public FragmentActivity()
-        {
-        }
+        public FragmentActivity() { }
 
         public virtual FragmentManager SupportFragmentManager => manager ?? (manager = new FragmentManager(this));
 
@@ -85,10 +81,7 @@ namespace Android.Support.V4.App
         {
             int index = (requestCode >> 16) - 1;
             var fragments = SupportFragmentManager.Fragments;
-            if (index >= 0 && index < fragments.Count)
-            {
-                fragments[index].OnActivityResult(requestCode & 0xffff, (int)resultCode, data);
-            }
+            if (index >= 0 && index < fragments.Count) fragments[index].OnActivityResult(requestCode & 0xffff, (int)resultCode, data);
         }
     }
 
@@ -97,10 +90,7 @@ namespace Android.Support.V4.App
     {
         readonly List<Fragment> fragments = new List<Fragment>();
 
-        internal FragmentManager(FragmentActivity host)
-        {
-            Host = host;
-        }
+        internal FragmentManager(FragmentActivity host) => Host = host;
 
         internal FragmentActivity Host { get; }
 
@@ -113,10 +103,7 @@ namespace Android.Support.V4.App
         {
             fragment.Activity = Host;
             fragment.FragmentManager = this;
-            if (!fragments.Contains(fragment))
-            {
-                fragments.Add(fragment);
-            }
+            if (!fragments.Contains(fragment)) fragments.Add(fragment);
             fragment.OnAttach(Host);
             fragment.OnCreate(fragment.Arguments == null ? null : new Bundle(fragment.Arguments));
             fragment.State = 1;
@@ -166,16 +153,10 @@ namespace Android.Support.V4.App
         {
             if (Host.Phase == (int)Android.App.Activity.Lifecycle.Destroy)
             {
-                foreach (var f in fragments.ToArray())
-                {
-                    Remove(f);
-                }
+                foreach (var f in fragments.ToArray()) Remove(f);
                 return;
             }
-            foreach (var f in fragments.ToArray())
-            {
-                Move(f, Target);
-            }
+            foreach (var f in fragments.ToArray()) Move(f, Target);
         }
 
         static void Move(Fragment f, int target)
@@ -200,10 +181,7 @@ namespace Android.Support.V4.App
     {
         readonly FragmentManager manager;
 
-        protected FragmentPagerAdapter(FragmentManager fm)
-        {
-            manager = fm;
-        }
+        protected FragmentPagerAdapter(FragmentManager fm) => manager = fm;
 
         public abstract Fragment GetItem(int position);
 
@@ -221,9 +199,7 @@ namespace Android.Support.V4.App
 
     public abstract class FragmentStatePagerAdapter : FragmentPagerAdapter
     {
-        protected FragmentStatePagerAdapter(FragmentManager fm) : base(fm)
-        {
-        }
+        protected FragmentStatePagerAdapter(FragmentManager fm) : base(fm) { }
     }
 }
 
@@ -231,9 +207,7 @@ namespace Android.Support.V7.App
 {
     public class AppCompatActivity : Android.Support.V4.App.FragmentActivity
     {
-        public AppCompatActivity()
-        {
-        }
+        public AppCompatActivity() { }
     }
 }
 
@@ -284,10 +258,7 @@ namespace Android.Support.V4.View
                 if (adapter != null)
                 {
                     adapter.Changed -= DataSetChanged;
-                    foreach (var (item, position) in items.ToArray())
-                    {
-                        adapter.DestroyItem(this, position, item);
-                    }
+                    foreach (var (item, position) in items.ToArray()) adapter.DestroyItem(this, position, item);
                     items.Clear();
                     RemoveAllViews();
                 }
@@ -314,15 +285,9 @@ namespace Android.Support.V4.View
         {
             int count = adapter?.Count ?? 0;
             item = Math.Max(0, Math.Min(count - 1, item));
-            if (count == 0 || item == current)
-            {
-                return;
-            }
+            if (count == 0 || item == current) return;
             current = item;
-            foreach (var l in listeners.ToArray())
-            {
-                l.OnPageSelected(item);
-            }
+            foreach (var l in listeners.ToArray()) l.OnPageSelected(item);
         }
 
         public void AddOnPageChangeListener(IOnPageChangeListener listener) => listeners.Add(listener);
@@ -336,23 +301,14 @@ namespace Android.Support.V4.View
             foreach (var (item, position) in items)
             {
                 int now = adapter.GetItemPosition(item);
-                if (now == PagerAdapter.PositionNone || position >= adapter.Count)
-                {
-                    adapter.DestroyItem(this, position, item);
-                }
-                else
-                {
-                    kept.Add((item, now == PagerAdapter.PositionUnchanged ? position : now));
-                }
+                if (now == PagerAdapter.PositionNone || position >= adapter.Count) adapter.DestroyItem(this, position, item);
+                else kept.Add((item, now == PagerAdapter.PositionUnchanged ? position : now));
             }
             items.Clear();
             items.AddRange(kept);
             for (int i = 0; i < adapter.Count; i++)
             {
-                if (!items.Any(p => p.Position == i))
-                {
-                    items.Add((adapter.InstantiateItem(this, i), i));
-                }
+                if (!items.Any(p => p.Position == i)) items.Add((adapter.InstantiateItem(this, i), i));
             }
             items.Sort((a, b) => a.Position.CompareTo(b.Position));
             var pages = items.Select(p => PageView(p.Item)).Where(v => v != null).ToList();
@@ -386,9 +342,7 @@ namespace Android.Support.V4.Widget
         public int ScrollX { get; private set; }
         public int ScrollY { get; private set; }
 
-        public virtual void Fling(int velocityY)
-        {
-        }
+        public virtual void Fling(int velocityY) { }
 
         public void SmoothScrollTo(int x, int y)
         {
@@ -411,9 +365,7 @@ namespace Android.Support.V7.Widget
         public const int Horizontal = 0;
         public const int Vertical = 1;
 
-        public LinearLayoutManager(Context context) : this(context, Vertical, false)
-        {
-        }
+        public LinearLayoutManager(Context context) : this(context, Vertical, false) { }
 
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout)
         {
@@ -469,9 +421,7 @@ namespace Android.Support.V7.Widget
 
         public void SetLayoutManager(LayoutManager layout) => layoutManager = layout;
 
-        public void SetHasFixedSize(bool hasFixedSize)
-        {
-        }
+        public void SetHasFixedSize(bool hasFixedSize) { }
 
         public void ScrollToPosition(int position) => ScrolledTo = position;
 
@@ -498,10 +448,7 @@ namespace Android.Support.V7.Widget
         {
             foreach (var child in Children.ToArray())
             {
-                if (!holders.Any(h => h.ItemView == child))
-                {
-                    RemoveView(child);
-                }
+                if (!holders.Any(h => h.ItemView == child)) RemoveView(child);
             }
             for (int i = 0; i < holders.Count; i++)
             {
@@ -511,10 +458,7 @@ namespace Android.Support.V7.Widget
                     Children.Remove(view);
                     Children.Insert(i, view);
                 }
-                else
-                {
-                    AddView(view, i, view.LayoutParameters ?? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent));
-                }
+                else AddView(view, i, view.LayoutParameters ?? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent));
             }
         }
 
@@ -524,10 +468,7 @@ namespace Android.Support.V7.Widget
             int count = adapter.ItemCount;
             for (int i = 0; i < count; i++)
             {
-                if (i >= holders.Count)
-                {
-                    holders.Add(Create(i));
-                }
+                if (i >= holders.Count) holders.Add(Create(i));
                 else if (holders[i].ItemViewType != adapter.GetItemViewType(i))
                 {
                     holders[i].Owner = null;
@@ -545,41 +486,28 @@ namespace Android.Support.V7.Widget
 
         internal void ItemRangeChanged(int start, int count)
         {
-            for (int i = start; i < start + count && i < holders.Count && i < adapter.ItemCount; i++)
-            {
-                Bind(holders[i], i);
-            }
+            for (int i = start; i < start + count && i < holders.Count && i < adapter.ItemCount; i++) Bind(holders[i], i);
         }
 
         internal void ItemMoved(int from, int to)
         {
-            if (from < 0 || from >= holders.Count || to < 0 || to >= holders.Count)
-            {
-                return;
-            }
+            if (from < 0 || from >= holders.Count || to < 0 || to >= holders.Count) return;
             var moved = holders[from];
             holders.RemoveAt(from);
             holders.Insert(to, moved);
-            for (int i = 0; i < holders.Count; i++)
-            {
-                holders[i].BoundPosition = i;
-            }
+            for (int i = 0; i < holders.Count; i++) holders[i].BoundPosition = i;
             Relist();
         }
 
         internal override string Describe() => adapter == null ? "no adapter" : holders.Count + " rows";
 
-        public abstract class LayoutManager : Java.Lang.Object
-        {
-        }
+        public abstract class LayoutManager : Java.Lang.Object { }
 
         public abstract class Adapter : Java.Lang.Object
         {
             internal readonly List<RecyclerView> Views = new List<RecyclerView>();
 
-            protected Adapter()
-            {
-            }
+            protected Adapter() { }
 
             public abstract int ItemCount { get; }
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
@@ -587,16 +515,11 @@ namespace Android.Support.V7.Widget
             public virtual int GetItemViewType(int position) => 0;
             public virtual long GetItemId(int position) => -1;
 
-            public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView)
-            {
-            }
+            public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView) { }
 
             void Each(Action<RecyclerView> action) => HostDriver.Current.UiLoop.Run(() =>
             {
-                foreach (var view in Views.ToArray())
-                {
-                    action(view);
-                }
+                foreach (var view in Views.ToArray()) action(view);
             });
 
             public void NotifyDataSetChanged() => Each(v => v.DataSetChanged());
@@ -616,10 +539,7 @@ namespace Android.Support.V7.Widget
             internal RecyclerView Owner;
             internal int BoundPosition = NoPosition;
 
-            protected ViewHolder(AView itemView)
-            {
-                ItemView = itemView ?? throw new ArgumentException("itemView may not be null");
-            }
+            protected ViewHolder(AView itemView) => ItemView = itemView ?? throw new ArgumentException("itemView may not be null");
 
             public AView ItemView { get; }
             public int ItemViewType { get; internal set; }
@@ -640,26 +560,18 @@ namespace Android.Support.V7.Widget.Helper
         public const int Start = 16;
         public const int End = 32;
 
-        public ItemTouchHelper(Callback callback)
-        {
-            TouchCallback = callback;
-        }
+        public ItemTouchHelper(Callback callback) => TouchCallback = callback;
 
         public Callback TouchCallback { get; }
 
         public void AttachToRecyclerView(RecyclerView recyclerView)
         {
-            if (recyclerView != null)
-            {
-                recyclerView.TouchHelper = this;
-            }
+            if (recyclerView != null) recyclerView.TouchHelper = this;
         }
 
         public abstract class Callback : Java.Lang.Object
         {
-            protected Callback()
-            {
-            }
+            protected Callback() { }
 
             public abstract int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder);
             public abstract bool OnMove(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, RecyclerView.ViewHolder target);
@@ -696,10 +608,7 @@ namespace Android.Support.Design.Widget
         {
             tabs.Add(tab);
             AddView(tab.View);
-            if (selected == null)
-            {
-                SelectTab(tab);
-            }
+            if (selected == null) SelectTab(tab);
         }
 
         public void RemoveAllTabs()
@@ -723,14 +632,8 @@ namespace Android.Support.Design.Widget
         {
             RemoveAllTabs();
             var adapter = pager?.Adapter;
-            for (int i = 0; adapter != null && i < adapter.Count; i++)
-            {
-                AddTab(NewTab().SetText(adapter.GetPageTitle(i)));
-            }
-            if (pager != null && pager.CurrentItem < tabs.Count)
-            {
-                SelectTab(tabs[pager.CurrentItem]);
-            }
+            for (int i = 0; adapter != null && i < adapter.Count; i++) AddTab(NewTab().SetText(adapter.GetPageTitle(i)));
+            if (pager != null && pager.CurrentItem < tabs.Count) SelectTab(tabs[pager.CurrentItem]);
         }
 
         internal void SelectTab(Tab tab)
@@ -742,10 +645,7 @@ namespace Android.Support.Design.Widget
             }
             var old = selected;
             selected = tab;
-            if (pager != null && tab.Position < (pager.Adapter?.Count ?? 0))
-            {
-                pager.CurrentItem = tab.Position;
-            }
+            if (pager != null && tab.Position < (pager.Adapter?.Count ?? 0)) pager.CurrentItem = tab.Position;
             if (old != null)
             {
                 foreach (var l in listeners.ToArray()) l.OnTabUnselected(old);
@@ -757,10 +657,7 @@ namespace Android.Support.Design.Widget
         {
             readonly TabLayout tabs;
 
-            public PageListener(TabLayout tabs)
-            {
-                this.tabs = tabs;
-            }
+            public PageListener(TabLayout tabs) => this.tabs = tabs;
 
             public void OnPageScrollStateChanged(int state) { }
             public void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
@@ -768,10 +665,7 @@ namespace Android.Support.Design.Widget
             public void OnPageSelected(int position)
             {
                 var tab = tabs.GetTabAt(position);
-                if (tab != null && tab != tabs.selected)
-                {
-                    tabs.SelectTab(tab);
-                }
+                if (tab != null && tab != tabs.selected) tabs.SelectTab(tab);
             }
         }
 
@@ -870,17 +764,12 @@ namespace Android.Support.Constraints
 
         public void SetGuidelinePercent(float ratio)
         {
-            if (LayoutParameters is ConstraintLayout.LayoutParams lp)
-            {
-                lp.GuidePercent = ratio;
-            }
+            if (LayoutParameters is ConstraintLayout.LayoutParams lp) lp.GuidePercent = ratio;
         }
     }
 }
 
 namespace Android.Support.Constraint
 {
-    internal static class NamespaceMarker
-    {
-    }
+    internal static class NamespaceMarker { }
 }

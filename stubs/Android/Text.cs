@@ -25,13 +25,9 @@ namespace Android.Text
         InclusiveInclusive = 18
     }
 
-    public interface ISpanned : ICharSequence
-    {
-    }
+    public interface ISpanned : ICharSequence { }
 
-    public interface IEditable : ICharSequence
-    {
-    }
+    public interface IEditable : ICharSequence { }
 
     public interface ITextWatcher
     {
@@ -66,10 +62,7 @@ namespace Android.Text
     {
         protected readonly string Text;
 
-        public SpannedString(string text)
-        {
-            Text = text ?? "";
-        }
+        public SpannedString(string text) => Text = text ?? "";
 
         public char CharAt(int index) => Text[index];
         public int Length() => Text.Length;
@@ -80,18 +73,14 @@ namespace Android.Text
 
     internal sealed class Editable : SpannedString, IEditable
     {
-        public Editable(string text) : base(text)
-        {
-        }
+        public Editable(string text) : base(text) { }
     }
 
     public class SpannableString : SpannedString
     {
         internal readonly List<(Java.Lang.Object What, int Start, int End)> Spans = new List<(Java.Lang.Object, int, int)>();
 
-        public SpannableString(string text) : base(text)
-        {
-        }
+        public SpannableString(string text) : base(text) { }
 
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => Spans.Add((what, start, end));
     }
@@ -101,18 +90,12 @@ namespace Android.Text
     {
         readonly int max;
 
-        public InputFilterLengthFilter(int max)
-        {
-            this.max = max;
-        }
+        public InputFilterLengthFilter(int max) => this.max = max;
 
         public ICharSequence FilterFormatted(ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
         {
             int keep = max - (dest.Length() - (dend - dstart));
-            if (keep >= end - start)
-            {
-                return null;
-            }
+            if (keep >= end - start) return null;
             return new Java.Lang.String(keep <= 0 ? "" : source.ToString().Substring(start, keep));
         }
     }
@@ -125,26 +108,18 @@ namespace Android.Text
 
 namespace Android.Text.Method
 {
-    public interface IMovementMethod
-    {
-    }
+    public interface IMovementMethod { }
 
-    public interface ITransformationMethod
-    {
-    }
+    public interface ITransformationMethod { }
 
     public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
     {
         public static IMovementMethod Instance { get; } = new LinkMovementMethod();
     }
 
-    public class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod
-    {
-    }
+    public class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod { }
 
-    public class SingleLineTransformationMethod : Java.Lang.Object, ITransformationMethod
-    {
-    }
+    public class SingleLineTransformationMethod : Java.Lang.Object, ITransformationMethod { }
 }
 
 namespace Android.Text.Style
@@ -153,8 +128,6 @@ namespace Android.Text.Style
     {
         public abstract void OnClick(View widget);
 
-        public virtual void UpdateDrawState(TextPaint ds)
-        {
-        }
+        public virtual void UpdateDrawState(TextPaint ds) { }
     }
 }

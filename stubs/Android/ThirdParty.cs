@@ -140,10 +140,7 @@ namespace WheelPicker
         internal void Pick(int p)
         {
             setSelectedItemPosition(p, true);
-            if (data.Count > 0)
-            {
-                listener?.onItemSelected(this, data[position], position);
-            }
+            if (data.Count > 0) listener?.onItemSelected(this, data[position], position);
         }
 
         internal override string Describe() => "item " + position + (position < data.Count ? " \"" + data[position] + "\"" : "") + " of " + data.Count;
@@ -192,14 +189,10 @@ namespace Xamarin.RangeSlider
 
 namespace Com.Syncrase.Android.Wheelpicker
 {
-    internal static class NamespaceMarker
-    {
-    }
+    internal static class NamespaceMarker { }
 }
 
 namespace D2xx
 {
-    internal static class NamespaceMarker
-    {
-    }
+    internal static class NamespaceMarker { }
 }

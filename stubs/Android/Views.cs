@@ -134,26 +134,15 @@ namespace Android.Views
         ViewTreeObserver treeObserver;
         int measuredWidth, measuredHeight;
 
-        public View(Context context)
-        {
-            this.context = context;
-        }
+        public View(Context context) => this.context = context;
 
-        public View(Context context, IAttributeSet attrs) : this(context)
-        {
-        }
+        public View(Context context, IAttributeSet attrs) : this(context) { }
 
-        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context)
-        {
-        }
+        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context) { }
 
-        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context)
-        {
-        }
+        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context) { }
 
-        protected View(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
-        {
-        }
+        protected View(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
 
         internal ViewGroup ParentGroup;
         internal string IdName;
@@ -225,18 +214,12 @@ namespace Android.Views
         {
             add
             {
-                if (!(clickListener is ClickEventListener events))
-                {
-                    clickListener = events = new ClickEventListener();
-                }
+                if (!(clickListener is ClickEventListener events)) clickListener = events = new ClickEventListener();
                 events.Handlers += value;
             }
             remove
             {
-                if (clickListener is ClickEventListener events)
-                {
-                    events.Handlers -= value;
-                }
+                if (clickListener is ClickEventListener events) events.Handlers -= value;
             }
         }
 
@@ -247,10 +230,7 @@ namespace Android.Views
         /// <summary>Calls the click listener; true when there was one.</summary>
         public virtual bool PerformClick()
         {
-            if (clickListener == null)
-            {
-                return false;
-            }
+            if (clickListener == null) return false;
             clickListener.OnClick(this);
             return true;
         }
@@ -260,10 +240,7 @@ namespace Android.Views
         public bool RequestFocus()
         {
             ViewGroup root = this as ViewGroup ?? ParentGroup;
-            while (root?.ParentGroup != null)
-            {
-                root = root.ParentGroup;
-            }
+            while (root?.ParentGroup != null) root = root.ParentGroup;
             root?.FindFocus()?.ClearFocus();
             IsFocused = true;
             return true;
@@ -276,10 +253,7 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View
         {
             View view = FindViewTraversal(id);
-            if (view == null || view is T)
-            {
-                return (T)view;
-            }
+            if (view == null || view is T) return (T)view;
             throw new InvalidCastException("Unable to convert instance of type '" + view.GetType().FullName + "' to type '" + typeof(T).FullName + "'.");
         }
 
@@ -299,17 +273,11 @@ namespace Android.Views
             return true;
         }
 
-        public void Invalidate()
-        {
-        }
+        public void Invalidate() { }
 
-        public void PostInvalidate()
-        {
-        }
+        public void PostInvalidate() { }
 
-        public void RequestLayout()
-        {
-        }
+        public void RequestLayout() { }
 
         public void StartAnimation(Android.Views.Animations.Animation animation)
         {
@@ -335,40 +303,26 @@ namespace Android.Views
 
         public static int GetDefaultSize(int size, int measureSpec) => MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(0, size) : MeasureSpec.GetSize(measureSpec);
 
-        protected virtual void OnDraw(Canvas canvas)
-        {
-        }
+        protected virtual void OnDraw(Canvas canvas) { }
 
-        protected virtual void OnAttachedToWindow()
-        {
-        }
+        protected virtual void OnAttachedToWindow() { }
 
-        protected virtual void OnDetachedFromWindow()
-        {
-        }
+        protected virtual void OnDetachedFromWindow() { }
 
-        protected virtual void OnFinishInflate()
-        {
-        }
+        protected virtual void OnFinishInflate() { }
 
         internal void PerformFinishInflate() => OnFinishInflate();
 
         internal virtual void DispatchAttached(bool attached)
         {
-            if (IsAttached == attached)
-            {
-                return;
-            }
+            if (IsAttached == attached) return;
             IsAttached = attached;
             if (attached)
             {
                 OnAttachedToWindow();
                 treeObserver?.LayoutDone();
             }
-            else
-            {
-                OnDetachedFromWindow();
-            }
+            else OnDetachedFromWindow();
         }
 
         /// <summary>The state the host's screen shows for this view (text, checked, progress …).</summary>
@@ -414,25 +368,15 @@ namespace Android.Views
     {
         internal readonly List<View> Children = new List<View>();
 
-        public ViewGroup(Context context) : base(context)
-        {
-        }
+        public ViewGroup(Context context) : base(context) { }
 
-        public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
+        public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
+        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
-        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-        {
-        }
+        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
 
-        protected ViewGroup(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
+        protected ViewGroup(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public int ChildCount => Children.Count;
 
@@ -455,10 +399,7 @@ namespace Android.Views
             child.LayoutParameters = @params;
             child.ParentGroup = this;
             Children.Insert(index < 0 || index > Children.Count ? Children.Count : index, child);
-            if (IsAttached)
-            {
-                child.DispatchAttached(true);
-            }
+            if (IsAttached) child.DispatchAttached(true);
         }
 
         public virtual void RemoveView(View view)
@@ -474,17 +415,12 @@ namespace Android.Views
 
         public virtual void RemoveAllViews()
         {
-            foreach (var child in Children.ToArray())
-            {
-                RemoveView(child);
-            }
+            foreach (var child in Children.ToArray()) RemoveView(child);
         }
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
 
-        public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
-        {
-        }
+        public void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
 
         internal virtual LayoutParams MakeLayoutParams(int width, int height) => new MarginLayoutParams(width, height);
 
@@ -492,34 +428,22 @@ namespace Android.Views
 
         internal override View FindViewTraversal(int id)
         {
-            if (Id == id && id != -1)
-            {
-                return this;
-            }
+            if (Id == id && id != -1) return this;
             foreach (var child in Children.ToArray())
             {
                 var found = child.FindViewTraversal(id);
-                if (found != null)
-                {
-                    return found;
-                }
+                if (found != null) return found;
             }
             return null;
         }
 
         public override View FindFocus()
         {
-            if (IsFocused)
-            {
-                return this;
-            }
+            if (IsFocused) return this;
             foreach (var child in Children)
             {
                 var focused = child.FindFocus();
-                if (focused != null)
-                {
-                    return focused;
-                }
+                if (focused != null) return focused;
             }
             return null;
         }
@@ -527,10 +451,7 @@ namespace Android.Views
         internal override void DispatchAttached(bool attached)
         {
             base.DispatchAttached(attached);
-            foreach (var child in Children.ToArray())
-            {
-                child.DispatchAttached(attached);
-            }
+            foreach (var child in Children.ToArray()) child.DispatchAttached(attached);
         }
 
         public class LayoutParams : Java.Lang.Object
@@ -545,9 +466,7 @@ namespace Android.Views
                 Height = height;
             }
 
-            public LayoutParams(LayoutParams source) : this(source.Width, source.Height)
-            {
-            }
+            public LayoutParams(LayoutParams source) : this(source.Width, source.Height) { }
 
             public int Width { get; set; }
             public int Height { get; set; }
@@ -555,13 +474,9 @@ namespace Android.Views
 
         public class MarginLayoutParams : LayoutParams
         {
-            public MarginLayoutParams(int width, int height) : base(width, height)
-            {
-            }
+            public MarginLayoutParams(int width, int height) : base(width, height) { }
 
-            public MarginLayoutParams(LayoutParams source) : base(source)
-            {
-            }
+            public MarginLayoutParams(LayoutParams source) : base(source) { }
 
             public int LeftMargin { get; set; }
             public int TopMargin { get; set; }
@@ -588,10 +503,7 @@ namespace Android.Views
             listeners.Add(listener);
             HostDriver.Current.UiLoop.Post(() =>
             {
-                if (listeners.Contains(listener))
-                {
-                    listener.OnGlobalLayout();
-                }
+                if (listeners.Contains(listener)) listener.OnGlobalLayout();
             }, 0, this);
         }
 
@@ -599,10 +511,7 @@ namespace Android.Views
 
         internal void LayoutDone()
         {
-            foreach (var l in listeners.ToArray())
-            {
-                l.OnGlobalLayout();
-            }
+            foreach (var l in listeners.ToArray()) l.OnGlobalLayout();
         }
 
         public interface IOnGlobalLayoutListener
@@ -614,10 +523,7 @@ namespace Android.Views
     /// <summary>Builds views from the layout files of the part that its context belongs to.</summary>
     public class LayoutInflater : Java.Lang.Object
     {
-        LayoutInflater(Context context)
-        {
-            Context = context;
-        }
+        LayoutInflater(Context context) => Context = context;
 
         public Context Context { get; }
 

@@ -35,33 +35,21 @@ namespace Android.Webkit
 
     /// <summary>Marks a method that a page's JavaScript may call (with Java.Interop.Export naming it).</summary>
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class JavascriptInterfaceAttribute : Attribute
-    {
-    }
+    public sealed class JavascriptInterfaceAttribute : Attribute { }
 
-    public class WebChromeClient : Java.Lang.Object
-    {
-    }
+    public class WebChromeClient : Java.Lang.Object { }
 
     public class WebViewClient : Java.Lang.Object
     {
-        public WebViewClient()
-        {
-        }
+        public WebViewClient() { }
 
         public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
 
-        public virtual void OnPageStarted(WebView view, string url, Bitmap favicon)
-        {
-        }
+        public virtual void OnPageStarted(WebView view, string url, Bitmap favicon) { }
 
-        public virtual void OnPageFinished(WebView view, string url)
-        {
-        }
+        public virtual void OnPageFinished(WebView view, string url) { }
 
-        public virtual void OnReceivedError(WebView view, ClientError errorCode, string description, string failingUrl)
-        {
-        }
+        public virtual void OnReceivedError(WebView view, ClientError errorCode, string description, string failingUrl) { }
     }
 
     public abstract class WebSettings : Java.Lang.Object
@@ -169,10 +157,7 @@ namespace Android.Webkit
         public virtual void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
             AddScript(script);
-            if (resultCallback != null)
-            {
-                HostDriver.Current.UiLoop.Post(() => resultCallback.OnReceiveValue(new Java.Lang.String("null")), 0, this);
-            }
+            if (resultCallback != null) HostDriver.Current.UiLoop.Post(() => resultCallback.OnReceiveValue(new Java.Lang.String("null")), 0, this);
         }
 
         public virtual void Destroy()
@@ -204,10 +189,7 @@ namespace Android.Webkit
         internal override string Describe()
         {
             string page = Url ?? "(nothing loaded)";
-            if (Data != null)
-            {
-                page += " (" + Data.Length + " chars of data)";
-            }
+            if (Data != null) page += " (" + Data.Length + " chars of data)";
             return "url=" + page + (interfaces.Count > 0 ? " js=" + string.Join(",", interfaces.Keys) : "");
         }
     }

@@ -27,10 +27,7 @@ namespace Android.Widget
     {
         readonly string text;
 
-        Toast(string text)
-        {
-            this.text = text;
-        }
+        Toast(string text) => this.text = text;
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 
@@ -78,34 +75,20 @@ namespace Android.Widget
             foreach (var filter in filters)
             {
                 var replaced = filter.FilterFormatted(new Java.Lang.String(value), 0, value.Length, new SpannedString(old), 0, old.Length);
-                if (replaced != null)
-                {
-                    value = replaced.ToString();
-                }
+                if (replaced != null) value = replaced.ToString();
             }
             var before = new Java.Lang.String(old);
-            foreach (var w in watchers.ToArray())
-            {
-                w.BeforeTextChanged(before, 0, old.Length, value.Length);
-            }
+            foreach (var w in watchers.ToArray()) w.BeforeTextChanged(before, 0, old.Length, value.Length);
             text = value;
             var now = new Java.Lang.String(value);
-            foreach (var w in watchers.ToArray())
-            {
-                w.OnTextChanged(now, 0, old.Length, value.Length);
-            }
+            foreach (var w in watchers.ToArray()) w.OnTextChanged(now, 0, old.Length, value.Length);
             TextChanged?.Invoke(this, new TextChangedEventArgs(now, 0, old.Length, value.Length));
             var editable = new Editable(value);
-            foreach (var w in watchers.ToArray())
-            {
-                w.AfterTextChanged(editable);
-            }
+            foreach (var w in watchers.ToArray()) w.AfterTextChanged(editable);
             OnTextSet();
         }
 
-        internal virtual void OnTextSet()
-        {
-        }
+        internal virtual void OnTextSet() { }
 
         public void SetText(int resid) => Text = Resources.GetString(resid);
 
@@ -151,10 +134,7 @@ namespace Android.Widget
         {
             string shown = TransformationMethod is PasswordTransformationMethod ? new string('•', text.Length) : text;
             string result = "\"" + shown.Replace("\n", "\\n") + "\"";
-            if (text.Length == 0 && !string.IsNullOrEmpty(Hint))
-            {
-                result += " hint=\"" + Hint + "\"";
-            }
+            if (text.Length == 0 && !string.IsNullOrEmpty(Hint)) result += " hint=\"" + Hint + "\"";
             return result;
         }
 
@@ -213,10 +193,7 @@ namespace Android.Widget
             get => isChecked;
             set
             {
-                if (isChecked == value)
-                {
-                    return;
-                }
+                if (isChecked == value) return;
                 isChecked = value;
                 listener?.OnCheckedChanged(this, value);
                 CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
@@ -224,9 +201,7 @@ namespace Android.Widget
             }
         }
 
-        internal virtual void OnCheckedSet()
-        {
-        }
+        internal virtual void OnCheckedSet() { }
 
         public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) => listener = l;
 
@@ -242,10 +217,7 @@ namespace Android.Widget
 
         public class CheckedChangeEventArgs : EventArgs
         {
-            public CheckedChangeEventArgs(bool isChecked)
-            {
-                IsChecked = isChecked;
-            }
+            public CheckedChangeEventArgs(bool isChecked) => IsChecked = isChecked;
 
             public bool IsChecked { get; }
         }
@@ -279,10 +251,7 @@ namespace Android.Widget
 
         public override void Toggle()
         {
-            if (!Checked)
-            {
-                Checked = true;
-            }
+            if (!Checked) Checked = true;
         }
 
         internal override void OnCheckedSet() => (ParentGroup as RadioGroup)?.ChildChecked(this);
@@ -307,10 +276,7 @@ namespace Android.Widget
         {
             public LayoutParams(int width, int height) : base(width, height) { }
 
-            public LayoutParams(int width, int height, float weight) : base(width, height)
-            {
-                Weight = weight;
-            }
+            public LayoutParams(int width, int height, float weight) : base(width, height) => Weight = weight;
 
             public float Weight { get; set; }
             public GravityFlags Gravity { get; set; }
@@ -338,19 +304,13 @@ namespace Android.Widget
         public void Check(int id)
         {
             var button = Children.OfType<RadioButton>().FirstOrDefault(b => b.Id == id);
-            if (button != null)
-            {
-                button.Checked = true;
-            }
+            if (button != null) button.Checked = true;
         }
 
         public void ClearCheck()
         {
             changing = true;
-            foreach (var b in Children.OfType<RadioButton>())
-            {
-                b.Checked = false;
-            }
+            foreach (var b in Children.OfType<RadioButton>()) b.Checked = false;
             changing = false;
             SetChecked(-1);
         }
@@ -358,25 +318,16 @@ namespace Android.Widget
         public override void AddView(View child, int index, ViewGroup.LayoutParams @params)
         {
             base.AddView(child, index, @params);
-            if (child is RadioButton b && b.Checked)
-            {
-                ChildChecked(b);
-            }
+            if (child is RadioButton b && b.Checked) ChildChecked(b);
         }
 
         internal void ChildChecked(RadioButton button)
         {
-            if (changing || !button.Checked)
-            {
-                return;
-            }
+            if (changing || !button.Checked) return;
             changing = true;
             foreach (var other in Children.OfType<RadioButton>())
             {
-                if (other != button)
-                {
-                    other.Checked = false;
-                }
+                if (other != button) other.Checked = false;
             }
             changing = false;
             SetChecked(button.Id);
@@ -384,10 +335,7 @@ namespace Android.Widget
 
         void SetChecked(int id)
         {
-            if (CheckedRadioButtonId == id)
-            {
-                return;
-            }
+            if (CheckedRadioButtonId == id) return;
             CheckedRadioButtonId = id;
             listener?.OnCheckedChanged(this, id);
         }
@@ -462,10 +410,7 @@ namespace Android.Widget
         {
             readonly string name;
 
-            public ResourceImage(string name)
-            {
-                this.name = name;
-            }
+            public ResourceImage(string name) => this.name = name;
 
             public override int Opacity => (int)Format.Unknown;
             public override void Draw(Canvas canvas) { }
@@ -497,10 +442,7 @@ namespace Android.Widget
             set
             {
                 max = Math.Max(0, value);
-                if (progress > max)
-                {
-                    progress = max;
-                }
+                if (progress > max) progress = max;
             }
         }
 
@@ -537,10 +479,7 @@ namespace Android.Widget
         {
             int old = Progress;
             base.SetProgressCore(value, fromUser);
-            if (Progress != old)
-            {
-                listener?.OnProgressChanged(this, Progress, fromUser);
-            }
+            if (Progress != old) listener?.OnProgressChanged(this, Progress, fromUser);
         }
 
         /// <summary>The user drags the thumb to a value: start tracking, change, stop tracking.</summary>
@@ -615,18 +554,12 @@ namespace Android.Widget
         {
             int old = value;
             Value = newValue;
-            if (value != old)
-            {
-                listener?.OnValueChange(this, old, value);
-            }
+            if (value != old) listener?.OnValueChange(this, old, value);
         }
 
         internal string DisplayText(int v)
         {
-            if (displayed != null && v - min >= 0 && v - min < displayed.Length)
-            {
-                return displayed[v - min];
-            }
+            if (displayed != null && v - min >= 0 && v - min < displayed.Length) return displayed[v - min];
             return formatter != null ? formatter.Format(v) : v.ToString(CultureInfo.InvariantCulture);
         }
 
@@ -675,9 +608,7 @@ namespace Android.Widget
         readonly int resource;
         readonly List<T> objects;
 
-        public ArrayAdapter(Context context, int resource, T[] objects) : this(context, resource, (IList<T>)objects)
-        {
-        }
+        public ArrayAdapter(Context context, int resource, T[] objects) : this(context, resource, (IList<T>)objects) { }
 
         public ArrayAdapter(Context context, int resource, IList<T> objects)
         {
@@ -694,16 +625,11 @@ namespace Android.Widget
         {
             View view = convertView ?? LayoutInflater.From(context).Inflate(resource, parent, false);
             var text = view as TextView ?? view.FindViewById<TextView>(Android.Resource.Id.Text1);
-            if (text != null)
-            {
-                text.Text = Convert.ToString(objects[position], CultureInfo.InvariantCulture);
-            }
+            if (text != null) text.Text = Convert.ToString(objects[position], CultureInfo.InvariantCulture);
             return view;
         }
 
-        public void SetDropDownViewResource(int resource)
-        {
-        }
+        public void SetDropDownViewResource(int resource) { }
     }
 
     /// <summary>A spinner: the adapter's rows are built as its children; the selected one is SelectedItemPosition.</summary>
@@ -721,15 +647,9 @@ namespace Android.Widget
             get => adapter;
             set
             {
-                if (adapter is BaseAdapter old)
-                {
-                    old.Changed -= Bind;
-                }
+                if (adapter is BaseAdapter old) old.Changed -= Bind;
                 adapter = value;
-                if (adapter is BaseAdapter added)
-                {
-                    added.Changed += Bind;
-                }
+                if (adapter is BaseAdapter added) added.Changed += Bind;
                 SelectedItemPosition = adapter != null && adapter.Count > 0 ? 0 : -1;
                 Bind();
             }
@@ -739,23 +659,14 @@ namespace Android.Widget
 
         public void SetSelection(int position)
         {
-            if (adapter != null && position >= 0 && position < adapter.Count)
-            {
-                SelectedItemPosition = position;
-            }
+            if (adapter != null && position >= 0 && position < adapter.Count) SelectedItemPosition = position;
         }
 
         void Bind()
         {
             RemoveAllViews();
-            for (int i = 0; adapter != null && i < adapter.Count; i++)
-            {
-                AddView(adapter.GetView(i, null, this));
-            }
-            if (SelectedItemPosition >= (adapter?.Count ?? 0))
-            {
-                SelectedItemPosition = (adapter?.Count ?? 0) - 1;
-            }
+            for (int i = 0; adapter != null && i < adapter.Count; i++) AddView(adapter.GetView(i, null, this));
+            if (SelectedItemPosition >= (adapter?.Count ?? 0)) SelectedItemPosition = (adapter?.Count ?? 0) - 1;
         }
 
         internal override string Describe() => "selected=" + SelectedItemPosition + (SelectedItem != null ? " \"" + SelectedItem + "\"" : "");
@@ -770,9 +681,7 @@ namespace Android.Widget
     /// <summary>A popup: while showing, the host's screen shows it above the activity and finds views in it first.</summary>
     public class PopupWindow : Java.Lang.Object
     {
-        public PopupWindow(Context context)
-        {
-        }
+        public PopupWindow(Context context) { }
 
         public PopupWindow(View contentView, int width, int height)
         {

@@ -29,10 +29,7 @@ namespace Android.Host
             {
                 Directory.CreateDirectory(Root);
                 string path = Path.Combine(Root, name);
-                if (File.Exists(path))
-                {
-                    return File.ReadAllText(path).Trim();
-                }
+                if (File.Exists(path)) return File.ReadAllText(path).Trim();
                 string value = make();
                 File.WriteAllText(path, value);
                 return value;
@@ -51,10 +48,7 @@ namespace Android.Host
         SharedPreferences(string path)
         {
             this.path = path;
-            if (!File.Exists(path))
-            {
-                return;
-            }
+            if (!File.Exists(path)) return;
             foreach (var e in XDocument.Load(path).Root.Elements())
             {
                 string key = (string)e.Attribute("name");
@@ -74,10 +68,7 @@ namespace Android.Host
             string path = Path.Combine(DataStore.Folder("shared_prefs"), name + ".xml");
             lock (Open_)
             {
-                if (!Open_.TryGetValue(path, out var prefs))
-                {
-                    Open_[path] = prefs = new SharedPreferences(path);
-                }
+                if (!Open_.TryGetValue(path, out var prefs)) Open_[path] = prefs = new SharedPreferences(path);
                 return prefs;
             }
         }
@@ -146,10 +137,7 @@ namespace Android.Host
             readonly Dictionary<string, object> changes = new Dictionary<string, object>();
             bool clear;
 
-            public Editor(SharedPreferences prefs)
-            {
-                this.prefs = prefs;
-            }
+            public Editor(SharedPreferences prefs) => this.prefs = prefs;
 
             public ISharedPreferencesEditor Clear() { clear = true; return this; }
             public ISharedPreferencesEditor PutString(string key, string value) { changes[key] = value; return this; }
@@ -161,20 +149,11 @@ namespace Android.Host
             {
                 lock (prefs.map)
                 {
-                    if (clear)
-                    {
-                        prefs.map.Clear();
-                    }
+                    if (clear) prefs.map.Clear();
                     foreach (var pair in changes)
                     {
-                        if (pair.Value == null)
-                        {
-                            prefs.map.Remove(pair.Key);
-                        }
-                        else
-                        {
-                            prefs.map[pair.Key] = pair.Value;
-                        }
+                        if (pair.Value == null) prefs.map.Remove(pair.Key);
+                        else prefs.map[pair.Key] = pair.Value;
                     }
                     prefs.Save();
                 }
@@ -209,10 +188,7 @@ namespace Android.Host
             var data = manifest != null ? FromManifest(XDocument.Load(manifest)) : new PackageData { PackageName = "com." + (HostDriver.AppAssembly?.GetName().Name ?? "app").ToLowerInvariant(), VersionName = "1.0", VersionCode = 1 };
             data.PackageName = Environment.GetEnvironmentVariable("ANDROID_PACKAGE_NAME") ?? data.PackageName;
             data.VersionName = Environment.GetEnvironmentVariable("ANDROID_VERSION_NAME") ?? data.VersionName;
-            if (int.TryParse(Environment.GetEnvironmentVariable("ANDROID_VERSION_CODE"), out int code))
-            {
-                data.VersionCode = code;
-            }
+            if (int.TryParse(Environment.GetEnvironmentVariable("ANDROID_VERSION_CODE"), out int code)) data.VersionCode = code;
             string signature = Environment.GetEnvironmentVariable("ANDROID_SIGNATURE");
             data.Certificates.Add(signature != null ? Convert.FromHexString(signature) : Encoding.UTF8.GetBytes("CN=Android Debug,O=Android,C=US"));
             return data;
@@ -224,10 +200,7 @@ namespace Android.Host
             if (name != null)
             {
                 string path = Path.Combine(AppContext.BaseDirectory, name, "Properties", "AndroidManifest.xml");
-                if (File.Exists(path))
-                {
-                    return path;
-                }
+                if (File.Exists(path)) return path;
             }
             return Directory.GetDirectories(AppContext.BaseDirectory).Select(d => Path.Combine(d, "Properties", "AndroidManifest.xml")).FirstOrDefault(File.Exists);
         }

@@ -43,10 +43,7 @@ namespace Android.Host
         public Activity Start(string className, IEnumerable<string> extras = null)
         {
             var type = FindType(className);
-            if (type == null || !typeof(Activity).IsAssignableFrom(type))
-            {
-                throw new ActivityNotFoundException("No activity class " + className);
-            }
+            if (type == null || !typeof(Activity).IsAssignableFrom(type)) throw new ActivityNotFoundException("No activity class " + className);
             return Start(type, extras);
         }
 
@@ -54,14 +51,8 @@ namespace Android.Host
         {
             var intent = new Intent(Application, activityType);
             intent.AddFlags(ActivityFlags.NewTask);
-            foreach (var extra in extras ?? Enumerable.Empty<string>())
-            {
-                AddExtra(intent, extra);
-            }
-            if (appAssembly == null && FindMainLauncher() == null)
-            {
-                appAssembly = activityType.Assembly;
-            }
+            foreach (var extra in extras ?? Enumerable.Empty<string>()) AddExtra(intent, extra);
+            if (appAssembly == null && FindMainLauncher() == null) appAssembly = activityType.Assembly;
             StartActivity(Application, intent, -1);
             WaitIdle();
             return TopActivity;
@@ -70,10 +61,7 @@ namespace Android.Host
         static void AddExtra(Intent intent, string extra)
         {
             int eq = extra.IndexOf('=');
-            if (eq <= 0)
-            {
-                throw new ArgumentException("extra must be key=value: " + extra);
-            }
+            if (eq <= 0) throw new ArgumentException("extra must be key=value: " + extra);
             string key = extra.Substring(0, eq), value = extra.Substring(eq + 1);
             int colon = key.IndexOf(':');
             string type = colon > 0 ? key.Substring(colon + 1) : "string";
@@ -112,10 +100,7 @@ namespace Android.Host
             var end = DateTime.UtcNow.AddMilliseconds(timeoutMillis);
             while (DateTime.UtcNow < end)
             {
-                if (OnUi(condition))
-                {
-                    return true;
-                }
+                if (OnUi(condition)) return true;
                 Thread.Sleep(20);
             }
             return false;
@@ -135,49 +120,31 @@ namespace Android.Host
         {
             foreach (var popup in Popups.AsEnumerable().Reverse())
             {
-                if (popup.ContentView != null)
-                {
-                    yield return popup.ContentView;
-                }
+                if (popup.ContentView != null) yield return popup.ContentView;
             }
             var top = TopActivity;
-            if (top != null)
-            {
-                yield return top.Window.DecorView;
-            }
+            if (top != null) yield return top.Window.DecorView;
         }
 
         int ResolveId(string idName)
         {
             var top = TopActivity;
             int id = top != null ? top.Resources.GetIdentifier(idName, "id", null) : Application.Resources.GetIdentifier(idName, "id", null);
-            if (id == 0 && int.TryParse(idName, out int number))
-            {
-                id = number;
-            }
+            if (id == 0 && int.TryParse(idName, out int number)) id = number;
             return id;
         }
 
         static IEnumerable<View> Walk(View view, bool shownOnly)
         {
-            if (shownOnly && view.Visibility != ViewStates.Visible)
-            {
-                yield break;
-            }
+            if (shownOnly && view.Visibility != ViewStates.Visible) yield break;
             yield return view;
             if (view is ViewGroup group)
             {
                 var children = group.Children.ToList();
-                if (shownOnly && view is ViewPager pager)
-                {
-                    children = children.Where(c => c == pager.CurrentPage).ToList();
-                }
+                if (shownOnly && view is ViewPager pager) children = children.Where(c => c == pager.CurrentPage).ToList();
                 foreach (var child in children)
                 {
-                    foreach (var v in Walk(child, shownOnly))
-                    {
-                        yield return v;
-                    }
+                    foreach (var v in Walk(child, shownOnly)) yield return v;
                 }
             }
         }
@@ -200,10 +167,7 @@ namespace Android.Host
         View Need(string idName, View within = null)
         {
             var view = FindViewOnUi(idName, within) ?? throw new InvalidOperationException("no view #" + idName + " on the screen");
-            if (!view.IsShown)
-            {
-                throw new InvalidOperationException("view #" + idName + " is not shown");
-            }
+            if (!view.IsShown) throw new InvalidOperationException("view #" + idName + " is not shown");
             return view;
         }
 
@@ -213,18 +177,9 @@ namespace Android.Host
         static void Tap(View view, string what)
         {
             var target = view;
-            while (target != null && !IsClickable(target))
-            {
-                target = target.ParentGroup;
-            }
-            if (target == null)
-            {
-                throw new InvalidOperationException(what + " does not take clicks");
-            }
-            if (!target.Enabled)
-            {
-                throw new InvalidOperationException(what + " is disabled");
-            }
+            while (target != null && !IsClickable(target)) target = target.ParentGroup;
+            if (target == null) throw new InvalidOperationException(what + " does not take clicks");
+            if (!target.Enabled) throw new InvalidOperationException(what + " is disabled");
             target.PerformClick();
         }
 
@@ -243,24 +198,15 @@ namespace Android.Host
 
         public void Type(string id, string text) => Act(() =>
         {
-            if (!(Need(id) is TextView field))
-            {
-                throw new InvalidOperationException("#" + id + " is not a text field");
-            }
-            if (!field.Enabled)
-            {
-                throw new InvalidOperationException("#" + id + " is disabled");
-            }
+            if (!(Need(id) is TextView field)) throw new InvalidOperationException("#" + id + " is not a text field");
+            if (!field.Enabled) throw new InvalidOperationException("#" + id + " is disabled");
             field.RequestFocus();
             field.Text = text;
         });
 
         public void Check(string id) => Act(() =>
         {
-            if (!(Need(id) is CompoundButton button))
-            {
-                throw new InvalidOperationException("#" + id + " is not a check box, switch or radio button");
-            }
+            if (!(Need(id) is CompoundButton button)) throw new InvalidOperationException("#" + id + " is not a check box, switch or radio button");
             Tap(button, "#" + id);
         });
 
@@ -318,10 +264,7 @@ namespace Android.Host
                     .Where(m => (m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name ?? m.Name) == method || m.Name == method)
                     .Where(m => m.GetCustomAttribute<JavascriptInterfaceAttribute>() != null || m.GetCustomAttribute<Java.Interop.ExportAttribute>() != null)
                     .Where(m => m.GetParameters().Length == args.Length).ToList();
-                if (candidates.Count == 0)
-                {
-                    continue;
-                }
+                if (candidates.Count == 0) continue;
                 var m0 = candidates[0];
                 var values = m0.GetParameters().Select((p, i) => ConvertArg(args[i], p.ParameterType)).ToArray();
                 object result = null;
@@ -394,22 +337,13 @@ namespace Android.Host
                 return sb.ToString();
             }
             sb.Append("== ").Append(top.GetType().FullName);
-            if (top.Attribute?.Label != null)
-            {
-                sb.Append(" \"").Append(top.Attribute.Label).Append('"');
-            }
+            if (top.Attribute?.Label != null) sb.Append(" \"").Append(top.Attribute.Label).Append('"');
             sb.Append("   (stack: ").Append(string.Join(" > ", Activities.Select(a => a.GetType().Name))).AppendLine(")");
-            foreach (var child in top.Window.Content.Children)
-            {
-                Dump(sb, child, 0, null, top);
-            }
+            foreach (var child in top.Window.Content.Children) Dump(sb, child, 0, null, top);
             foreach (var popup in Popups)
             {
                 sb.AppendLine("== popup");
-                if (popup.ContentView != null)
-                {
-                    Dump(sb, popup.ContentView, 0, null, top);
-                }
+                if (popup.ContentView != null) Dump(sb, popup.ContentView, 0, null, top);
             }
             return sb.ToString();
         });
@@ -423,42 +357,18 @@ namespace Android.Host
         static void Dump(StringBuilder sb, View v, int depth, string prefix, Activity activity)
         {
             sb.Append(' ', depth * 2);
-            if (prefix != null)
-            {
-                sb.Append(prefix).Append(' ');
-            }
+            if (prefix != null) sb.Append(prefix).Append(' ');
             sb.Append(TypeName(v));
             string idName = v.IdName ?? (v.Id > 0 ? activity.Resources.NameOf("Id", v.Id) ?? v.Id.ToString(CultureInfo.InvariantCulture) : null);
-            if (idName != null)
-            {
-                sb.Append(" #").Append(idName);
-            }
+            if (idName != null) sb.Append(" #").Append(idName);
             string state = v.Describe();
-            if (state != null)
-            {
-                sb.Append(' ').Append(state);
-            }
-            if (v.Visibility != ViewStates.Visible)
-            {
-                sb.Append(v.Visibility == ViewStates.Gone ? " (gone)" : " (invisible)");
-            }
-            if (!v.Enabled)
-            {
-                sb.Append(" (disabled)");
-            }
-            if (v.IsFocused)
-            {
-                sb.Append(" (focused)");
-            }
-            if (v.Animation != null && !v.Animation.HasEnded)
-            {
-                sb.Append(" animating ").Append(v.Animation.Describe());
-            }
+            if (state != null) sb.Append(' ').Append(state);
+            if (v.Visibility != ViewStates.Visible) sb.Append(v.Visibility == ViewStates.Gone ? " (gone)" : " (invisible)");
+            if (!v.Enabled) sb.Append(" (disabled)");
+            if (v.IsFocused) sb.Append(" (focused)");
+            if (v.Animation != null && !v.Animation.HasEnded) sb.Append(" animating ").Append(v.Animation.Describe());
             sb.AppendLine();
-            if (v.Visibility != ViewStates.Visible)
-            {
-                return;
-            }
+            if (v.Visibility != ViewStates.Visible) return;
             if (v is WebView web)
             {
                 foreach (var script in web.Scripts.Skip(Math.Max(0, web.Scripts.Count - 5)))
@@ -466,18 +376,12 @@ namespace Android.Host
                     sb.Append(' ', depth * 2 + 2).Append("script: ").AppendLine(script.Length > 160 ? script.Substring(0, 160) + "…" : script);
                 }
             }
-            if (!(v is ViewGroup group))
-            {
-                return;
-            }
+            if (!(v is ViewGroup group)) return;
             var children = group.Children.ToList();
             for (int i = 0; i < children.Count; i++)
             {
                 string childPrefix = null;
-                if (v is RecyclerView || v is Spinner)
-                {
-                    childPrefix = "[row " + i + "]";
-                }
+                if (v is RecyclerView || v is Spinner) childPrefix = "[row " + i + "]";
                 else if (v is ViewPager pager)
                 {
                     bool shown = children[i] == pager.CurrentPage;
@@ -502,10 +406,7 @@ namespace Android.Host
         public string Execute(string line)
         {
             var words = Split(line);
-            if (words.Count == 0)
-            {
-                return "";
-            }
+            if (words.Count == 0) return "";
             string command = words[0];
             string rest = line.Trim().Length > command.Length ? line.Trim().Substring(command.Length).Trim() : "";
             try
@@ -557,10 +458,7 @@ namespace Android.Host
                 }
                 else if (char.IsWhiteSpace(c) && !quoted)
                 {
-                    if (any)
-                    {
-                        words.Add(current.ToString());
-                    }
+                    if (any) words.Add(current.ToString());
                     current.Clear();
                     any = false;
                 }
@@ -570,10 +468,7 @@ namespace Android.Host
                     any = true;
                 }
             }
-            if (any)
-            {
-                words.Add(current.ToString());
-            }
+            if (any) words.Add(current.ToString());
             return words;
         }
 
@@ -588,14 +483,8 @@ namespace Android.Host
                 host.Output = line => output.WriteLine(line);
                 try
                 {
-                    if (args.Length >= 2 && args[0] == "start")
-                    {
-                        host.Start(args[1], args.Skip(2));
-                    }
-                    else if (args.Length == 0)
-                    {
-                        host.StartMain();
-                    }
+                    if (args.Length >= 2 && args[0] == "start") host.Start(args[1], args.Skip(2));
+                    else if (args.Length == 0) host.StartMain();
                     else
                     {
                         output.WriteLine("usage: AndroidHost [start <full class name> [key=value …]]");
@@ -611,16 +500,10 @@ namespace Android.Host
                 while ((line = input.ReadLine()) != null)
                 {
                     line = line.Trim();
-                    if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal))
-                    {
-                        continue;
-                    }
+                    if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal)) continue;
                     output.WriteLine("> " + line);
                     string screen = host.Execute(line);
-                    if (screen == null)
-                    {
-                        break;
-                    }
+                    if (screen == null) break;
                     output.Write(screen);
                     output.Flush();
                 }

@@ -157,10 +157,7 @@ namespace Android.Host
             {
                 UiLoop.Invoke(() =>
                 {
-                    foreach (var activity in Activities.Reverse())
-                    {
-                        Destroy(activity);
-                    }
+                    foreach (var activity in Activities.Reverse()) Destroy(activity);
                 });
             }
             catch (Exception e)
@@ -170,10 +167,7 @@ namespace Android.Host
             UiLoop.Stop();
             lock (CurrentGate)
             {
-                if (current == this)
-                {
-                    current = null;
-                }
+                if (current == this) current = null;
             }
         }
 
@@ -188,48 +182,32 @@ namespace Android.Host
             lock (KnownGate)
             {
                 var loaded = AppDomain.CurrentDomain.GetAssemblies();
-                if (known != null && loaded.All(seen.Contains))
-                {
-                    return known;
-                }
+                if (known != null && loaded.All(seen.Contains)) return known;
                 seen.UnionWith(loaded);
                 var result = new List<Assembly>();
                 var queue = new Queue<Assembly>(loaded.Where(a => !a.IsDynamic));
-                if (Assembly.GetEntryAssembly() != null)
-                {
-                    queue.Enqueue(Assembly.GetEntryAssembly());
-                }
+                if (Assembly.GetEntryAssembly() != null) queue.Enqueue(Assembly.GetEntryAssembly());
                 foreach (var name in PartsBesideProgram())
                 {
                     try
                     {
                         queue.Enqueue(Assembly.Load(name));
                     }
-                    catch (Exception)
-                    {
-                    }
+                    catch (Exception) { }
                 }
                 while (queue.Count > 0)
                 {
                     var a = queue.Dequeue();
-                    if (result.Contains(a) || IsFramework(a.GetName()))
-                    {
-                        continue;
-                    }
+                    if (result.Contains(a) || IsFramework(a.GetName())) continue;
                     result.Add(a);
                     foreach (var reference in a.GetReferencedAssemblies())
                     {
-                        if (IsFramework(reference))
-                        {
-                            continue;
-                        }
+                        if (IsFramework(reference)) continue;
                         try
                         {
                             queue.Enqueue(Assembly.Load(reference));
                         }
-                        catch (Exception)
-                        {
-                        }
+                        catch (Exception) { }
                     }
                 }
                 mainLauncherSearched = false;
@@ -249,10 +227,7 @@ namespace Android.Host
                     using (var stream = File.OpenRead(path))
                     using (var pe = new System.Reflection.PortableExecutable.PEReader(stream))
                     {
-                        if (!pe.HasMetadata)
-                        {
-                            continue;
-                        }
+                        if (!pe.HasMetadata) continue;
                         var md = System.Reflection.Metadata.PEReaderExtensions.GetMetadataReader(pe);
                         if (md.AssemblyReferences.Any(h => md.GetString(md.GetAssemblyReference(h).Name) == stub))
                         {
@@ -260,13 +235,8 @@ namespace Android.Host
                         }
                     }
                 }
-                catch (Exception)
-                {
-                }
-                if (name != null)
-                {
-                    yield return name;
-                }
+                catch (Exception) { }
+                if (name != null) yield return name;
             }
         }
 
@@ -292,10 +262,7 @@ namespace Android.Host
                 {
                     types = e.Types.Where(t => t != null).ToArray();
                 }
-                foreach (var t in types)
-                {
-                    yield return t;
-                }
+                foreach (var t in types) yield return t;
             }
         }
 
@@ -323,10 +290,7 @@ namespace Android.Host
 
         internal Java.Lang.Object GetSystemService(Context context, string name)
         {
-            if (name == Context.LayoutInflaterService)
-            {
-                return LayoutInflater.From(context);
-            }
+            if (name == Context.LayoutInflaterService) return LayoutInflater.From(context);
             lock (services)
             {
                 if (!services.TryGetValue(name, out var service))
@@ -368,10 +332,7 @@ namespace Android.Host
 
         internal void RequestPermissions(string[] permissions, Action<int, Permission[]> answer, int requestCode)
         {
-            foreach (var p in permissions)
-            {
-                Print("[permission] " + p + " granted");
-            }
+            foreach (var p in permissions) Print("[permission] " + p + " granted");
             UiLoop.Post(() => answer(requestCode, permissions.Select(p => Permission.Granted).ToArray()), 0);
         }
 
@@ -408,10 +369,7 @@ namespace Android.Host
             if (type == null)
             {
                 StartOutside(intent);
-                if (caller != null && requestCode >= 0)
-                {
-                    UiLoop.Post(() => caller.PerformActivityResult(requestCode, Result.Canceled, null), 0);
-                }
+                if (caller != null && requestCode >= 0) UiLoop.Post(() => caller.PerformActivityResult(requestCode, Result.Canceled, null), 0);
                 return;
             }
             if (!typeof(Activity).IsAssignableFrom(type))
@@ -447,10 +405,7 @@ namespace Android.Host
         {
             var attribute = type.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
             var flags = intent.Flags;
-            if (appAssembly == null)
-            {
-                appAssembly = AppAssembly ?? type.Assembly;
-            }
+            if (appAssembly == null) appAssembly = AppAssembly ?? type.Assembly;
             if ((flags & ActivityFlags.ClearTask) != 0 && (flags & ActivityFlags.NewTask) != 0)
             {
                 foreach (var old in Activities.Reverse())
@@ -497,23 +452,14 @@ namespace Android.Host
             try
             {
                 activity.PerformCreate(null);
-                if (!activity.Finishing)
-                {
-                    activity.PerformStart();
-                }
-                if (!activity.Finishing)
-                {
-                    activity.PerformResume();
-                }
+                if (!activity.Finishing) activity.PerformStart();
+                if (!activity.Finishing) activity.PerformResume();
             }
             finally
             {
                 launching = null;
             }
-            if (previous != null && !previous.Destroyed && previous != TopActivity && !IsFloating(activity))
-            {
-                previous.PerformStop();
-            }
+            if (previous != null && !previous.Destroyed && previous != TopActivity && !IsFloating(activity)) previous.PerformStop();
             if (previous != null && !previous.Destroyed && (previous.Attribute?.NoHistory == true || (previous.Intent?.Flags & ActivityFlags.NoHistory) != 0))
             {
                 Remove(previous);
@@ -539,18 +485,9 @@ namespace Android.Host
 
         void Destroy(Activity activity)
         {
-            if (activity.Destroyed)
-            {
-                return;
-            }
-            if (activity.Resumed)
-            {
-                activity.PerformPause();
-            }
-            if (activity.Started)
-            {
-                activity.PerformStop();
-            }
+            if (activity.Destroyed) return;
+            if (activity.Resumed) activity.PerformPause();
+            if (activity.Started) activity.PerformStop();
             activity.PerformDestroy();
             UiLoop.RemoveOwner(activity);
         }
@@ -563,31 +500,19 @@ namespace Android.Host
                 activity.PerformRestart();
                 activity.PerformStart();
             }
-            foreach (var result in activity.PendingResults.ToArray())
-            {
-                result();
-            }
+            foreach (var result in activity.PendingResults.ToArray()) result();
             activity.PendingResults.Clear();
-            if (!activity.Resumed && !activity.Finishing)
-            {
-                activity.PerformResume();
-            }
+            if (!activity.Resumed && !activity.Finishing) activity.PerformResume();
         }
 
         internal void FinishActivity(Activity activity) => UiLoop.Post(() => Finish(activity), 0);
 
         void Finish(Activity activity)
         {
-            if (activity.Destroyed || !Activities.Contains(activity))
-            {
-                return;
-            }
+            if (activity.Destroyed || !Activities.Contains(activity)) return;
             bool wasTop = activity == TopActivity;
             Remove(activity);
-            if (activity.Resumed)
-            {
-                activity.PerformPause();
-            }
+            if (activity.Resumed) activity.PerformPause();
             var caller = activity.Caller;
             if (caller != null && activity.RequestCode >= 0 && !caller.Destroyed)
             {
@@ -597,14 +522,8 @@ namespace Android.Host
                 caller.PendingResults.Add(() => caller.PerformActivityResult(code, result, data));
             }
             var next = TopActivity;
-            if (wasTop && next != null)
-            {
-                BringBack(next);
-            }
-            else if (caller != null && caller == next && caller.Resumed)
-            {
-                BringBack(caller);
-            }
+            if (wasTop && next != null) BringBack(next);
+            else if (caller != null && caller == next && caller.Resumed) BringBack(caller);
             Destroy(activity);
         }
 
@@ -613,10 +532,7 @@ namespace Android.Host
             UiLoop.Post(() =>
             {
                 int index = Activities.ToList().IndexOf(activity);
-                if (index < 0)
-                {
-                    return;
-                }
+                if (index < 0) return;
                 bool wasResumed = activity.Resumed;
                 Destroy(activity);
                 var fresh = (Activity)Activator.CreateInstance(activity.GetType());
@@ -630,14 +546,8 @@ namespace Android.Host
                 }
                 fresh.PerformCreate(null);
                 fresh.PerformStart();
-                if (wasResumed)
-                {
-                    fresh.PerformResume();
-                }
-                else
-                {
-                    fresh.PerformStop();
-                }
+                if (wasResumed) fresh.PerformResume();
+                else fresh.PerformStop();
             }, 0);
         }
     }
@@ -647,8 +557,6 @@ namespace Android.Content
 {
     public class ActivityNotFoundException : Exception
     {
-        public ActivityNotFoundException(string message) : base(message)
-        {
-        }
+        public ActivityNotFoundException(string message) : base(message) { }
     }
 }

@@ -18,9 +18,7 @@ namespace Android.Host
 {
     public class InflateException : Exception
     {
-        public InflateException(string message, Exception inner = null) : base(message, inner)
-        {
-        }
+        public InflateException(string message, Exception inner = null) : base(message, inner) { }
     }
 
     internal static class Inflater
@@ -55,10 +53,7 @@ namespace Android.Host
 
         static View Finish(View view, ViewGroup.LayoutParams lp, ViewGroup root, bool attach)
         {
-            if (root == null)
-            {
-                return view;
-            }
+            if (root == null) return view;
             if (attach)
             {
                 root.AddView(view, lp);
@@ -95,10 +90,7 @@ namespace Android.Host
             foreach (var e in parent.Elements())
             {
                 string tag = e.Name.LocalName;
-                if (tag == "requestFocus")
-                {
-                    continue;
-                }
+                if (tag == "requestFocus") continue;
                 if (tag == "include")
                 {
                     string layout = LayoutName(e, file);
@@ -127,15 +119,9 @@ namespace Android.Host
         static void ApplyIncludeOverrides(View view, XElement include, ResourceTable table, Context context)
         {
             string id = (string)include.Attribute(AndroidNs + "id");
-            if (id != null)
-            {
-                SetId(view, id, table, context);
-            }
+            if (id != null) SetId(view, id, table, context);
             string visibility = (string)include.Attribute(AndroidNs + "visibility");
-            if (visibility != null)
-            {
-                view.Visibility = ParseVisibility(visibility);
-            }
+            if (visibility != null) view.Visibility = ParseVisibility(visibility);
         }
 
         static View Build(Context context, ResourceTable table, XElement e, string file)
@@ -156,10 +142,7 @@ namespace Android.Host
             {
                 result = Create(type, context, attrs);
                 Apply(result, e, table, context);
-                if (result is ViewGroup group)
-                {
-                    AddChildren(context, table, e, group, file);
-                }
+                if (result is ViewGroup group) AddChildren(context, table, e, group, file);
                 result.PerformFinishInflate();
             }
             catch (InflateException)
@@ -178,10 +161,7 @@ namespace Android.Host
         {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
             var withAttrs = type.GetConstructor(flags, null, new[] { typeof(Context), typeof(IAttributeSet) }, null);
-            if (withAttrs != null)
-            {
-                return (View)withAttrs.Invoke(new object[] { context, attrs });
-            }
+            if (withAttrs != null) return (View)withAttrs.Invoke(new object[] { context, attrs });
             var plain = type.GetConstructor(flags, null, new[] { typeof(Context) }, null)
                 ?? throw new InflateException(type.FullName + " has no (Context, IAttributeSet) constructor");
             return (View)plain.Invoke(new object[] { context });
@@ -192,10 +172,7 @@ namespace Android.Host
         {
             return ViewTypes.GetOrAdd(tag, name =>
             {
-                if (name == "view" || name == "View")
-                {
-                    return typeof(View);
-                }
+                if (name == "view" || name == "View") return typeof(View);
                 var views = HostDriver.AllTypes().Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract).ToList();
                 if (!name.Contains('.'))
                 {
@@ -204,16 +181,10 @@ namespace Android.Host
                 string lower = name.ToLowerInvariant();
                 foreach (var (from, to) in Packages)
                 {
-                    if (lower.StartsWith(from, StringComparison.Ordinal))
-                    {
-                        lower = to + lower.Substring(from.Length);
-                    }
+                    if (lower.StartsWith(from, StringComparison.Ordinal)) lower = to + lower.Substring(from.Length);
                 }
                 var match = views.FirstOrDefault(t => t.FullName.Replace('+', '.').ToLowerInvariant() == lower);
-                if (match != null)
-                {
-                    return match;
-                }
+                if (match != null) return match;
                 string simple = name.Substring(name.LastIndexOf('.') + 1);
                 var bySimpleName = views.Where(t => t.Name == simple).ToList();
                 return bySimpleName.Count == 1 ? bySimpleName[0] : null;
@@ -235,10 +206,7 @@ namespace Android.Host
                 return;
             }
             int other = context.Resources.GetIdentifier(name, "id", null);
-            if (other != 0)
-            {
-                view.Id = other;
-            }
+            if (other != 0) view.Id = other;
         }
 
         static ViewStates ParseVisibility(string value) => value == "gone" ? ViewStates.Gone : value == "invisible" ? ViewStates.Invisible : ViewStates.Visible;

@@ -41,20 +41,14 @@ namespace Android.Host
             Assembly = assembly;
             AssemblyName = assembly.GetName().Name;
             ResourceType = FindResourceType(assembly);
-            if (ResourceType == null)
-            {
-                return;
-            }
+            if (ResourceType == null) return;
             foreach (var nested in ResourceType.GetNestedTypes())
             {
                 var byName = new Dictionary<string, int>();
                 var byId = new Dictionary<int, string>();
                 foreach (var field in nested.GetFields(BindingFlags.Public | BindingFlags.Static))
                 {
-                    if (field.FieldType != typeof(int))
-                    {
-                        continue;
-                    }
+                    if (field.FieldType != typeof(int)) continue;
                     int id = (int)(field.IsLiteral ? field.GetRawConstantValue() : field.GetValue(null));
                     byName[field.Name] = id;
                     byId.TryAdd(id, field.Name);
@@ -78,20 +72,14 @@ namespace Android.Host
         {
             var seen = new HashSet<Assembly>();
             var order = new List<Assembly> { first };
-            if (HostDriver.AppAssembly != null)
-            {
-                order.Add(HostDriver.AppAssembly);
-            }
+            if (HostDriver.AppAssembly != null) order.Add(HostDriver.AppAssembly);
             order.AddRange(HostDriver.KnownAssemblies());
             foreach (var assembly in order)
             {
                 if (assembly != null && seen.Add(assembly))
                 {
                     var table = For(assembly);
-                    if (table.HasResources)
-                    {
-                        yield return table;
-                    }
+                    if (table.HasResources) yield return table;
                 }
             }
         }
@@ -129,10 +117,7 @@ namespace Android.Host
         /// <summary>A file named after the resource (any extension, any case) in Resources/&lt;folder&gt; or a qualified &lt;folder&gt;-* variant.</summary>
         public string FindFile(string folder, string name)
         {
-            if (!Directory.Exists(ResourcesFolder))
-            {
-                return null;
-            }
+            if (!Directory.Exists(ResourcesFolder)) return null;
             var dirs = Directory.GetDirectories(ResourcesFolder).Where(d =>
             {
                 string n = Path.GetFileName(d);
@@ -142,10 +127,7 @@ namespace Android.Host
             {
                 var exact = Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name || Path.GetFileName(f) == name + ".9.png");
                 var file = exact ?? Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(name, StringComparison.OrdinalIgnoreCase));
-                if (file != null)
-                {
-                    return file;
-                }
+                if (file != null) return file;
             }
             return null;
         }
@@ -156,18 +138,12 @@ namespace Android.Host
             return values.GetOrAdd(language ?? "", lang =>
             {
                 var map = new Dictionary<string, string>();
-                if (!Directory.Exists(ResourcesFolder))
-                {
-                    return map;
-                }
+                if (!Directory.Exists(ResourcesFolder)) return map;
                 foreach (var dir in Directory.GetDirectories(ResourcesFolder))
                 {
                     string n = Path.GetFileName(dir);
                     bool wanted = lang.Length == 0 ? n == "values" : n.StartsWith("values-" + lang, StringComparison.Ordinal) && (n.Length == 7 + lang.Length || n[7 + lang.Length] == '-');
-                    if (!wanted)
-                    {
-                        continue;
-                    }
+                    if (!wanted) continue;
                     foreach (var file in Directory.GetFiles(dir, "*.xml"))
                     {
                         foreach (var e in XDocument.Load(file).Root.Elements())
@@ -188,10 +164,7 @@ namespace Android.Host
         static string Unescape(XElement e)
         {
             string text = string.Concat(e.Nodes().Select(n => n is XText t ? t.Value : ((XElement)n).Value));
-            if (text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"')
-            {
-                text = text.Substring(1, text.Length - 2);
-            }
+            if (text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"') text = text.Substring(1, text.Length - 2);
             var sb = new System.Text.StringBuilder();
             for (int i = 0; i < text.Length; i++)
             {
@@ -201,30 +174,21 @@ namespace Android.Host
                     char next = text[++i];
                     sb.Append(next == 'n' ? '\n' : next == 't' ? '\t' : next);
                 }
-                else
-                {
-                    sb.Append(c);
-                }
+                else sb.Append(c);
             }
             return sb.ToString();
         }
 
         string Value(string kind, string name, string language)
         {
-            if (!string.IsNullOrEmpty(language) && Values(language).TryGetValue(kind + "/" + name, out string v))
-            {
-                return v;
-            }
+            if (!string.IsNullOrEmpty(language) && Values(language).TryGetValue(kind + "/" + name, out string v)) return v;
             return Values(null).TryGetValue(kind + "/" + name, out v) ? v : null;
         }
 
         public string GetString(string name, string language)
         {
             string v = Value("string", name, language);
-            if (v != null && v.StartsWith("@string/", StringComparison.Ordinal))
-            {
-                return GetString(v.Substring(8), language);
-            }
+            if (v != null && v.StartsWith("@string/", StringComparison.Ordinal)) return GetString(v.Substring(8), language);
             return v;
         }
 
@@ -247,15 +211,9 @@ namespace Android.Host
         /// <summary>"12dp", "12sp", "12px", "12": the size in pixels.</summary>
         public static float? Parse(string raw, DisplayMetrics metrics)
         {
-            if (string.IsNullOrEmpty(raw))
-            {
-                return null;
-            }
+            if (string.IsNullOrEmpty(raw)) return null;
             string number = new string(raw.TakeWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
-            if (!float.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
-            {
-                return null;
-            }
+            if (!float.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) return null;
             string unit = raw.Substring(number.Length);
             return unit == "dp" || unit == "dip" || unit == "sp" ? v * metrics.Density : v;
         }

@@ -47,10 +47,7 @@ namespace Android.Host
             {
                 var item = new Item { Action = action, Due = Now + Math.Max(0, delayMillis), Seq = seq++, Owner = owner };
                 int i = items.Count;
-                while (i > 0 && items[i - 1].Due > item.Due)
-                {
-                    i--;
-                }
+                while (i > 0 && items[i - 1].Due > item.Due) i--;
                 items.Insert(i, item);
                 Monitor.PulseAll(gate);
             }
@@ -59,14 +56,8 @@ namespace Android.Host
         /// <summary>At once on the UI thread, queued from any other thread.</summary>
         public void Run(Action action)
         {
-            if (IsCurrentThread)
-            {
-                action();
-            }
-            else
-            {
-                Post(action, 0);
-            }
+            if (IsCurrentThread) action();
+            else Post(action, 0);
         }
 
         /// <summary>Runs on the UI thread and waits for it; an exception is thrown to the caller.</summary>
@@ -97,10 +88,7 @@ namespace Android.Host
                 }, 0);
                 done.Wait();
             }
-            if (error != null)
-            {
-                ExceptionDispatchInfo.Capture(error).Throw();
-            }
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
         public void RemoveOwner(object owner)
@@ -122,10 +110,7 @@ namespace Android.Host
                 while (!IdleLocked)
                 {
                     long left = end - Now;
-                    if (left <= 0)
-                    {
-                        return false;
-                    }
+                    if (left <= 0) return false;
                     Monitor.Wait(gate, (int)Math.Min(left, 20));
                 }
                 return true;
@@ -151,10 +136,7 @@ namespace Android.Host
                 {
                     while (true)
                     {
-                        if (stopped)
-                        {
-                            return;
-                        }
+                        if (stopped) return;
                         long now = Now;
                         if (items.Count > 0 && items[0].Due <= now)
                         {
