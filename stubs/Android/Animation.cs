@@ -58,8 +58,6 @@ namespace Android.Animation
 
         public void AddUpdateListener(IAnimatorUpdateListener listener) => listeners.Add(listener);
 
-        public void RemoveAllUpdateListeners() => listeners.Clear();
-
         public override void Start()
         {
             if (values.Length == 0) return;
@@ -79,8 +77,6 @@ namespace Android.Animation
             run++;
             base.Cancel();
         }
-
-        public void End() => Cancel();
 
         void Deliver(int current, float value)
         {

@@ -39,7 +39,6 @@ namespace Android.Content
         public const string LocationService = "location";
         public const string NotificationService = "notification";
         public const string WifiService = "wifi";
-        public const string VibratorService = "vibrator";
 
         Resources resources;
 
@@ -59,8 +58,6 @@ namespace Android.Content
 
         public Drawable GetDrawable(int id) => Resources.GetDrawable(id);
 
-        public string GetString(int id) => Resources.GetString(id);
-
         public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs) => ObtainStyledAttributes(set, attrs, 0, 0);
 
         public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(Resources, set, attrs);
@@ -78,7 +75,6 @@ namespace Android.Content
 
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
-        public virtual void SendBroadcast(Intent intent) => HostDriver.Current.Print("[broadcast] " + intent);
     }
 
     public class ContextWrapper : Context
@@ -100,7 +96,6 @@ namespace Android.Content
     {
         public ContextThemeWrapper() { }
 
-        public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext) { }
     }
 
     /// <summary>What CreateConfigurationContext returns: the same context read with another configuration (locale).</summary>
@@ -116,10 +111,8 @@ namespace Android.Content
     public class Intent : Java.Lang.Object
     {
         public const string ActionCall = "android.intent.action.CALL";
-        public const string ActionDial = "android.intent.action.DIAL";
         public const string ActionPick = "android.intent.action.PICK";
         public const string ActionView = "android.intent.action.VIEW";
-        public const string ActionMain = "android.intent.action.MAIN";
 
         Bundle extras;
 
@@ -133,17 +126,6 @@ namespace Android.Content
         {
             Action = action;
             Data = uri;
-        }
-
-        public Intent(Intent other)
-        {
-            Action = other.Action;
-            Data = other.Data;
-            Type = other.Type;
-            ComponentType = other.ComponentType;
-            ClassName = other.ClassName;
-            Flags = other.Flags;
-            if (other.extras != null) extras = new Bundle(other.extras);
         }
 
         public string Action { get; set; }
@@ -161,15 +143,11 @@ namespace Android.Content
 
         public Intent PutExtra(string name, bool value) { Bag.PutBoolean(name, value); return this; }
         public Intent PutExtra(string name, int value) { Bag.PutInt(name, value); return this; }
-        public Intent PutExtra(string name, long value) { Bag.PutLong(name, value); return this; }
         public Intent PutExtra(string name, string value) { Bag.PutString(name, value); return this; }
-        public Intent PutExtras(Bundle bundle) { Bag.PutAll(bundle); return this; }
 
         public string GetStringExtra(string name) => extras?.GetString(name);
         public int GetIntExtra(string name, int defaultValue) => extras == null ? defaultValue : extras.GetInt(name, defaultValue);
-        public long GetLongExtra(string name, long defaultValue) => extras == null ? defaultValue : extras.GetLong(name, defaultValue);
         public bool GetBooleanExtra(string name, bool defaultValue) => extras == null ? defaultValue : extras.GetBoolean(name, defaultValue);
-        public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 
         public Intent SetClassName(string packageName, string className)
         {
@@ -204,21 +182,15 @@ namespace Android.Content
     {
         ISharedPreferencesEditor Edit();
         string GetString(string key, string defValue);
-        int GetInt(string key, int defValue);
-        bool GetBoolean(string key, bool defValue);
         bool Contains(string key);
-        IDictionary<string, object> All { get; }
     }
 
     public interface ISharedPreferencesEditor
     {
         ISharedPreferencesEditor Clear();
         ISharedPreferencesEditor PutString(string key, string value);
-        ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor Remove(string key);
         bool Commit();
-        void Apply();
     }
 
     public class ContentResolver : Java.Lang.Object

@@ -157,7 +157,6 @@ namespace Android.Graphics
         public void LineTo(float x, float y) => Ops.Add(FormattableString.Invariant($"L{x},{y}"));
         public void AddCircle(float x, float y, float radius, Direction dir) => Ops.Add(FormattableString.Invariant($"C{x},{y},{radius}"));
         public void Close() => Ops.Add("Z");
-        public void Reset() => Ops.Clear();
 
         public override string ToString() => string.Join(" ", Ops);
 
@@ -261,7 +260,6 @@ namespace Android.Graphics
         public void DrawPath(Path path, Paint paint) => Record($"path {path} {paint.Color}");
         public void DrawText(char[] text, int index, int count, float x, float y, Paint paint) => DrawText(new string(text, index, count), 0, count, x, y, paint);
         public void DrawText(string text, int start, int end, float x, float y, Paint paint) => Record($"text \"{text.Substring(start, end - start)}\" at {x},{y}");
-        public void DrawText(string text, float x, float y, Paint paint) => DrawText(text, 0, text.Length, x, y, paint);
     }
 
     /// <summary>
@@ -327,8 +325,6 @@ namespace Android.Graphics
             for (int row = 0; row < height; row++) Array.Copy(pixels, offset + row * stride, Pixels, (y + row) * Width + x, width);
         }
 
-        public int GetPixel(int x, int y) => Pixels?[y * Width + x] ?? 0;
-
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
             if (Pixels == null && Encoded != null)
@@ -381,7 +377,6 @@ namespace Android.Graphics
             CompressFormat(string name) => this.name = name;
 
             public static CompressFormat Png { get; } = new CompressFormat("PNG");
-            public static CompressFormat Jpeg { get; } = new CompressFormat("JPEG");
             public override string ToString() => name;
         }
     }

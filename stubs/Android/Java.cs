@@ -67,8 +67,6 @@ namespace Java.Lang
     {
         public Integer(int value) : base(value) { }
 
-        public int IntValue() => (int)Value;
-
         public static int ParseInt(string s)
         {
             if (!int.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out int v))
@@ -129,7 +127,6 @@ namespace Java.Lang
 
         public void Start() => new System.Threading.Thread(Run) { IsBackground = true }.Start();
 
-        public static void Sleep(long millis) => System.Threading.Thread.Sleep((int)millis);
     }
 
     /// <summary>Class.forName on the Android classes: only fields can be looked up; setting them has no effect.</summary>
@@ -191,12 +188,7 @@ namespace Java.IO
     {
         public File(string path) => AbsolutePath = System.IO.Path.GetFullPath(path);
 
-        public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child)) { }
-
         public string AbsolutePath { get; }
-        public string Path => AbsolutePath;
-        public string Name => System.IO.Path.GetFileName(AbsolutePath);
-        public bool Exists() => System.IO.File.Exists(AbsolutePath) || System.IO.Directory.Exists(AbsolutePath);
 
         public bool Delete()
         {
@@ -246,10 +238,7 @@ namespace Java.Util
 
         public Locale(string language) => Language = language ?? "";
 
-        public Locale(string language, string country) : this(language) => Country = country ?? "";
-
         public string Language { get; }
-        public string Country { get; } = "";
 
         public static Locale Default
         {
@@ -257,7 +246,7 @@ namespace Java.Util
             set => defaultLocale = value;
         }
 
-        public override string ToString() => Country.Length > 0 ? Language + "_" + Country : Language;
+        public override string ToString() => Language;
     }
 
     public class TimeZone : Java.Lang.Object

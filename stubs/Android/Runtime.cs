@@ -71,8 +71,6 @@ namespace Android.Util
     {
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
         public static int Error(string tag, string msg) => Write("E", tag, msg);
-        public static int Info(string tag, string msg) => Write("I", tag, msg);
-        public static int Warn(string tag, string msg) => Write("W", tag, msg);
 
         static int Write(string level, string tag, string msg)
         {
@@ -90,18 +88,13 @@ namespace Android.Util
     public class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; } = 3f;
-        public int DensityDpi => (int)(Density * 160);
         public int WidthPixels { get; set; } = 1080;
         public int HeightPixels { get; set; } = 1920;
-        public float ScaledDensity => Density;
     }
 
     /// <summary>The attributes of one element of a layout file.</summary>
     public interface IAttributeSet
     {
-        int AttributeCount { get; }
-        string GetAttributeName(int index);
-        string GetAttributeValue(int index);
         string GetAttributeValue(string ns, string name);
         int GetAttributeIntValue(string ns, string attribute, int defaultValue);
         bool GetAttributeBooleanValue(string ns, string attribute, bool defaultValue);
@@ -121,18 +114,12 @@ namespace Android.OS
 
         public bool ContainsKey(string key) => Map.ContainsKey(key);
         public ICollection<string> KeySet() => Map.Keys;
-        public int Size() => Map.Count;
-        public bool IsEmpty => Map.Count == 0;
         public void PutString(string key, string value) => Map[key] = value;
         public void PutInt(string key, int value) => Map[key] = value;
         public void PutBoolean(string key, bool value) => Map[key] = value;
-        public void PutLong(string key, long value) => Map[key] = value;
         public string GetString(string key) => Map.TryGetValue(key, out object v) ? v as string : null;
-        public string GetString(string key, string defaultValue) => GetString(key) ?? defaultValue;
         public int GetInt(string key, int defaultValue = 0) => Map.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public long GetLong(string key, long defaultValue = 0) => Map.TryGetValue(key, out object v) && v is long l ? l : defaultValue;
         public bool GetBoolean(string key, bool defaultValue = false) => Map.TryGetValue(key, out object v) && v is bool b ? b : defaultValue;
-        public void Remove(string key) => Map.Remove(key);
     }
 
     public class Bundle : BaseBundle
@@ -197,7 +184,6 @@ namespace Android.OS
 
         public static Looper MyLooper() => HostDriver.Current.UiLoop.IsCurrentThread ? MainLooper : null;
 
-        public Java.Lang.Thread Thread => null;
     }
 
     /// <summary>Posts work to the UI thread's queue, now or after a delay.</summary>
@@ -221,11 +207,6 @@ namespace Android.OS
             return true;
         }
 
-        public bool Post(Java.Lang.IRunnable runnable) => Post(runnable.Run);
-
-        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) => PostDelayed(runnable.Run, delayMillis);
-
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => loop.RemoveOwner(this);
     }
 }
 

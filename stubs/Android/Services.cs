@@ -73,7 +73,6 @@ namespace Xamarin.Essentials
             return had;
         }
 
-        public static void RemoveAll() => Store.Edit().Clear().Commit();
     }
 
     public static class Vibration

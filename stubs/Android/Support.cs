@@ -96,8 +96,6 @@ namespace Android.Support.V4.App
 
         public virtual IList<Fragment> Fragments => fragments;
 
-        public Fragment FindFragmentById(int id) => fragments.FirstOrDefault(f => f.View?.Id == id);
-
         /// <summary>Attaches a fragment, creates its view into the container, and brings it to the activity's state.</summary>
         internal void Add(Fragment fragment, ViewGroup container)
         {
@@ -421,13 +419,7 @@ namespace Android.Support.V7.Widget
 
         public void SetLayoutManager(LayoutManager layout) => layoutManager = layout;
 
-        public void SetHasFixedSize(bool hasFixedSize) { }
-
         public void ScrollToPosition(int position) => ScrolledTo = position;
-
-        public void SmoothScrollToPosition(int position) => ScrolledTo = position;
-
-        public ViewHolder FindViewHolderForAdapterPosition(int position) => position >= 0 && position < holders.Count ? holders[position] : null;
 
         ViewHolder Create(int position)
         {
@@ -526,10 +518,6 @@ namespace Android.Support.V7.Widget
             public void NotifyItemChanged(int position) => Each(v => v.ItemRangeChanged(position, 1));
             public void NotifyItemRangeChanged(int positionStart, int itemCount) => Each(v => v.ItemRangeChanged(positionStart, itemCount));
             public void NotifyItemMoved(int fromPosition, int toPosition) => Each(v => v.ItemMoved(fromPosition, toPosition));
-            public void NotifyItemInserted(int position) => NotifyDataSetChanged();
-            public void NotifyItemRemoved(int position) => NotifyDataSetChanged();
-            public void NotifyItemRangeInserted(int positionStart, int itemCount) => NotifyDataSetChanged();
-            public void NotifyItemRangeRemoved(int positionStart, int itemCount) => NotifyDataSetChanged();
         }
 
         public abstract class ViewHolder : Java.Lang.Object
@@ -586,7 +574,7 @@ namespace Android.Support.V7.Widget.Helper
 namespace Android.Support.Design.Widget
 {
     /// <summary>Tabs: each tab is a clickable view in the layout; with a pager the tabs follow its pages and select them.</summary>
-    public class TabLayout : HorizontalScrollView
+    public class TabLayout : FrameLayout
     {
         readonly List<Tab> tabs = new List<Tab>();
         readonly List<IOnTabSelectedListener> listeners = new List<IOnTabSelectedListener>();
@@ -702,8 +690,6 @@ namespace Android.Support.Design.Widget
                 }
                 return this;
             }
-
-            public Tab SetCustomView(int layoutResId) => SetCustomView(LayoutInflater.From(parent.Context).Inflate(layoutResId, View, false));
 
             public void Select() => parent.SelectTab(this);
         }

@@ -1,4 +1,4 @@
-// Part of the Android stand-in: the Android-only third-party libraries (ESP-Touch, GIF and circle image views, wheel picker, range slider, FTDI D2xx).
+// Part of the Android stand-in: the Android-only third-party libraries (ESP-Touch, GIF image views, circle check box, wheel picker, range slider, FTDI D2xx).
 using System;
 using System.Collections;
 using Android.Content;
@@ -96,12 +96,6 @@ namespace Refractored
 
 namespace Refractored.Controls
 {
-    public class CircleImageView : ImageView
-    {
-        public CircleImageView(Context context) : base(context) { }
-        public CircleImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
     public class CircleCheckBox : CheckBox
     {
         public CircleCheckBox(Context context) : base(context) { }

@@ -78,8 +78,6 @@ namespace Android.Views
 
     public enum Keycode
     {
-        Back = 4,
-        Enter = 66,
         Del = 67
     }
 
@@ -261,23 +259,7 @@ namespace Android.Views
 
         internal virtual View FindViewTraversal(int id) => Id == id && id != -1 ? this : null;
 
-        public bool Post(Action action)
-        {
-            HostDriver.Current.UiLoop.Post(action, 0, this);
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            HostDriver.Current.UiLoop.Post(action, delayMillis, this);
-            return true;
-        }
-
         public void Invalidate() { }
-
-        public void PostInvalidate() { }
-
-        public void RequestLayout() { }
 
         public void StartAnimation(Android.Views.Animations.Animation animation)
         {
@@ -382,8 +364,6 @@ namespace Android.Views
 
         public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
 
-        public int IndexOfChild(View child) => Children.IndexOf(child);
-
         public virtual void AddView(View child) => AddView(child, -1);
 
         public virtual void AddView(View child, int index) => AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
@@ -410,8 +390,6 @@ namespace Android.Views
                 view.DispatchAttached(false);
             }
         }
-
-        public virtual void RemoveViewAt(int index) => RemoveView(GetChildAt(index));
 
         public virtual void RemoveAllViews()
         {

@@ -127,8 +127,6 @@ namespace Android.Webkit
 
         public virtual void AddJavascriptInterface(Java.Lang.Object obj, string name) => interfaces[name] = obj;
 
-        public void RemoveJavascriptInterface(string name) => interfaces.Remove(name);
-
         public virtual void SetWebViewClient(WebViewClient c) => client = c;
 
         public virtual void SetWebChromeClient(WebChromeClient c) => ChromeClient = c;

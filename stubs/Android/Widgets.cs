@@ -94,19 +94,13 @@ namespace Android.Widget
 
         public void SetText(string text, BufferType type) => Text = text;
 
-        public void SetText(Java.Lang.ICharSequence text, BufferType type) => Text = text?.ToString();
-
         public void Append(string more) => Text = text + more;
 
         public void Append(Java.Lang.ICharSequence more) => Append(more?.ToString());
 
         public void AddTextChangedListener(ITextWatcher watcher) => watchers.Add(watcher);
 
-        public void RemoveTextChangedListener(ITextWatcher watcher) => watchers.Remove(watcher);
-
         public void SetFilters(IInputFilter[] inputFilters) => filters = inputFilters ?? new IInputFilter[0];
-
-        public IInputFilter[] GetFilters() => filters;
 
         public void SetTextColor(Color color) => TextColor = color;
 
@@ -361,18 +355,6 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     }
 
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context) { }
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class HorizontalScrollView : FrameLayout
-    {
-        public HorizontalScrollView(Context context) : base(context) { }
-        public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
     public class ImageView : View
     {
         Drawable drawable;
@@ -540,11 +522,7 @@ namespace Android.Widget
             set => this.value = Math.Max(min, Math.Min(max, value));
         }
 
-        public bool WrapSelectorWheel { get; set; } = true;
-
         public void SetDisplayedValues(string[] values) => displayed = values;
-
-        public string[] GetDisplayedValues() => displayed;
 
         public void SetFormatter(IFormatter f) => formatter = f;
 
@@ -683,13 +661,6 @@ namespace Android.Widget
     {
         public PopupWindow(Context context) { }
 
-        public PopupWindow(View contentView, int width, int height)
-        {
-            ContentView = contentView;
-            Width = width;
-            Height = height;
-        }
-
         public View ContentView { get; set; }
         public bool Focusable { get; set; }
         public bool OutsideTouchable { get; set; }
@@ -702,10 +673,6 @@ namespace Android.Widget
         public void SetBackgroundDrawable(Drawable background) => Background = background;
 
         public void ShowAsDropDown(View anchor, int xoff, int yoff, GravityFlags gravity) => Show();
-
-        public void ShowAsDropDown(View anchor) => Show();
-
-        public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) => Show();
 
         void Show()
         {

@@ -82,17 +82,6 @@ namespace Android.Host
             }
         }
 
-        public IDictionary<string, object> All
-        {
-            get
-            {
-                lock (map)
-                {
-                    return new Dictionary<string, object>(map);
-                }
-            }
-        }
-
         T Get<T>(string key, T defValue)
         {
             lock (map)
@@ -102,8 +91,6 @@ namespace Android.Host
         }
 
         public string GetString(string key, string defValue) => Get(key, defValue);
-        public int GetInt(string key, int defValue) => Get(key, defValue);
-        public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
 
         public bool Contains(string key)
         {
@@ -141,8 +128,6 @@ namespace Android.Host
 
             public ISharedPreferencesEditor Clear() { clear = true; return this; }
             public ISharedPreferencesEditor PutString(string key, string value) { changes[key] = value; return this; }
-            public ISharedPreferencesEditor PutInt(string key, int value) { changes[key] = value; return this; }
-            public ISharedPreferencesEditor PutBoolean(string key, bool value) { changes[key] = value; return this; }
             public ISharedPreferencesEditor Remove(string key) { changes[key] = null; return this; }
 
             public bool Commit()
@@ -160,7 +145,6 @@ namespace Android.Host
                 return true;
             }
 
-            public void Apply() => Commit();
         }
     }
 

@@ -39,7 +39,7 @@ namespace Android.Host
             return Start(type);
         }
 
-        /// <summary>Starts an activity by full class name, as "am start" does. Extras: key=value is a string, key:int=5, key:long=5, key:bool=true are typed.</summary>
+        /// <summary>Starts an activity by full class name, as "am start" does. Extras: key=value is a string, key:int=5, key:bool=true are typed.</summary>
         public Activity Start(string className, IEnumerable<string> extras = null)
         {
             var type = FindType(className);
@@ -69,7 +69,6 @@ namespace Android.Host
             switch (type)
             {
                 case "int": intent.PutExtra(key, int.Parse(value, CultureInfo.InvariantCulture)); break;
-                case "long": intent.PutExtra(key, long.Parse(value, CultureInfo.InvariantCulture)); break;
                 case "bool": intent.PutExtra(key, bool.Parse(value)); break;
                 default: intent.PutExtra(key, value); break;
             }

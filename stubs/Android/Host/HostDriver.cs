@@ -388,7 +388,6 @@ namespace Android.Host
                     Print("[open] " + data);
                     break;
                 case Intent.ActionCall:
-                case Intent.ActionDial:
                     Print("[call] " + data);
                     break;
                 default:

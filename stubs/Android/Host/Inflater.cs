@@ -284,10 +284,6 @@ namespace Android.Host
             this.resources = resources;
         }
 
-        public int AttributeCount => attributes.Count;
-        public string GetAttributeName(int index) => attributes[index].Name.LocalName;
-        public string GetAttributeValue(int index) => attributes[index].Value;
-
         public string GetAttributeValue(string ns, string name)
         {
             var matches = attributes.Where(a => a.Name.LocalName == name).ToList();
