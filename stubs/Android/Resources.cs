@@ -31,11 +31,14 @@ namespace Android.Content.Res
 
         public DisplayMetrics DisplayMetrics => HostDriver.Current.DisplayMetrics;
 
-        internal string Language => Configuration.Locale?.Language;
+        /// <summary>The language strings are read in: the context's own configuration, else the one the app last applied (UpdateConfiguration).</summary>
+        internal string Language => context.OwnConfiguration != null ? context.OwnConfiguration.Locale?.Language : HostDriver.Current.AppliedLanguage;
 
         public void UpdateConfiguration(Configuration config, DisplayMetrics metrics)
         {
-            if (config != null && config != HostDriver.Current.Configuration) HostDriver.Current.Configuration.SetTo(config);
+            var host = HostDriver.Current;
+            if (config != null && config != host.Configuration) host.Configuration.SetTo(config);
+            host.AppliedLanguage = config?.Locale?.Language;
         }
 
         internal bool TryFind(string kind, int id, out ResourceTable table, out string name)
@@ -103,6 +106,7 @@ namespace Android.Content.Res
         public int GetIdentifier(string name, string defType, string defPackage)
         {
             if (string.IsNullOrEmpty(name)) return 0;
+            name = name.TrimStart('@', '?');
             int colon = name.IndexOf(':');
             if (colon >= 0) name = name.Substring(colon + 1);
             int slash = name.IndexOf('/');

@@ -85,6 +85,9 @@ namespace Android.Host
 
         public Configuration Configuration { get; } = new Configuration();
 
+        /// <summary>The language of the configuration the app last applied; null reads the default values/.</summary>
+        public string AppliedLanguage { get; set; }
+
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
 
         public Application Application => application ?? (application = new Application());
@@ -437,7 +440,7 @@ namespace Android.Host
                 }
             }
             var previous = TopActivity;
-            previous?.PerformPause();
+            if (previous != null && previous.Resumed) previous.PerformPause();
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Attribute = attribute;
             activity.Intent = intent;
@@ -458,7 +461,7 @@ namespace Android.Host
             {
                 launching = null;
             }
-            if (previous != null && !previous.Destroyed && previous != TopActivity && !IsFloating(activity)) previous.PerformStop();
+            if (previous != null && !previous.Destroyed && previous.Started && !activity.Finishing && previous != TopActivity && !IsFloating(activity)) previous.PerformStop();
             if (previous != null && !previous.Destroyed && (previous.Attribute?.NoHistory == true || (previous.Intent?.Flags & ActivityFlags.NoHistory) != 0))
             {
                 Remove(previous);
