@@ -69,21 +69,28 @@ namespace Android.Widget
         public InputTypes InputType { get; set; }
         public TextPaint Paint => paint ?? (paint = new TextPaint());
 
-        void SetTextCore(string value)
+        void SetTextCore(string value) => Replace(0, text.Length, value, true);
+
+        /// <summary>
+        /// Replaces text[start..end] with the inserted text after the input filters (which see an empty destination when the whole
+        /// text is set, the current text when the user types), telling the watchers before and after, as Android does.
+        /// </summary>
+        internal void Replace(int start, int end, string insert, bool setText)
         {
             string old = text;
             foreach (var filter in filters)
             {
-                var replaced = filter.FilterFormatted(new Java.Lang.String(value), 0, value.Length, new SpannedString(old), 0, old.Length);
-                if (replaced != null) value = replaced.ToString();
+                var replaced = setText ? filter.FilterFormatted(new Java.Lang.String(insert), 0, insert.Length, new SpannedString(""), 0, 0)
+                    : filter.FilterFormatted(new Java.Lang.String(insert), 0, insert.Length, new SpannedString(old), start, end);
+                if (replaced != null) insert = replaced.ToString();
             }
             var before = new Java.Lang.String(old);
-            foreach (var w in watchers.ToArray()) w.BeforeTextChanged(before, 0, old.Length, value.Length);
-            text = value;
-            var now = new Java.Lang.String(value);
-            foreach (var w in watchers.ToArray()) w.OnTextChanged(now, 0, old.Length, value.Length);
-            TextChanged?.Invoke(this, new TextChangedEventArgs(now, 0, old.Length, value.Length));
-            var editable = new Editable(value);
+            foreach (var w in watchers.ToArray()) w.BeforeTextChanged(before, start, end - start, insert.Length);
+            text = old.Substring(0, start) + insert + old.Substring(end);
+            var now = new Java.Lang.String(text);
+            foreach (var w in watchers.ToArray()) w.OnTextChanged(now, start, end - start, insert.Length);
+            TextChanged?.Invoke(this, new TextChangedEventArgs(now, start, end - start, insert.Length));
+            var editable = new Editable(text);
             foreach (var w in watchers.ToArray()) w.AfterTextChanged(editable);
             OnTextSet();
         }

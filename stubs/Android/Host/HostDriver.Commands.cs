@@ -195,12 +195,14 @@ namespace Android.Host
 
         public void Click(string id) => Act(() => Tap(Need(id), "#" + id));
 
+        /// <summary>Clears the field and types the text one character at a time (filters and watchers see each key).</summary>
         public void Type(string id, string text) => Act(() =>
         {
             if (!(Need(id) is TextView field)) throw new InvalidOperationException("#" + id + " is not a text field");
             if (!field.Enabled) throw new InvalidOperationException("#" + id + " is disabled");
             field.RequestFocus();
-            field.Text = text;
+            if (field.Text.Length > 0) field.Replace(0, field.Text.Length, "", false);
+            foreach (char c in text) field.Replace(field.Text.Length, field.Text.Length, c.ToString(), false);
         });
 
         public void Check(string id) => Act(() =>
