@@ -13,16 +13,12 @@ namespace Android.Runtime
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property | AttributeTargets.Field)]
-    public sealed class GeneratedEnumAttribute : Attribute
-    {
-    }
+    public sealed class GeneratedEnumAttribute : Attribute { }
 
     /// <summary>Called by the generated Resource classes; the ids here are the generated constants, so nothing is to be updated.</summary>
     public static class ResourceIdManager
     {
-        public static void UpdateIdValues()
-        {
-        }
+        public static void UpdateIdValues() { }
     }
 
     public static class Extensions
@@ -75,8 +71,6 @@ namespace Android.Util
     {
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
         public static int Error(string tag, string msg) => Write("E", tag, msg);
-        public static int Info(string tag, string msg) => Write("I", tag, msg);
-        public static int Warn(string tag, string msg) => Write("W", tag, msg);
 
         static int Write(string level, string tag, string msg)
         {
@@ -86,21 +80,21 @@ namespace Android.Util
         }
     }
 
+    public class AndroidRuntimeException : Exception
+    {
+        public AndroidRuntimeException(string message) : base(message) { }
+    }
+
     public class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; } = 3f;
-        public int DensityDpi => (int)(Density * 160);
         public int WidthPixels { get; set; } = 1080;
         public int HeightPixels { get; set; } = 1920;
-        public float ScaledDensity => Density;
     }
 
     /// <summary>The attributes of one element of a layout file.</summary>
     public interface IAttributeSet
     {
-        int AttributeCount { get; }
-        string GetAttributeName(int index);
-        string GetAttributeValue(int index);
         string GetAttributeValue(string ns, string name);
         int GetAttributeIntValue(string ns, string attribute, int defaultValue);
         bool GetAttributeBooleanValue(string ns, string attribute, bool defaultValue);
@@ -110,13 +104,9 @@ namespace Android.Util
 
 namespace Android.OS
 {
-    public interface IBinder
-    {
-    }
+    public interface IBinder { }
 
-    public interface IParcelable
-    {
-    }
+    public interface IParcelable { }
 
     public class BaseBundle : Java.Lang.Object
     {
@@ -124,55 +114,36 @@ namespace Android.OS
 
         public bool ContainsKey(string key) => Map.ContainsKey(key);
         public ICollection<string> KeySet() => Map.Keys;
-        public int Size() => Map.Count;
-        public bool IsEmpty => Map.Count == 0;
         public void PutString(string key, string value) => Map[key] = value;
         public void PutInt(string key, int value) => Map[key] = value;
         public void PutBoolean(string key, bool value) => Map[key] = value;
-        public void PutLong(string key, long value) => Map[key] = value;
         public string GetString(string key) => Map.TryGetValue(key, out object v) ? v as string : null;
-        public string GetString(string key, string defaultValue) => GetString(key) ?? defaultValue;
         public int GetInt(string key, int defaultValue = 0) => Map.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public long GetLong(string key, long defaultValue = 0) => Map.TryGetValue(key, out object v) && v is long l ? l : defaultValue;
         public bool GetBoolean(string key, bool defaultValue = false) => Map.TryGetValue(key, out object v) && v is bool b ? b : defaultValue;
-        public void Remove(string key) => Map.Remove(key);
     }
 
     public class Bundle : BaseBundle
     {
-        public Bundle()
-        {
-        }
+        public Bundle() { }
 
         public Bundle(Bundle other)
         {
-            foreach (var pair in other.Map)
-            {
-                Map[pair.Key] = pair.Value;
-            }
+            foreach (var pair in other.Map) Map[pair.Key] = pair.Value;
         }
 
         public Java.Lang.Object Get(string key)
         {
-            if (!Map.TryGetValue(key, out object v) || v == null)
-            {
-                return null;
-            }
+            if (!Map.TryGetValue(key, out object v) || v == null) return null;
             return v as Java.Lang.Object ?? (v is string s ? new Java.Lang.String(s) : v is int i ? new Java.Lang.Integer(i) : new Java.Lang.Object(v));
         }
 
         public void PutAll(Bundle other)
         {
-            foreach (var pair in other.Map)
-            {
-                Map[pair.Key] = pair.Value;
-            }
+            foreach (var pair in other.Map) Map[pair.Key] = pair.Value;
         }
     }
 
-    public sealed class PersistableBundle : BaseBundle
-    {
-    }
+    public sealed class PersistableBundle : BaseBundle { }
 
     public enum BuildVersionCodes
     {
@@ -207,16 +178,12 @@ namespace Android.OS
     {
         internal readonly UiLoop Loop;
 
-        internal Looper(UiLoop loop)
-        {
-            Loop = loop;
-        }
+        internal Looper(UiLoop loop) => Loop = loop;
 
         public static Looper MainLooper => HostDriver.Current.UiLoop.Looper;
 
         public static Looper MyLooper() => HostDriver.Current.UiLoop.IsCurrentThread ? MainLooper : null;
 
-        public Java.Lang.Thread Thread => null;
     }
 
     /// <summary>Posts work to the UI thread's queue, now or after a delay.</summary>
@@ -224,14 +191,9 @@ namespace Android.OS
     {
         readonly UiLoop loop;
 
-        public Handler() : this(Looper.MainLooper)
-        {
-        }
+        public Handler() : this(Looper.MainLooper) { }
 
-        public Handler(Looper looper)
-        {
-            loop = looper.Loop;
-        }
+        public Handler(Looper looper) => loop = looper.Loop;
 
         public bool Post(Action action)
         {
@@ -245,10 +207,10 @@ namespace Android.OS
             return true;
         }
 
-        public bool Post(Java.Lang.IRunnable runnable) => Post(runnable.Run);
-
-        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) => PostDelayed(runnable.Run, delayMillis);
-
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => loop.RemoveOwner(this);
     }
+}
+
+namespace Android.Annotation
+{
+    internal static class NamespaceMarker { }
 }

@@ -22,9 +22,13 @@ namespace Android.Host
     public sealed partial class HostDriver : IDisposable
     {
         static readonly object CurrentGate = new object();
+        static readonly object KnownGate = new object();
         static HostDriver current;
         static Assembly appAssembly;
         static List<Assembly> known;
+        static readonly HashSet<Assembly> seen = new HashSet<Assembly>();
+        static Type mainLauncher;
+        static bool mainLauncherSearched;
 
         readonly List<Activity> stack = new List<Activity>();
         readonly List<PopupWindow> popups = new List<PopupWindow>();
@@ -35,11 +39,13 @@ namespace Android.Host
 
         public HostDriver()
         {
+            HostDriver previous;
             lock (CurrentGate)
             {
-                current?.Dispose();
+                previous = current;
                 current = this;
             }
+            previous?.Dispose();
             SharedPreferences.Reset();
             PackageData.Reset();
             UiLoop = new UiLoop { OnCrash = Crash };
@@ -78,6 +84,9 @@ namespace Android.Host
         public List<Exception> Crashes { get; } = new List<Exception>();
 
         public Configuration Configuration { get; } = new Configuration();
+
+        /// <summary>The language of the configuration the app last applied; null reads the default values/.</summary>
+        public string AppliedLanguage { get; set; }
 
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
 
@@ -151,10 +160,7 @@ namespace Android.Host
             {
                 UiLoop.Invoke(() =>
                 {
-                    foreach (var activity in Activities.Reverse())
-                    {
-                        Destroy(activity);
-                    }
+                    foreach (var activity in Activities.Reverse()) Destroy(activity);
                 });
             }
             catch (Exception e)
@@ -164,30 +170,33 @@ namespace Android.Host
             UiLoop.Stop();
             lock (CurrentGate)
             {
-                if (current == this)
-                {
-                    current = null;
-                }
+                if (current == this) current = null;
             }
         }
 
         // ---- assemblies and types ----
 
-        /// <summary>The program's own assemblies: the entry assembly, those loaded, and all they reference (framework ones left out).</summary>
+        /// <summary>
+        /// The program's own assemblies: the entry assembly, those loaded, all they reference, and every assembly beside the program
+        /// that references this stand-in (so an app part is found even when no code names it); framework ones are left out.
+        /// </summary>
         public static IReadOnlyList<Assembly> KnownAssemblies()
         {
-            lock (CurrentGate)
+            lock (KnownGate)
             {
                 var loaded = AppDomain.CurrentDomain.GetAssemblies();
-                if (known != null && loaded.All(known.Contains))
-                {
-                    return known;
-                }
+                if (known != null && loaded.All(seen.Contains)) return known;
+                seen.UnionWith(loaded);
                 var result = new List<Assembly>();
                 var queue = new Queue<Assembly>(loaded.Where(a => !a.IsDynamic));
-                if (Assembly.GetEntryAssembly() != null)
+                if (Assembly.GetEntryAssembly() != null) queue.Enqueue(Assembly.GetEntryAssembly());
+                foreach (var name in PartsBesideProgram())
                 {
-                    queue.Enqueue(Assembly.GetEntryAssembly());
+                    try
+                    {
+                        queue.Enqueue(Assembly.Load(name));
+                    }
+                    catch (Exception) { }
                 }
                 // A project reference whose types the host never names is left out of its metadata, so the
                 // program's own assemblies beside the host are read from its folder too.
@@ -207,27 +216,45 @@ namespace Android.Host
                 while (queue.Count > 0)
                 {
                     var a = queue.Dequeue();
-                    if (result.Contains(a) || IsFramework(a.GetName()))
-                    {
-                        continue;
-                    }
+                    if (result.Contains(a) || IsFramework(a.GetName())) continue;
                     result.Add(a);
                     foreach (var reference in a.GetReferencedAssemblies())
                     {
-                        if (IsFramework(reference))
-                        {
-                            continue;
-                        }
+                        if (IsFramework(reference)) continue;
                         try
                         {
                             queue.Enqueue(Assembly.Load(reference));
                         }
-                        catch (Exception)
+                        catch (Exception) { }
+                    }
+                }
+                mainLauncherSearched = false;
+                return known = result;
+            }
+        }
+
+        /// <summary>The assemblies in the program's folder whose metadata references Android.Stub (read without loading them).</summary>
+        static IEnumerable<AssemblyName> PartsBesideProgram()
+        {
+            string stub = typeof(HostDriver).Assembly.GetName().Name;
+            foreach (var path in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                AssemblyName name = null;
+                try
+                {
+                    using (var stream = File.OpenRead(path))
+                    using (var pe = new System.Reflection.PortableExecutable.PEReader(stream))
+                    {
+                        if (!pe.HasMetadata) continue;
+                        var md = System.Reflection.Metadata.PEReaderExtensions.GetMetadataReader(pe);
+                        if (md.AssemblyReferences.Any(h => md.GetString(md.GetAssemblyReference(h).Name) == stub))
                         {
+                            name = AssemblyName.GetAssemblyName(path);
                         }
                     }
                 }
-                return known = result;
+                catch (Exception) { }
+                if (name != null) yield return name;
             }
         }
 
@@ -253,10 +280,7 @@ namespace Android.Host
                 {
                     types = e.Types.Where(t => t != null).ToArray();
                 }
-                foreach (var t in types)
-                {
-                    yield return t;
-                }
+                foreach (var t in types) yield return t;
             }
         }
 
@@ -269,16 +293,22 @@ namespace Android.Host
         }
 
         /// <summary>The activity with [Activity(MainLauncher = true)] among the program's assemblies; null when there is none.</summary>
-        public static Type FindMainLauncher() => AllTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+        public static Type FindMainLauncher()
+        {
+            KnownAssemblies();
+            if (!mainLauncherSearched)
+            {
+                mainLauncher = AllTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+                mainLauncherSearched = true;
+            }
+            return mainLauncher;
+        }
 
         // ---- system services ----
 
         internal Java.Lang.Object GetSystemService(Context context, string name)
         {
-            if (name == Context.LayoutInflaterService)
-            {
-                return LayoutInflater.From(context);
-            }
+            if (name == Context.LayoutInflaterService) return LayoutInflater.From(context);
             lock (services)
             {
                 if (!services.TryGetValue(name, out var service))
@@ -320,10 +350,7 @@ namespace Android.Host
 
         internal void RequestPermissions(string[] permissions, Action<int, Permission[]> answer, int requestCode)
         {
-            foreach (var p in permissions)
-            {
-                Print("[permission] " + p + " granted");
-            }
+            foreach (var p in permissions) Print("[permission] " + p + " granted");
             UiLoop.Post(() => answer(requestCode, permissions.Select(p => Permission.Granted).ToArray()), 0);
         }
 
@@ -353,13 +380,14 @@ namespace Android.Host
         {
             Type type = intent.ComponentType ?? (intent.ClassName != null ? FindType(intent.ClassName) : null);
             Activity caller = from as Activity;
+            if (caller == null && (intent.Flags & ActivityFlags.NewTask) == 0)
+            {
+                throw new AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag. Is this really what you want?");
+            }
             if (type == null)
             {
                 StartOutside(intent);
-                if (caller != null && requestCode >= 0)
-                {
-                    UiLoop.Post(() => caller.PerformActivityResult(requestCode, Result.Canceled, null), 0);
-                }
+                if (caller != null && requestCode >= 0) UiLoop.Post(() => caller.PerformActivityResult(requestCode, Result.Canceled, null), 0);
                 return;
             }
             if (!typeof(Activity).IsAssignableFrom(type))
@@ -378,7 +406,6 @@ namespace Android.Host
                     Print("[open] " + data);
                     break;
                 case Intent.ActionCall:
-                case Intent.ActionDial:
                     Print("[call] " + data);
                     break;
                 default:
@@ -395,10 +422,7 @@ namespace Android.Host
         {
             var attribute = type.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
             var flags = intent.Flags;
-            if (appAssembly == null)
-            {
-                appAssembly = AppAssembly ?? type.Assembly;
-            }
+            if (appAssembly == null) appAssembly = AppAssembly ?? type.Assembly;
             if ((flags & ActivityFlags.ClearTask) != 0 && (flags & ActivityFlags.NewTask) != 0)
             {
                 foreach (var old in Activities.Reverse())
@@ -431,7 +455,7 @@ namespace Android.Host
                 }
             }
             var previous = TopActivity;
-            previous?.PerformPause();
+            if (previous != null && previous.Resumed) previous.PerformPause();
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Attribute = attribute;
             activity.Intent = intent;
@@ -445,23 +469,14 @@ namespace Android.Host
             try
             {
                 activity.PerformCreate(null);
-                if (!activity.Finishing)
-                {
-                    activity.PerformStart();
-                }
-                if (!activity.Finishing)
-                {
-                    activity.PerformResume();
-                }
+                if (!activity.Finishing) activity.PerformStart();
+                if (!activity.Finishing) activity.PerformResume();
             }
             finally
             {
                 launching = null;
             }
-            if (previous != null && !previous.Destroyed && previous != TopActivity && !IsFloating(activity))
-            {
-                previous.PerformStop();
-            }
+            if (previous != null && !previous.Destroyed && previous.Started && !activity.Finishing && previous != TopActivity && !IsFloating(activity)) previous.PerformStop();
             if (previous != null && !previous.Destroyed && (previous.Attribute?.NoHistory == true || (previous.Intent?.Flags & ActivityFlags.NoHistory) != 0))
             {
                 Remove(previous);
@@ -487,18 +502,9 @@ namespace Android.Host
 
         void Destroy(Activity activity)
         {
-            if (activity.Destroyed)
-            {
-                return;
-            }
-            if (activity.Resumed)
-            {
-                activity.PerformPause();
-            }
-            if (activity.Started)
-            {
-                activity.PerformStop();
-            }
+            if (activity.Destroyed) return;
+            if (activity.Resumed) activity.PerformPause();
+            if (activity.Started) activity.PerformStop();
             activity.PerformDestroy();
             UiLoop.RemoveOwner(activity);
         }
@@ -511,31 +517,19 @@ namespace Android.Host
                 activity.PerformRestart();
                 activity.PerformStart();
             }
-            foreach (var result in activity.PendingResults.ToArray())
-            {
-                result();
-            }
+            foreach (var result in activity.PendingResults.ToArray()) result();
             activity.PendingResults.Clear();
-            if (!activity.Resumed && !activity.Finishing)
-            {
-                activity.PerformResume();
-            }
+            if (!activity.Resumed && !activity.Finishing) activity.PerformResume();
         }
 
         internal void FinishActivity(Activity activity) => UiLoop.Post(() => Finish(activity), 0);
 
         void Finish(Activity activity)
         {
-            if (activity.Destroyed || !Activities.Contains(activity))
-            {
-                return;
-            }
+            if (activity.Destroyed || !Activities.Contains(activity)) return;
             bool wasTop = activity == TopActivity;
             Remove(activity);
-            if (activity.Resumed)
-            {
-                activity.PerformPause();
-            }
+            if (activity.Resumed) activity.PerformPause();
             var caller = activity.Caller;
             if (caller != null && activity.RequestCode >= 0 && !caller.Destroyed)
             {
@@ -545,14 +539,8 @@ namespace Android.Host
                 caller.PendingResults.Add(() => caller.PerformActivityResult(code, result, data));
             }
             var next = TopActivity;
-            if (wasTop && next != null)
-            {
-                BringBack(next);
-            }
-            else if (caller != null && caller == next && caller.Resumed)
-            {
-                BringBack(caller);
-            }
+            if (wasTop && next != null) BringBack(next);
+            else if (caller != null && caller == next && caller.Resumed) BringBack(caller);
             Destroy(activity);
         }
 
@@ -561,10 +549,7 @@ namespace Android.Host
             UiLoop.Post(() =>
             {
                 int index = Activities.ToList().IndexOf(activity);
-                if (index < 0)
-                {
-                    return;
-                }
+                if (index < 0) return;
                 bool wasResumed = activity.Resumed;
                 Destroy(activity);
                 var fresh = (Activity)Activator.CreateInstance(activity.GetType());
@@ -578,14 +563,8 @@ namespace Android.Host
                 }
                 fresh.PerformCreate(null);
                 fresh.PerformStart();
-                if (wasResumed)
-                {
-                    fresh.PerformResume();
-                }
-                else
-                {
-                    fresh.PerformStop();
-                }
+                if (wasResumed) fresh.PerformResume();
+                else fresh.PerformStop();
             }, 0);
         }
     }
@@ -595,8 +574,6 @@ namespace Android.Content
 {
     public class ActivityNotFoundException : Exception
     {
-        public ActivityNotFoundException(string message) : base(message)
-        {
-        }
+        public ActivityNotFoundException(string message) : base(message) { }
     }
 }
