@@ -260,6 +260,7 @@ namespace Android.Views
         internal virtual View FindViewTraversal(int id) => Id == id && id != -1 ? this : null;
 
         public void Invalidate() { }
+        public void RequestLayout() { }
 
         public void StartAnimation(Android.Views.Animations.Animation animation)
         {
