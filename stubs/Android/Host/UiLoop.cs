@@ -129,6 +129,8 @@ namespace Android.Host
 
         void Loop()
         {
+            // As in Xamarin.Android, an await begun on the UI thread continues on it.
+            SynchronizationContext.SetSynchronizationContext(new UiSynchronizationContext(this));
             while (true)
             {
                 Item item;
@@ -166,5 +168,19 @@ namespace Android.Host
                 }
             }
         }
+    }
+
+    /// <summary>Posts continuations to the UI loop.</summary>
+    internal sealed class UiSynchronizationContext : SynchronizationContext
+    {
+        readonly UiLoop loop;
+
+        public UiSynchronizationContext(UiLoop loop) => this.loop = loop;
+
+        public override void Post(SendOrPostCallback d, object state) => loop.Post(() => d(state), 0);
+
+        public override void Send(SendOrPostCallback d, object state) => loop.Invoke(() => d(state));
+
+        public override SynchronizationContext CreateCopy() => this;
     }
 }
