@@ -10,6 +10,7 @@ using Android.Views;
 using Newtonsoft.Json;
 
 using MelsaLix;
+using MelsaLix.Models.DbModel;
 
 using JalsaNor.Controller.Base;
 using JalsaNor.Handlers;
@@ -18,7 +19,6 @@ using JalsaNor.Models;
 using JalsaNor.Objects;
 
 using static JalsaNor.Objects.CustomToolbar;
-using JalsaNor.Resources.values;
 using System.Threading;
 using MelsaLix.Models.PropertyModel;
 using MelsaLix.Models;

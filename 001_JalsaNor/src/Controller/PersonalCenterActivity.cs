@@ -12,7 +12,7 @@ using Android.Views;
 using Android.Widget;
 using Newtonsoft.Json;
 using MelsaLix;
-using JalsaNor.Controller.API;
+using MelsaLix.Models.DbModel;
 using JalsaNor.Controller.Base;
 using JalsaNor.Handlers;
 using JalsaNor.Helpers;

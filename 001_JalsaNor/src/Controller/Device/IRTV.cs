@@ -11,7 +11,6 @@ using JalsaNor.Controller.Base;
 using MelsaLix;
 using JalsaNor.Helpers;
 using Newtonsoft.Json;
-using JalsaNor.Model;
 using System.Threading;
 using Java.Interop;
 using MelsaLix.Models.APIModel;
@@ -39,7 +38,7 @@ namespace JalsaNor.Controller.Device
             toolbar.ChangeColor(NordaDor.ToolbarItems.RightIcon, "#ffffff");
             // initialize is false here, so the page is set up by the Init call made once loading
             // finishes rather than by the base loader.
-            LoadingPage(htmlFileName: "ir_tv.html", cssFileName: "ir_tv.css", jsFileName: "ir_tv.js",initialize:false);
+            LoadingPage("ir_tv.html", "ir_tv.css", null, "ir_tv.js", null, false);
         }
 
         public override void SetEvent()

@@ -5,6 +5,7 @@ using Android.Widget;
 using Android.App;
 using Android.Graphics;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using MelsaLix;
 using MelsaLix.Models.DbModel;
 using Java.Lang;
@@ -48,7 +49,7 @@ namespace JalsaNor.Objects.Scene
             base.Init();
             // A device of type Curtain only gets open, stop and close, so the percent toggle and
             // the slider are hidden for it.
-            if(device.F_DeviceType == (int)DeviceType.Curtain)
+            if(device.F_DeviceType == (int)NordaDor.DeviceType.Curtain)
             {
                 llPercent.Visibility = ViewStates.Invisible;
                 rlPercentContainer.Visibility = ViewStates.Gone;
