@@ -261,6 +261,8 @@ namespace Android.Views
 
         public void Invalidate() { }
 
+        public void RequestLayout() { }
+
         public void StartAnimation(Android.Views.Animations.Animation animation)
         {
             Animation = animation;

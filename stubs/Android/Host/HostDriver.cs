@@ -198,21 +198,6 @@ namespace Android.Host
                     }
                     catch (Exception) { }
                 }
-                // A project reference whose types the host never names is left out of its metadata, so the
-                // program's own assemblies beside the host are read from its folder too.
-                foreach (var file in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
-                {
-                    try
-                    {
-                        if (!IsFramework(AssemblyName.GetAssemblyName(file)))
-                        {
-                            queue.Enqueue(Assembly.Load(AssemblyName.GetAssemblyName(file)));
-                        }
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
                 while (queue.Count > 0)
                 {
                     var a = queue.Dequeue();
