@@ -341,7 +341,7 @@ namespace Android.Widget
             listener?.OnCheckedChanged(this, id);
         }
 
-        public new interface IOnCheckedChangeListener
+        public interface IOnCheckedChangeListener
         {
             void OnCheckedChanged(RadioGroup group, int checkedId);
         }

@@ -338,7 +338,7 @@ namespace Android.Host
                 return sb.ToString();
             }
             sb.Append("== ").Append(top.GetType().FullName);
-            if (top.Attribute?.Label != null) sb.Append(" \"").Append(top.Attribute.Label).Append('"');
+            if (top.Attribute?.Label != null) sb.Append(" \"").Append(top.Resources.ResolveText(top.Attribute.Label)).Append('"');
             sb.Append("   (stack: ").Append(string.Join(" > ", Activities.Select(a => a.GetType().Name))).AppendLine(")");
             foreach (var child in top.Window.Content.Children) Dump(sb, child, 0, null, top);
             foreach (var popup in Popups)
