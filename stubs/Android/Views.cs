@@ -262,6 +262,8 @@ namespace Android.Views
         public void Invalidate() { }
         public void RequestLayout() { }
 
+        public void RequestLayout() { }
+
         public void StartAnimation(Android.Views.Animations.Animation animation)
         {
             Animation = animation;
