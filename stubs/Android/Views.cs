@@ -260,7 +260,6 @@ namespace Android.Views
         internal virtual View FindViewTraversal(int id) => Id == id && id != -1 ? this : null;
 
         public void Invalidate() { }
-        public void RequestLayout() { }
 
         public void RequestLayout() { }
 
