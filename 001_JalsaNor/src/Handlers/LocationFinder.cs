@@ -100,7 +100,7 @@ namespace JalsaNor.Handlers
                 {
                     WebClient wc = new WebClient();
 
-                    String s = wc.DownloadString("http://ip-api.com/json");
+                    String s = wc.DownloadString(Environment.GetEnvironmentVariable("RALRONIA_IPLOCATION_URL") ?? "http://ip-api.com/json");
                     JObject joResponse = JObject.Parse(s);
 
                     WeatherModel weatherModel = new WeatherModel
