@@ -8,16 +8,12 @@ using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using JalsaNor.Adapters;
 using JalsaNor.Controller.Base;
 using JalsaNor.Fragments;
 using JalsaNor.Helpers;
-using JalsaNor.Manager;
 using JalsaNor.Models;
 using JalsaNor.Objects;
 using MelsaLix;
-using MelsaLix.API;
-using MelsaLix.Methods.DataMethod;
 using MelsaLix.Models.APIModel;
 using MelsaLix.Models.DbModel;
 using MelsaLix.Models.PropertyModel;
@@ -91,7 +87,7 @@ namespace JalsaNor.Controller
                 {
                     loader.HideLoaderOrError();
                     if (sceneInfo.TypeOfSetting == DeviceScenarioModel.ScenarioTypeOfSetting.HardwareSetting &&
-                        sceneInfo.ModeOfSetting == DeviceScenarioModel.ScenarioModeOfSetting.Read &&
+                        sceneInfo.ModeOfSetting == DeviceScenarioModel.ScenarioModeOfSetting.ChannelType &&
                         sceneInfo.Channel == 255)
                     {
                         // Unsubscribes after the first full read so a repeated response cannot add
@@ -213,7 +209,7 @@ namespace JalsaNor.Controller
                     DeviceScenarioModel sceneInfo = new DeviceScenarioModel();
                     sceneInfo.deviceID = device.F_DeviceUID;
                     sceneInfo.TypeOfSetting = DeviceScenarioModel.ScenarioTypeOfSetting.HardwareSetting;
-                    sceneInfo.ModeOfSetting = DeviceScenarioModel.ScenarioModeOfSetting.Read;
+                    sceneInfo.ModeOfSetting = DeviceScenarioModel.ScenarioModeOfSetting.ChannelType;
                     // 255 asks for every channel at once. The event handler accepts only this
                     // value.
                     sceneInfo.Channel = 255;
