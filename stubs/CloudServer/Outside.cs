@@ -55,7 +55,7 @@ namespace CloudServer
             var (id, main, description, icon, clouds) = humidity >= 70 ? (500, "Rain", "light rain", "10", 75)
                 : humidity >= 50 ? (803, "Clouds", "broken clouds", "04", 60) : (800, "Clear", "clear sky", "01", 0);
             Func<double, double> degrees = c => Math.Round(units == "metric" ? c : units == "imperial" ? c * 9 / 5 + 32 : c + 273.15, 2);
-            long Unix(double utcHours) => new DateTimeOffset(now.Date.AddHours(utcHours), TimeSpan.Zero).ToUnixTimeSeconds();
+            long Unix(double hoursFromNow) => new DateTimeOffset(now.AddHours(hoursFromNow)).ToUnixTimeSeconds();
             bool home = Math.Abs(lat - HomeLat) < 0.5 && Math.Abs(lon - HomeLon) < 0.5;
             return Results.Content(JsonConvert.SerializeObject(new
             {
@@ -67,7 +67,7 @@ namespace CloudServer
                 wind = new { speed = Math.Round(units == "imperial" ? wind * 2.237 : wind, 2), deg = (int)(((lat * 7 + lon * 3) % 360 + 360) % 360) },
                 clouds = new { all = clouds },
                 dt = new DateTimeOffset(now).ToUnixTimeSeconds(),
-                sys = new { type = 1, id = 0, country = home ? HomeCountryCode : "", sunrise = Unix(noon - halfDay), sunset = Unix(noon + halfDay) },
+                sys = new { type = 1, id = 0, country = home ? HomeCountryCode : "", sunrise = Unix(-fromNoon - halfDay), sunset = Unix(-fromNoon + halfDay) },
                 id = 0,
                 name = home ? HomeCity : "",
                 cod = 200

@@ -1,6 +1,5 @@
 // The cloud stand-in: the console program. dotnet run --project stubs/CloudServer [--urls http://127.0.0.1:5080]
 using System;
-using System.Threading;
 
 namespace CloudServer
 {
@@ -12,10 +11,7 @@ namespace CloudServer
             string url = i >= 0 && i + 1 < args.Length ? args[i + 1] : Server.DefaultUrl;
             using var server = Server.Start(url);
             Console.WriteLine("Cloud stand-in listening on " + server.Url + " (Ctrl+C stops it)");
-            var stop = new ManualResetEventSlim();
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
-            stop.Wait();
+            server.WaitForShutdown();
         }
     }
 }

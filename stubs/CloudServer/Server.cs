@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace CloudServer
@@ -66,6 +67,12 @@ namespace CloudServer
         static IResult Reply(string encrypted)
         {
             return encrypted == null ? Results.BadRequest() : Results.Text(encrypted);
+        }
+
+        /// <summary>Returns once Ctrl+C or SIGTERM has stopped the server.</summary>
+        public void WaitForShutdown()
+        {
+            app.WaitForShutdown();
         }
 
         public void Dispose()
