@@ -27,10 +27,7 @@ namespace Android.Widget
     {
         readonly string text;
 
-        Toast(string text)
-        {
-            this.text = text;
-        }
+        Toast(string text) => this.text = text;
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 
@@ -72,46 +69,37 @@ namespace Android.Widget
         public InputTypes InputType { get; set; }
         public TextPaint Paint => paint ?? (paint = new TextPaint());
 
-        void SetTextCore(string value)
+        void SetTextCore(string value) => Replace(0, text.Length, value, true);
+
+        /// <summary>
+        /// Replaces text[start..end] with the inserted text after the input filters (which see an empty destination when the whole
+        /// text is set, the current text when the user types), telling the watchers before and after, as Android does.
+        /// </summary>
+        internal void Replace(int start, int end, string insert, bool setText)
         {
             string old = text;
             foreach (var filter in filters)
             {
-                var replaced = filter.FilterFormatted(new Java.Lang.String(value), 0, value.Length, new SpannedString(old), 0, old.Length);
-                if (replaced != null)
-                {
-                    value = replaced.ToString();
-                }
+                var replaced = setText ? filter.FilterFormatted(new Java.Lang.String(insert), 0, insert.Length, new SpannedString(""), 0, 0)
+                    : filter.FilterFormatted(new Java.Lang.String(insert), 0, insert.Length, new SpannedString(old), start, end);
+                if (replaced != null) insert = replaced.ToString();
             }
             var before = new Java.Lang.String(old);
-            foreach (var w in watchers.ToArray())
-            {
-                w.BeforeTextChanged(before, 0, old.Length, value.Length);
-            }
-            text = value;
-            var now = new Java.Lang.String(value);
-            foreach (var w in watchers.ToArray())
-            {
-                w.OnTextChanged(now, 0, old.Length, value.Length);
-            }
-            TextChanged?.Invoke(this, new TextChangedEventArgs(now, 0, old.Length, value.Length));
-            var editable = new Editable(value);
-            foreach (var w in watchers.ToArray())
-            {
-                w.AfterTextChanged(editable);
-            }
+            foreach (var w in watchers.ToArray()) w.BeforeTextChanged(before, start, end - start, insert.Length);
+            text = old.Substring(0, start) + insert + old.Substring(end);
+            var now = new Java.Lang.String(text);
+            foreach (var w in watchers.ToArray()) w.OnTextChanged(now, start, end - start, insert.Length);
+            TextChanged?.Invoke(this, new TextChangedEventArgs(now, start, end - start, insert.Length));
+            var editable = new Editable(text);
+            foreach (var w in watchers.ToArray()) w.AfterTextChanged(editable);
             OnTextSet();
         }
 
-        internal virtual void OnTextSet()
-        {
-        }
+        internal virtual void OnTextSet() { }
 
         public void SetText(int resid) => Text = Resources.GetString(resid);
 
         public void SetText(string text, BufferType type) => Text = text;
-
-        public void SetText(Java.Lang.ICharSequence text, BufferType type) => Text = text?.ToString();
 
         public void Append(string more) => Text = text + more;
 
@@ -119,11 +107,7 @@ namespace Android.Widget
 
         public void AddTextChangedListener(ITextWatcher watcher) => watchers.Add(watcher);
 
-        public void RemoveTextChangedListener(ITextWatcher watcher) => watchers.Remove(watcher);
-
         public void SetFilters(IInputFilter[] inputFilters) => filters = inputFilters ?? new IInputFilter[0];
-
-        public IInputFilter[] GetFilters() => filters;
 
         public void SetTextColor(Color color) => TextColor = color;
 
@@ -151,10 +135,7 @@ namespace Android.Widget
         {
             string shown = TransformationMethod is PasswordTransformationMethod ? new string('•', text.Length) : text;
             string result = "\"" + shown.Replace("\n", "\\n") + "\"";
-            if (text.Length == 0 && !string.IsNullOrEmpty(Hint))
-            {
-                result += " hint=\"" + Hint + "\"";
-            }
+            if (text.Length == 0 && !string.IsNullOrEmpty(Hint)) result += " hint=\"" + Hint + "\"";
             return result;
         }
 
@@ -213,10 +194,7 @@ namespace Android.Widget
             get => isChecked;
             set
             {
-                if (isChecked == value)
-                {
-                    return;
-                }
+                if (isChecked == value) return;
                 isChecked = value;
                 listener?.OnCheckedChanged(this, value);
                 CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
@@ -224,9 +202,7 @@ namespace Android.Widget
             }
         }
 
-        internal virtual void OnCheckedSet()
-        {
-        }
+        internal virtual void OnCheckedSet() { }
 
         public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) => listener = l;
 
@@ -242,10 +218,7 @@ namespace Android.Widget
 
         public class CheckedChangeEventArgs : EventArgs
         {
-            public CheckedChangeEventArgs(bool isChecked)
-            {
-                IsChecked = isChecked;
-            }
+            public CheckedChangeEventArgs(bool isChecked) => IsChecked = isChecked;
 
             public bool IsChecked { get; }
         }
@@ -279,10 +252,7 @@ namespace Android.Widget
 
         public override void Toggle()
         {
-            if (!Checked)
-            {
-                Checked = true;
-            }
+            if (!Checked) Checked = true;
         }
 
         internal override void OnCheckedSet() => (ParentGroup as RadioGroup)?.ChildChecked(this);
@@ -307,10 +277,7 @@ namespace Android.Widget
         {
             public LayoutParams(int width, int height) : base(width, height) { }
 
-            public LayoutParams(int width, int height, float weight) : base(width, height)
-            {
-                Weight = weight;
-            }
+            public LayoutParams(int width, int height, float weight) : base(width, height) => Weight = weight;
 
             public float Weight { get; set; }
             public GravityFlags Gravity { get; set; }
@@ -338,19 +305,13 @@ namespace Android.Widget
         public void Check(int id)
         {
             var button = Children.OfType<RadioButton>().FirstOrDefault(b => b.Id == id);
-            if (button != null)
-            {
-                button.Checked = true;
-            }
+            if (button != null) button.Checked = true;
         }
 
         public void ClearCheck()
         {
             changing = true;
-            foreach (var b in Children.OfType<RadioButton>())
-            {
-                b.Checked = false;
-            }
+            foreach (var b in Children.OfType<RadioButton>()) b.Checked = false;
             changing = false;
             SetChecked(-1);
         }
@@ -358,25 +319,16 @@ namespace Android.Widget
         public override void AddView(View child, int index, ViewGroup.LayoutParams @params)
         {
             base.AddView(child, index, @params);
-            if (child is RadioButton b && b.Checked)
-            {
-                ChildChecked(b);
-            }
+            if (child is RadioButton b && b.Checked) ChildChecked(b);
         }
 
         internal void ChildChecked(RadioButton button)
         {
-            if (changing || !button.Checked)
-            {
-                return;
-            }
+            if (changing || !button.Checked) return;
             changing = true;
             foreach (var other in Children.OfType<RadioButton>())
             {
-                if (other != button)
-                {
-                    other.Checked = false;
-                }
+                if (other != button) other.Checked = false;
             }
             changing = false;
             SetChecked(button.Id);
@@ -384,10 +336,7 @@ namespace Android.Widget
 
         void SetChecked(int id)
         {
-            if (CheckedRadioButtonId == id)
-            {
-                return;
-            }
+            if (CheckedRadioButtonId == id) return;
             CheckedRadioButtonId = id;
             listener?.OnCheckedChanged(this, id);
         }
@@ -411,18 +360,6 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-    }
-
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context) { }
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class HorizontalScrollView : FrameLayout
-    {
-        public HorizontalScrollView(Context context) : base(context) { }
-        public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class ImageView : View
@@ -462,10 +399,7 @@ namespace Android.Widget
         {
             readonly string name;
 
-            public ResourceImage(string name)
-            {
-                this.name = name;
-            }
+            public ResourceImage(string name) => this.name = name;
 
             public override int Opacity => (int)Format.Unknown;
             public override void Draw(Canvas canvas) { }
@@ -497,10 +431,7 @@ namespace Android.Widget
             set
             {
                 max = Math.Max(0, value);
-                if (progress > max)
-                {
-                    progress = max;
-                }
+                if (progress > max) progress = max;
             }
         }
 
@@ -537,10 +468,7 @@ namespace Android.Widget
         {
             int old = Progress;
             base.SetProgressCore(value, fromUser);
-            if (Progress != old)
-            {
-                listener?.OnProgressChanged(this, Progress, fromUser);
-            }
+            if (Progress != old) listener?.OnProgressChanged(this, Progress, fromUser);
         }
 
         /// <summary>The user drags the thumb to a value: start tracking, change, stop tracking.</summary>
@@ -601,11 +529,7 @@ namespace Android.Widget
             set => this.value = Math.Max(min, Math.Min(max, value));
         }
 
-        public bool WrapSelectorWheel { get; set; } = true;
-
         public void SetDisplayedValues(string[] values) => displayed = values;
-
-        public string[] GetDisplayedValues() => displayed;
 
         public void SetFormatter(IFormatter f) => formatter = f;
 
@@ -615,18 +539,12 @@ namespace Android.Widget
         {
             int old = value;
             Value = newValue;
-            if (value != old)
-            {
-                listener?.OnValueChange(this, old, value);
-            }
+            if (value != old) listener?.OnValueChange(this, old, value);
         }
 
         internal string DisplayText(int v)
         {
-            if (displayed != null && v - min >= 0 && v - min < displayed.Length)
-            {
-                return displayed[v - min];
-            }
+            if (displayed != null && v - min >= 0 && v - min < displayed.Length) return displayed[v - min];
             return formatter != null ? formatter.Format(v) : v.ToString(CultureInfo.InvariantCulture);
         }
 
@@ -675,9 +593,7 @@ namespace Android.Widget
         readonly int resource;
         readonly List<T> objects;
 
-        public ArrayAdapter(Context context, int resource, T[] objects) : this(context, resource, (IList<T>)objects)
-        {
-        }
+        public ArrayAdapter(Context context, int resource, T[] objects) : this(context, resource, (IList<T>)objects) { }
 
         public ArrayAdapter(Context context, int resource, IList<T> objects)
         {
@@ -694,16 +610,11 @@ namespace Android.Widget
         {
             View view = convertView ?? LayoutInflater.From(context).Inflate(resource, parent, false);
             var text = view as TextView ?? view.FindViewById<TextView>(Android.Resource.Id.Text1);
-            if (text != null)
-            {
-                text.Text = Convert.ToString(objects[position], CultureInfo.InvariantCulture);
-            }
+            if (text != null) text.Text = Convert.ToString(objects[position], CultureInfo.InvariantCulture);
             return view;
         }
 
-        public void SetDropDownViewResource(int resource)
-        {
-        }
+        public void SetDropDownViewResource(int resource) { }
     }
 
     /// <summary>A spinner: the adapter's rows are built as its children; the selected one is SelectedItemPosition.</summary>
@@ -721,15 +632,9 @@ namespace Android.Widget
             get => adapter;
             set
             {
-                if (adapter is BaseAdapter old)
-                {
-                    old.Changed -= Bind;
-                }
+                if (adapter is BaseAdapter old) old.Changed -= Bind;
                 adapter = value;
-                if (adapter is BaseAdapter added)
-                {
-                    added.Changed += Bind;
-                }
+                if (adapter is BaseAdapter added) added.Changed += Bind;
                 SelectedItemPosition = adapter != null && adapter.Count > 0 ? 0 : -1;
                 Bind();
             }
@@ -739,23 +644,14 @@ namespace Android.Widget
 
         public void SetSelection(int position)
         {
-            if (adapter != null && position >= 0 && position < adapter.Count)
-            {
-                SelectedItemPosition = position;
-            }
+            if (adapter != null && position >= 0 && position < adapter.Count) SelectedItemPosition = position;
         }
 
         void Bind()
         {
             RemoveAllViews();
-            for (int i = 0; adapter != null && i < adapter.Count; i++)
-            {
-                AddView(adapter.GetView(i, null, this));
-            }
-            if (SelectedItemPosition >= (adapter?.Count ?? 0))
-            {
-                SelectedItemPosition = (adapter?.Count ?? 0) - 1;
-            }
+            for (int i = 0; adapter != null && i < adapter.Count; i++) AddView(adapter.GetView(i, null, this));
+            if (SelectedItemPosition >= (adapter?.Count ?? 0)) SelectedItemPosition = (adapter?.Count ?? 0) - 1;
         }
 
         internal override string Describe() => "selected=" + SelectedItemPosition + (SelectedItem != null ? " \"" + SelectedItem + "\"" : "");
@@ -770,16 +666,7 @@ namespace Android.Widget
     /// <summary>A popup: while showing, the host's screen shows it above the activity and finds views in it first.</summary>
     public class PopupWindow : Java.Lang.Object
     {
-        public PopupWindow(Context context)
-        {
-        }
-
-        public PopupWindow(View contentView, int width, int height)
-        {
-            ContentView = contentView;
-            Width = width;
-            Height = height;
-        }
+        public PopupWindow(Context context) { }
 
         public View ContentView { get; set; }
         public bool Focusable { get; set; }
@@ -793,10 +680,6 @@ namespace Android.Widget
         public void SetBackgroundDrawable(Drawable background) => Background = background;
 
         public void ShowAsDropDown(View anchor, int xoff, int yoff, GravityFlags gravity) => Show();
-
-        public void ShowAsDropDown(View anchor) => Show();
-
-        public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) => Show();
 
         void Show()
         {
