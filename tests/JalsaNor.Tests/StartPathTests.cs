@@ -18,7 +18,6 @@ namespace JalsaNor.Tests
         public StartPathTests()
         {
             Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "jalsanor-start-" + Guid.NewGuid().ToString("N")));
-            Environment.SetEnvironmentVariable("RALRONIA_API_URL", "http://127.0.0.1:9/Api/io");
             host = new HostDriver { Output = null };
         }
 
