@@ -190,7 +190,7 @@ namespace MelsaLix
                         for (int iHn = 0; iHn < retryNo; iHn++)
                         {
                             byte[] encrypPacket = encrypt(ms.ToArray());
-                            new Thread(() => { AddPacketToWaitingAck(encrypPacket); }).Start();
+                            new Thread(() => { AddPacketToWaitingAck(encrypPacket, netwrokModuleAP); }).Start();
                             if (iHn == 0)
                             {
                                 // With the values used by the AP callers (500, 8), the wait is
@@ -221,7 +221,7 @@ namespace MelsaLix
                     try
                     {
                     byte[] encrypPacket = encrypt(ms.ToArray());
-                    new Thread(() => { AddPacketToWaitingAck(encrypPacket); }).Start();
+                    new Thread(() => { AddPacketToWaitingAck(encrypPacket, netwrokModuleAP); }).Start();
 
                     SendCloudCommand(UAPDest, encrypPacket);
 

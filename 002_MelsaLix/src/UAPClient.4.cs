@@ -286,7 +286,8 @@ namespace MelsaLix
                                 this.dealerSocket.Options.SendHighWatermark = 100;
                                 this.dealerSocket.Options.ReceiveHighWatermark = 100;
                                 this.dealerSocket.Options.Identity = ASCIIEncoding.ASCII.GetBytes(uapCode);
-                                this.dealerSocket.Connect("tcp://cloud-relay.example:5557");
+                                string relay = Environment.GetEnvironmentVariable("RALRONIA_RELAY") ?? "tcp://cloud-relay.example:5557";
+                                this.dealerSocket.Connect(relay);
                                 this.lastCloudConnection = DateTime.Now;
 
                                 this.dealerSocket.ReceiveReady += DealerSocket_ReceiveReady;
@@ -319,7 +320,7 @@ namespace MelsaLix
                                     Thread.Sleep(10);
                                 }
 
-                                this.dealerSocket.Disconnect("tcp://cloud-relay.example:5557");
+                                this.dealerSocket.Disconnect(relay);
                                 poller.Remove(dealerSocket);
                                 poller.Stop();
                                 this.dealerSocket.Close();

@@ -236,9 +236,9 @@ namespace MelsaLix
         /// Local transport of the waiting-ack senders: puts the encrypted packet on the network; the
         /// caller waits for its ack key to leave recieveAck.
         /// </summary>
-        private void AddPacketToWaitingAck(byte[] encrypPacket)
+        private void AddPacketToWaitingAck(byte[] encrypPacket, System.Net.IPEndPoint target = null)
         {
-            UdpSendClient.Send(encrypPacket, encrypPacket.Length, netwrokModule);
+            UdpSendClient.Send(encrypPacket, encrypPacket.Length, target ?? netwrokModule);
             autoReset.Set();
         }
         /// <summary>
@@ -246,7 +246,8 @@ namespace MelsaLix
         /// </summary>
         private void AddRemoteIPToTable(System.Net.IPEndPoint ip, UAPModel uapgram)
         {
-            IPTable[uapgram.src] = ip;
+            if (ip != null)
+                IPTable[uapgram.src] = ip;
         }
         public static bool CloudEnable = false;
 

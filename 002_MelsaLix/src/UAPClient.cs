@@ -771,11 +771,11 @@ namespace MelsaLix
         {
             if (DateTime.Now < UAPDataTools.workingTime)
             {
-                UdpSendClient = new UdpClient();
+                UdpSendClient = new UdpClient { EnableBroadcast = true };
                 // Commands go to the subnet broadcast address on port 9091, the same port the
                 // receiver listens on.
-                netwrokModule = new IPEndPoint(IPAddress.Broadcast, 9091);
-                netwrokModuleAP = new IPEndPoint(IPAddress.Parse("192.168.10.1"), 9091);
+                netwrokModule = new IPEndPoint(Environment.GetEnvironmentVariable("RALRONIA_UAP_BROADCAST") is string broadcast ? IPAddress.Parse(broadcast) : IPAddress.Broadcast, 9091);
+                netwrokModuleAP = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("RALRONIA_UAP_AP") ?? "192.168.10.1"), 9091);
             }
         }
         /// <summary>

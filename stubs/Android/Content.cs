@@ -139,7 +139,7 @@ namespace Android.Content
 
         public virtual Bundle Extras => extras == null ? null : new Bundle(extras);
 
-        Bundle Bag => extras ?? (extras = new Bundle());
+        internal Bundle Bag => extras ?? (extras = new Bundle());
 
         public Intent PutExtra(string name, bool value) { Bag.PutBoolean(name, value); return this; }
         public Intent PutExtra(string name, int value) { Bag.PutInt(name, value); return this; }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Text;
 using System.Linq;
 using System.Xml.Linq;
 using Android.Content.Res;
@@ -325,6 +326,13 @@ namespace Android.Graphics
             for (int row = 0; row < height; row++) Array.Copy(pixels, offset + row * stride, Pixels, (y + row) * Width + x, width);
         }
 
+        /// <summary>The pixels as ARGB; a bitmap decoded from a PNG file (8-bit, not interlaced) is read from it, others are blank.</summary>
+        public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
+        {
+            var source = Pixels ?? (Encoded != null ? Png.Read(Encoded) : null) ?? new int[Width * Height];
+            for (int row = 0; row < height; row++) Array.Copy(source, (y + row) * Width + x, pixels, offset + row * stride, width);
+        }
+
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
             if (Pixels == null && Encoded != null)
@@ -405,9 +413,57 @@ namespace Android.Graphics
         public static Bitmap DecodeFile(string pathName) => File.Exists(pathName) ? DecodeByteArray(File.ReadAllBytes(pathName), 0, (int)new FileInfo(pathName).Length) : null;
     }
 
-    /// <summary>A minimal PNG writer (8-bit RGBA, no filtering).</summary>
+    /// <summary>A minimal PNG writer (8-bit RGBA, no filtering) and reader (8-bit grey, grey-alpha, RGB, RGBA; not interlaced).</summary>
     static class Png
     {
+        /// <summary>ARGB pixels, or null for a PNG this reader does not take.</summary>
+        public static int[] Read(byte[] d)
+        {
+            int Be32(int i) => (d[i] << 24) | (d[i + 1] << 16) | (d[i + 2] << 8) | d[i + 3];
+            if (d.Length < 33 || d[0] != 0x89 || d[1] != 'P') return null;
+            int width = Be32(16), height = Be32(20), depth = d[24], type = d[25], interlace = d[28];
+            int channels = type == 0 ? 1 : type == 4 ? 2 : type == 2 ? 3 : type == 6 ? 4 : 0;
+            if (depth != 8 || channels == 0 || interlace != 0) return null;
+            var idat = new MemoryStream();
+            for (int i = 8; i + 8 <= d.Length;)
+            {
+                int length = Be32(i);
+                if (Encoding.ASCII.GetString(d, i + 4, 4) == "IDAT") idat.Write(d, i + 8, length);
+                i += 12 + length;
+            }
+            idat.Position = 0;
+            var raw = new MemoryStream();
+            using (var z = new ZLibStream(idat, CompressionMode.Decompress)) z.CopyTo(raw);
+            byte[] data = raw.ToArray();
+            int line = width * channels;
+            var previous = new byte[line];
+            var current = new byte[line];
+            var result = new int[width * height];
+            for (int y = 0; y < height; y++)
+            {
+                int filter = data[y * (line + 1)];
+                Array.Copy(data, y * (line + 1) + 1, current, 0, line);
+                for (int i = 0; i < line; i++)
+                {
+                    int a = i >= channels ? current[i - channels] : 0, b = previous[i], c = i >= channels ? previous[i - channels] : 0;
+                    int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
+                    int add = filter == 1 ? a : filter == 2 ? b : filter == 3 ? (a + b) / 2 : filter == 4 ? (pa <= pb && pa <= pc ? a : pb <= pc ? b : c) : 0;
+                    current[i] = (byte)(current[i] + add);
+                }
+                for (int x = 0; x < width; x++)
+                {
+                    int o = x * channels;
+                    int r = current[o], g = channels >= 3 ? current[o + 1] : r, bl = channels >= 3 ? current[o + 2] : r;
+                    int alpha = channels == 4 ? current[o + 3] : channels == 2 ? current[o + 1] : 255;
+                    result[y * width + x] = (alpha << 24) | (r << 16) | (g << 8) | bl;
+                }
+                var swap = previous;
+                previous = current;
+                current = swap;
+            }
+            return result;
+        }
+
         static readonly uint[] Table = Enumerable.Range(0, 256).Select(n =>
         {
             uint c = (uint)n;

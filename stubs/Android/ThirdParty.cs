@@ -1,6 +1,7 @@
 // Part of the Android stand-in: the Android-only third-party libraries (ESP-Touch, GIF image views, circle check box, wheel picker, range slider, FTDI D2xx).
 using System;
 using System.Collections;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Util;
@@ -34,8 +35,10 @@ namespace Com.Zepfiro.Android.Esptouch
     }
 
     /// <summary>
-    /// ESP-Touch (SmartConfig): hands the Wi-Fi name and password to a device that listens. Here the answer comes from
-    /// ResultProvider, which a device stand-in sets; with none set, no device is found.
+    /// ESP-Touch (SmartConfig): hands the Wi-Fi name and password to a device that listens. ResultProvider, when set, answers
+    /// for the devices; otherwise the name, access point and password go as one JSON datagram to port 7001 at the broadcast
+    /// address of the phone's Wi-Fi (setting ANDROID_WIFI_BROADCAST; unset: nothing is sent and no device is found), every
+    /// half second until a device answers as ESP-Touch devices do (a length byte, its MAC, its IP), up to 58 s or Interrupt.
     /// </summary>
     public class EsptouchTask : Java.Lang.Object
     {
@@ -58,8 +61,37 @@ namespace Com.Zepfiro.Android.Esptouch
 
         public IEsptouchResult ExecuteForResult()
         {
-            var result = IsCancelled ? null : ResultProvider?.Invoke(this);
+            var result = IsCancelled ? null : ResultProvider != null ? ResultProvider(this) : Broadcast();
             return result ?? new EsptouchResult(false, null, null, IsCancelled);
+        }
+
+        IEsptouchResult Broadcast()
+        {
+            string target = Environment.GetEnvironmentVariable("ANDROID_WIFI_BROADCAST");
+            if (target == null) return null;
+            var to = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(target), 7001);
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(System.Text.Json.JsonSerializer.Serialize(new { ssid = Ssid, bssid = Bssid, password = Password ?? "" }));
+            int length = System.Text.Encoding.UTF8.GetByteCount(Ssid ?? "") + System.Text.Encoding.UTF8.GetByteCount(Password ?? "");
+            using (var socket = new System.Net.Sockets.UdpClient { EnableBroadcast = true })
+            {
+                socket.Client.ReceiveTimeout = 500;
+                for (var end = DateTime.UtcNow.AddSeconds(58); DateTime.UtcNow < end && !IsCancelled;)
+                {
+                    socket.Send(data, data.Length, to);
+                    try
+                    {
+                        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+                        byte[] answer = socket.Receive(ref from);
+                        if (answer.Length == 11 && answer[0] == (byte)length)
+                        {
+                            string mac = string.Join(":", answer.Skip(1).Take(6).Select(b => b.ToString("x2")));
+                            return new EsptouchResult(true, mac, new Java.Net.InetAddress(new System.Net.IPAddress(answer.Skip(7).ToArray())));
+                        }
+                    }
+                    catch (System.Net.Sockets.SocketException) { }
+                }
+            }
+            return null;
         }
 
         public void Interrupt() => IsCancelled = true;

@@ -19,7 +19,7 @@ namespace CloudServer
     /// answers with the paired *Answer action (the enum lists each request just before its answer) and a
     /// ServerMessageModel, encrypted the same way. The codes are the names the screens switch on.
     /// </summary>
-    public sealed class Accounts
+    public sealed partial class Accounts
     {
         /// <summary>A code is good for the code screen's countdown (360 s); once checked, it allows one
         /// password to be set within ten minutes.</summary>
@@ -45,7 +45,7 @@ namespace CloudServer
                 return codes.TryGetValue(phone, out var sent) ? sent.Code : null;
         }
 
-        internal string Answer(string value)
+        internal string Answer(string value, string baseUrl = null)
         {
             CryptoModel request = value == null ? null : RalroNiaCrypto.Decrypt(value);
             if (request == null)
@@ -53,12 +53,12 @@ namespace CloudServer
             var user = JsonConvert.DeserializeObject<AppUserModel>(JsonConvert.SerializeObject(request.ModelValue)) ?? new AppUserModel();
             ServerMessageModel message;
             lock (gate)
-                message = Handle(request.ApiAction, user);
+                message = Handle(request.ApiAction, user, baseUrl);
             Console.WriteLine(request.ApiAction + " " + user.CellPhoneNumber + ": " + message.Description);
             return RalroNiaCrypto.Encrypt(new CryptoModel { ApiAction = request.ApiAction + 1, ModelValue = message });
         }
 
-        ServerMessageModel Handle(ApiAction action, AppUserModel m)
+        ServerMessageModel Handle(ApiAction action, AppUserModel m, string baseUrl)
         {
             string phone = m.CellPhoneNumber?.Trim() ?? "";
             users.TryGetValue(phone, out User user);
@@ -116,7 +116,7 @@ namespace CloudServer
                     user.UapCode ??= NewUapCode();
                     return Say(ServerResponseCode.ActionSuccess, user.UapCode);
                 default:
-                    return Say(ServerResponseCode.ActionError, "The cloud stand-in does not serve " + action + " yet");
+                    return HandleDevice(action, m, phone, registered, baseUrl);
             }
         }
 

@@ -27,13 +27,15 @@ namespace CloudServer
         public string Url { get; private set; }
         public Accounts Accounts { get; } = new Accounts();
         public Updates Updates { get; } = new Updates();
+        public Relay Relay { get; private set; }
 
         Server(WebApplication app)
         {
             this.app = app;
         }
 
-        public static Server Start(string url = DefaultUrl)
+        /// <summary>relay: where the NetMQ relay listens ("tcp://127.0.0.1:*" a free port; Relay.Address names it).</summary>
+        public static Server Start(string url = DefaultUrl, string relay = "tcp://127.0.0.1:*")
         {
             var uri = new Uri(url);
             if (!uri.IsLoopback)
@@ -43,7 +45,9 @@ namespace CloudServer
             var server = new Server(builder.Build());
             var app = server.app;
             app.Urls.Add(url);
-            app.MapPost("/Api/io", async (HttpRequest req) => Reply(server.Accounts.Answer(await Value(req))));
+            app.MapPost("/Api/io", async (HttpRequest req) => Reply(server.Accounts.Answer(await Value(req), req.Scheme + "://" + req.Host)));
+            app.MapGet("/Firmware/{name}", (string name) =>
+                server.Accounts.FirmwareFile(name) is byte[] file ? Results.File(file, "application/octet-stream") : Results.NotFound());
             app.MapPost("/Api/CheckAppUpdate", async (HttpRequest req) =>
                 Reply(server.Updates.Answer(await Value(req), req.Scheme + "://" + req.Host)));
             app.MapGet("/Download/{*name}", (string name) =>
@@ -53,6 +57,7 @@ namespace CloudServer
             app.MapGet("/json", (HttpContext ctx) => Results.Content(Outside.IpLocation(ctx.Connection.RemoteIpAddress), "application/json"));
             app.MapGet("/data/2.5/weather", (HttpRequest req) => Outside.Weather(req.Query["lat"], req.Query["lon"], req.Query["units"]));
             app.StartAsync().GetAwaiter().GetResult();
+            server.Relay = CloudServer.Relay.Start(relay);
             server.Url = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
             return server;
         }
@@ -77,6 +82,7 @@ namespace CloudServer
 
         public void Dispose()
         {
+            Relay?.Dispose();
             app.StopAsync().GetAwaiter().GetResult();
             ((IDisposable)app).Dispose();
         }

@@ -66,9 +66,8 @@ namespace JalsaNor.Adapter
             // Types whose instruction body is null or empty do nothing when tapped.
             if (!string.IsNullOrEmpty(instructions))
             {
-                // This tests the selection already stored before the tap, not deviceTypeID, which
-                // is written only in the branches below.
-                if (SmartJoin.Instance.SelectedType == (int)DeviceType.AC_NFC)
+                // The tapped type pairs by its QR code.
+                if (deviceTypeID == (int)DeviceType.AC_NFC)
                 {
                     Intent nfcIntent = new Intent(mContext, typeof(QrCodeScannerActivity));
                     mContext.StartActivity(nfcIntent);

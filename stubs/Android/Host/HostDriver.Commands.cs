@@ -313,6 +313,28 @@ namespace Android.Host
             WaitIdle();
         }
 
+        /// <summary>The user joins another Wi-Fi in the phone's settings and comes back: the top activity is stopped and
+        /// restarted around the change of ANDROID_WIFI_SSID (and ANDROID_WIFI_BSSID when given).</summary>
+        public void Wifi(string ssid, string bssid = null) => Act(() =>
+        {
+            var top = TopActivity;
+            if (top != null && top.Resumed) top.PerformPause();
+            if (top != null && top.Started) top.PerformStop();
+            Environment.SetEnvironmentVariable("ANDROID_WIFI_SSID", ssid);
+            if (bssid != null) Environment.SetEnvironmentVariable("ANDROID_WIFI_BSSID", bssid);
+            Print("[wifi] " + ssid);
+            if (top != null) BringBack(top);
+        });
+
+        /// <summary>A picture of the image a view shows (as another phone's camera would take it), written as PNG.</summary>
+        public void Photo(string id, string path) => Act(() =>
+        {
+            var bitmap = (Need(id) as ImageView)?.Drawable is Android.Graphics.Drawables.BitmapDrawable shown ? shown.Bitmap : null;
+            if (bitmap == null) throw new InvalidOperationException("#" + id + " shows no picture");
+            using (var file = File.Create(path)) bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
+            Print("[photo] #" + id + " → " + path);
+        });
+
         /// <summary>The back key: closes the top popup, or tells the top activity (OnBackPressed).</summary>
         public void Back() => Act(() =>
         {
@@ -401,7 +423,8 @@ namespace Android.Host
 
         /// <summary>
         /// Runs one command line: screen, click &lt;id&gt;, type &lt;id&gt; &lt;text&gt;, check &lt;id&gt;, seek &lt;id&gt; &lt;n&gt;, select &lt;id&gt; &lt;n&gt;,
-        /// item &lt;list-id&gt; &lt;n&gt; [&lt;id&gt;], js &lt;method&gt; [args…], push &lt;json&gt;, back, wait &lt;ms&gt;, start &lt;class&gt; [extras…].
+        /// item &lt;list-id&gt; &lt;n&gt; [&lt;id&gt;], js &lt;method&gt; [args…], push &lt;json&gt;, back, wait &lt;ms&gt;, start &lt;class&gt; [extras…],
+        /// wifi &lt;ssid&gt; [&lt;bssid&gt;], photo &lt;id&gt; &lt;file&gt;.
         /// Returns the screen after it (or the error), null for quit.
         /// </summary>
         public string Execute(string line)
@@ -430,6 +453,8 @@ namespace Android.Host
                     case "push": Push(rest); break;
                     case "back": Back(); break;
                     case "wait": Wait(int.Parse(Arg(words, 1), CultureInfo.InvariantCulture)); break;
+                    case "wifi": Wifi(Arg(words, 1), words.Count > 2 ? words[2] : null); break;
+                    case "photo": Photo(Arg(words, 1), Arg(words, 2)); break;
                     case "start": Start(Arg(words, 1), words.Skip(2)); break;
                     default: return "unknown command: " + command;
                 }

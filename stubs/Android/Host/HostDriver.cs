@@ -371,8 +371,8 @@ namespace Android.Host
             }
             if (type == null)
             {
-                StartOutside(intent);
-                if (caller != null && requestCode >= 0) UiLoop.Post(() => caller.PerformActivityResult(requestCode, Result.Canceled, null), 0);
+                Intent answer = StartOutside(intent);
+                if (caller != null && requestCode >= 0) UiLoop.Post(() => caller.PerformActivityResult(requestCode, answer != null ? Result.Ok : Result.Canceled, answer), 0);
                 return;
             }
             if (!typeof(Activity).IsAssignableFrom(type))
@@ -382,11 +382,21 @@ namespace Android.Host
             UiLoop.Post(() => Launch(type, intent, caller, requestCode), 0);
         }
 
-        void StartOutside(Intent intent)
+        /// <summary>Prints what the outside app would show; the camera (ACTION_IMAGE_CAPTURE) answers with the picture in the
+        /// file that setting ANDROID_CAMERA_PICTURE names, as the "data" extra (none there: cancelled).</summary>
+        Intent StartOutside(Intent intent)
         {
             string data = intent.Data?.ToString();
             switch (intent.Action)
             {
+                case Android.Provider.MediaStore.ActionImageCapture:
+                    string picture = Environment.GetEnvironmentVariable("ANDROID_CAMERA_PICTURE");
+                    var bitmap = picture == null ? null : Android.Graphics.BitmapFactory.DecodeFile(picture);
+                    Print("[camera] " + (bitmap == null ? "no picture" : picture));
+                    if (bitmap == null) return null;
+                    var answer = new Intent();
+                    answer.Bag.Map["data"] = bitmap;
+                    return answer;
                 case Intent.ActionView when intent.Type == null:
                     Print("[open] " + data);
                     break;
@@ -401,6 +411,7 @@ namespace Android.Host
                     Print("[intent] " + intent);
                     break;
             }
+            return null;
         }
 
         void Launch(Type type, Intent intent, Activity caller, int requestCode)

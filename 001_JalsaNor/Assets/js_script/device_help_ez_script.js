@@ -1,0 +1,1 @@
+// The reset help page (PrivacyPolicyActivity): nothing to do but show the text.
