@@ -5,14 +5,17 @@ using System.Linq;
 
 namespace UapDevice
 {
-    /// <summary>What a device is made as: its kind (switch2, socket, dimmer…), optionally its uid, channel count, the Wi-Fi it
-    /// has already joined (else it waits for pairing), firmware "version.revision" and Wi-Fi signal (0-4 bars).</summary>
+    /// <summary>What a device is made as: its kind (switch2, socket, dimmer…), optionally its uid (16 hex digits whose last four
+    /// check the rest, or 12 to which the check digits are added), channel count, the Wi-Fi it
+    /// has already joined (else it waits to be paired: by ESP-Touch, or with "ap" by its hotspot), firmware
+    /// "version.revision" and Wi-Fi signal (0-4 bars).</summary>
     public sealed class DeviceSpec
     {
         public string Type = "switch1";
         public string Uid;
         public int? Channels;
         public string Wifi;
+        public string Pairing = "ez";
         public string Firmware = "1.0";
         public int Signal = 4;
     }
@@ -68,6 +71,7 @@ namespace UapDevice
             SoftwareVersion = int.Parse(firmware[0]);
             SoftwareRevision = firmware.Length > 1 ? int.Parse(firmware[1]) : 0;
             Signal = Math.Max(0, Math.Min(4, spec.Signal));
+            Hotspot = "ap".Equals(spec.Pairing, StringComparison.OrdinalIgnoreCase);
             YwaveSsid = "Ralronia_" + uid.Substring(12);
             YwavePassword = "yw" + uid.Substring(4, 8).ToLowerInvariant();
         }
@@ -108,11 +112,14 @@ namespace UapDevice
         /// <summary>The hotspot a phone joins to pair it while it waits (DeviceActivity looks for "Ralronia").</summary>
         public string HotspotSsid => "Ralronia-" + Uid.Substring(12);
 
+        /// <summary>Waiting to be paired (its light blinking): by ESP-Touch (fast), or by its hotspot when Hotspot (slow).</summary>
         public bool Pairing => Powered && Ssid == null;
+
+        public bool Hotspot { get; internal set; }
 
         public override string ToString()
         {
-            string wifi = !Powered ? "off" : Ssid == null ? "waiting to be paired (hotspot " + HotspotSsid + ")" : "on " + Ssid;
+            string wifi = !Powered ? "off" : Ssid == null ? (Hotspot ? "waiting to be paired on its hotspot " + HotspotSsid : "waiting to be paired by ESP-Touch") : "on " + Ssid;
             return Uid + " " + Kind + " " + ProductCode + " fw " + SoftwareVersion + "." + SoftwareRevision + ", " + wifi
                 + (YwaveEnabled ? ", Y-way " + YwaveSsid : "") + (Channels.Length > 0 ? ", channels " + string.Join(" ", Channels) : "");
         }

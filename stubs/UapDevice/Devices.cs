@@ -139,7 +139,7 @@ namespace UapDevice
             Device device;
             lock (gate)
             {
-                string uid = spec.Uid?.ToUpperInvariant() ?? Wire.Serial("DE" + (Environment.ProcessId & 0xffff).ToString("X4") + (++made).ToString("X6"));
+                string uid = spec.Uid?.Length == 12 ? Wire.Serial(spec.Uid) : spec.Uid?.ToUpperInvariant() ?? Wire.Serial("DE" + (Environment.ProcessId & 0xffff).ToString("X4") + (++made).ToString("X6"));
                 if (!Wire.IsSerial(uid))
                     throw new ArgumentException(uid + " is not a UAP serial (16 hex digits whose last four check the rest)");
                 if (devices.Any(d => d.Uid == uid))
@@ -163,17 +163,18 @@ namespace UapDevice
 
         // ---- the user's hand on a device ----
 
-        /// <summary>Holding its button: it forgets its Wi-Fi and Y-way and waits to be paired again.</summary>
-        public void Reset(Device device)
+        /// <summary>Holding its button (5 s, or 10 s for its hotspot): it forgets its Wi-Fi and Y-way and waits to be paired again.</summary>
+        public void Reset(Device device, bool hotspot = false)
         {
             lock (gate)
             {
+                device.Hotspot = hotspot;
                 device.Ssid = device.Password = device.Bssid = null;
                 device.Greeted = false;
                 device.YwaveEnabled = false;
                 Array.Clear(device.Channels, 0, device.Channels.Length);
             }
-            Print(device.Uid + " reset: waiting to be paired, hotspot " + device.HotspotSsid);
+            Print(device.Uid + " reset: " + device);
         }
 
         public void Power(Device device, bool on)
@@ -281,7 +282,7 @@ namespace UapDevice
         {
             var wifi = Newtonsoft.Json.Linq.JObject.Parse(Encoding.UTF8.GetString(datagram));
             string ssid = (string)wifi["ssid"], password = (string)wifi["password"] ?? "";
-            foreach (var d in All.Where(d => d.Pairing))
+            foreach (var d in All.Where(d => d.Pairing && !d.Hotspot))
             {
                 if (Join(d, ssid, password, phone.Address))
                 {
@@ -307,7 +308,7 @@ namespace UapDevice
                 bool reachable;
                 lock (gate)
                 {
-                    reachable = path == Path.Hotspot ? d.Pairing : Online(d);
+                    reachable = path == Path.Hotspot ? d.Pairing && d.Hotspot : Online(d);
                 }
                 if (!reachable)
                     continue;

@@ -9,9 +9,9 @@ namespace UapDevice
     static class Program
     {
         const string Usage = @"usage: UapDevice [--config devices.json] [--lan 127.0.0.2] [--hotspot 127.0.0.3] [--relay tcp://127.0.0.1:5557]
-                 [--wifi SSID=password[@bssid]]… [--device kind[,uid=…][,channels=n][,wifi=SSID][,firmware=1.0][,signal=4]]…
+                 [--wifi SSID=password[@bssid]]… [--device kind[,uid=…][,channels=n][,wifi=SSID|,pairing=ap][,firmware=1.0][,signal=4]]…
 kinds: {0}
-then one command a line: list | reset <n|uid> | off <n|uid> | on <n|uid> | add <device> | quit";
+then one command a line: list | reset <n|uid> [ap] | off <n|uid> | on <n|uid> | add <device> | quit";
 
         static int Main(string[] args)
         {
@@ -70,7 +70,7 @@ then one command a line: list | reset <n|uid> | off <n|uid> | on <n|uid> | add <
                                 for (int i = 0; i < devices.All.Count; i++)
                                     Console.WriteLine(i + ": " + devices.All[i]);
                                 break;
-                            case "reset": devices.Reset(device ?? throw new ArgumentException("no device " + words.ElementAtOrDefault(1))); break;
+                            case "reset": devices.Reset(device ?? throw new ArgumentException("no device " + words.ElementAtOrDefault(1)), words.ElementAtOrDefault(2) == "ap"); break;
                             case "off": devices.Power(device ?? throw new ArgumentException("no device " + words.ElementAtOrDefault(1)), false); break;
                             case "on": devices.Power(device ?? throw new ArgumentException("no device " + words.ElementAtOrDefault(1)), true); break;
                             case "add": devices.Add(Spec(words.ElementAtOrDefault(1) ?? "switch1")); break;
@@ -86,7 +86,7 @@ then one command a line: list | reset <n|uid> | off <n|uid> | on <n|uid> | add <
             return 0;
         }
 
-        /// <summary>kind[,uid=…][,channels=n][,wifi=SSID][,firmware=1.0][,signal=4]</summary>
+        /// <summary>kind[,uid=…][,channels=n][,wifi=SSID][,pairing=ap][,firmware=1.0][,signal=4]</summary>
         static DeviceSpec Spec(string text)
         {
             string[] parts = text.Split(',');
@@ -99,6 +99,7 @@ then one command a line: list | reset <n|uid> | off <n|uid> | on <n|uid> | add <
                     case "uid": spec.Uid = value; break;
                     case "channels": spec.Channels = int.Parse(value); break;
                     case "wifi": spec.Wifi = value; break;
+                    case "pairing": spec.Pairing = value; break;
                     case "firmware": spec.Firmware = value; break;
                     case "signal": spec.Signal = int.Parse(value); break;
                     default: throw new ArgumentException("unknown device field " + part[0]);

@@ -256,24 +256,25 @@ namespace Android.Host
         });
 
         /// <summary>The page calls a method of its JavaScript interface (on the WebView's bridge thread, as on Android); returns its result.</summary>
-        public object Js(string method, params string[] args)
+        public object Js(string method, params string[] args) => Js(new[] { (method, args) });
+
+        /// <summary>The page's script calls several methods in one go (as one script does, before the app's answers run); returns the last result.</summary>
+        public object Js(IEnumerable<(string Method, string[] Args)> calls)
         {
             var web = OnUi(() => Windows().SelectMany(w => Walk(w, true)).OfType<WebView>().FirstOrDefault()) ?? throw new InvalidOperationException("no WebView on the screen");
-            foreach (var target in web.JavascriptInterfaces.Values)
+            object result = null;
+            foreach (var (method, args) in calls)
             {
-                var candidates = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                var found = web.JavascriptInterfaces.Values.Select(target => (target, m: target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                     .Where(m => (m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name ?? m.Name) == method || m.Name == method)
                     .Where(m => m.GetCustomAttribute<JavascriptInterfaceAttribute>() != null || m.GetCustomAttribute<Java.Interop.ExportAttribute>() != null)
-                    .Where(m => m.GetParameters().Length == args.Length).ToList();
-                if (candidates.Count == 0) continue;
-                var m0 = candidates[0];
-                var values = m0.GetParameters().Select((p, i) => ConvertArg(args[i], p.ParameterType)).ToArray();
-                object result = null;
-                Task.Run(() => result = m0.Invoke(target, values)).GetAwaiter().GetResult();
-                WaitIdle();
-                return result;
+                    .FirstOrDefault(m => m.GetParameters().Length == args.Length))).FirstOrDefault(c => c.m != null);
+                if (found.m == null) throw new InvalidOperationException("the page's JavaScript interface has no method " + method + " taking " + args.Length + " argument(s)");
+                var values = found.m.GetParameters().Select((p, i) => ConvertArg(args[i], p.ParameterType)).ToArray();
+                Task.Run(() => result = found.m.Invoke(found.target, values)).GetAwaiter().GetResult();
             }
-            throw new InvalidOperationException("the page's JavaScript interface has no method " + method + " taking " + args.Length + " argument(s)");
+            WaitIdle();
+            return result;
         }
 
         static object ConvertArg(string arg, Type type)
@@ -423,7 +424,7 @@ namespace Android.Host
 
         /// <summary>
         /// Runs one command line: screen, click &lt;id&gt;, type &lt;id&gt; &lt;text&gt;, check &lt;id&gt;, seek &lt;id&gt; &lt;n&gt;, select &lt;id&gt; &lt;n&gt;,
-        /// item &lt;list-id&gt; &lt;n&gt; [&lt;id&gt;], js &lt;method&gt; [args…], push &lt;json&gt;, back, wait &lt;ms&gt;, start &lt;class&gt; [extras…],
+        /// item &lt;list-id&gt; &lt;n&gt; [&lt;id&gt;], js &lt;method&gt; [args…] [; &lt;method&gt; [args…]…], push &lt;json&gt;, back, wait &lt;ms&gt;, start &lt;class&gt; [extras…],
         /// wifi &lt;ssid&gt; [&lt;bssid&gt;], photo &lt;id&gt; &lt;file&gt;.
         /// Returns the screen after it (or the error), null for quit.
         /// </summary>
@@ -447,8 +448,10 @@ namespace Android.Host
                     case "select": Select(Arg(words, 1), int.Parse(Arg(words, 2), CultureInfo.InvariantCulture)); break;
                     case "item": Item(Arg(words, 1), int.Parse(Arg(words, 2), CultureInfo.InvariantCulture), words.Count > 3 ? words[3] : null); break;
                     case "js":
-                        var result = Js(Arg(words, 1), words.Skip(2).ToArray());
-                        note = "js " + words[1] + " returned " + (result == null ? "nothing" : "\"" + result + "\"");
+                        var calls = Split(rest.Replace(";", " ; ")).Aggregate(new List<List<string>> { new List<string>() }, (all, w) => { if (w == ";") all.Add(new List<string>()); else all.Last().Add(w); return all; })
+                            .Where(c => c.Count > 0).Select(c => (c[0], c.Skip(1).ToArray())).ToList();
+                        var result = Js(calls);
+                        note = "js " + string.Join("; ", calls.Select(c => c.Item1)) + " returned " + (result == null ? "nothing" : "\"" + result + "\"");
                         break;
                     case "push": Push(rest); break;
                     case "back": Back(); break;
