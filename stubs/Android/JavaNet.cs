@@ -40,7 +40,8 @@ namespace Java.Net
         public int Port { get; internal set; }
     }
 
-    /// <summary>A UDP socket bound to a port on every interface; ReuseAddress is set before the bind so two programs can share it.</summary>
+    /// <summary>A UDP socket bound to a port on every interface (on the phone's address when setting ANDROID_WIFI_IP names it);
+    /// ReuseAddress is set before the bind so two programs can share it.</summary>
     public class DatagramSocket : Java.Lang.Object
     {
         internal readonly Socket Socket;
@@ -49,7 +50,7 @@ namespace Java.Net
         {
             Socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            Socket.Bind(new IPEndPoint(IPAddress.Any, port));
+            Socket.Bind(new IPEndPoint(Environment.GetEnvironmentVariable("ANDROID_WIFI_IP") is string ip ? IPAddress.Parse(ip) : IPAddress.Any, port));
         }
 
         public bool Broadcast

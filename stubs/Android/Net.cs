@@ -74,7 +74,8 @@ namespace Android.Net.Wifi
         public int IpAddress { get; internal set; }
     }
 
-    /// <summary>The Wi-Fi this machine is on: SSID from setting ANDROID_WIFI_SSID (HomeWiFi), BSSID from ANDROID_WIFI_BSSID, IP of the primary interface.</summary>
+    /// <summary>The Wi-Fi this machine is on: SSID from setting ANDROID_WIFI_SSID (HomeWiFi), BSSID from ANDROID_WIFI_BSSID, IP from
+    /// ANDROID_WIFI_IP (default the primary interface's; when set, the phone's UDP sockets bind it).</summary>
     public class WifiManager : Java.Lang.Object
     {
         public WifiInfo ConnectionInfo => new WifiInfo
@@ -86,6 +87,7 @@ namespace Android.Net.Wifi
 
         internal static IPAddress PrimaryAddress()
         {
+            if (Environment.GetEnvironmentVariable("ANDROID_WIFI_IP") is string ip) return IPAddress.Parse(ip);
             try
             {
                 var address = NetworkInterface.GetAllNetworkInterfaces()

@@ -49,6 +49,8 @@ namespace UapDevice
         /// command by UDP and the relay, and again until acked) within 2 s gets the same datagrams and changes nothing twice.</summary>
         readonly Dictionary<string, (string Payload, DateTime At, List<byte[]> Replies)> answered = new Dictionary<string, (string, DateTime, List<byte[]>)>();
         readonly List<string> printed = new List<string>();
+        /// <summary>The last Wi-Fi a device could not join, so repeated ESP-Touch datagrams are refused quietly.</summary>
+        readonly Dictionary<Device, string> refused = new Dictionary<Device, string>();
         readonly CancellationTokenSource stop = new CancellationTokenSource();
         readonly IPAddress lan, hotspot;
         UdpClient lanSocket, hotspotSocket, esptouchSocket;
@@ -210,9 +212,12 @@ namespace UapDevice
                 network = Find(ssid);
                 if (network == null || network.Password != password)
                 {
-                    Print(d.Uid + " could not join " + ssid + (network == null ? ": no such network" : ": wrong password"));
+                    if (!refused.TryGetValue(d, out string last) || last != ssid + "\n" + password)
+                        Print(d.Uid + " could not join " + ssid + (network == null ? ": no such network" : ": wrong password"));
+                    refused[d] = ssid + "\n" + password;
                     return false;
                 }
+                refused.Remove(d);
                 d.Ssid = network.Ssid;
                 d.Password = network.Password;
                 d.Bssid = network.Bssid;
