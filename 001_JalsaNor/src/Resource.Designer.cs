@@ -246,7 +246,7 @@ namespace JalsaNor
 			public const int ivCircle = 0x7f0f0133;
 			public const int ivDelete = 0x7f0f011e;
 			public const int ivDevice = 0x7f0f00c7;
-			public const int ivDeviceImage = 0x7f0f0012;
+			public const int ivDeviceImage = 0x7f0f000f;
 			public const int ivEye = 0x7f0f0194;
 			public const int ivFast = 0x7f0f0128;
 			public const int ivFound = 0x7f0f000c;
@@ -268,7 +268,7 @@ namespace JalsaNor
 			public const int ivServerConnection = 0x7f0f00a9;
 			public const int ivSort = 0x7f0f0127;
 			public const int ivTVAdd = 0x7f0f01a9;
-			public const int ivWifi = 0x7f0f0014;
+			public const int ivWifi = 0x7f0f0011;
 			public const int iv_activity_edit_device_detail_icon = 0x7f0f0139;
 			public const int iv_bg = 0x7f0f00bf;
 			public const int iv_device_image = 0x7f0f0141;
@@ -292,7 +292,7 @@ namespace JalsaNor
 			public const int llKnx = 0x7f0f0077;
 			public const int llLayout = 0x7f0f0025;
 			public const int llLeft = 0x7f0f0095;
-			public const int llLoader = 0x7f0f0011;
+			public const int llLoader = 0x7f0f001a;
 			public const int llLockMenuIcon = 0x7f0f0188;
 			public const int llMain = 0x7f0f0060;
 			public const int llMode = 0x7f0f01e5;
@@ -311,8 +311,8 @@ namespace JalsaNor
 			public const int llSeekbar = 0x7f0f00ed;
 			public const int llSettingFromDevice = 0x7f0f016e;
 			public const int llToolbar = 0x7f0f0003;
-			public const int llYwayDeviceList = 0x7f0f0010;
-			public const int llYwayStateOff = 0x7f0f000f;
+			public const int llYwayDeviceList = 0x7f0f0019;
+			public const int llYwayStateOff = 0x7f0f0015;
 			public const int ll_actionDelay = 0x7f0f0157;
 			public const int ll_activity_edit_device_detail_toolbar = 0x7f0f013d;
 			public const int ll_add_home_toolbar = 0x7f0f005d;
@@ -479,7 +479,7 @@ namespace JalsaNor
 			public const int sPullStart = 0x7f0f01e3;
 			public const int sRGB = 0x7f0f01f4;
 			public const int sResetFactory = 0x7f0f017b;
-			public const int sYwayState = 0x7f0f001a;
+			public const int sYwayState = 0x7f0f0014;
 			public const int s_notification = 0x7f0f002e;
 			public const int scrollView = 0x7f0f0112;
 			public const int secondPicker = 0x7f0f00ba;
@@ -506,15 +506,15 @@ namespace JalsaNor
 			public const int toolbar = 0x7f0f0043;
 			public const int tv = 0x7f0f00c0;
 			public const int tvAcTempVal = 0x7f0f01df;
-			public const int tvAccessPoint = 0x7f0f0016;
+			public const int tvAccessPoint = 0x7f0f0012;
 			public const int tvAddRoom = 0x7f0f0042;
-			public const int tvAddingYwayDevice = 0x7f0f0018;
+			public const int tvAddingYwayDevice = 0x7f0f0017;
 			public const int tvAgree = 0x7f0f0066;
 			public const int tvBrandName = 0x7f0f01eb;
 			public const int tvCalibrationVal = 0x7f0f017e;
 			public const int tvChooseProtocol = 0x7f0f0082;
 			public const int tvCompatible = 0x7f0f00ef;
-			public const int tvConnetedDeviceCount = 0x7f0f0017;
+			public const int tvConnetedDeviceCount = 0x7f0f0016;
 			public const int tvContent = 0x7f0f0047;
 			public const int tvCountryCode = 0x7f0f0191;
 			public const int tvDatetime = 0x7f0f0135;
@@ -544,7 +544,7 @@ namespace JalsaNor
 			public const int tvLockUserDisplay = 0x7f0f0186;
 			public const int tvMaxTemperature = 0x7f0f009e;
 			public const int tvMinTemperature = 0x7f0f009f;
-			public const int tvName = 0x7f0f0015;
+			public const int tvName = 0x7f0f0010;
 			public const int tvNameSenario = 0x7f0f0126;
 			public const int tvNameTitle = 0x7f0f0063;
 			public const int tvNickName = 0x7f0f019e;
@@ -582,7 +582,7 @@ namespace JalsaNor
 			public const int tvValue5 = 0x7f0f01bc;
 			public const int tvVersion = 0x7f0f01a0;
 			public const int tvWindSpeed = 0x7f0f00a1;
-			public const int tvYwayList = 0x7f0f0019;
+			public const int tvYwayList = 0x7f0f0018;
 			public const int tv_Agree = 0x7f0f00bd;
 			public const int tv_Disagree = 0x7f0f00be;
 			public const int tv_activity_edit_device_deatail_device_name = 0x7f0f0137;
