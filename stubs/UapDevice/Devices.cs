@@ -45,9 +45,9 @@ namespace UapDevice
         readonly List<Device> devices = new List<Device>();
         readonly Dictionary<Device, Link> links = new Dictionary<Device, Link>();
         readonly Dictionary<Device, int> seqs = new Dictionary<Device, int>();
-        /// <summary>Per device, sender and opcode: the last request's payload and answers, so a copy of it (the app sends each
-        /// command by UDP and the relay, and again until acked) within 2 s gets the same datagrams and changes nothing twice.</summary>
-        readonly Dictionary<string, (string Payload, DateTime At, List<byte[]> Replies)> answered = new Dictionary<string, (string, DateTime, List<byte[]>)>();
+        /// <summary>Devices greeting a phone, and devices fetching firmware: a copy of the request that started either (the app
+        /// sends each by UDP and through the relay) starts nothing more.</summary>
+        readonly HashSet<Device> greeting = new HashSet<Device>(), updating = new HashSet<Device>();
         readonly List<string> printed = new List<string>();
         /// <summary>The last Wi-Fi a device could not join, so repeated ESP-Touch datagrams are refused quietly.</summary>
         readonly Dictionary<Device, string> refused = new Dictionary<Device, string>();
@@ -55,7 +55,8 @@ namespace UapDevice
         readonly IPAddress lan, hotspot;
         UdpClient lanSocket, hotspotSocket, esptouchSocket;
         NetMQPoller poller;
-        int made;
+        /// <summary>Devices made in this process without a uid: their number makes theirs.</summary>
+        static int made;
 
         Devices(Setup setup)
         {
@@ -141,7 +142,7 @@ namespace UapDevice
             Device device;
             lock (gate)
             {
-                string uid = spec.Uid?.Length == 12 ? Wire.Serial(spec.Uid) : spec.Uid?.ToUpperInvariant() ?? Wire.Serial("DE" + (Environment.ProcessId & 0xffff).ToString("X4") + (++made).ToString("X6"));
+                string uid = spec.Uid?.Length == 12 ? Wire.Serial(spec.Uid) : spec.Uid?.ToUpperInvariant() ?? Wire.Serial("DE" + (Environment.ProcessId & 0xffff).ToString("X4") + Interlocked.Increment(ref made).ToString("X6"));
                 if (!Wire.IsSerial(uid))
                     throw new ArgumentException(uid + " is not a UAP serial (16 hex digits whose last four check the rest)");
                 if (devices.Any(d => d.Uid == uid))
@@ -186,6 +187,8 @@ namespace UapDevice
                 device.Powered = on;
             }
             Print(device.Uid + (on ? " switched on" : " switched off"));
+            if (on && poller != null)
+                OnPoller(() => HeartBeat(device));
         }
 
         // ---- networks ----
@@ -223,7 +226,14 @@ namespace UapDevice
                 d.Bssid = network.Bssid;
                 d.Greeted = false;
             }
+            lock (gate)
+            {
+                if (!greeting.Add(d))
+                    return true;
+            }
             Print(d.Uid + " joined " + ssid + "; greeting " + phone);
+            if (poller != null)
+                OnPoller(() => HeartBeat(d));
             new Thread(() => Greet(d, phone)) { IsBackground = true }.Start();
             return true;
         }
@@ -237,11 +247,13 @@ namespace UapDevice
                 lock (gate)
                 {
                     if (d.Greeted || !Online(d))
-                        return;
+                        break;
                 }
                 Send(lanSocket, Next(d, Wire.Broadcast, "000a", "00" + Identity(d, Path.Lan)), new IPEndPoint(phone, UapPort));
                 Thread.Sleep(1000);
             }
+            lock (gate)
+                greeting.Remove(d);
         }
 
         // ---- receiving ----
@@ -317,24 +329,8 @@ namespace UapDevice
                 }
                 if (!reachable)
                     continue;
-                string key = d.Uid + message.Envelope.src + message.OpCode;
-                List<byte[]> replies;
-                lock (answered)
-                {
-                    if (answered.TryGetValue(key, out var earlier) && earlier.Payload == message.Payload && earlier.At > DateTime.UtcNow.AddSeconds(-2))
-                    {
-                        earlier.Replies.ForEach(reply);
-                        continue;
-                    }
-                    replies = new List<byte[]>();
-                    answered[key] = (message.Payload, DateTime.UtcNow, replies);
-                }
                 foreach (var answer in Answer(d, message, path, reply))
-                {
-                    lock (answered)
-                        replies.Add(answer);
                     reply(answer);
-                }
             }
         }
 
@@ -393,8 +389,13 @@ namespace UapDevice
                     break;
                 case "000c":
                     string url = Wire.Text(p);
+                    lock (gate)
+                    {
+                        if (!updating.Add(d))
+                            break;
+                    }
                     Print(d.Uid + " told to update from " + url);
-                    Task.Run(() => Update(d, to, url, send));
+                    Task.Run(() => Update(d, to, url, send)).ContinueWith(_ => { lock (gate) updating.Remove(d); });
                     break;
                 case "7ff8" when p.Length >= 4:
                     int channel = Convert.ToInt32(p.Substring(0, 2), 16), level = Convert.ToInt32(p.Substring(2, 2), 16);

@@ -116,6 +116,8 @@ namespace JalsaNor.Controller
             Listener();
             FillSpinnerItem();
 
+            // Subscribed before the request so a quick answer is not missed; OnStart subscribes it once again.
+            APIClient.Instance.ServerSignInResponseEvent += Instance_ServerSignInResponseEvent;
             new Thread(new ThreadStart(delegate
             {
                 APIClient.Instance.SignInRequest(mobile, password);
@@ -953,6 +955,7 @@ namespace JalsaNor.Controller
             // that arrive while the activity is hidden are not handled here. The search and update
             // handlers are subscribed in OnCreate and are never removed in the code shown.
             APIClient.Instance.ServerSmartDeviceSyncEvent += Instance_ServerSmartDeviceSyncEvent;
+            APIClient.Instance.ServerSignInResponseEvent -= Instance_ServerSignInResponseEvent;
             APIClient.Instance.ServerSignInResponseEvent += Instance_ServerSignInResponseEvent;
             APIClient.Instance.ServerAddDeleteSmartDeviceEvent += Instance_ServerAddDeleteSmartDeviceEvent;
         }

@@ -39,6 +39,8 @@ namespace Android.Host
 
         public HostDriver()
         {
+            // The UI thread exists before the host is published as Current, where other threads may reach it at once.
+            UiLoop = new UiLoop { OnCrash = Crash };
             HostDriver previous;
             lock (CurrentGate)
             {
@@ -48,7 +50,6 @@ namespace Android.Host
             previous?.Dispose();
             SharedPreferences.Reset();
             PackageData.Reset();
-            UiLoop = new UiLoop { OnCrash = Crash };
         }
 
         /// <summary>The host of this process, made on first use.</summary>

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.Host;
+using Android.Webkit;
+using Android.Widget;
+using JalsaNor.Controller;
+using MelsaLix;
+using MelsaLix.Models.APIModel;
+using MelsaLix.Models.DbModel;
+using Newtonsoft.Json;
+using UapDevice;
+using Xunit;
+
+namespace JalsaNor.Tests
+{
+    /// <summary>
+    /// Device jobs through the screens, a new account each, with the cloud stand-in and the device stand-in on loopback
+    /// (the devices on 127.0.0.2, a pairing hotspot on 127.0.0.3, the Wi-Fi "HomeWiFi" with password "secret").
+    /// </summary>
+    [Collection("Cloud")]
+    public class DeviceTests : IDisposable
+    {
+        readonly string data = Path.Combine(Path.GetTempPath(), "jalsanor-devices-" + Guid.NewGuid().ToString("N"));
+        readonly HostDriver host;
+        readonly Devices devices;
+        string phone;
+
+        public DeviceTests()
+        {
+            Environment.SetEnvironmentVariable("ANDROID_DATA", data);
+            host = new HostDriver { Output = null };
+            var setup = new Setup { Relay = TestCloud.Server.Relay.Address };
+            setup.Networks.Add(new Network { Ssid = "HomeWiFi", Password = "secret", Bssid = "02:00:00:00:00:00" });
+            devices = Devices.Start(setup, _ => { });
+        }
+
+        public void Dispose()
+        {
+            host.Dispose();
+            devices.Dispose();
+            ResetDatabase();
+        }
+
+        /// <summary>The app's database (one per process) back to its seed, as signing out leaves it.</summary>
+        void ResetDatabase()
+        {
+            Directory.CreateDirectory(Path.Combine(data, "files"));
+            DBContext.dbpath ??= Path.Combine(data, "files", "nexiiodb.db");
+            DBContext.forceReplaceDB = true;
+            DBContext.Instance.ReInitilize();
+            DBContext.forceReplaceDB = false;
+        }
+
+        /// <summary>A new account, signed up through APIClient with the code the cloud texted.</summary>
+        string NewAccount()
+        {
+            var answers = new BlockingCollection<ServerMessageModel>();
+            void Got(object source, ServerResponseEvent e) => answers.Add(e.GetInfo());
+            var api = APIClient.Instance;
+            string number = "0913" + Random.Shared.Next(10000000).ToString("D7");
+            api.ServerSignUpResponseEvent += Got;
+            api.ServerGetVerificationCodeResponseEvent += Got;
+            api.ServerCheckVerificationCodeResponseEvent += Got;
+            api.ServerSetPasswordResponseEvent += Got;
+            try
+            {
+                foreach (Action step in new Action[] { () => api.SignUpRequest(number), () => api.GetVerificationCodeRequest(number),
+                    () => api.CheckVerificationCodeRequest(number, TestCloud.Server.Accounts.SentCode(number)), () => api.SetPasswordRequest(number, "secret1") })
+                {
+                    step();
+                    Assert.True(answers.TryTake(out _, TimeSpan.FromSeconds(10)));
+                }
+            }
+            finally
+            {
+                api.ServerSignUpResponseEvent -= Got;
+                api.ServerGetVerificationCodeResponseEvent -= Got;
+                api.ServerCheckVerificationCodeResponseEvent -= Got;
+                api.ServerSetPasswordResponseEvent -= Got;
+            }
+            return number;
+        }
+
+        /// <summary>A phone whose database starts from the seed (and the given devices), signed in to a new account whose cloud
+        /// has the given devices: the app goes from the splash to the home screen and syncs.</summary>
+        void SignIn(Device[] registered = null, T_Device[] local = null)
+        {
+            phone = NewAccount();
+            foreach (var d in registered ?? new Device[0])
+                Assert.True(TestCloud.Server.Accounts.RegisterDevice(phone, d.Uid.ToLowerInvariant(), d.ProductCode));
+            ResetDatabase();
+            foreach (var d in local ?? new T_Device[0])
+                Assert.True(DB_Device.AddOrUpdate(d));
+            Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", phone).Wait();
+            Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1").Wait();
+            string before = UAPClient.UAPCodeString;
+            host.StartMain();
+            Assert.True(host.WaitUntil(() => host.Activities.Any(a => a is HomeActivity) && UAPClient.UAPCodeString != before, 20000), host.Screen() + string.Join("\n", host.Printed));
+        }
+
+        WebView Page() => host.OnUi(() => host.FindView<WebView>("wvInstructionStep"));
+
+        string Text(string id) => host.OnUi(() => host.FindView<TextView>(id)?.Text);
+
+        string String(int id) => host.OnUi(() => host.TopActivity.Resources.GetString(id));
+
+        /// <summary>Home "+", a type, the Wi-Fi page (its script stores the Wi-Fi and opens the reset page), the reset page's
+        /// button: pairing by ESP-Touch starts.</summary>
+        void PairByEsptouch(int type, string password)
+        {
+            host.Click("ll_homeAddDevice");
+            host.Item("rvDevice", type);
+            Assert.True(host.WaitUntil(() => Page()?.Scripts.Contains("SetWifiName(\"HomeWiFi\")") == true));
+            host.Click("btnConfirm");
+            Assert.Contains("CheckValidation('SmartConfig')", Page().Scripts);
+            host.Js(new[] { ("SetWifiInformation", new[] { "HomeWiFi", password }), ("StartEzHelp", new string[0]) });
+            host.Click("btnConfirm");
+        }
+
+        [Fact]
+        public void C1_ASwitchPairedByEsptouchIsStoredRegisteredAndShown()
+        {
+            var device = devices.Add(new DeviceSpec { Type = "switch2" });
+            SignIn();
+            PairByEsptouch(1, "secret");
+            Assert.True(host.WaitUntil(() => host.TopActivity is EditDeviceInfoActivity, 20000));
+            Assert.Equal(phone, TestCloud.Server.Accounts.OwnerOf(device.Uid));
+            var stored = DB_Device.DeviceInfo(device.Uid);
+            Assert.Equal(device.ProductCode, stored.F_ProductCode);
+            Assert.Equal(1, stored.F_Extra11);
+            Assert.Equal(stored.F_DeviceName, Text("tv_device_name_info"));
+            Assert.True(device.Greeted);
+        }
+
+        [Fact]
+        public void C1_AWrongWifiPasswordEndsOnTheErrorScreenWhenThePairingTimeRunsOut()
+        {
+            var device = devices.Add(new DeviceSpec { Type = "switch1" });
+            SignIn();
+            PairByEsptouch(0, "wrong-password");
+            Assert.True(host.WaitUntil(() => devices.Printed.Contains(device.Uid + " could not join HomeWiFi: wrong password")));
+            // The progress page counts 1000 ticks of 100 ms; its clock is moved on to its last half second.
+            var progress = typeof(DeviceActivity).GetField("ProgressNo", BindingFlags.NonPublic | BindingFlags.Instance);
+            host.OnUi(() => progress.SetValue(host.TopActivity, 995));
+            Assert.True(host.WaitUntil(() => host.TopActivity is DeviceErrorActivity, 5000));
+            Assert.Null(DB_Device.DeviceInfo(device.Uid));
+            Assert.Null(TestCloud.Server.Accounts.OwnerOf(device.Uid));
+        }
+
+        [Fact]
+        public void C3_SignInAndRefreshBringTheAccountsDevicesAndTheirOnlineState()
+        {
+            var on = devices.Add(new DeviceSpec { Type = "switch1", Wifi = "HomeWiFi" });
+            var off = devices.Add(new DeviceSpec { Type = "socket", Wifi = "HomeWiFi" });
+            devices.Power(off, false);
+            var gone = new T_Device { F_DeviceUID = "de0000000000ffff", F_DeviceName = "Old", F_DeviceType = 1, F_PlaceID = 12, F_Extra11 = 1, F_ImageFromResource = 1, F_ImageResourceID = "WifiSwitch1G" };
+            SignIn(new[] { on, off }, new[] { gone });
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity));
+            Assert.Equal("2" + String(Resource.String.StringNewDevices) + "1" + String(Resource.String.StringDeletedDevices), Text("tvContent"));
+            Assert.Null(DB_Device.DeviceInfo(gone.F_DeviceUID));
+            Assert.True(host.WaitUntil(() => DB_Device.DeviceInfo(on.Uid)?.F_Extra12 == 4 && DB_Device.DeviceInfo(on.Uid).F_Extra20 == 3));
+            host.Click("tvDisAgree");
+
+            devices.Power(on, false);
+            devices.Power(off, true);
+            Assert.True(host.WaitUntil(() => host.FindView("ll_home_Refresh").Clickable));
+            host.Click("ll_home_Refresh");
+            Assert.True(host.WaitUntil(() => DB_Device.DeviceInfo(on.Uid).F_Extra12 == 0 && DB_Device.DeviceInfo(off.Uid).F_Extra12 == 4
+                && DB_Device.DeviceInfo(off.Uid).F_Extra20 == 3, 15000));
+        }
+
+        /// <summary>Signs in with one device of the account on Wi-Fi (the sign-in sync stores it) and opens a screen of it.</summary>
+        Device SignInWithADevice(Type screen, string extra)
+        {
+            var device = devices.Add(new DeviceSpec { Type = "switch1", Wifi = "HomeWiFi" });
+            SignIn(new[] { device });
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity));
+            host.Click("tvDisAgree");
+            host.Start(screen, new[] { extra + "=" + JsonConvert.SerializeObject(DB_Device.DeviceInfo(device.Uid)) });
+            return device;
+        }
+
+        [Fact]
+        public void C7_DeletingADeviceRemovesItFromTheAccountAndThePhone()
+        {
+            var device = SignInWithADevice(typeof(EditDeviceInfoActivity), "DeviceInfo_Edit");
+            host.Click("btn_delete");
+            host.Click("btn_delete");
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity && Text("tvContent") == String(Resource.String.str_success)));
+            Assert.Null(TestCloud.Server.Accounts.OwnerOf(device.Uid));
+            Assert.Null(DB_Device.DeviceInfo(device.Uid));
+            host.Click("tvDisAgree");
+            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity));
+        }
+
+        [Fact]
+        public void C9_AFirmwareUpdateFoundByTheCloudIsFetchedByTheDevice()
+        {
+            var device = SignInWithADevice(typeof(DeviceInfoActivity), "DeviceInfo");
+            Assert.True(host.WaitUntil(() => Text("tvDeviceInfoSoftware") == "1.0"), host.Screen());
+            host.Click("rlDeviceSettingCheckUpdate");
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity && Text("tvContent") == String(Resource.String.TXT_DEVICEINFO_UPDATE_CENTER_DIALOG)));
+            host.Click("tvAgree");
+            Assert.True(host.WaitUntil(() => Text("tvContent") == String(Resource.String.TXT_DEVICEINFO_SUCCESS_CENTER_DIALOG)));
+            Assert.Equal((1, 1), (device.SoftwareVersion, device.SoftwareRevision));
+            Assert.Contains(device.Uid + " updated to 1.1", devices.Printed);
+        }
+    }
+}
