@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Android.Host;
 using Android.Widget;
 using Xunit;
@@ -11,14 +10,16 @@ namespace JalsaNor.Tests
     /// <summary>
     /// The app's start as the host runs it: splash, then the welcome screen or the home screen.
     /// </summary>
+    [Collection("Cloud")]
     public class StartPathTests : IDisposable
     {
         readonly HostDriver host;
 
         public StartPathTests()
         {
-            Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "jalsanor-start-" + Guid.NewGuid().ToString("N")));
             host = new HostDriver { Output = null };
+            Xamarin.Essentials.SecureStorage.Remove("MobileNumber");
+            Xamarin.Essentials.SecureStorage.Remove("Password");
         }
 
         public void Dispose()
@@ -35,20 +36,31 @@ namespace JalsaNor.Tests
 
             host.Click("registerButton");
             Assert.IsType<JalsaNor.Controller.LoginActivity>(host.TopActivity);
+            WaitForDialCode();
+            WaitForDialCode();
             string signUp = host.FindView<Button>("btnLogin").Text;
             Assert.Equal(ViewStatesGone(), host.FindView<TextView>("tvForgetPass").Visibility);
             host.Back();
 
             host.Click("tVlogin");
             Assert.IsType<JalsaNor.Controller.LoginActivity>(host.TopActivity);
+            WaitForDialCode();
             Assert.NotEqual(signUp, host.FindView<Button>("btnLogin").Text);
+        }
+
+        /// <summary>
+        /// The sign-in screen fills the dial code from the IP location a second after it opens.
+        /// </summary>
+        void WaitForDialCode()
+        {
+            Assert.True(host.WaitUntil(() => host.FindView<TextView>("tvCountryCode").Text != ""));
         }
 
         [Fact]
         public void StoredCredentialsGoOnToTheHomeScreen()
         {
-            Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", "09120000000").Wait();
-            Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1").Wait();
+            Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", TestCloud.Register("secret1"));
+            Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1");
             host.StartMain();
             Assert.True(host.WaitUntil(() => host.TopActivity is JalsaNor.Controller.HomeActivity));
         }

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Concurrent;
+using System.IO;
 using System.Runtime.CompilerServices;
+using MelsaLix;
+using MelsaLix.Models.APIModel;
 using Xunit;
 
 namespace JalsaNor.Tests
@@ -21,6 +25,42 @@ namespace JalsaNor.Tests
             Environment.SetEnvironmentVariable("RALRONIA_API_URL", Server.Url + "/Api/io");
             Environment.SetEnvironmentVariable("RALRONIA_UPDATE_URL", Server.Url + "/Api/CheckAppUpdate");
             Environment.SetEnvironmentVariable("RALRONIA_IPLOCATION_URL", Server.Url + "/json");
+            // One phone for the run: what an app thread still reads after its test has ended is there.
+            Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "jalsanor-phone-" + Guid.NewGuid().ToString("N")));
+        }
+
+        /// <summary>
+        /// A new phone number signed up with this password the way the app does it, for tests that start signed in.
+        /// </summary>
+        public static string Register(string password)
+        {
+            var api = APIClient.Instance;
+            var answers = new BlockingCollection<ServerMessageModel>();
+            APIClientEvents.APIClientServerSignUpResponseEvent signUp = (s, e) => answers.Add(e.GetInfo());
+            APIClientEvents.APIClientServerGetVerificationCodeResponseEvent getCode = (s, e) => answers.Add(e.GetInfo());
+            APIClientEvents.APIClientServerCheckVerificationCodeResponseEvent checkCode = (s, e) => answers.Add(e.GetInfo());
+            APIClientEvents.APIClientServerSetPasswordResponseEvent setPassword = (s, e) => answers.Add(e.GetInfo());
+            api.ServerSignUpResponseEvent += signUp;
+            api.ServerGetVerificationCodeResponseEvent += getCode;
+            api.ServerCheckVerificationCodeResponseEvent += checkCode;
+            api.ServerSetPasswordResponseEvent += setPassword;
+            try
+            {
+                string phone = "0912" + Random.Shared.Next(10000000).ToString("D7");
+                Action<Action> ask = request => { request(); Assert.True(answers.TryTake(out _, TimeSpan.FromSeconds(10)), "no answer"); };
+                ask(() => api.SignUpRequest(phone));
+                ask(() => api.GetVerificationCodeRequest(phone));
+                ask(() => api.CheckVerificationCodeRequest(phone, Server.Accounts.SentCode(phone)));
+                ask(() => api.SetPasswordRequest(phone, password));
+                return phone;
+            }
+            finally
+            {
+                api.ServerSignUpResponseEvent -= signUp;
+                api.ServerGetVerificationCodeResponseEvent -= getCode;
+                api.ServerCheckVerificationCodeResponseEvent -= checkCode;
+                api.ServerSetPasswordResponseEvent -= setPassword;
+            }
         }
     }
 
