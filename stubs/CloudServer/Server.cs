@@ -1,5 +1,7 @@
 // The cloud stand-in: the web host on loopback; each route hands its request to the part that answers it.
 using System;
+using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -16,7 +18,8 @@ namespace CloudServer
     /// <summary>
     /// One running cloud stand-in: the cloud API (/Api/io), the update API (/Api/CheckAppUpdate) with the
     /// file it offers (/Download/…), IP location (/json, as ip-api.com) and current weather
-    /// (/data/2.5/weather, as OpenWeatherMap). Start it on a loopback URL ("http://127.0.0.1:0" takes a
+    /// (/data/2.5/weather, as OpenWeatherMap), and each UAP code's database backup (/Api/DbBackup?uap=…:
+    /// POST the file to keep it, GET to fetch it back). Start it on a loopback URL ("http://127.0.0.1:0" takes a
     /// free port, which Url then names); Dispose stops it.
     /// </summary>
     public sealed class Server : IDisposable
@@ -27,6 +30,8 @@ namespace CloudServer
         public string Url { get; private set; }
         public Accounts Accounts { get; } = new Accounts();
         public Updates Updates { get; } = new Updates();
+        /// <summary>The last database file backed up for each UAP code.</summary>
+        public ConcurrentDictionary<string, byte[]> Backups { get; } = new ConcurrentDictionary<string, byte[]>();
 
         Server(WebApplication app)
         {
@@ -50,6 +55,15 @@ namespace CloudServer
                 server.Updates.FileFor(name) is string file
                     ? Results.File(file, "application/vnd.android.package-archive", enableRangeProcessing: true)
                     : Results.NotFound());
+            app.MapPost("/Api/DbBackup", async (HttpRequest req, string uap) =>
+            {
+                var file = new MemoryStream();
+                await req.Body.CopyToAsync(file);
+                server.Backups[uap] = file.ToArray();
+                return Results.Ok();
+            });
+            app.MapGet("/Api/DbBackup", (string uap) =>
+                server.Backups.TryGetValue(uap, out byte[] file) ? Results.Bytes(file, "application/vnd.sqlite3") : Results.NotFound());
             app.MapGet("/json", (HttpContext ctx) => Results.Content(Outside.IpLocation(ctx.Connection.RemoteIpAddress), "application/json"));
             app.MapGet("/data/2.5/weather", (HttpRequest req) => Outside.Weather(req.Query["lat"], req.Query["lon"], req.Query["units"]));
             app.StartAsync().GetAwaiter().GetResult();

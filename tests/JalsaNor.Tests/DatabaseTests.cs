@@ -88,5 +88,32 @@ namespace JalsaNor.Tests
             Assert.Null(DBContext.GetObjectKeeper<T_Device>());
             Assert.Same(objects, DBContext.GetObjectKeeper<List<object>>());
         }
+
+        [Fact]
+        public void ABackupInTheCloudComesBackOnRestore()
+        {
+            var said = new List<string>();
+            DBContextDatabaseCloudEvent handler = (s, e) => said.Add(e.GetInfo());
+            DBContext.Instance.DbBackUpRestoreCloudEvent += handler;
+            try
+            {
+                var place = new T_Place { F_Name = "Backed up" };
+                DB_Place.AddPlace(place);
+                DBContext.Instance.BackupDBtoCloud("C0DE42");
+                place.F_Name = "Changed";
+                DB_Place.UpdatePlace(place);
+
+                DBContext.Instance.RestoreDBFromCloud("C0DE42");
+                Assert.Equal("Backed up", DB_Place.PlaceInfo(place.F_ID).F_Name);
+                DBContext.Instance.RestoreDBFromCloud("NEVERBACKEDUP");
+                Assert.Equal("Backed up", DB_Place.PlaceInfo(place.F_ID).F_Name);
+                Assert.Equal(new[] { "backup@uploadpercent@0", "backup@uploadpercent@100", "backup@success" }, said.Take(3));
+                Assert.Equal(new[] { "restore@downloadpercent@100", "restore@success", "restore@fail" }, said.Skip(said.Count - 3));
+            }
+            finally
+            {
+                DBContext.Instance.DbBackUpRestoreCloudEvent -= handler;
+            }
+        }
     }
 }
