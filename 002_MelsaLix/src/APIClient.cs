@@ -32,10 +32,12 @@ namespace MelsaLix
         /// </summary>
         public static string DeviceToken = "";
         /// <summary>
-        /// One dictionary is shared by all requests. Each request clears it and then adds the
-        /// single "value" field.
+        /// One dictionary per thread, so requests started at once on several threads (the home
+        /// screen signs in on a worker thread while the Me tab asks for the profile) do not clear or
+        /// fill each other's. Each request clears it and then adds the single "value" field.
         /// </summary>
-        private Dictionary<string, string> RequestContentDictionary = new Dictionary<string, string>();
+        [ThreadStatic] private static Dictionary<string, string> requestContent;
+        private Dictionary<string, string> RequestContentDictionary => requestContent ??= new Dictionary<string, string>();
         #region CallBack Event
         public event APIClientServerSignUpResponseEvent ServerSignUpResponseEvent;
         public event APIClientServerSignInResponseEvent ServerSignInResponseEvent;

@@ -94,7 +94,8 @@ namespace Android.Support.V4.App
 
         internal FragmentActivity Host { get; }
 
-        public virtual IList<Fragment> Fragments => fragments;
+        /// <summary>A copy of the added fragments, as the support library's getFragments() gives: changing it changes nothing.</summary>
+        public virtual IList<Fragment> Fragments => fragments.ToList();
 
         /// <summary>Attaches a fragment, creates its view into the container, and brings it to the activity's state.</summary>
         internal void Add(Fragment fragment, ViewGroup container)

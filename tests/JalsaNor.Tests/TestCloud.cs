@@ -25,6 +25,7 @@ namespace JalsaNor.Tests
             Environment.SetEnvironmentVariable("RALRONIA_API_URL", Server.Url + "/Api/io");
             Environment.SetEnvironmentVariable("RALRONIA_UPDATE_URL", Server.Url + "/Api/CheckAppUpdate");
             Environment.SetEnvironmentVariable("RALRONIA_IPLOCATION_URL", Server.Url + "/json");
+            Environment.SetEnvironmentVariable("RALRONIA_WEATHER_URL", Server.Url + "/data/2.5/weather");
             // One phone for the run: what an app thread still reads after its test has ended is there.
             Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "jalsanor-phone-" + Guid.NewGuid().ToString("N")));
         }

@@ -1,4 +1,4 @@
-// Part of the Android stand-in: the user's hand — start activities, find views by id name, click/type/check/seek/select, run page scripts' calls, push messages, back, and print the screen.
+// Part of the Android stand-in: the user's hand — start activities, find views by id name, click/type/check/seek/select, run page scripts' calls, push messages, tap notifications, back, and print the screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -313,6 +313,15 @@ namespace Android.Host
             WaitIdle();
         }
 
+        /// <summary>Taps the posted notification with that id, as in the shade: its content intent starts in a new task.</summary>
+        public void TapNotification(int id) => Act(() =>
+        {
+            var notification = TakeNotification(id) ?? throw new InvalidOperationException("no notification " + id);
+            var intent = notification.ContentIntent?.Intent ?? throw new InvalidOperationException("notification " + id + " opens nothing");
+            intent.AddFlags(ActivityFlags.NewTask);
+            StartActivity(Application, intent, -1);
+        });
+
         /// <summary>The back key: closes the top popup, or tells the top activity (OnBackPressed).</summary>
         public void Back() => Act(() =>
         {
@@ -401,7 +410,7 @@ namespace Android.Host
 
         /// <summary>
         /// Runs one command line: screen, click &lt;id&gt;, type &lt;id&gt; &lt;text&gt;, check &lt;id&gt;, seek &lt;id&gt; &lt;n&gt;, select &lt;id&gt; &lt;n&gt;,
-        /// item &lt;list-id&gt; &lt;n&gt; [&lt;id&gt;], js &lt;method&gt; [args…], push &lt;json&gt;, back, wait &lt;ms&gt;, start &lt;class&gt; [extras…].
+        /// item &lt;list-id&gt; &lt;n&gt; [&lt;id&gt;], js &lt;method&gt; [args…], push &lt;json&gt;, notification &lt;id&gt;, back, wait &lt;ms&gt;, start &lt;class&gt; [extras…].
         /// Returns the screen after it (or the error), null for quit.
         /// </summary>
         public string Execute(string line)
@@ -428,6 +437,7 @@ namespace Android.Host
                         note = "js " + words[1] + " returned " + (result == null ? "nothing" : "\"" + result + "\"");
                         break;
                     case "push": Push(rest); break;
+                    case "notification": TapNotification(int.Parse(Arg(words, 1), CultureInfo.InvariantCulture)); break;
                     case "back": Back(); break;
                     case "wait": Wait(int.Parse(Arg(words, 1), CultureInfo.InvariantCulture)); break;
                     case "start": Start(Arg(words, 1), words.Skip(2)); break;

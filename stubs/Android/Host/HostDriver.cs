@@ -315,12 +315,14 @@ namespace Android.Host
 
         /// <summary>Notifications posted and not cancelled, by id.</summary>
         public Dictionary<int, string> Notifications { get; } = new Dictionary<int, string>();
+        readonly Dictionary<int, Notification> posted = new Dictionary<int, Notification>();
 
         internal void PostNotification(int id, Notification notification)
         {
             lock (Notifications)
             {
                 Notifications[id] = notification.ToString();
+                posted[id] = notification;
             }
             Print("[notification] " + notification);
         }
@@ -330,6 +332,22 @@ namespace Android.Host
             lock (Notifications)
             {
                 Notifications.Clear();
+                posted.Clear();
+            }
+        }
+
+        /// <summary>The posted notification with that id, taken out of the shade when it cancels itself on a tap; null when none is posted.</summary>
+        internal Notification TakeNotification(int id)
+        {
+            lock (Notifications)
+            {
+                if (!posted.TryGetValue(id, out var notification)) return null;
+                if (notification.AutoCancel)
+                {
+                    Notifications.Remove(id);
+                    posted.Remove(id);
+                }
+                return notification;
             }
         }
 
