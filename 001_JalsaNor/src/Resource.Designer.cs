@@ -46,11 +46,11 @@ namespace JalsaNor
 		}
 		public partial class Color
 		{
-			public const int FImageGray = 0x7f060000;
-			public const int SubGreen = 0x7f060004;
-			public const int myd = 0x7f060001;
-			public const int myd1 = 0x7f060002;
-			public const int qs = 0x7f060003;
+			public const int FImageGray = 0x7f070000;
+			public const int SubGreen = 0x7f070004;
+			public const int myd = 0x7f070001;
+			public const int myd1 = 0x7f070002;
+			public const int qs = 0x7f070003;
 		}
 		public partial class Drawable
 		{
@@ -1117,11 +1117,11 @@ namespace JalsaNor
 		}
 		public partial class Style
 		{
-			public const int AppTheme = 0x7f070000;
-			public const int AppThemeFullScreen = 0x7f070001;
-			public const int CustomTheme = 0x7f070002;
-			public const int FloatingModalTheme = 0x7f070003;
-			public const int Splash = 0x7f070004;
+			public const int AppTheme = 0x7f080000;
+			public const int AppThemeFullScreen = 0x7f080001;
+			public const int CustomTheme = 0x7f080002;
+			public const int FloatingModalTheme = 0x7f080003;
+			public const int Splash = 0x7f080004;
 		}
 		public partial class Styleable
 		{
@@ -1149,6 +1149,10 @@ namespace JalsaNor
 			public const int PersianDatePicker_yearRange = 7;
 			public static int[] ProgressBar = new int[] { 0x7f010012 };
 			public const int ProgressBar_max = 0;
+		}
+		public partial class Xml
+		{
+			public const int file_paths = 0x7f060000;
 		}
 	}
 }

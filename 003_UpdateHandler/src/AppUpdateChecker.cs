@@ -102,7 +102,7 @@ namespace UpdateHandler
                     String softwareversionPackedString = (splitedsoftwareVersionArray[0]).ToString() + "." + (splitedsoftwareVersionArray[1]).ToString();
                     String hardwareversionPackedString = (splitedsoftwareVersionArray[2]).ToString() + ".0";
 
-                    UpdateHandler.Instance.CheckUpdateRequestCustomSoftware(hardwareversionPackedString, softwareversionPackedString);// Query the server
+                    UpdateHandler.Instance.CheckUpdateRequestCustomSoftware(softwareversionPackedString, hardwareversionPackedString);// Query the server
                 }
             }
             catch (Exception)

@@ -312,7 +312,7 @@ namespace UpdateHandler
                 // ".provider".
                 Android.Net.Uri fileUri = FileProvider.GetUriForFile(Android.App.Application.Context, Application.Context.PackageName + ".provider", file);
                 intent.SetDataAndType(fileUri,"application/vnd.android.package-archive");
-                intent.AddFlags(ActivityFlags.GrantReadUriPermission);
+                intent.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.NewTask);
                 Android.App.Application.Context.StartActivity(intent);
             }
 

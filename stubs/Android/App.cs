@@ -278,8 +278,16 @@ namespace Android.Support.V4.Content
 
     public class FileProvider : Android.Content.ContentProvider
     {
-        /// <summary>content://&lt;authority&gt;/files&lt;absolute path&gt;; the content resolver opens it as that file.</summary>
-        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) => Android.Net.Uri.Parse("content://" + authority + "/files" + file.AbsolutePath);
+        /// <summary>
+        /// content://&lt;authority&gt;/files&lt;absolute path&gt;; the content resolver opens it as that file. As on Android, the
+        /// authority must be a provider that the app's manifest declares, with a root in its paths file that holds the file.
+        /// </summary>
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            if (!PackageData.Installed.SharesFile(authority, file.AbsolutePath))
+                throw new Java.Lang.IllegalArgumentException("Failed to find configured root that contains " + file.AbsolutePath + " (provider " + authority + ")");
+            return Android.Net.Uri.Parse("content://" + authority + "/files" + file.AbsolutePath);
+        }
     }
 }
 

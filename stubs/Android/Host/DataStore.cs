@@ -161,6 +161,8 @@ namespace Android.Host
         public string VersionName = "";
         public int VersionCode;
         public readonly List<byte[]> Certificates = new List<byte[]>();
+        /// <summary>Authority of each declared provider → the file of its FILE_PROVIDER_PATHS meta-data (null when none).</summary>
+        public readonly Dictionary<string, string> Providers = new Dictionary<string, string>();
 
         public static PackageData Installed => installed ?? (installed = LoadInstalled());
 
@@ -169,7 +171,7 @@ namespace Android.Host
         static PackageData LoadInstalled()
         {
             string manifest = FindManifest();
-            var data = manifest != null ? FromManifest(XDocument.Load(manifest)) : new PackageData { PackageName = "com." + (HostDriver.AppAssembly?.GetName().Name ?? "app").ToLowerInvariant(), VersionName = "1.0", VersionCode = 1 };
+            var data = manifest != null ? FromManifest(XDocument.Load(manifest), Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(manifest)), "Resources")) : new PackageData { PackageName = "com." + (HostDriver.AppAssembly?.GetName().Name ?? "app").ToLowerInvariant(), VersionName = "1.0", VersionCode = 1 };
             data.PackageName = Environment.GetEnvironmentVariable("ANDROID_PACKAGE_NAME") ?? data.PackageName;
             data.VersionName = Environment.GetEnvironmentVariable("ANDROID_VERSION_NAME") ?? data.VersionName;
             if (int.TryParse(Environment.GetEnvironmentVariable("ANDROID_VERSION_CODE"), out int code)) data.VersionCode = code;
@@ -189,17 +191,48 @@ namespace Android.Host
             return Directory.GetDirectories(AppContext.BaseDirectory).Select(d => Path.Combine(d, "Properties", "AndroidManifest.xml")).FirstOrDefault(File.Exists);
         }
 
-        public static PackageData FromManifest(XDocument manifest)
+        static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        /// <summary>resources: the part's Resources folder, where a provider's @xml/… paths file is found.</summary>
+        public static PackageData FromManifest(XDocument manifest, string resources = null)
         {
-            XNamespace android = "http://schemas.android.com/apk/res/android";
             var root = manifest.Root;
-            int.TryParse((string)root.Attribute(android + "versionCode"), out int code);
-            return new PackageData
+            int.TryParse((string)root.Attribute(AndroidNs + "versionCode"), out int code);
+            var data = new PackageData
             {
                 PackageName = (string)root.Attribute("package") ?? "",
-                VersionName = (string)root.Attribute(android + "versionName") ?? "",
+                VersionName = (string)root.Attribute(AndroidNs + "versionName") ?? "",
                 VersionCode = code
             };
+            foreach (var provider in root.Descendants("provider"))
+            {
+                string paths = (string)provider.Elements("meta-data").FirstOrDefault(m => ((string)m.Attribute(AndroidNs + "name") ?? "").EndsWith(".FILE_PROVIDER_PATHS"))?.Attribute(AndroidNs + "resource");
+                foreach (string authority in ((string)provider.Attribute(AndroidNs + "authorities") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+                    data.Providers[authority] = paths != null && resources != null && paths.StartsWith("@xml/") ? Path.Combine(resources, "xml", paths.Substring(5) + ".xml") : null;
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// Whether the declared provider of this authority shares the file: it lies under one of the roots of the provider's paths file
+        /// (external-path, files-path, cache-path), as FileProvider requires.
+        /// </summary>
+        public bool SharesFile(string authority, string path)
+        {
+            if (!Providers.TryGetValue(authority, out string paths) || paths == null || !File.Exists(paths)) return false;
+            string full = Path.GetFullPath(path);
+            foreach (var root in XDocument.Load(paths).Root.Elements())
+            {
+                string dir = root.Name.LocalName switch
+                {
+                    "external-path" => Android.OS.Environment.ExternalStorageDirectory.AbsolutePath,
+                    "files-path" => DataStore.Folder("files"),
+                    "cache-path" => DataStore.Folder("cache"),
+                    _ => null
+                };
+                if (dir != null && full.StartsWith(Path.GetFullPath(Path.Combine(dir, (string)root.Attribute("path") ?? "")).TrimEnd('/') + "/", StringComparison.Ordinal)) return true;
+            }
+            return false;
         }
 
         public PackageInfo ToPackageInfo(PackageInfoFlags flags) => new PackageInfo
