@@ -29,8 +29,8 @@ namespace JalsaNor.Tests
 
         public void Dispose()
         {
-            host.Dispose();
             StorageHelper.SetLanguage("en");
+            host.Dispose();
         }
 
         /// <summary>A new account whose credentials the phone keeps, started to the home screen.</summary>

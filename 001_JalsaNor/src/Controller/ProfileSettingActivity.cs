@@ -124,7 +124,8 @@ namespace JalsaNor.Controller
         }
 
         /// <summary>
-        /// Save: the e-mail travels unchanged, as the server would otherwise clear it.
+        /// Save: the e-mail travels unchanged, as the server would otherwise clear it, and so does
+        /// the city when there are no cities to choose from.
         /// </summary>
         public void rightIconClicked()
         {
@@ -134,7 +135,8 @@ namespace JalsaNor.Controller
             profile.F_FirstName = etFirstName.Text;
             profile.F_LastName = etLastName.Text;
             profile.F_BirthDate = language == "fa" ? PersianDateConverter.ToPersianDate(birth) : birth.ToString("MM/dd/yyyy");
-            profile.F_cityID = cities[spCity.SelectedItemPosition].F_ID;
+            if (spCity.SelectedItemPosition >= 0)
+                profile.F_cityID = cities[spCity.SelectedItemPosition].F_ID;
 
             loader.ShowLoader();
             APIClient.Instance.SetProfileInfo(mobile, new CUModel
