@@ -32,10 +32,13 @@ namespace MelsaLix
         /// </summary>
         public static string DeviceToken = "";
         /// <summary>
-        /// One dictionary is shared by all requests. Each request clears it and then adds the
-        /// single "value" field.
+        /// Each request clears it and then adds the single "value" field. One dictionary a thread,
+        /// so requests sent at once from two threads (the silent sign-in and the Me tab's profile)
+        /// don't post each other's value.
         /// </summary>
-        private Dictionary<string, string> RequestContentDictionary = new Dictionary<string, string>();
+        [ThreadStatic]
+        private static Dictionary<string, string> requestContent;
+        private Dictionary<string, string> RequestContentDictionary => requestContent ??= new Dictionary<string, string>();
         #region CallBack Event
         public event APIClientServerSignUpResponseEvent ServerSignUpResponseEvent;
         public event APIClientServerSignInResponseEvent ServerSignInResponseEvent;

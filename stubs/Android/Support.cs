@@ -417,6 +417,8 @@ namespace Android.Support.V7.Widget
 
         public LayoutManager GetLayoutManager() => layoutManager;
 
+        internal ViewHolder HolderAt(int position) => position >= 0 && position < holders.Count ? holders[position] : null;
+
         public void SetLayoutManager(LayoutManager layout) => layoutManager = layout;
 
         public void ScrollToPosition(int position) => ScrolledTo = position;
@@ -548,12 +550,17 @@ namespace Android.Support.V7.Widget.Helper
         public const int Start = 16;
         public const int End = 32;
 
+        RecyclerView attached;
+
         public ItemTouchHelper(Callback callback) => TouchCallback = callback;
 
         public Callback TouchCallback { get; }
 
+        /// <summary>Takes drags on that list (the host's drag); null, or another list, lets go of the list it had.</summary>
         public void AttachToRecyclerView(RecyclerView recyclerView)
         {
+            if (attached != null && attached.TouchHelper == this) attached.TouchHelper = null;
+            attached = recyclerView;
             if (recyclerView != null) recyclerView.TouchHelper = this;
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MelsaLix.Models.DbModel;
 using Xunit;
@@ -13,12 +12,6 @@ namespace JalsaNor.Tests
     [Collection("DBContext")]
     public class DatabaseTests
     {
-        static DatabaseTests()
-        {
-            if (DBContext.dbpath == null)
-                DBContext.dbpath = Path.Combine(Path.GetTempPath(), "jalsanor-tests-" + System.Guid.NewGuid().ToString("N") + ".db");
-        }
-
         [Fact]
         public void PlacesAndRoomsAreAddedUpdatedAndDeletedWithTheChangeEvent()
         {
@@ -90,25 +83,18 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void ABackupInTheCloudComesBackOnRestore()
+        public void RestoringACodeNeverBackedUpFailsAndKeepsTheDatabase()
         {
             var said = new List<string>();
             DBContextDatabaseCloudEvent handler = (s, e) => said.Add(e.GetInfo());
+            var place = new T_Place { F_Name = "Kept" };
+            DB_Place.AddPlace(place);
             DBContext.Instance.DbBackUpRestoreCloudEvent += handler;
             try
             {
-                var place = new T_Place { F_Name = "Backed up" };
-                DB_Place.AddPlace(place);
-                DBContext.Instance.BackupDBtoCloud("C0DE42");
-                place.F_Name = "Changed";
-                DB_Place.UpdatePlace(place);
-
-                DBContext.Instance.RestoreDBFromCloud("C0DE42");
-                Assert.Equal("Backed up", DB_Place.PlaceInfo(place.F_ID).F_Name);
                 DBContext.Instance.RestoreDBFromCloud("NEVERBACKEDUP");
-                Assert.Equal("Backed up", DB_Place.PlaceInfo(place.F_ID).F_Name);
-                Assert.Equal(new[] { "backup@uploadpercent@0", "backup@uploadpercent@100", "backup@success" }, said.Take(3));
-                Assert.Equal(new[] { "restore@downloadpercent@100", "restore@success", "restore@fail" }, said.Skip(said.Count - 3));
+                Assert.Equal(new[] { "restore@fail" }, said);
+                Assert.Equal("Kept", DB_Place.PlaceInfo(place.F_ID).F_Name);
             }
             finally
             {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using MelsaLix;
 using MelsaLix.Models.APIModel;
+using MelsaLix.Models.DbModel;
 using Xunit;
 
 namespace JalsaNor.Tests
@@ -26,7 +27,10 @@ namespace JalsaNor.Tests
             Environment.SetEnvironmentVariable("RALRONIA_UPDATE_URL", Server.Url + "/Api/CheckAppUpdate");
             Environment.SetEnvironmentVariable("RALRONIA_IPLOCATION_URL", Server.Url + "/json");
             // One phone for the run: what an app thread still reads after its test has ended is there.
-            Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "jalsanor-phone-" + Guid.NewGuid().ToString("N")));
+            string phone = Path.Combine(Path.GetTempPath(), "jalsanor-phone-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("ANDROID_DATA", phone);
+            // Its database where SplashActivity puts it, for tests that open a screen past the splash.
+            DBContext.dbpath = Path.Combine(Directory.CreateDirectory(Path.Combine(phone, "files")).FullName, "nexiiodb.db");
         }
 
         /// <summary>

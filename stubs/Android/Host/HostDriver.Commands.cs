@@ -1,4 +1,4 @@
-// Part of the Android stand-in: the user's hand — start activities, find views by id name, click/type/check/seek/select, run page scripts' calls, push messages, back, and print the screen.
+// Part of the Android stand-in: the user's hand — start activities, find views by id name, click/type/check/seek/select/drag, run page scripts' calls, push messages, back, and print the screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -255,6 +255,26 @@ namespace Android.Host
             Tap(target, "row " + n + " of #" + listId);
         });
 
+        /// <summary>
+        /// Long-presses row <paramref name="from"/> of a list and drags it to row <paramref name="to"/>, past one row at a time
+        /// (the attached ItemTouchHelper's callback is asked to move it at each row, as on Android); the list needs a drag helper
+        /// whose movement flags let the row go that way.
+        /// </summary>
+        public void Drag(string listId, int from, int to) => Act(() =>
+        {
+            if (!(Need(listId) is RecyclerView list) || list.TouchHelper == null) throw new InvalidOperationException("#" + listId + " takes no drag");
+            var callback = list.TouchHelper.TouchCallback;
+            var dragged = list.HolderAt(from) ?? throw new InvalidOperationException("#" + listId + " has no row " + from);
+            int step = Math.Sign(to - from);
+            int direction = step < 0 ? Android.Support.V7.Widget.Helper.ItemTouchHelper.Up : Android.Support.V7.Widget.Helper.ItemTouchHelper.Down;
+            if (step != 0 && ((callback.GetMovementFlags(list, dragged) >> 16) & direction) == 0) throw new InvalidOperationException("row " + from + " of #" + listId + " can't be dragged that way");
+            for (int n = 0; n < Math.Abs(to - from); n++)
+            {
+                var target = list.HolderAt(dragged.AdapterPosition + step) ?? throw new InvalidOperationException("#" + listId + " has no row " + to);
+                callback.OnMove(list, dragged, target);
+            }
+        });
+
         /// <summary>The page calls a method of its JavaScript interface (on the WebView's bridge thread, as on Android); returns its result.</summary>
         public object Js(string method, params string[] args)
         {
@@ -401,7 +421,7 @@ namespace Android.Host
 
         /// <summary>
         /// Runs one command line: screen, click &lt;id&gt;, type &lt;id&gt; &lt;text&gt;, check &lt;id&gt;, seek &lt;id&gt; &lt;n&gt;, select &lt;id&gt; &lt;n&gt;,
-        /// item &lt;list-id&gt; &lt;n&gt; [&lt;id&gt;], js &lt;method&gt; [args…], push &lt;json&gt;, back, wait &lt;ms&gt;, start &lt;class&gt; [extras…].
+        /// item &lt;list-id&gt; &lt;n&gt; [&lt;id&gt;], drag &lt;list-id&gt; &lt;from&gt; &lt;to&gt;, js &lt;method&gt; [args…], push &lt;json&gt;, back, wait &lt;ms&gt;, start &lt;class&gt; [extras…].
         /// Returns the screen after it (or the error), null for quit.
         /// </summary>
         public string Execute(string line)
@@ -423,6 +443,7 @@ namespace Android.Host
                     case "seek": Seek(Arg(words, 1), int.Parse(Arg(words, 2), CultureInfo.InvariantCulture)); break;
                     case "select": Select(Arg(words, 1), int.Parse(Arg(words, 2), CultureInfo.InvariantCulture)); break;
                     case "item": Item(Arg(words, 1), int.Parse(Arg(words, 2), CultureInfo.InvariantCulture), words.Count > 3 ? words[3] : null); break;
+                    case "drag": Drag(Arg(words, 1), int.Parse(Arg(words, 2), CultureInfo.InvariantCulture), int.Parse(Arg(words, 3), CultureInfo.InvariantCulture)); break;
                     case "js":
                         var result = Js(Arg(words, 1), words.Skip(2).ToArray());
                         note = "js " + words[1] + " returned " + (result == null ? "nothing" : "\"" + result + "\"");
