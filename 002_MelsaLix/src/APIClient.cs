@@ -32,11 +32,12 @@ namespace MelsaLix
         /// </summary>
         public static string DeviceToken = "";
         /// <summary>
-        /// One dictionary per thread, so requests started at once on several threads (the home
-        /// screen signs in on a worker thread while the Me tab asks for the profile) do not clear or
-        /// fill each other's. Each request clears it and then adds the single "value" field.
+        /// Each request clears it and then adds the single "value" field. One dictionary a thread,
+        /// so requests sent at once from two threads (the silent sign-in and the Me tab's profile)
+        /// don't post each other's value.
         /// </summary>
-        [ThreadStatic] private static Dictionary<string, string> requestContent;
+        [ThreadStatic]
+        private static Dictionary<string, string> requestContent;
         private Dictionary<string, string> RequestContentDictionary => requestContent ??= new Dictionary<string, string>();
         #region CallBack Event
         public event APIClientServerSignUpResponseEvent ServerSignUpResponseEvent;
