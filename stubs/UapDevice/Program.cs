@@ -8,7 +8,7 @@ namespace UapDevice
 {
     static class Program
     {
-        const string Usage = @"usage: UapDevice [--config devices.json] [--lan 127.0.0.2] [--hotspot 127.0.0.3] [--relay tcp://127.0.0.1:5557]
+        const string Usage = @"usage: UapDevice [--config devices.json] [--lan 127.0.0.2] [--hotspot 127.0.0.3] [--phone 127.0.0.1] [--relay tcp://127.0.0.1:5557]
                  [--wifi SSID=password[@bssid]]… [--device kind[,uid=…][,channels=n][,wifi=SSID|,pairing=ap][,firmware=1.0][,signal=4]]…
 kinds: {0}
 then one command a line: list | reset <n|uid> [ap] | off <n|uid> | on <n|uid> | add <device> | quit";
@@ -28,11 +28,13 @@ then one command a line: list | reset <n|uid> [ap] | off <n|uid> | on <n|uid> | 
                             setup.Lan = file.Lan ?? setup.Lan;
                             setup.Hotspot = file.Hotspot ?? setup.Hotspot;
                             setup.Relay = file.Relay ?? setup.Relay;
+                            setup.Phone = file.Phone ?? setup.Phone;
                             setup.Networks.AddRange(file.Networks);
                             setup.Devices.AddRange(file.Devices);
                             break;
                         case "--lan": setup.Lan = value; break;
                         case "--hotspot": setup.Hotspot = value; break;
+                        case "--phone": setup.Phone = value; break;
                         case "--relay": setup.Relay = value; break;
                         case "--wifi":
                             string[] wifi = value.Split('=', 2);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MelsaLix.Models.DbModel;
 using Xunit;
@@ -13,12 +12,6 @@ namespace JalsaNor.Tests
     [Collection("DBContext")]
     public class DatabaseTests
     {
-        static DatabaseTests()
-        {
-            if (DBContext.dbpath == null)
-                DBContext.dbpath = Path.Combine(Path.GetTempPath(), "jalsanor-tests-" + System.Guid.NewGuid().ToString("N") + ".db");
-        }
-
         [Fact]
         public void PlacesAndRoomsAreAddedUpdatedAndDeletedWithTheChangeEvent()
         {
@@ -87,6 +80,26 @@ namespace JalsaNor.Tests
             DBContext.SetObjectKeeper(objects);
             Assert.Null(DBContext.GetObjectKeeper<T_Device>());
             Assert.Same(objects, DBContext.GetObjectKeeper<List<object>>());
+        }
+
+        [Fact]
+        public void RestoringACodeNeverBackedUpFailsAndKeepsTheDatabase()
+        {
+            var said = new List<string>();
+            DBContextDatabaseCloudEvent handler = (s, e) => said.Add(e.GetInfo());
+            var place = new T_Place { F_Name = "Kept" };
+            DB_Place.AddPlace(place);
+            DBContext.Instance.DbBackUpRestoreCloudEvent += handler;
+            try
+            {
+                DBContext.Instance.RestoreDBFromCloud("NEVERBACKEDUP");
+                Assert.Equal(new[] { "restore@fail" }, said);
+                Assert.Equal("Kept", DB_Place.PlaceInfo(place.F_ID).F_Name);
+            }
+            finally
+            {
+                DBContext.Instance.DbBackUpRestoreCloudEvent -= handler;
+            }
         }
     }
 }
