@@ -44,6 +44,13 @@ namespace CloudServer
                 return HandleDevice(ApiAction.AddDeleteDeviceAddRequest, new AppUserModel { CellPhoneNumber = phone, SmartDeviceUUID = uid, SmartDeviceProductCode = productCode, SmartDeviceHardwareAndSoftware = versions, SmartDeviceActionType = 1 }, phone, true).ResponseCode == ServerResponseCode.AddDeviceSucessfully;
         }
 
+        /// <summary>Deletes a device from its owner's account as the owner's app would (DeleteSmartDeviceToServer).</summary>
+        public bool UnregisterDevice(string phone, string uid)
+        {
+            lock (gate)
+                return HandleDevice(ApiAction.AddDeleteDeviceAddRequest, new AppUserModel { CellPhoneNumber = phone, SmartDeviceUUID = uid, SmartDeviceActionType = 2 }, phone, true).ResponseCode == ServerResponseCode.Ok;
+        }
+
         /// <summary>The owner of a device, or null.</summary>
         public string OwnerOf(string uid)
         {

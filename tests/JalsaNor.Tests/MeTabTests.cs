@@ -175,7 +175,8 @@ namespace JalsaNor.Tests
             }
             finally
             {
-                DB_Device.DeleteDevice(DB_Device.DeviceInfo(uid).F_ID);
+                TestCloud.Server.Accounts.UnregisterDevice(phone, uid);
+                DB_Device.DeleteDevice(DB_Device.DeviceInfo(uid)?.F_ID ?? 0);
             }
         }
     }
