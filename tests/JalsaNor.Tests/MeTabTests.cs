@@ -146,13 +146,13 @@ namespace JalsaNor.Tests
         [Fact]
         public void N1_ASensorAlertOpensTheKnownDevicesScreenAndAnUnknownDevicesAlertTheHomeScreen()
         {
-            // A sensor of the account (the sign-in's sync keeps what the cloud lists), already on the phone.
+            // A sensor paired on this phone whose registration has not gone through (F_Extra11 -1): the sign-in sends it to
+            // the cloud, which refuses it, and the phone keeps it without a sync.
             string phone = TestCloud.Register("secret1");
-            string uid = UapDevice.Wire.Serial(Guid.NewGuid().ToString("N").Substring(0, 12)).ToLowerInvariant();
-            Assert.True(TestCloud.Server.Accounts.RegisterDevice(phone, uid, "RAL04021508W01"));
+            string uid = Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
             Assert.True(DB_Device.AddOrUpdate(new T_Device
             {
-                F_DeviceUID = uid, F_DeviceType = 5, F_DeviceCategory = 2, F_PlaceID = 12, F_RoomID = 1,
+                F_DeviceUID = uid, F_DeviceType = 5, F_DeviceCategory = 2, F_PlaceID = 12, F_RoomID = 1, F_Extra11 = -1,
                 F_DeviceName = "Hall motion", F_ImageFromResource = 1, F_ImageResourceID = "wifiMotionSensor"
             }));
             Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", phone);
@@ -175,8 +175,7 @@ namespace JalsaNor.Tests
             }
             finally
             {
-                TestCloud.Server.Accounts.UnregisterDevice(phone, uid);
-                DB_Device.DeleteDevice(DB_Device.DeviceInfo(uid)?.F_ID ?? 0);
+                DB_Device.DeleteDevice(DB_Device.DeviceInfo(uid).F_ID);
             }
         }
     }
