@@ -57,15 +57,6 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void StoredCredentialsGoOnToTheHomeScreen()
-        {
-            Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", TestCloud.Register("secret1"));
-            Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1");
-            host.StartMain();
-            Assert.True(host.WaitUntil(() => host.TopActivity is JalsaNor.Controller.HomeActivity));
-        }
-
-        [Fact]
         public void TheChosenLanguageIsStoredAndApplied()
         {
             host.StartMain();

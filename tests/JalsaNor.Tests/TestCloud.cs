@@ -1,10 +1,15 @@
 using System;
-using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
-using MelsaLix;
+using MelsaLix.Helper;
+using MelsaLix.Models;
 using MelsaLix.Models.APIModel;
+using Newtonsoft.Json;
 using Xunit;
+using static MelsaLix.Models.APIModel.ServerMessageModel;
+using ApiAction = MelsaLix.Models.CryptoModel.APIActionMode;
 
 namespace JalsaNor.Tests
 {
@@ -30,38 +35,32 @@ namespace JalsaNor.Tests
         }
 
         /// <summary>
-        /// A new phone number signed up with this password the way the app does it, for tests that start signed in.
+        /// A new phone number signed up with this password (sign up, the texted code, the password), for tests
+        /// that start signed in.
         /// </summary>
         public static string Register(string password)
         {
-            var api = APIClient.Instance;
-            var answers = new BlockingCollection<ServerMessageModel>();
-            APIClientEvents.APIClientServerSignUpResponseEvent signUp = (s, e) => answers.Add(e.GetInfo());
-            APIClientEvents.APIClientServerGetVerificationCodeResponseEvent getCode = (s, e) => answers.Add(e.GetInfo());
-            APIClientEvents.APIClientServerCheckVerificationCodeResponseEvent checkCode = (s, e) => answers.Add(e.GetInfo());
-            APIClientEvents.APIClientServerSetPasswordResponseEvent setPassword = (s, e) => answers.Add(e.GetInfo());
-            api.ServerSignUpResponseEvent += signUp;
-            api.ServerGetVerificationCodeResponseEvent += getCode;
-            api.ServerCheckVerificationCodeResponseEvent += checkCode;
-            api.ServerSetPasswordResponseEvent += setPassword;
-            try
-            {
-                string phone = "0912" + Random.Shared.Next(10000000).ToString("D7");
-                Action<Action> ask = request => { request(); Assert.True(answers.TryTake(out _, TimeSpan.FromSeconds(10)), "no answer"); };
-                ask(() => api.SignUpRequest(phone));
-                ask(() => api.GetVerificationCodeRequest(phone));
-                ask(() => api.CheckVerificationCodeRequest(phone, Server.Accounts.SentCode(phone)));
-                ask(() => api.SetPasswordRequest(phone, password));
-                return phone;
-            }
-            finally
-            {
-                api.ServerSignUpResponseEvent -= signUp;
-                api.ServerGetVerificationCodeResponseEvent -= getCode;
-                api.ServerCheckVerificationCodeResponseEvent -= checkCode;
-                api.ServerSetPasswordResponseEvent -= setPassword;
-            }
+            string phone = "0912" + Random.Shared.Next(10000000).ToString("D7");
+            Assert.Equal(ServerResponseCode.Succeed, Send(ApiAction.SignUpRequest, new AppUserModel { CellPhoneNumber = phone }));
+            Assert.Equal(ServerResponseCode.Succeed, Send(ApiAction.GetVerificationCodeRequest, new AppUserModel { CellPhoneNumber = phone }));
+            Assert.Equal(ServerResponseCode.Successful, Send(ApiAction.CheckVerificationCodeRequest, new AppUserModel { CellPhoneNumber = phone, VerificationCode = Server.Accounts.SentCode(phone) }));
+            Assert.Equal(ServerResponseCode.Valid, Send(ApiAction.SetPasswordRequest, new AppUserModel { CellPhoneNumber = phone, HashsPassword = RalroNiaCrypto.GetHashString(password) }));
+            return phone;
         }
+
+        /// <summary>
+        /// One request from another phone in the cloud API's form (an encrypted CryptoModel in the form field
+        /// "value"), and the cloud's answer. Not through the app's APIClient: its requests share one form
+        /// dictionary, so a request sent while the app sends its own can spoil either.
+        /// </summary>
+        internal static ServerResponseCode Send(ApiAction action, AppUserModel user)
+        {
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["value"] = RalroNiaCrypto.Encrypt(new CryptoModel { ApiAction = action, ModelValue = user }) });
+            string answer = Http.PostAsync(Server.Url + "/Api/io", form).Result.Content.ReadAsStringAsync().Result;
+            return JsonConvert.DeserializeObject<ServerMessageModel>(JsonConvert.SerializeObject(RalroNiaCrypto.Decrypt(answer).ModelValue)).ResponseCode;
+        }
+
+        static readonly HttpClient Http = new HttpClient();
     }
 
     [CollectionDefinition("Cloud")]

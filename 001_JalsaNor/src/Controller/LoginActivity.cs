@@ -323,8 +323,9 @@ namespace JalsaNor.Controller
             llLoader.AddView(loader);
 
             // Fills the dial code from stored weather info after a fixed one-second pause. The
-            // view updates are posted back to the UI thread; if no country matches the stored
-            // code, the field stays empty and selectedCountry stays null.
+            // view updates are posted back to the UI thread; if no weather info is stored yet or
+            // no country matches the stored code, the field stays empty and selectedCountry stays
+            // null.
             System.Threading.Thread thread = new System.Threading.Thread(() =>
             {
                 RunOnUiThread(() =>
@@ -334,7 +335,7 @@ namespace JalsaNor.Controller
                 WeatherModel info = StorageHelper.WeatherInfo(null);
                 System.Threading.Thread.Sleep(1000);
                 // SingleOrDefault throws if the country list holds two entries with the same code.
-                var country = LocationFinder.CountryList().Where(x => x.code == info.F_CountryCode).SingleOrDefault();
+                var country = LocationFinder.CountryList().Where(x => x.code == info?.F_CountryCode).SingleOrDefault();
                 if (country != null)
                 {
                     RunOnUiThread(() =>

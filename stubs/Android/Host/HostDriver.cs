@@ -39,6 +39,8 @@ namespace Android.Host
 
         public HostDriver()
         {
+            // The UI thread exists before this host is Current: app threads of the previous one post to Current.
+            UiLoop = new UiLoop { OnCrash = Crash };
             HostDriver previous;
             lock (CurrentGate)
             {
@@ -48,7 +50,6 @@ namespace Android.Host
             previous?.Dispose();
             SharedPreferences.Reset();
             PackageData.Reset();
-            UiLoop = new UiLoop { OnCrash = Crash };
         }
 
         /// <summary>The host of this process, made on first use.</summary>
