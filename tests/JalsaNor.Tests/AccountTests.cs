@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -13,8 +15,10 @@ using JalsaNor.Controller;
 using JalsaNor.Helpers;
 using MelsaLix;
 using MelsaLix.Helper;
+using MelsaLix.Models;
 using MelsaLix.Models.APIModel;
 using MelsaLix.Models.DbModel;
+using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xunit;
 using static MelsaLix.Models.APIModel.ServerMessageModel;
@@ -193,7 +197,7 @@ namespace JalsaNor.Tests
             SetPassword("secret2", "secret2");
             Assert.True(host.WaitUntil(() => host.TopActivity is PersonalCenterActivity && Stored("Password") == "secret2"));
             Assert.Equal(Str(Resource.String.accountSetting), Text("tvToolbarHeader"));
-            Assert.Equal(ServerResponseCode.Succeed, TestCloud.Send(ApiAction.SignInRequest, new AppUserModel { CellPhoneNumber = phone, HashsPassword = RalroNiaCrypto.GetHashString("secret2") }));
+            Assert.Equal(ServerResponseCode.Succeed, Elsewhere(ApiAction.SignInRequest, new AppUserModel { CellPhoneNumber = phone, HashsPassword = RalroNiaCrypto.GetHashString("secret2") }));
         }
 
         [Fact]
@@ -356,10 +360,22 @@ namespace JalsaNor.Tests
         /// <summary>Another phone changes the password: a texted code, then the new password.</summary>
         static void SetPasswordElsewhere(string phone, string password)
         {
-            Assert.Equal(ServerResponseCode.Succeed, TestCloud.Send(ApiAction.GetVerificationCodeRequest, new AppUserModel { CellPhoneNumber = phone }));
+            Assert.Equal(ServerResponseCode.Succeed, Elsewhere(ApiAction.GetVerificationCodeRequest, new AppUserModel { CellPhoneNumber = phone }));
             string code = TestCloud.Server.Accounts.SentCode(phone);
-            Assert.Equal(ServerResponseCode.Successful, TestCloud.Send(ApiAction.CheckVerificationCodeRequest, new AppUserModel { CellPhoneNumber = phone, VerificationCode = code }));
-            Assert.Equal(ServerResponseCode.Valid, TestCloud.Send(ApiAction.SetPasswordRequest, new AppUserModel { CellPhoneNumber = phone, HashsPassword = RalroNiaCrypto.GetHashString(password) }));
+            Assert.Equal(ServerResponseCode.Successful, Elsewhere(ApiAction.CheckVerificationCodeRequest, new AppUserModel { CellPhoneNumber = phone, VerificationCode = code }));
+            Assert.Equal(ServerResponseCode.Valid, Elsewhere(ApiAction.SetPasswordRequest, new AppUserModel { CellPhoneNumber = phone, HashsPassword = RalroNiaCrypto.GetHashString(password) }));
+        }
+
+        /// <summary>
+        /// A request from another phone, with its own client in the cloud API's form (an encrypted
+        /// CryptoModel in the form field "value"), and the cloud's answer.
+        /// </summary>
+        static ServerResponseCode Elsewhere(ApiAction action, AppUserModel user)
+        {
+            using var http = new HttpClient();
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["value"] = RalroNiaCrypto.Encrypt(new CryptoModel { ApiAction = action, ModelValue = user }) });
+            string answer = http.PostAsync(TestCloud.Server.Url + "/Api/io", form).Result.Content.ReadAsStringAsync().Result;
+            return JsonConvert.DeserializeObject<ServerMessageModel>(JsonConvert.SerializeObject(RalroNiaCrypto.Decrypt(answer).ModelValue)).ResponseCode;
         }
     }
 }

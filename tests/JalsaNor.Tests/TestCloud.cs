@@ -1,15 +1,11 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
-using System.Net.Http;
 using System.Runtime.CompilerServices;
-using MelsaLix.Helper;
-using MelsaLix.Models;
+using MelsaLix;
 using MelsaLix.Models.APIModel;
-using Newtonsoft.Json;
+using MelsaLix.Models.DbModel;
 using Xunit;
-using static MelsaLix.Models.APIModel.ServerMessageModel;
-using ApiAction = MelsaLix.Models.CryptoModel.APIActionMode;
 
 namespace JalsaNor.Tests
 {
@@ -30,37 +26,47 @@ namespace JalsaNor.Tests
             Environment.SetEnvironmentVariable("RALRONIA_API_URL", Server.Url + "/Api/io");
             Environment.SetEnvironmentVariable("RALRONIA_UPDATE_URL", Server.Url + "/Api/CheckAppUpdate");
             Environment.SetEnvironmentVariable("RALRONIA_IPLOCATION_URL", Server.Url + "/json");
+            Environment.SetEnvironmentVariable("RALRONIA_WEATHER_URL", Server.Url + "/data/2.5/weather");
             // One phone for the run: what an app thread still reads after its test has ended is there.
-            Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "jalsanor-phone-" + Guid.NewGuid().ToString("N")));
+            string phone = Path.Combine(Path.GetTempPath(), "jalsanor-phone-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("ANDROID_DATA", phone);
+            // Its database where SplashActivity puts it, for tests that open a screen past the splash.
+            DBContext.dbpath = Path.Combine(Directory.CreateDirectory(Path.Combine(phone, "files")).FullName, "nexiiodb.db");
         }
 
         /// <summary>
-        /// A new phone number signed up with this password (sign up, the texted code, the password), for tests
-        /// that start signed in.
+        /// A new phone number signed up with this password the way the app does it, for tests that start signed in.
         /// </summary>
         public static string Register(string password)
         {
-            string phone = "0912" + Random.Shared.Next(10000000).ToString("D7");
-            Assert.Equal(ServerResponseCode.Succeed, Send(ApiAction.SignUpRequest, new AppUserModel { CellPhoneNumber = phone }));
-            Assert.Equal(ServerResponseCode.Succeed, Send(ApiAction.GetVerificationCodeRequest, new AppUserModel { CellPhoneNumber = phone }));
-            Assert.Equal(ServerResponseCode.Successful, Send(ApiAction.CheckVerificationCodeRequest, new AppUserModel { CellPhoneNumber = phone, VerificationCode = Server.Accounts.SentCode(phone) }));
-            Assert.Equal(ServerResponseCode.Valid, Send(ApiAction.SetPasswordRequest, new AppUserModel { CellPhoneNumber = phone, HashsPassword = RalroNiaCrypto.GetHashString(password) }));
-            return phone;
+            var api = APIClient.Instance;
+            var answers = new BlockingCollection<ServerMessageModel>();
+            APIClientEvents.APIClientServerSignUpResponseEvent signUp = (s, e) => answers.Add(e.GetInfo());
+            APIClientEvents.APIClientServerGetVerificationCodeResponseEvent getCode = (s, e) => answers.Add(e.GetInfo());
+            APIClientEvents.APIClientServerCheckVerificationCodeResponseEvent checkCode = (s, e) => answers.Add(e.GetInfo());
+            APIClientEvents.APIClientServerSetPasswordResponseEvent setPassword = (s, e) => answers.Add(e.GetInfo());
+            api.ServerSignUpResponseEvent += signUp;
+            api.ServerGetVerificationCodeResponseEvent += getCode;
+            api.ServerCheckVerificationCodeResponseEvent += checkCode;
+            api.ServerSetPasswordResponseEvent += setPassword;
+            try
+            {
+                string phone = "0912" + Random.Shared.Next(10000000).ToString("D7");
+                Action<Action> ask = request => { request(); Assert.True(answers.TryTake(out _, TimeSpan.FromSeconds(10)), "no answer"); };
+                ask(() => api.SignUpRequest(phone));
+                ask(() => api.GetVerificationCodeRequest(phone));
+                ask(() => api.CheckVerificationCodeRequest(phone, Server.Accounts.SentCode(phone)));
+                ask(() => api.SetPasswordRequest(phone, password));
+                return phone;
+            }
+            finally
+            {
+                api.ServerSignUpResponseEvent -= signUp;
+                api.ServerGetVerificationCodeResponseEvent -= getCode;
+                api.ServerCheckVerificationCodeResponseEvent -= checkCode;
+                api.ServerSetPasswordResponseEvent -= setPassword;
+            }
         }
-
-        /// <summary>
-        /// One request from another phone in the cloud API's form (an encrypted CryptoModel in the form field
-        /// "value"), and the cloud's answer. Not through the app's APIClient: its requests share one form
-        /// dictionary, so a request sent while the app sends its own can spoil either.
-        /// </summary>
-        internal static ServerResponseCode Send(ApiAction action, AppUserModel user)
-        {
-            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["value"] = RalroNiaCrypto.Encrypt(new CryptoModel { ApiAction = action, ModelValue = user }) });
-            string answer = Http.PostAsync(Server.Url + "/Api/io", form).Result.Content.ReadAsStringAsync().Result;
-            return JsonConvert.DeserializeObject<ServerMessageModel>(JsonConvert.SerializeObject(RalroNiaCrypto.Decrypt(answer).ModelValue)).ResponseCode;
-        }
-
-        static readonly HttpClient Http = new HttpClient();
     }
 
     [CollectionDefinition("Cloud")]
