@@ -264,6 +264,8 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => host.FindView<TextView>("tvError").Visibility == ViewStates.Visible));
 
             host.Type("etpin", code);
+            Assert.True(host.WaitUntil(() => host.TopActivity is PasswordActivity));
+            Assert.False(host.FindView<Button>("btn_setPassword").Enabled);
             SetPassword("secret2", "secret3");
             Assert.Equal(Str(Resource.String.password_error_match), Text("tv_error"));
             Assert.IsType<PasswordActivity>(host.TopActivity);
