@@ -30,6 +30,7 @@ namespace CloudServer
         public string Url { get; private set; }
         public Accounts Accounts { get; } = new Accounts();
         public Updates Updates { get; } = new Updates();
+        public Relay Relay { get; private set; }
         /// <summary>The last database file backed up for each UAP code.</summary>
         public ConcurrentDictionary<string, byte[]> Backups { get; } = new ConcurrentDictionary<string, byte[]>();
 
@@ -38,7 +39,8 @@ namespace CloudServer
             this.app = app;
         }
 
-        public static Server Start(string url = DefaultUrl)
+        /// <summary>relay: where the NetMQ relay listens ("tcp://127.0.0.1:*" a free port; Relay.Address names it).</summary>
+        public static Server Start(string url = DefaultUrl, string relay = "tcp://127.0.0.1:*")
         {
             var uri = new Uri(url);
             if (!uri.IsLoopback)
@@ -48,7 +50,9 @@ namespace CloudServer
             var server = new Server(builder.Build());
             var app = server.app;
             app.Urls.Add(url);
-            app.MapPost("/Api/io", async (HttpRequest req) => Reply(server.Accounts.Answer(await Value(req))));
+            app.MapPost("/Api/io", async (HttpRequest req) => Reply(server.Accounts.Answer(await Value(req), req.Scheme + "://" + req.Host)));
+            app.MapGet("/Firmware/{name}", (string name) =>
+                server.Accounts.FirmwareFile(name) is byte[] file ? Results.File(file, "application/octet-stream") : Results.NotFound());
             app.MapPost("/Api/CheckAppUpdate", async (HttpRequest req) =>
                 Reply(server.Updates.Answer(await Value(req), req.Scheme + "://" + req.Host)));
             app.MapGet("/Download/{*name}", (string name) =>
@@ -67,6 +71,7 @@ namespace CloudServer
             app.MapGet("/json", (HttpContext ctx) => Results.Content(Outside.IpLocation(ctx.Connection.RemoteIpAddress), "application/json"));
             app.MapGet("/data/2.5/weather", (HttpRequest req) => Outside.Weather(req.Query["lat"], req.Query["lon"], req.Query["units"]));
             app.StartAsync().GetAwaiter().GetResult();
+            server.Relay = CloudServer.Relay.Start(relay);
             server.Url = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
             return server;
         }
@@ -91,6 +96,7 @@ namespace CloudServer
 
         public void Dispose()
         {
+            Relay?.Dispose();
             app.StopAsync().GetAwaiter().GetResult();
             ((IDisposable)app).Dispose();
         }

@@ -146,13 +146,18 @@ namespace JalsaNor.Tests
         [Fact]
         public void N1_ASensorAlertOpensTheKnownDevicesScreenAndAnUnknownDevicesAlertTheHomeScreen()
         {
-            SignIn();
-            string uid = Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+            // A sensor of the account (the sign-in's sync keeps what the cloud lists), already on the phone.
+            string phone = TestCloud.Register("secret1");
+            string uid = UapDevice.Wire.Serial(Guid.NewGuid().ToString("N").Substring(0, 12)).ToLowerInvariant();
+            Assert.True(TestCloud.Server.Accounts.RegisterDevice(phone, uid, "RAL04021508W01"));
             Assert.True(DB_Device.AddOrUpdate(new T_Device
             {
                 F_DeviceUID = uid, F_DeviceType = 5, F_DeviceCategory = 2, F_PlaceID = 12, F_RoomID = 1,
                 F_DeviceName = "Hall motion", F_ImageFromResource = 1, F_ImageResourceID = "wifiMotionSensor"
             }));
+            Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", phone);
+            Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1");
+            StartToHome();
             try
             {
                 host.Push("{\"data\":{\"uuid\":\"" + uid + "\",\"notificationtype\":\"SensorAlert\"},\"notification\":{\"title\":\"Motion\",\"body\":\"In the hall\"}}");

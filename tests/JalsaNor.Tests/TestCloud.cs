@@ -26,6 +26,14 @@ namespace JalsaNor.Tests
             Environment.SetEnvironmentVariable("RALRONIA_API_URL", Server.Url + "/Api/io");
             Environment.SetEnvironmentVariable("RALRONIA_UPDATE_URL", Server.Url + "/Api/CheckAppUpdate");
             Environment.SetEnvironmentVariable("RALRONIA_IPLOCATION_URL", Server.Url + "/json");
+            // The relay; the phone (.1), the devices' LAN (.2) and a pairing device's hotspot (.3) on a loopback net of this
+            // run's own, so runs side by side on one machine don't take each other's datagrams.
+            Environment.SetEnvironmentVariable("RALRONIA_RELAY", Server.Relay.Address);
+            string net = "127." + (1 + Environment.ProcessId % 254) + "." + (Environment.ProcessId / 254 % 256) + ".";
+            Environment.SetEnvironmentVariable("ANDROID_WIFI_IP", net + "1");
+            Environment.SetEnvironmentVariable("RALRONIA_UAP_BROADCAST", net + "2");
+            Environment.SetEnvironmentVariable("RALRONIA_UAP_AP", net + "3");
+            Environment.SetEnvironmentVariable("ANDROID_WIFI_BROADCAST", net + "2");
             Environment.SetEnvironmentVariable("RALRONIA_WEATHER_URL", Server.Url + "/data/2.5/weather");
             // One phone for the run: what an app thread still reads after its test has ended is there.
             string phone = Path.Combine(Path.GetTempPath(), "jalsanor-phone-" + Guid.NewGuid().ToString("N"));
