@@ -47,6 +47,24 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity));
         }
 
+        /// <summary>
+        /// The Me tab of the home screen that has settled (the home screen may still be replaced right after it opens).
+        /// </summary>
+        void OpenMeTab()
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end; host.Wait(100))
+            {
+                if (host.TopActivity is HomeActivity)
+                {
+                    host.Select("tablayout_homeactivity", 2);
+                    View profile = host.FindView("rlProfile");
+                    if (profile != null && host.OnUi(() => profile.IsShown))
+                        return;
+                }
+            }
+            Assert.Fail("no Me tab:\n" + host.Screen());
+        }
+
         string Text(string id) => host.FindView<TextView>(id).Text;
 
         int Picked(string id) => host.FindView<NumberPicker>(id).Value;
@@ -55,7 +73,7 @@ namespace JalsaNor.Tests
         public void G1_G3_TheProfileSetOnItsScreenComesBackFromTheCloudAfterARestart()
         {
             SignIn();
-            host.Select("tablayout_homeactivity", 2);
+            OpenMeTab();
             host.Click("rlProfile");
             host.Click("rl2");
             Assert.IsType<ProfileSettingActivity>(host.TopActivity);
@@ -111,7 +129,7 @@ namespace JalsaNor.Tests
         public void G7_TheSupportRowAsksAndPlacesTheCall()
         {
             SignIn();
-            host.Select("tablayout_homeactivity", 2);
+            OpenMeTab();
             host.Click("rlProfile");
             host.Back();
             host.Click("rlSupport");
