@@ -16,6 +16,11 @@ then one command a line: list | reset <n|uid> [ap] | off <n|uid> | on <n|uid> | 
         static int Main(string[] args)
         {
             var setup = new Setup { Relay = Environment.GetEnvironmentVariable("RALRONIA_RELAY") };
+            if (args.Contains("--help"))
+            {
+                Console.WriteLine(Usage, string.Join(" ", Device.KindNames));
+                return 0;
+            }
             try
             {
                 for (int i = 0; i < args.Length; i++)
