@@ -48,13 +48,16 @@ namespace JalsaNor.Tests
         }
 
         /// <summary>
-        /// The Me tab of the home screen that has settled (the home screen may still be replaced right after it opens).
+        /// The Me tab of the home screen once it has settled (it may still be replaced, or show the sync's message, right after it opens).
         /// </summary>
         void OpenMeTab()
         {
             for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end; host.Wait(100))
             {
-                if (host.TopActivity is HomeActivity)
+                // The sync may tell of devices this phone kept from an earlier user; the user closes that message.
+                if (host.TopActivity is DialogActivity)
+                    host.Click("tvDisAgree");
+                else if (host.TopActivity is HomeActivity)
                 {
                     host.Select("tablayout_homeactivity", 2);
                     View profile = host.FindView("rlProfile");
