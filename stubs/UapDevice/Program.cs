@@ -29,7 +29,8 @@ then one command a line: list | reset <n|uid> [ap] | off <n|uid> | on <n|uid> | 
                     switch (args[i++])
                     {
                         case "--config":
-                            var file = JsonConvert.DeserializeObject<Setup>(File.ReadAllText(value));
+                            var file = new Setup { Lan = null, Hotspot = null };
+                            JsonConvert.PopulateObject(File.ReadAllText(value), file);
                             setup.Lan = file.Lan ?? setup.Lan;
                             setup.Hotspot = file.Hotspot ?? setup.Hotspot;
                             setup.Relay = file.Relay ?? setup.Relay;
