@@ -12,7 +12,7 @@ namespace CloudServer
     /// Every dealer is known by its identity (the app's UAP code, a device's uid). [dest, packet] from one dealer goes to the
     /// dealer whose identity is dest (any case) as [sender, packet], which is what UAPClient.DealerSocket_ReceiveReady and the
     /// device stand-in read; a heartbeat [identity, "", "", ""] is echoed to its sender. A packet for a dealer that has never
-    /// spoken is dropped, as nothing knows where it is.
+    /// spoken is dropped, as nothing knows where it is, unless Unaddressed names where it goes.
     /// </summary>
     public sealed class Relay : IDisposable
     {
@@ -21,6 +21,10 @@ namespace CloudServer
         readonly RouterSocket router = new RouterSocket();
         readonly NetMQPoller poller;
         readonly Dictionary<string, byte[]> peers = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Told of a packet for a dealer it doesn't know (a device's own message to everyone): who sent it and the
+        /// packet; answers the identities to pass it to.</summary>
+        public Func<string, byte[], IEnumerable<string>> Unaddressed { get; set; }
 
         /// <summary>The address it listens on ("tcp://127.0.0.1:*" takes a free port, which this then names).</summary>
         public string Address { get; }
@@ -60,7 +64,16 @@ namespace CloudServer
             lock (peers)
                 peers.TryGetValue(Encoding.ASCII.GetString(frames[1]), out to);
             if (to == null)
+            {
+                foreach (string peer in Unaddressed?.Invoke(from, frames[2]) ?? Enumerable.Empty<string>())
+                {
+                    lock (peers)
+                        peers.TryGetValue(peer, out to);
+                    if (to != null)
+                        router.SendMoreFrame(to).SendMoreFrame(frames[0]).SendFrame(frames[2]);
+                }
                 return;
+            }
             router.SendMoreFrame(to).SendMoreFrame(frames[0]).SendFrame(frames[2]);
         }
 

@@ -58,6 +58,7 @@ namespace CloudServer
             app.MapGet("/data/2.5/weather", (HttpRequest req) => Outside.Weather(req.Query["lat"], req.Query["lon"], req.Query["units"]));
             app.StartAsync().GetAwaiter().GetResult();
             server.Relay = CloudServer.Relay.Start(relay);
+            server.Relay.Unaddressed = server.Accounts.FromDevice;
             server.Url = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
             return server;
         }

@@ -100,7 +100,7 @@ namespace CloudServer
                         return Say(ServerResponseCode.ErrorSend, "Your device is up to date");
                     return Say(ServerResponseCode.Ok, baseUrl + "/Firmware/" + release.FileName.Replace("-any-", "-" + model + "-"));
                 default:
-                    return Say(ServerResponseCode.ActionError, "The cloud stand-in does not serve " + action + " yet");
+                    return HandleLog(action, m, phone, registered) ?? Say(ServerResponseCode.ActionError, "The cloud stand-in does not serve " + action + " yet");
             }
         }
 

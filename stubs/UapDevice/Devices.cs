@@ -28,7 +28,7 @@ namespace UapDevice
     /// One or more UAP devices. A device on Wi-Fi answers on the LAN address and through the relay; one waiting to be paired
     /// answers on its hotspot address and listens for ESP-Touch. Each answer is computed from the device's state.
     /// </summary>
-    public sealed class Devices : IDisposable
+    public sealed partial class Devices : IDisposable
     {
         public const int UapPort = 9091, EsptouchPort = 7001;
 
@@ -416,7 +416,8 @@ namespace UapDevice
                     yield return Next(d, to, "bff5", d.Channels.Length.ToString("x2") + levels);
                     break;
                 default:
-                    Print(d.Uid + " has no answer to " + m.OpCode + " " + p);
+                    foreach (var answer in Control(d, m))
+                        yield return answer;
                     break;
             }
         }

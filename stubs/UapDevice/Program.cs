@@ -11,7 +11,7 @@ namespace UapDevice
         const string Usage = @"usage: UapDevice [--config devices.json] [--lan 127.0.0.2] [--hotspot 127.0.0.3] [--relay tcp://127.0.0.1:5557]
                  [--wifi SSID=password[@bssid]]… [--device kind[,uid=…][,channels=n][,wifi=SSID|,pairing=ap][,firmware=1.0][,signal=4]]…
 kinds: {0}
-then one command a line: list | reset <n|uid> [ap] | off <n|uid> | on <n|uid> | add <device> | quit";
+then one command a line: list | reset <n|uid> [ap] | off <n|uid> | on <n|uid> | add <device> | event <n|uid> <what> | quit";
 
         static int Main(string[] args)
         {
@@ -74,7 +74,7 @@ then one command a line: list | reset <n|uid> [ap] | off <n|uid> | on <n|uid> | 
                             case "off": devices.Power(device ?? throw new ArgumentException("no device " + words.ElementAtOrDefault(1)), false); break;
                             case "on": devices.Power(device ?? throw new ArgumentException("no device " + words.ElementAtOrDefault(1)), true); break;
                             case "add": devices.Add(Spec(words.ElementAtOrDefault(1) ?? "switch1")); break;
-                            default: Console.WriteLine("unknown command " + words[0]); break;
+                            default: if (!devices.Command(words)) Console.WriteLine("unknown command " + words[0]); break;
                         }
                     }
                     catch (Exception e)

@@ -21,6 +21,12 @@ namespace JalsaNor.Tests
             Environment.SetEnvironmentVariable("RALRONIA_API_URL", Server.Url + "/Api/io");
             Environment.SetEnvironmentVariable("RALRONIA_UPDATE_URL", Server.Url + "/Api/CheckAppUpdate");
             Environment.SetEnvironmentVariable("RALRONIA_IPLOCATION_URL", Server.Url + "/json");
+            // The relay, the devices' LAN (127.0.0.2) and a pairing device's hotspot (127.0.0.3); the phone on 127.0.0.1.
+            Environment.SetEnvironmentVariable("RALRONIA_RELAY", Server.Relay.Address);
+            Environment.SetEnvironmentVariable("RALRONIA_UAP_BROADCAST", "127.0.0.2");
+            Environment.SetEnvironmentVariable("RALRONIA_UAP_AP", "127.0.0.3");
+            Environment.SetEnvironmentVariable("ANDROID_WIFI_BROADCAST", "127.0.0.2");
+            Environment.SetEnvironmentVariable("ANDROID_WIFI_IP", "127.0.0.1");
         }
     }
 
