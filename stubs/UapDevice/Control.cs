@@ -384,7 +384,7 @@ namespace UapDevice
                             s.FirstSetup = false;
                             break;
                     }
-                    done = "power " + (s.OvenPower ? "on" : "off") + ", lamp " + (s.Lamp ? "on" : "off") + ", program " + s.Program + ", " + s.OvenTemp + "°"
+                    done = point == 6 ? (value == 1 ? "clock set to " + DateTime.Now.ToString("HH:mm") : "clock setup done") : "power " + (s.OvenPower ? "on" : "off") + ", lamp " + (s.Lamp ? "on" : "off") + ", program " + s.Program + ", " + s.OvenTemp + "°"
                         + (s.Started ? s.Paused ? ", paused" : ", cooking" : "") + (s.OvenLock ? ", locked" : "");
                 }
             }

@@ -131,11 +131,13 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => Page()?.Data != null && Scripts().Any()), host.Screen());
         }
 
-        WebView Page() => host.OnUi(() => host.FindView<WebView>("webView"));
+        /// <summary>The page of the device screen opened last (a dialog may be over it).</summary>
+        WebView Page() => host.OnUi(() => host.Activities.OfType<Controller.Base.BaseWebActivity>().LastOrDefault()?.FindViewById<WebView>(Resource.Id.webView));
 
         string[] Scripts() => Page()?.Scripts.ToArray() ?? new string[0];
 
-        bool Called(string script, int timeout = 10000) => host.WaitUntil(() => Scripts().Any(s => s.Contains(script)), timeout);
+        /// <summary>The page's script was called with this (JSON that the screen escaped for HTML is read as JSON).</summary>
+        bool Called(string script, int timeout = 10000) => host.WaitUntil(() => Scripts().Any(s => s.Replace("\\u0022", "\"").Contains(script)), timeout);
 
         string Uid(string kind) => fixture[kind].Uid.ToLowerInvariant();
 
@@ -155,14 +157,15 @@ namespace JalsaNor.Tests
         {
             SignIn();
             var light = fixture["switch2"];
+            int first = light.Channels[0];
             Open(light);
-            Assert.True(Called("ChangeStatus({\"deviceID\":\"" + Uid("switch2") + "\",\"totalChannels\":2,\"ChannelsStatus\":[0,0]"));
+            Assert.True(Called("ChangeStatus({\"deviceID\":\"" + Uid("switch2") + "\",\"totalChannels\":2,\"ChannelsStatus\":[" + first + ",0]"), All());
             host.Js("ChangeSwitchState", Uid("switch2"), "2", "100");
-            Assert.True(Called("\"ChannelsStatus\":[0,100],\"ActChannelNo\":2,\"ActChannelStatus\":100"), string.Join("\n", Scripts()));
-            Assert.Equal(new[] { 0, 100 }, light.Channels);
+            Assert.True(Called("\"ChannelsStatus\":[" + first + ",100],\"ActChannelNo\":2,\"ActChannelStatus\":100"), All());
+            Assert.Equal(100, light.Channels[1]);
             host.Js("ChangeSwitchState", Uid("switch2"), "2", "0");
-            Assert.True(Called("\"ChannelsStatus\":[0,0],\"ActChannelNo\":2,\"ActChannelStatus\":0"));
-            Assert.Equal(new[] { 0, 0 }, light.Channels);
+            Assert.True(Called("\"ChannelsStatus\":[" + first + ",0],\"ActChannelNo\":2,\"ActChannelStatus\":0"), All());
+            Assert.Equal(0, light.Channels[1]);
             Assert.Null(ErrorShown());
 
             Home();
@@ -185,6 +188,182 @@ namespace JalsaNor.Tests
             {
                 fixture.Devices.Power(socket, true);
             }
+        }
+
+        string All() => host.Screen() + "\n" + string.Join("\n", Scripts()) + "\n" + string.Join("\n", fixture.Devices.Printed);
+
+        [Fact]
+        public void D2_TheDimmerGoesTo40PercentAndShowsItsMinimum()
+        {
+            SignIn();
+            var dimmer = fixture["dimmer"];
+            int first = dimmer.Channels[0];
+            Open(dimmer);
+            Assert.True(Called("SetMinimumValue(10);"), All());
+            Assert.True(Called("ChangeValueFromDevice(" + first + ");"), All());
+            host.Js("ChangeDimmerState", Uid("dimmer"), "1", "40");
+            Assert.True(Called("ChangeValueFromDevice(40);"), All());
+            Assert.Equal(40, dimmer.Channels[0]);
+            Assert.Null(ErrorShown());
+        }
+
+        [Fact]
+        public void D3_TheCurtainOpensToward30PercentAndStopsAndTheCurtainSwitchOpens()
+        {
+            SignIn();
+            var curtain = fixture["curtain"];
+            Open(curtain);
+            Assert.True(Called("SetProgress(0);"), All());
+            host.Js("OpenCurtainByPercent", Uid("curtain"), "30");
+            host.Wait(1200);
+            host.Js("CurtainAction", Uid("curtain"), "1");
+            // the motor stops part of the way (it runs 10% a second) and says where; the page shows how far open that is
+            string stopped = null;
+            Assert.True(host.WaitUntil(() => (stopped = fixture.Devices.Printed.LastOrDefault(l => l.StartsWith(curtain.Uid + " curtain stopped at "))) != null), All());
+            int at = int.Parse(stopped.Substring(stopped.LastIndexOf(' ') + 1));
+            Assert.InRange(at, 75, 95);
+            Assert.True(host.WaitUntil(() => Scripts().LastOrDefault(s => s.StartsWith("SetProgress(")) == "SetProgress(" + (100 - at) + ");"), All());
+            Assert.Null(ErrorShown());
+
+            Home();
+            var blind = fixture["curtainswitch"];
+            Open(blind);
+            host.Js("CurtainAction", Uid("curtainswitch"), "0");
+            Assert.True(Called("SetProgress(100);"), All());
+            Assert.Equal(100, blind.Channels[0]);
+        }
+
+        [Fact]
+        public void D4_TheAirConditionerCoolsTo22WithALowFan()
+        {
+            SignIn();
+            Open(fixture["hvac"]);
+            Assert.True(Called("SetMaxTemp(30);") && Called("SetMinTemp(16);"), All());
+            Assert.True(Called("RangeInit({"), All());
+            Assert.Contains("\"DevicePower\":0", Scripts().First(s => s.StartsWith("RangeInit(")));
+            // cool (0), on (1), Celsius (0), fan low (0), 22°, the room's 27°
+            host.Js("ModifyThermostat", Uid("hvac"), "0", "1", "0", "0", "22", "27");
+            Assert.True(Called("RefreshUi({"), All());
+            string shown = Scripts().Last(s => s.StartsWith("RefreshUi("));
+            Assert.Contains("\"DevicePower\":1,\"DeviceMode\":0,\"DeviceTempUnit\":0,\"DevieFan\":0", shown);
+            Assert.Contains("\"SetPointTemp\":22", shown);
+            Assert.Contains(fixture["hvac"].Uid + " thermostat on, cool 22°, fan low", fixture.Devices.Printed);
+            Assert.Null(ErrorShown());
+        }
+
+        [Fact]
+        public void D5_TheLightTakesAColourAndAMoodAndAMoodIsEdited()
+        {
+            SignIn();
+            var light = fixture["rgbcw"];
+            Open(light);
+            Assert.True(Called("InitRGB();") && Called("UpdateStatus({") && Called("HideExtra({"), All());
+            Assert.Contains("\"DeviceModeRGBStatus\":true,\"DeviceModeColdLightStatus\":true,\"DeviceModeWarmLightStatus\":true", Scripts().First(s => s.StartsWith("HideExtra(")));
+            host.Js("SingleItemChange", "255", "64", "0", "0", "10");
+            Assert.True(Called("\"CurrentStatusRed\":255,\"CurrentStatusBlue\":0,\"CurrentStatusGreen\":64,\"CurrentStatusColdLight\":0,\"CurrentStatusWarmLight\":10"), All());
+            host.Js("ChangeMood", "3");
+            Assert.True(Called("\"CurrentStatusMood\":3,"), All());
+            Assert.Null(ErrorShown());
+
+            // the mood list of the light's settings opens the editor of a mood
+            host.Start(typeof(Controller.Device.RGBCWDeviceMoodSetting), new[] { "DeviceUID=" + Uid("rgbcw"), "paramitem=2" });
+            Assert.True(Called("DrawAvalible({"), All());
+            Assert.Contains("\"FunctionSettingMoodNumber\":2,\"_FunctionSettingTotalColor\":3", Scripts().First(s => s.StartsWith("DrawAvalible(")));
+            string items = string.Join(",", Enumerable.Range(0, 10).Select(n => "{\"R\":" + (n < 2 ? 200 : 0) + ",\"G\":0,\"B\":" + (n < 2 ? 50 : 0) + ",\"C\":0,\"W\":0}"));
+            host.Js("SaveMood", "{\"items\":[" + items + "],\"transitionType\":\"1\",\"transitionTime\":\"4\",\"currenttotal\":\"2\"}");
+            Assert.True(host.WaitUntil(() => host.TopActivity is Controller.Device.RGBCWDevice), All());
+            Assert.Contains(light.Uid + " mood 2 saved: 2 colours, gradient every 4 s", fixture.Devices.Printed);
+        }
+
+        [Fact]
+        public void D9_TheOvenSetsItsClockOnFirstUseThenStartsCooking()
+        {
+            SignIn();
+            var oven = fixture["oven"];
+            Open(oven);
+            // a new oven asks to have its clock set
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity), All());
+            Assert.Equal(String(Resource.String.user_dialog_general_oven), host.OnUi(() => host.FindView<TextView>("tvContent").Text));
+            host.Click("tvAgree");
+            Assert.True(host.WaitUntil(() => fixture.Devices.Printed.Any(l => l.StartsWith(oven.Uid + " oven clock set to "))), All());
+            Assert.True(host.WaitUntil(() => fixture.Devices.Printed.Contains(oven.Uid + " oven clock setup done")), All());
+            host.Js("PowerPress", "1");
+            Assert.True(Called("Init(true,false,false,false,1,180,"), All());
+            host.Js("ActionPress", "1");
+            Assert.True(Called("Init(true,false,true,false,1,180,"), All());
+            Assert.Contains(oven.Uid + " oven power on, lamp off, program 1, 180°, cooking", fixture.Devices.Printed);
+        }
+
+        [Fact]
+        public void D10_ASensorsAlarmArrivesAndItsLogShowsItLater()
+        {
+            SignIn();
+            var door = fixture["doorsensor"];
+            Open(door);
+            fixture.Devices.Event(door, "battery=80");
+            fixture.Devices.Event(door, "open");
+            Assert.True(Called("ChangeSensorStatus( 'Door-Sensor_disconnect.png');"), All());
+            Assert.True(Called("ChangeBatteryStatus( '80');") && Called("ChangeTime( '"), All());
+
+            // opened again, the screen shows the last event from the cloud's log of the sensor
+            Home();
+            Open(door);
+            Assert.True(Called("ChangeSensorStatus( 'Door-Sensor_disconnect.png');") && Called("ChangeBatteryStatus( '80');"), All());
+        }
+
+        [Fact]
+        public void D11_TheLockMakesAOneTimePasscodeAndARemoteUnlockIsApproved()
+        {
+            SignIn();
+            var door = fixture["doorlock"];
+            Open(door);
+            host.Js("GetOTP");
+            Assert.True(Called("startOTP( '"), All());
+            string shown = Scripts().Last(s => s.StartsWith("startOTP("));
+            Assert.Matches(@"^startOTP\( '\d{8}' , '300'\);$", shown);
+            Assert.Contains(shown.Substring(11, 8), DB_Device.DeviceInfo(Uid("doorlock")).F_Extra1);
+            // asked again within its 300 s, the same passcode shows with the time it has left
+            host.Js("GetOTP");
+            Assert.True(host.WaitUntil(() => Scripts().Count(s => s.StartsWith("startOTP( '" + shown.Substring(11, 8) + "'")) == 2), All());
+
+            // someone at the door asks for it to be opened; the user approves and the lock says it opened
+            fixture.Devices.Event(door, "ask");
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity), All());
+            Assert.Equal(String(Resource.String.RemoteOpenDialogContent), host.OnUi(() => host.FindView<TextView>("tvContent").Text));
+            host.Click("tvAgree");
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity && host.OnUi(() => host.FindView<TextView>("tvContent").Text) == String(Resource.String.RemoteOpen)), All());
+            Assert.Contains(door.Uid + " door opened by the app", fixture.Devices.Printed);
+        }
+
+        [Fact]
+        public void D12_TheTouchPanelRunsAScenesArmsItsSecurityAndOpensTheDoorToACall()
+        {
+            SignIn();
+            var panel = fixture["touchpanel"];
+            var light = fixture["switch2"];
+            Open(panel);
+            Assert.True(Called("UpdateMainPage('{"), All());
+            host.Js("RefreshPage");
+            Assert.True(Called("updateLists('[{\"sceneID\":1,"), All());
+
+            host.Js("StartScene", "1");
+            Assert.True(host.WaitUntil(() => fixture.Devices.Printed.Contains(panel.Uid + " ran the scene All on")), All());
+            Assert.Equal(new[] { 100, 100 }, light.Channels);
+            host.Js("StartScene", "2");
+            Assert.True(host.WaitUntil(() => fixture.Devices.Printed.Contains(panel.Uid + " ran the scene All off")), All());
+            Assert.Equal(new[] { 0, 0 }, light.Channels);
+
+            host.Js("StartSecActive", "1", "0000");
+            Assert.True(Called("ShowPassCodeErrorModal();"), All());
+            host.Js("StartSecActive", "1", "1234");
+            Assert.True(Called("\"securityID\":1,\"securityName\":\"Not synced\",\"isActive\":1"), All());
+            Assert.True(Called("\"_GeneralStatusActiveSecurityID\":1,\"_GeneralStatusIsSecurityActive\":1"), All());
+
+            fixture.Devices.Event(panel, "ring=Gate");
+            Assert.True(Called("opencallmodal('"), All());
+            host.Js("UnlockCall");
+            Assert.True(Called("closecallmodal();"), All());
+            Assert.Contains(panel.Uid + " opens the door for Gate", fixture.Devices.Printed);
         }
     }
 }
