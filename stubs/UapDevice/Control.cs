@@ -31,6 +31,22 @@ namespace UapDevice
             }
         }
 
+        /// <summary>The last line each device said and when.</summary>
+        readonly Dictionary<Device, (string Line, DateTime At)> said = new Dictionary<Device, (string, DateTime)>();
+
+        /// <summary>Prints what a device did, once: the app sends each request by UDP and through the relay, and a copy
+        /// within 2 s that changes nothing more says nothing more.</summary>
+        void Say(Device d, string line)
+        {
+            lock (said)
+            {
+                if (said.TryGetValue(d, out var last) && last.Line == line && last.At > DateTime.UtcNow.AddSeconds(-2))
+                    return;
+                said[d] = (line, DateTime.UtcNow);
+            }
+            Print(d.Uid + " " + line);
+        }
+
         static string X2(int n) => (n & 0xff).ToString("x2");
 
         /// <summary>A 16-bit value low byte first, as the thermostat frames carry them.</summary>
@@ -63,11 +79,11 @@ namespace UapDevice
             }
             catch (Exception e) when (e is ArgumentException || e is FormatException)
             {
-                unread = " could not read ";
+                unread = "could not read ";
             }
             if (answer == null)
             {
-                Print(d.Uid + (unread ?? " has no answer to ") + m.OpCode + " " + p);
+                Say(d, (unread ?? "has no answer to ") + m.OpCode + " " + p);
                 yield break;
             }
             string reply = (Convert.ToInt32(m.OpCode, 16) + 1).ToString("x4");
@@ -91,12 +107,12 @@ namespace UapDevice
                     case "0100":
                         var modes = StringToByteArray(p.Substring(6));
                         Array.Copy(modes, s.ButtonModes, Math.Min(modes.Length, s.ButtonModes.Length));
-                        Print(d.Uid + " buttons " + string.Join(" ", s.ButtonModes.Select(b => b == 1 ? "press-release" : "plain")));
+                        Say(d, "buttons " + string.Join(" ", s.ButtonModes.Select(b => b == 1 ? "press-release" : "plain")));
                         return head + "f8";
                     case "0101":
                         s.MinimumDim = Hex(p, 6);
                         s.SaveLastStatus = Hex(p, 8) != 0;
-                        Print(d.Uid + " minimum dimming " + s.MinimumDim + "%, keeps its last level: " + s.SaveLastStatus);
+                        Say(d, "minimum dimming " + s.MinimumDim + "%, keeps its last level: " + s.SaveLastStatus);
                         return head + X2(s.MinimumDim) + "f8";
                 }
             }
@@ -137,7 +153,7 @@ namespace UapDevice
                         s.CurtainReverse = (setting & 1) != 0;
                         s.PullStart = (setting & 8) != 0;
                     }
-                    Print(d.Uid + " curtain mounted " + (s.CurtainReverse ? "reversed" : "forward") + ", pull-start " + s.PullStart);
+                    Say(d, "curtain mounted " + (s.CurtainReverse ? "reversed" : "forward") + ", pull-start " + s.PullStart);
                     return "01f8";
                 case "0100":
                     int code = Hex(p, 6) & 7, percent = Hex(p, 8);
@@ -150,7 +166,7 @@ namespace UapDevice
                             if (d.Channels.Length > 1)
                                 d.Channels[1] = s.SwitchCode == 2 ? 100 : 0;
                         }
-                        Print(d.Uid + " curtain switch " + (s.SwitchCode == 0 ? "drives toward 0" : s.SwitchCode == 2 ? "drives toward 100" : "stopped"));
+                        Say(d, "curtain switch " + (s.SwitchCode == 0 ? "drives toward 0" : s.SwitchCode == 2 ? "drives toward 100" : "stopped"));
                         Task.Delay(300).ContinueWith(_ => Notify(d, "4005", CurtainStatus(d, page)));
                         return "01f8";
                     }
@@ -170,13 +186,15 @@ namespace UapDevice
             double seconds;
             lock (gate)
             {
+                if (target < 0 ? !s.CurtainMoving(now) : s.CurtainMoving(now) && s.CurtainTarget == target)
+                    return;
                 s.CurtainFrom = s.CurtainPosition(now);
                 s.CurtainTarget = target < 0 ? s.CurtainFrom : target;
                 s.CurtainSince = now;
                 move = ++s.CurtainMove;
                 seconds = Math.Abs(s.CurtainTarget - s.CurtainFrom) / ControlState.CurtainRate;
             }
-            Print(d.Uid + (target < 0 ? " curtain stopped at " + Math.Round(s.CurtainFrom) : " curtain moving " + Math.Round(s.CurtainFrom) + " → " + target));
+            Say(d, (target < 0 ? "curtain stopped at " + Math.Round(s.CurtainFrom) : "curtain moving " + Math.Round(s.CurtainFrom) + " → " + target));
             Task.Delay(300).ContinueWith(_ => Notify(d, "4005", CurtainStatus(d, page)));
             if (seconds > 0)
             {
@@ -187,7 +205,7 @@ namespace UapDevice
                         if (s.CurtainMove != move)
                             return;
                     }
-                    Print(d.Uid + " curtain at " + target);
+                    Say(d, "curtain at " + target);
                     Notify(d, "4005", CurtainStatus(d, page));
                 });
             }
@@ -232,7 +250,7 @@ namespace UapDevice
                         s.Fan = fan & 3;
                         s.SetPoint = Math.Max(s.LimitDown, Math.Min(s.LimitUp, Hex(p, 14) * 256 + Hex(p, 12)));
                         s.Frost = Hex(p, 20) & 1;
-                        Print(d.Uid + " thermostat " + (s.Power ? "on" : "off") + ", " + new[] { "cool", "heat", "dry" }[s.Mode] + " "
+                        Say(d, "thermostat " + (s.Power ? "on" : "off") + ", " + new[] { "cool", "heat", "dry" }[s.Mode] + " "
                             + s.SetPoint + "°, fan " + new[] { "low", "medium", "high", "auto" }[s.Fan]);
                         return head + ThermostatStatus(s);
                     case "0101":
@@ -246,7 +264,7 @@ namespace UapDevice
                         s.Threshold = (short)(Hex(p, 22) * 256 + Hex(p, 20));
                         s.Frost = Hex(p, 24) & 1;
                         s.FunctionMode = (Hex(p, 24) & 2) != 0 ? 1 : 0;
-                        Print(d.Uid + " thermostat set: " + s.LimitDown + "-" + s.LimitUp + "°, " + (s.FunctionMode == 1 ? "floor heating" : "HVAC"));
+                        Say(d, "thermostat set: " + s.LimitDown + "-" + s.LimitUp + "°, " + (s.FunctionMode == 1 ? "floor heating" : "HVAC"));
                         return head + ThermostatSetting(s);
                 }
             }
@@ -283,7 +301,7 @@ namespace UapDevice
                         s.Interval = Hex(p, 8);
                         (s.Red, s.Green, s.Blue, s.Cold, s.Warm) = (Hex(p, 10), Hex(p, 12), Hex(p, 14), Hex(p, 16), Hex(p, 18));
                         s.Mood = 0;
-                        Print(d.Uid + " light R" + s.Red + " G" + s.Green + " B" + s.Blue + " cold " + s.Cold + " warm " + s.Warm);
+                        Say(d, "light R" + s.Red + " G" + s.Green + " B" + s.Blue + " cold " + s.Cold + " warm " + s.Warm);
                         return "01" + LightStatus(s, page);
                     case "0101":
                         int chosen = Hex(p, 6);
@@ -292,7 +310,7 @@ namespace UapDevice
                         s.Mood = chosen;
                         (s.ChangeType, s.Interval) = (playing.Type, playing.Interval);
                         (s.Red, s.Green, s.Blue, s.Cold, s.Warm) = (playing.Colours[0], playing.Colours[1], playing.Colours[2], playing.Colours[3], playing.Colours[4]);
-                        Print(d.Uid + " light plays mood " + chosen);
+                        Say(d, "light plays mood " + chosen);
                         string status = LightStatus(s, page);
                         Task.Delay(300).ContinueWith(_ => Notify(d, "4011", "00" + status));
                         return "0101" + page + "f8";
@@ -304,7 +322,7 @@ namespace UapDevice
                         var given = StringToByteArray(p.Substring(14));
                         Array.Copy(given, colours, Math.Min(given.Length, colours.Length));
                         s.Moods[edited] = (Math.Min(10, Hex(p, 8)), Hex(p, 10), Hex(p, 12), colours);
-                        Print(d.Uid + " mood " + edited + " saved: " + s.Moods[edited].Total + " colours, " + (s.Moods[edited].Type == 1 ? "gradient" : "direct") + " every " + s.Moods[edited].Interval + " s");
+                        Say(d, "mood " + edited + " saved: " + s.Moods[edited].Total + " colours, " + (s.Moods[edited].Type == 1 ? "gradient" : "direct") + " every " + s.Moods[edited].Interval + " s");
                         return "0102" + page + "f8";
                     case "0103":
                         s.Outputs = Hex(p, 6) & 7;
@@ -388,7 +406,7 @@ namespace UapDevice
                         + (s.Started ? s.Paused ? ", paused" : ", cooking" : "") + (s.OvenLock ? ", locked" : "");
                 }
             }
-            Print(d.Uid + " oven " + done);
+            Say(d, "oven " + done);
             Task.Delay(300).ContinueWith(_ => Notify(d, "bffb", OvenStatus(d)));
             return p.Substring(0, 4) + "f8";
         }
@@ -408,22 +426,25 @@ namespace UapDevice
                         s.ScheduleCount = Hex(p, 6);
                         s.PasswordLength = Hex(p, 8);
                         s.ScheduleRecords = s.ScheduleCount == 0 ? "" : p.Substring(10);
-                        Print(d.Uid + " keeps " + s.ScheduleCount + " scheduled passwords");
+                        Say(d, "keeps " + s.ScheduleCount + " scheduled passwords");
                         return "0100f8";
                     case "0101":
+                        if (s.OpenedByApp > DateTime.UtcNow.AddSeconds(-2))
+                            return "0101f8";
                         if (d.Kind == "doorlock" && !(s.UnlockAskedUntil > DateTime.UtcNow))
                         {
-                            Print(d.Uid + " refuses a remote unlock no one asked for");
+                            Say(d, "refuses a remote unlock no one asked for");
                             return "0101f5";
                         }
                         s.UnlockAskedUntil = null;
+                        s.OpenedByApp = DateTime.UtcNow;
                         s.Bolted = false;
                         break;
                     default:
                         return null;
                 }
             }
-            Print(d.Uid + " door opened by the app");
+            Say(d, "door opened by the app");
             if (d.Kind == "doorlock")
                 Task.Delay(300).ContinueWith(_ => Notify(d, "bff7", X2((int)Access.UnlockByApp) + "00000001"));
             return "0101f8";
@@ -471,12 +492,12 @@ namespace UapDevice
                         string passcode = p.Length > 12 ? Encoding.UTF8.GetString(StringToByteArray(p.Substring(12))) : "";
                         if (passcode != security.Passcode)
                         {
-                            Print(d.Uid + " security " + security.Name + ": wrong passcode");
+                            Say(d, "security " + security.Name + ": wrong passcode");
                             return "010203f5f5";
                         }
                         bool arm = Hex(p, 6) == 1;
                         s.ActiveSecurity = arm ? securityId : s.ActiveSecurity == securityId ? 0 : s.ActiveSecurity;
-                        Print(d.Uid + " security " + security.Name + (arm ? " armed" : " disarmed"));
+                        Say(d, "security " + security.Name + (arm ? " armed" : " disarmed"));
                         return "010203f8";
                     case "010303":
                         int scheduleId = Hex(p, 8, 4);
@@ -484,14 +505,15 @@ namespace UapDevice
                         if (at < 0)
                             return "010303f5";
                         s.Schedules[at] = (scheduleId, s.Schedules[at].Name, Hex(p, 6) == 1);
-                        Print(d.Uid + " schedule " + s.Schedules[at].Name + (s.Schedules[at].Active ? " on" : " off"));
+                        Say(d, "schedule " + s.Schedules[at].Name + (s.Schedules[at].Active ? " on" : " off"));
                         return "010303f8";
                     case "010403":
                     case "010404":
                         if (s.Caller == null)
-                            return p.Substring(0, 6) + "f5";
-                        Print(d.Uid + (p == "010403" ? " opens the door for " : " hangs up on ") + s.Caller);
+                            return p.Substring(0, 6) + (s.CallEnded > DateTime.UtcNow.AddSeconds(-2) ? "f8" : "f5");
+                        Say(d, (p == "010403" ? "opens the door for " : "hangs up on ") + s.Caller);
                         s.Caller = null;
+                        s.CallEnded = DateTime.UtcNow;
                         Task.Delay(300).ContinueWith(_ => Notify(d, "4101", "000400"));
                         return p.Substring(0, 6) + "f8";
                 }
@@ -508,7 +530,7 @@ namespace UapDevice
                 for (int i = 0; i < d.Channels.Length; i++)
                     d.Channels[i] = name == "All on" ? 100 : name == "Evening" && d.Kind == "dimmer" ? 30 : 0;
             }
-            Print(panel.Uid + " ran the scene " + name);
+            Say(panel, "ran the scene " + name);
         }
 
         // ---- what a device says by itself ----
@@ -610,7 +632,7 @@ namespace UapDevice
                         throw new ArgumentException("a " + d.Kind + " has no event " + what);
                 }
             }
-            Print(d.Uid + " " + d.Kind + ": " + what);
+            Say(d, d.Kind + ": " + what);
             Notify(d, opCode, payload);
         }
 

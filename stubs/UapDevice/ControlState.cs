@@ -83,6 +83,7 @@ namespace UapDevice
         /// <summary>Door open, motion seen, water found.</summary>
         public bool Alarm;
         public DateTime? UnlockAskedUntil;
+        public DateTime OpenedByApp;
         public bool Bolted = true;
         /// <summary>The lock's schedule list as written (count, password length, 24-byte records as hex).</summary>
         public int ScheduleCount, PasswordLength = 8;
@@ -95,5 +96,6 @@ namespace UapDevice
         public int ActiveSecurity;
         public List<(int Id, string Name, bool Active)> Schedules = new List<(int, string, bool)> { (1, "Morning lights", true), (2, "Garden watering", false) };
         public string Caller;
+        public DateTime CallEnded;
     }
 }
