@@ -423,9 +423,7 @@ namespace MelsaLix
                             break;
                         case TouchpanelModel.ModeOfSetting.Schedule:
                             {
-                                // The schedule case compares against the same string as the
-                                // scenario case, including its second byte "01".
-                                if (pac._AdditionalCommand.ToLower() == "010103f5")
+                                if (pac._AdditionalCommand.ToLower() == "010303f5")
                                 {
                                     touchpanelsetting.ItemNotExist = true;
                                     DeviceTouchPanelEvent?.Invoke(this, new TouchPanelEvent(touchpanelsetting));

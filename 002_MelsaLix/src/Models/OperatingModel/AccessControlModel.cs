@@ -64,7 +64,7 @@ namespace MelsaLix.Models.OperatingModel
             Int64 deviceIdInCLong = BitConverter.ToInt64(UAPDataTools.StringToByteArray(deviceID).Reverse().ToArray(), 0);
             byte[] idByteArrayOfCLong = BitConverter.GetBytes(deviceIdInCLong).Reverse().ToArray();
 
-            int ran = new Random().Next(0, 9);
+            int ran = new Random().Next(0, 10);
             switch (ran)
             {
                 case 0:
