@@ -32,11 +32,12 @@ namespace MelsaLix
         /// </summary>
         public static string DeviceToken = "";
         /// <summary>
-        /// One dictionary per calling thread (requests started together, as the home screen's
-        /// sign-in and profile are, would clear each other's). Each request clears it and then adds
-        /// the single "value" field before its first await.
+        /// Each request clears it and then adds the single "value" field. One dictionary a thread,
+        /// so requests sent at once from two threads (the silent sign-in and the Me tab's profile)
+        /// don't post each other's value.
         /// </summary>
-        [ThreadStatic] private static Dictionary<string, string> requestContent;
+        [ThreadStatic]
+        private static Dictionary<string, string> requestContent;
         private Dictionary<string, string> RequestContentDictionary => requestContent ??= new Dictionary<string, string>();
         #region CallBack Event
         public event APIClientServerSignUpResponseEvent ServerSignUpResponseEvent;

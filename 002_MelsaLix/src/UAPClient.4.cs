@@ -269,34 +269,37 @@ namespace MelsaLix
                 this.StackClearance();
             }
         }
+        private static int cloudGeneration;
         public void InitizeCloud(string uapCode)
         {
             if (DateTime.Now < UAPDataTools.workingTime)
             {
+                // Each start (every sign-in) supersedes the one before: its loop ends and leaves the new socket alone.
+                int generation = Interlocked.Increment(ref cloudGeneration);
                 new Thread(() =>
                 {
                     try
                     {
-                        using (dealerSocket = new DealerSocket())
+                        using (var dealerSocket = new DealerSocket())
                         {
-                            using (poller = new NetMQPoller())
+                            using (var poller = new NetMQPoller())
                             {
 
-                                this.dealerSocket.Options.ReconnectInterval = TimeSpan.FromSeconds(5);
-                                this.dealerSocket.Options.SendHighWatermark = 100;
-                                this.dealerSocket.Options.ReceiveHighWatermark = 100;
-                                this.dealerSocket.Options.Identity = ASCIIEncoding.ASCII.GetBytes(uapCode);
+                                dealerSocket.Options.ReconnectInterval = TimeSpan.FromSeconds(5);
+                                dealerSocket.Options.SendHighWatermark = 100;
+                                dealerSocket.Options.ReceiveHighWatermark = 100;
+                                dealerSocket.Options.Identity = ASCIIEncoding.ASCII.GetBytes(uapCode);
                                 string relay = Environment.GetEnvironmentVariable("RALRONIA_RELAY") ?? "tcp://cloud-relay.example:5557";
-                                this.dealerSocket.Connect(relay);
+                                dealerSocket.Connect(relay);
                                 this.lastCloudConnection = DateTime.Now;
 
-                                this.dealerSocket.ReceiveReady += DealerSocket_ReceiveReady;
+                                dealerSocket.ReceiveReady += DealerSocket_ReceiveReady;
                                 poller.Add(dealerSocket);
                                 poller.RunAsync();
                                 CloudEnable = true;
                                 CloudConnectionestablished = 1;
                                 this.SendHeartBeat();
-                                while (true == CloudEnable)
+                                while (true == CloudEnable && generation == cloudGeneration)
                                 {
                                     lock (this)
                                     {
@@ -308,7 +311,7 @@ namespace MelsaLix
                                                 if (!messageToServerQueue.TryDequeue(out item))
                                                     continue;
                                                 if (item != null)
-                                                    this.dealerSocket.TrySendMultipartMessage(new TimeSpan(0, 0, 0, 0, 50), item);
+                                                    dealerSocket.TrySendMultipartMessage(new TimeSpan(0, 0, 0, 0, 50), item);
                                                 Thread.Sleep(10);
                                             }
                                             catch (Exception ex)
@@ -320,20 +323,22 @@ namespace MelsaLix
                                     Thread.Sleep(10);
                                 }
 
-                                this.dealerSocket.Disconnect(relay);
+                                dealerSocket.Disconnect(relay);
                                 poller.Remove(dealerSocket);
                                 poller.Stop();
-                                this.dealerSocket.Close();
-                                this.dealerSocket.ReceiveReady -= DealerSocket_ReceiveReady;
+                                dealerSocket.Close();
+                                dealerSocket.ReceiveReady -= DealerSocket_ReceiveReady;
                                 CloudConnectionestablished = 0;
                             }
                         }
-                        this.CloseCloud();
+                        if (generation == cloudGeneration)
+                            this.CloseCloud();
                     }
                     catch (Exception)
                     {
 
-                        CloudEnable = false;
+                        if (generation == cloudGeneration)
+                            CloudEnable = false;
                     }
                 }).Start();
             }

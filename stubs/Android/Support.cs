@@ -94,7 +94,8 @@ namespace Android.Support.V4.App
 
         internal FragmentActivity Host { get; }
 
-        public virtual IList<Fragment> Fragments => fragments;
+        /// <summary>A copy of the added fragments, as the support library's getFragments() gives: changing it changes nothing.</summary>
+        public virtual IList<Fragment> Fragments => fragments.ToList();
 
         /// <summary>Attaches a fragment, creates its view into the container, and brings it to the activity's state.</summary>
         internal void Add(Fragment fragment, ViewGroup container)
@@ -417,6 +418,8 @@ namespace Android.Support.V7.Widget
 
         public LayoutManager GetLayoutManager() => layoutManager;
 
+        internal ViewHolder HolderAt(int position) => position >= 0 && position < holders.Count ? holders[position] : null;
+
         public void SetLayoutManager(LayoutManager layout) => layoutManager = layout;
 
         public void ScrollToPosition(int position) => ScrolledTo = position;
@@ -548,12 +551,17 @@ namespace Android.Support.V7.Widget.Helper
         public const int Start = 16;
         public const int End = 32;
 
+        RecyclerView attached;
+
         public ItemTouchHelper(Callback callback) => TouchCallback = callback;
 
         public Callback TouchCallback { get; }
 
+        /// <summary>Takes drags on that list (the host's drag); null, or another list, lets go of the list it had.</summary>
         public void AttachToRecyclerView(RecyclerView recyclerView)
         {
+            if (attached != null && attached.TouchHelper == this) attached.TouchHelper = null;
+            attached = recyclerView;
             if (recyclerView != null) recyclerView.TouchHelper = this;
         }
 

@@ -2,7 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using NetMQ;
 using NetMQ.Sockets;
 
@@ -13,14 +17,23 @@ namespace CloudServer
     /// dealer whose identity is dest (any case) as [sender, packet], which is what UAPClient.DealerSocket_ReceiveReady and the
     /// device stand-in read; a heartbeat [identity, "", "", ""] is echoed to its sender. A packet for a dealer that has never
     /// spoken is dropped, as nothing knows where it is, unless Unaddressed names where it goes.
+    /// The router listens on a port of its own behind the relay's address, which passes each connection on to it: when
+    /// NetMQ's one context is ended under the router (an app in the same process calls NetMQConfig.Cleanup, as
+    /// UAPClient.CloseCloud does on signing out), a new router takes over, the connections are closed, and the dealers,
+    /// which reconnect by themselves, reach the new one at the same address.
     /// </summary>
     public sealed class Relay : IDisposable
     {
         public const string DefaultAddress = "tcp://127.0.0.1:5557";
 
-        readonly RouterSocket router = new RouterSocket();
-        readonly NetMQPoller poller;
         readonly Dictionary<string, byte[]> peers = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+        readonly List<TcpClient> passed = new List<TcpClient>();
+        readonly object gate = new object();
+        readonly TcpListener listener;
+        RouterSocket router;
+        NetMQPoller poller;
+        int routerPort;
+        bool stopped;
 
         /// <summary>Told of a packet for a dealer it doesn't know (a device's own message to everyone): who sent it and the
         /// packet; answers the identities to pass it to.</summary>
@@ -31,22 +44,138 @@ namespace CloudServer
 
         Relay(string address)
         {
-            if (!address.StartsWith("tcp://127.", StringComparison.Ordinal))
+            var parts = address.StartsWith("tcp://", StringComparison.Ordinal) ? address.Substring(6).Split(':') : new string[0];
+            if (parts.Length != 2 || !IPAddress.TryParse(parts[0], out IPAddress ip) || !IPAddress.IsLoopback(ip))
                 throw new ArgumentException("The relay listens on loopback only, not on " + address);
-            router.Options.Linger = TimeSpan.Zero;
-            router.Bind(address);
-            Address = router.Options.LastEndpoint;
-            router.ReceiveReady += (s, e) =>
+            listener = new TcpListener(ip, parts[1] == "*" ? 0 : int.Parse(parts[1]));
+            listener.Start();
+            Address = "tcp://" + ip + ":" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            Open();
+            new Thread(Run) { IsBackground = true, Name = "relay" }.Start();
+            new Thread(Accept) { IsBackground = true, Name = "relay connections" }.Start();
+        }
+
+        public static Relay Start(string address = DefaultAddress) => new Relay(address);
+
+        void Open()
+        {
+            var socket = new RouterSocket();
+            socket.Options.Linger = TimeSpan.Zero;
+            socket.Bind("tcp://127.0.0.1:*");
+            socket.ReceiveReady += (s, e) =>
             {
                 var frames = new List<byte[]>();
                 while (e.Socket.TryReceiveMultipartBytes(ref frames))
                     Pass(frames);
             };
-            poller = new NetMQPoller { router };
-            poller.RunAsync();
+            lock (gate)
+            {
+                router = socket;
+                poller = new NetMQPoller { socket };
+                routerPort = int.Parse(socket.Options.LastEndpoint.Split(':').Last());
+            }
         }
 
-        public static Relay Start(string address = DefaultAddress) => new Relay(address);
+        /// <summary>Runs the router, and a new one when the old one's context has been ended.</summary>
+        void Run()
+        {
+            while (true)
+            {
+                NetMQPoller running;
+                lock (gate)
+                    running = poller;
+                try
+                {
+                    running.Run();
+                }
+                catch (Exception)
+                {
+                }
+                lock (gate)
+                {
+                    if (stopped)
+                        return;
+                    foreach (var connection in passed)
+                        connection.Dispose();
+                    passed.Clear();
+                }
+                lock (peers)
+                    peers.Clear();
+                Quietly(router.Dispose);
+                Quietly(running.Dispose);
+                Open();
+            }
+        }
+
+        /// <summary>Passes each connection to the relay's address on to the router, byte for byte both ways.</summary>
+        void Accept()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try
+                {
+                    client = listener.AcceptTcpClient();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                var inner = new TcpClient();
+                try
+                {
+                    int port;
+                    lock (gate)
+                        port = routerPort;
+                    inner.Connect(IPAddress.Loopback, port);
+                }
+                catch (Exception)
+                {
+                    client.Dispose();
+                    inner.Dispose();
+                    continue;
+                }
+                lock (gate)
+                {
+                    passed.Add(client);
+                    passed.Add(inner);
+                }
+                Pump(client, inner);
+                Pump(inner, client);
+            }
+        }
+
+        void Pump(TcpClient from, TcpClient to)
+        {
+            Task.Run(async () =>
+            {
+                try
+                {
+                    await from.GetStream().CopyToAsync(to.GetStream());
+                }
+                catch (Exception)
+                {
+                }
+                from.Dispose();
+                to.Dispose();
+                lock (gate)
+                {
+                    passed.Remove(from);
+                    passed.Remove(to);
+                }
+            });
+        }
+
+        static void Quietly(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception)
+            {
+            }
+        }
 
         void Pass(List<byte[]> frames)
         {
@@ -79,9 +208,19 @@ namespace CloudServer
 
         public void Dispose()
         {
-            poller.Stop();
-            poller.Dispose();
-            router.Dispose();
+            NetMQPoller running;
+            lock (gate)
+            {
+                stopped = true;
+                running = poller;
+                foreach (var connection in passed)
+                    connection.Dispose();
+                passed.Clear();
+            }
+            listener.Stop();
+            Quietly(running.Stop);
+            Quietly(running.Dispose);
+            Quietly(router.Dispose);
         }
     }
 }

@@ -547,7 +547,7 @@ namespace UapDevice
                 links.TryGetValue(d, out link);
             }
             var datagram = Next(d, Wire.Broadcast, opCode, payload);
-            var phone = LastPhone;
+            var phone = LastPhone ?? (setup.Phone != null ? IPAddress.Parse(setup.Phone) : null);
             if (phone != null)
                 Send(lanSocket, datagram, new IPEndPoint(phone, UapPort));
             if (link != null)

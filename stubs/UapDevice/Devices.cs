@@ -14,11 +14,14 @@ using NetMQ.Sockets;
 namespace UapDevice
 {
     /// <summary>Where the devices are: their LAN address (UDP 9091, ESP-Touch on 7001), the address of a pairing device's
-    /// hotspot (UDP 9091), the cloud relay (none: no cloud), the Wi-Fi networks there are, and the devices.</summary>
+    /// hotspot (UDP 9091), the phone's address (none: where its datagrams come from; on loopback they all come from
+    /// 127.0.0.1 whatever address the phone listens on), the cloud relay (none: no cloud), the Wi-Fi networks there are,
+    /// and the devices.</summary>
     public sealed class Setup
     {
         public string Lan = "127.0.0.2";
         public string Hotspot = "127.0.0.3";
+        public string Phone;
         public string Relay;
         public List<Network> Networks = new List<Network>();
         public List<DeviceSpec> Devices = new List<DeviceSpec>();
@@ -123,8 +126,7 @@ namespace UapDevice
             }
             if (!string.IsNullOrEmpty(setup.Relay))
             {
-                poller = new NetMQPoller();
-                poller.RunAsync();
+                new Thread(RelayLoop) { IsBackground = true }.Start();
                 new Thread(HeartBeats) { IsBackground = true }.Start();
             }
         }
@@ -187,7 +189,7 @@ namespace UapDevice
                 device.Powered = on;
             }
             Print(device.Uid + (on ? " switched on" : " switched off"));
-            if (on && poller != null)
+            if (on)
                 OnPoller(() => HeartBeat(device));
         }
 
@@ -232,8 +234,7 @@ namespace UapDevice
                     return true;
             }
             Print(d.Uid + " joined " + ssid + "; greeting " + phone);
-            if (poller != null)
-                OnPoller(() => HeartBeat(d));
+            OnPoller(() => HeartBeat(d));
             new Thread(() => Greet(d, phone)) { IsBackground = true }.Start();
             return true;
         }
@@ -277,12 +278,13 @@ namespace UapDevice
                     }
                     try
                     {
+                        var phone = setup.Phone != null ? IPAddress.Parse(setup.Phone) : datagram.RemoteEndPoint.Address;
                         if (path != null)
-                            LastPhone = datagram.RemoteEndPoint.Address;
+                            LastPhone = phone;
                         if (path == null)
                             Esptouch(datagram.Buffer, datagram.RemoteEndPoint);
                         else
-                            Handle(datagram.Buffer, path.Value, null, reply => Send(socket, reply, new IPEndPoint(datagram.RemoteEndPoint.Address, UapPort)));
+                            Handle(datagram.Buffer, path.Value, null, reply => Send(socket, reply, new IPEndPoint(phone, UapPort)));
                     }
                     catch (Exception e)
                     {
@@ -301,7 +303,7 @@ namespace UapDevice
             string ssid = (string)wifi["ssid"], password = (string)wifi["password"] ?? "";
             foreach (var d in All.Where(d => d.Pairing && !d.Hotspot))
             {
-                if (Join(d, ssid, password, phone.Address))
+                if (Join(d, ssid, password, setup.Phone != null ? IPAddress.Parse(setup.Phone) : phone.Address))
                 {
                     var answer = new List<byte> { (byte)(Encoding.UTF8.GetByteCount(ssid) + Encoding.UTF8.GetByteCount(password)) };
                     answer.AddRange(MelsaLix.UAPDataTools.StringToByteArray(d.Mac));
@@ -539,16 +541,66 @@ namespace UapDevice
 
         // ---- the relay ----
 
+        /// <summary>
+        /// The relay links run on one poller. When NetMQ's one context is ended under them (an app in the same process calls
+        /// NetMQConfig.Cleanup, as UAPClient.CloseCloud does on signing out), they are made again on a new one.
+        /// </summary>
+        void RelayLoop()
+        {
+            while (!stop.IsCancellationRequested)
+            {
+                var running = new NetMQPoller();
+                lock (gate)
+                {
+                    poller = running;
+                    links.Clear();
+                }
+                foreach (var d in All)
+                    Connect(d);
+                try
+                {
+                    running.Run();
+                }
+                catch (Exception)
+                {
+                }
+                lock (gate)
+                {
+                    foreach (var link in links.Values)
+                        Quietly(link.Dealer.Dispose);
+                }
+                Quietly(running.Dispose);
+                stop.Token.WaitHandle.WaitOne(200);
+            }
+        }
+
+        static void Quietly(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
         /// <summary>Each device has its own dealer on the relay, its identity its uid (as the app addresses it).</summary>
         void Connect(Device d)
         {
-            if (poller == null)
-                return;
-            var dealer = new DealerSocket();
+            var link = new Link();
+            NetMQPoller running;
+            lock (gate)
+            {
+                running = poller;
+                if (running == null || links.ContainsKey(d))
+                    return;
+                links[d] = link;
+            }
+            var dealer = link.Dealer = new DealerSocket();
             dealer.Options.Identity = Encoding.ASCII.GetBytes(d.Uid);
             dealer.Options.ReconnectInterval = TimeSpan.FromSeconds(1);
             dealer.Options.Linger = TimeSpan.Zero;
-            var link = new Link { Dealer = dealer };
             dealer.ReceiveReady += (s, e) =>
             {
                 var frames = new List<byte[]>();
@@ -567,14 +619,19 @@ namespace UapDevice
                 }
             };
             dealer.Connect(setup.Relay);
-            lock (gate)
-                links[d] = link;
-            poller.Add(dealer);
+            Quietly(() => running.Add(dealer));
             OnPoller(() => HeartBeat(d));
         }
 
         /// <summary>Sockets are used on the poller's thread only.</summary>
-        void OnPoller(Action action) => Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, poller);
+        void OnPoller(Action action)
+        {
+            NetMQPoller running;
+            lock (gate)
+                running = poller;
+            if (running != null)
+                Quietly(() => Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, running));
+        }
 
         /// <summary>[uid, "", "", ""] every 10 s while the device is online; the relay echoes it.</summary>
         void HeartBeats()
@@ -598,7 +655,7 @@ namespace UapDevice
                 if (!links.TryGetValue(d, out link) || !Online(d))
                     return;
             }
-            link.Dealer.SendMoreFrame(d.Uid).SendMoreFrameEmpty().SendMoreFrameEmpty().SendFrameEmpty();
+            link.Dealer?.SendMoreFrame(d.Uid).SendMoreFrameEmpty().SendMoreFrameEmpty().SendFrameEmpty();
         }
 
         void Print(string line)
@@ -615,13 +672,11 @@ namespace UapDevice
             stop.Cancel();
             foreach (var socket in new[] { lanSocket, hotspotSocket, esptouchSocket })
                 socket?.Dispose();
-            if (poller != null)
-            {
-                poller.Stop();
-                foreach (var link in links.Values)
-                    link.Dealer.Dispose();
-                poller.Dispose();
-            }
+            NetMQPoller running;
+            lock (gate)
+                running = poller;
+            if (running != null)
+                Quietly(running.Stop);
         }
     }
 }

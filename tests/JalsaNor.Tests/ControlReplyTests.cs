@@ -72,7 +72,7 @@ namespace JalsaNor.Tests
         void Say(string opCode, string payload)
         {
             byte[] datagram = Wire.Write(Wire.Address(Device), UAPClient.uapsource, System.Threading.Interlocked.Increment(ref seq), opCode, payload);
-            socket.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Loopback, 9091));
+            socket.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("ANDROID_WIFI_IP") ?? "127.0.0.1"), 9091));
         }
 
         /// <summary>The device says this to the phone; the next model raised.</summary>

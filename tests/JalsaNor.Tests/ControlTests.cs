@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using Android.Host;
 using Android.Views;
@@ -9,7 +7,6 @@ using Android.Widget;
 using JalsaNor.Controller;
 using JalsaNor.Fragments;
 using MelsaLix;
-using MelsaLix.Models.APIModel;
 using MelsaLix.Models.DbModel;
 using UapDevice;
 using Xunit;
@@ -17,57 +14,31 @@ using Xunit;
 namespace JalsaNor.Tests
 {
     /// <summary>One account whose cloud has a device of each kind the control screens drive, all on the home Wi-Fi in the
-    /// device stand-in (127.0.0.2 and the relay).</summary>
+    /// device stand-in (at the run's addresses and on the relay).</summary>
     public sealed class ControlFixture : IDisposable
     {
-        public readonly string Data = Path.Combine(Path.GetTempPath(), "jalsanor-control-" + Guid.NewGuid().ToString("N"));
         public readonly Devices Devices;
         public readonly string Phone;
 
         public ControlFixture()
         {
-            Environment.SetEnvironmentVariable("ANDROID_DATA", Data);
-            var setup = new Setup { Relay = TestCloud.Server.Relay.Address };
+            var setup = new Setup
+            {
+                Lan = Environment.GetEnvironmentVariable("RALRONIA_UAP_BROADCAST"),
+                Hotspot = Environment.GetEnvironmentVariable("RALRONIA_UAP_AP"),
+                Phone = Environment.GetEnvironmentVariable("ANDROID_WIFI_IP"),
+                Relay = TestCloud.Server.Relay.Address
+            };
             setup.Networks.Add(new Network { Ssid = "HomeWiFi", Password = "secret" });
             foreach (string kind in new[] { "switch2", "socket", "dimmer", "curtain", "curtainswitch", "hvac", "rgbcw", "oven", "doorsensor", "doorlock", "touchpanel" })
                 setup.Devices.Add(new DeviceSpec { Type = kind, Wifi = "HomeWiFi" });
             Devices = Devices.Start(setup, _ => { });
-            Phone = NewAccount();
+            Phone = TestCloud.Register("secret1");
             foreach (var d in Devices.All)
                 Assert.True(TestCloud.Server.Accounts.RegisterDevice(Phone, d.Uid.ToLowerInvariant(), d.ProductCode));
         }
 
         public Device this[string kind] => Devices.All.First(d => d.Kind == kind);
-
-        /// <summary>A new account, signed up through APIClient with the code the cloud texted.</summary>
-        static string NewAccount()
-        {
-            var answers = new BlockingCollection<ServerMessageModel>();
-            void Got(object source, ServerResponseEvent e) => answers.Add(e.GetInfo());
-            var api = APIClient.Instance;
-            string number = "0914" + Random.Shared.Next(10000000).ToString("D7");
-            api.ServerSignUpResponseEvent += Got;
-            api.ServerGetVerificationCodeResponseEvent += Got;
-            api.ServerCheckVerificationCodeResponseEvent += Got;
-            api.ServerSetPasswordResponseEvent += Got;
-            try
-            {
-                foreach (Action step in new Action[] { () => api.SignUpRequest(number), () => api.GetVerificationCodeRequest(number),
-                    () => api.CheckVerificationCodeRequest(number, TestCloud.Server.Accounts.SentCode(number)), () => api.SetPasswordRequest(number, "secret1") })
-                {
-                    step();
-                    Assert.True(answers.TryTake(out _, TimeSpan.FromSeconds(10)));
-                }
-            }
-            finally
-            {
-                api.ServerSignUpResponseEvent -= Got;
-                api.ServerGetVerificationCodeResponseEvent -= Got;
-                api.ServerCheckVerificationCodeResponseEvent -= Got;
-                api.ServerSetPasswordResponseEvent -= Got;
-            }
-            return number;
-        }
 
         public void Dispose()
         {
@@ -89,24 +60,30 @@ namespace JalsaNor.Tests
         public ControlTests(ControlFixture fixture)
         {
             this.fixture = fixture;
-            Environment.SetEnvironmentVariable("ANDROID_DATA", fixture.Data);
             host = new HostDriver { Output = null };
         }
 
         public void Dispose()
         {
             host.Dispose();
+            ResetPhone();
+        }
+
+        /// <summary>The phone's database back to its seed and no stored sign-in.</summary>
+        static void ResetPhone()
+        {
+            Xamarin.Essentials.SecureStorage.Remove("MobileNumber");
+            Xamarin.Essentials.SecureStorage.Remove("Password");
+            DBContext.forceReplaceDB = true;
+            DBContext.Instance.ReInitilize();
+            DBContext.forceReplaceDB = false;
         }
 
         /// <summary>The phone signed in to the fixture's account: the app goes from the splash to the home screen, which
         /// syncs the account's devices into its database and shows their tiles.</summary>
         void SignIn()
         {
-            Directory.CreateDirectory(Path.Combine(fixture.Data, "files"));
-            DBContext.dbpath ??= Path.Combine(fixture.Data, "files", "nexiiodb.db");
-            DBContext.forceReplaceDB = true;
-            DBContext.Instance.ReInitilize();
-            DBContext.forceReplaceDB = false;
+            ResetPhone();
             Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", fixture.Phone).Wait();
             Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1").Wait();
             host.StartMain();
@@ -243,10 +220,8 @@ namespace JalsaNor.Tests
             Assert.Contains("\"DevicePower\":0", Scripts().First(s => s.StartsWith("RangeInit(")));
             // cool (0), on (1), Celsius (0), fan low (0), 22°, the room's 27°
             host.Js("ModifyThermostat", Uid("hvac"), "0", "1", "0", "0", "22", "27");
-            Assert.True(Called("RefreshUi({"), All());
-            string shown = Scripts().Last(s => s.StartsWith("RefreshUi("));
-            Assert.Contains("\"DevicePower\":1,\"DeviceMode\":0,\"DeviceTempUnit\":0,\"DevieFan\":0", shown);
-            Assert.Contains("\"SetPointTemp\":22", shown);
+            Assert.True(Called("\"ModeOfSetting\":1,\"Page\":0,\"DevicePower\":1,\"DeviceMode\":0,\"DeviceTempUnit\":0,\"DevieFan\":0,"), All());
+            Assert.Contains("\"SetPointTemp\":22", Scripts().Last(s => s.StartsWith("RefreshUi(") && s.Contains("\"ModeOfSetting\":1")));
             Assert.Contains(fixture["hvac"].Uid + " thermostat on, cool 22°, fan low", fixture.Devices.Printed);
             Assert.Null(ErrorShown());
         }

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.Host;
@@ -18,21 +16,25 @@ namespace JalsaNor.Tests
 {
     /// <summary>
     /// Device jobs through the screens, a new account each, with the cloud stand-in and the device stand-in on loopback
-    /// (the devices on 127.0.0.2, a pairing hotspot on 127.0.0.3, the Wi-Fi "HomeWiFi" with password "secret").
+    /// (at the addresses TestCloud gives the run; the Wi-Fi "HomeWiFi" with password "secret").
     /// </summary>
     [Collection("Cloud")]
     public class DeviceTests : IDisposable
     {
-        readonly string data = Path.Combine(Path.GetTempPath(), "jalsanor-devices-" + Guid.NewGuid().ToString("N"));
         readonly HostDriver host;
         readonly Devices devices;
         string phone;
 
         public DeviceTests()
         {
-            Environment.SetEnvironmentVariable("ANDROID_DATA", data);
             host = new HostDriver { Output = null };
-            var setup = new Setup { Relay = TestCloud.Server.Relay.Address };
+            var setup = new Setup
+            {
+                Lan = Environment.GetEnvironmentVariable("RALRONIA_UAP_BROADCAST"),
+                Hotspot = Environment.GetEnvironmentVariable("RALRONIA_UAP_AP"),
+                Phone = Environment.GetEnvironmentVariable("ANDROID_WIFI_IP"),
+                Relay = TestCloud.Server.Relay.Address
+            };
             setup.Networks.Add(new Network { Ssid = "HomeWiFi", Password = "secret", Bssid = "02:00:00:00:00:00" });
             devices = Devices.Start(setup, _ => { });
         }
@@ -44,51 +46,21 @@ namespace JalsaNor.Tests
             ResetDatabase();
         }
 
-        /// <summary>The app's database (one per process) back to its seed, as signing out leaves it.</summary>
-        void ResetDatabase()
+        /// <summary>The phone's database back to its seed and no stored sign-in, as signing out leaves them.</summary>
+        static void ResetDatabase()
         {
-            Directory.CreateDirectory(Path.Combine(data, "files"));
-            DBContext.dbpath ??= Path.Combine(data, "files", "nexiiodb.db");
+            Xamarin.Essentials.SecureStorage.Remove("MobileNumber");
+            Xamarin.Essentials.SecureStorage.Remove("Password");
             DBContext.forceReplaceDB = true;
             DBContext.Instance.ReInitilize();
             DBContext.forceReplaceDB = false;
-        }
-
-        /// <summary>A new account, signed up through APIClient with the code the cloud texted.</summary>
-        string NewAccount()
-        {
-            var answers = new BlockingCollection<ServerMessageModel>();
-            void Got(object source, ServerResponseEvent e) => answers.Add(e.GetInfo());
-            var api = APIClient.Instance;
-            string number = "0913" + Random.Shared.Next(10000000).ToString("D7");
-            api.ServerSignUpResponseEvent += Got;
-            api.ServerGetVerificationCodeResponseEvent += Got;
-            api.ServerCheckVerificationCodeResponseEvent += Got;
-            api.ServerSetPasswordResponseEvent += Got;
-            try
-            {
-                foreach (Action step in new Action[] { () => api.SignUpRequest(number), () => api.GetVerificationCodeRequest(number),
-                    () => api.CheckVerificationCodeRequest(number, TestCloud.Server.Accounts.SentCode(number)), () => api.SetPasswordRequest(number, "secret1") })
-                {
-                    step();
-                    Assert.True(answers.TryTake(out _, TimeSpan.FromSeconds(10)));
-                }
-            }
-            finally
-            {
-                api.ServerSignUpResponseEvent -= Got;
-                api.ServerGetVerificationCodeResponseEvent -= Got;
-                api.ServerCheckVerificationCodeResponseEvent -= Got;
-                api.ServerSetPasswordResponseEvent -= Got;
-            }
-            return number;
         }
 
         /// <summary>A phone whose database starts from the seed (and the given devices), signed in to a new account whose cloud
         /// has the given devices: the app goes from the splash to the home screen and syncs.</summary>
         void SignIn(Device[] registered = null, T_Device[] local = null)
         {
-            phone = NewAccount();
+            phone = TestCloud.Register("secret1");
             foreach (var d in registered ?? new Device[0])
                 Assert.True(TestCloud.Server.Accounts.RegisterDevice(phone, d.Uid.ToLowerInvariant(), d.ProductCode));
             ResetDatabase();

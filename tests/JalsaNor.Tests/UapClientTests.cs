@@ -11,7 +11,7 @@ using Xunit;
 namespace JalsaNor.Tests
 {
     /// <summary>
-    /// UAPClient's rules that the device jobs rest on, seen from a device's address (127.0.0.2:9091): a command goes out
+    /// UAPClient's rules that the device jobs rest on, seen from the devices' address (port 9091): a command goes out
     /// again until its own ack comes, and an answer addressed to another phone raises nothing.
     /// </summary>
     public class UapClientTests
@@ -22,7 +22,7 @@ namespace JalsaNor.Tests
         {
             var socket = new UdpClient(AddressFamily.InterNetwork);
             socket.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            socket.Client.Bind(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 9091));
+            socket.Client.Bind(new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("RALRONIA_UAP_BROADCAST")), 9091));
             socket.Client.ReceiveTimeout = 500;
             return socket;
         }
@@ -30,7 +30,7 @@ namespace JalsaNor.Tests
         static void ToThePhone(UdpClient socket, long from, long to, int seq, string opCode, string payload)
         {
             byte[] datagram = Wire.Write(from, to, seq, opCode, payload);
-            socket.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Loopback, 9091));
+            socket.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("ANDROID_WIFI_IP")), 9091));
         }
 
         [Fact]
