@@ -102,16 +102,26 @@ namespace JalsaNor.Tests
         });
 
         /// <summary>Taps the device's tile; its screen has loaded its page.</summary>
-        void Open(Device d)
+        void Open(Device d) => Opened(() => host.Item("recyclerView", Array.IndexOf(Tiles(), d.Uid.ToLowerInvariant())));
+
+        /// <summary>Does what opens a device screen and waits for the new screen's page to load.</summary>
+        void Opened(Action open)
         {
-            host.Item("recyclerView", Array.IndexOf(Tiles(), d.Uid.ToLowerInvariant()));
+            var before = host.OnUi(() => host.Activities.ToList());
+            open();
+            Assert.True(host.WaitUntil(() => (screen = host.OnUi(() => host.Activities.OfType<Controller.Base.BaseWebActivity>().LastOrDefault(a => !before.Contains(a)))) != null), host.Screen());
             Assert.True(host.WaitUntil(() => Page()?.Data != null && Scripts().Any()), host.Screen());
         }
 
+        Controller.Base.BaseWebActivity screen;
+
         /// <summary>The page of the device screen opened last (a dialog may be over it).</summary>
-        WebView Page() => host.OnUi(() => host.Activities.OfType<Controller.Base.BaseWebActivity>().LastOrDefault()?.FindViewById<WebView>(Resource.Id.webView));
+        WebView Page() => host.OnUi(() => screen?.FindViewById<WebView>(Resource.Id.webView));
 
         string[] Scripts() => Page()?.Scripts.ToArray() ?? new string[0];
+
+        // A command reaches a device twice, by UDP and a moment later by the relay (the app sends both), so a state that
+        // a later command changed may flip back and forth for that moment: device states are awaited, not read at once.
 
         /// <summary>The page's script was called with this (JSON that the screen escaped for HTML is read as JSON).</summary>
         bool Called(string script, int timeout = 10000) => host.WaitUntil(() => Scripts().Any(s => s.Replace("\\u0022", "\"").Contains(script)), timeout);
@@ -139,10 +149,10 @@ namespace JalsaNor.Tests
             Assert.True(Called("ChangeStatus({\"deviceID\":\"" + Uid("switch2") + "\",\"totalChannels\":2,\"ChannelsStatus\":[" + first + ",0]"), All());
             host.Js("ChangeSwitchState", Uid("switch2"), "2", "100");
             Assert.True(Called("\"ChannelsStatus\":[" + first + ",100],\"ActChannelNo\":2,\"ActChannelStatus\":100"), All());
-            Assert.Equal(100, light.Channels[1]);
+            Assert.True(host.WaitUntil(() => light.Channels[1] == 100), All());
             host.Js("ChangeSwitchState", Uid("switch2"), "2", "0");
             Assert.True(Called("\"ChannelsStatus\":[" + first + ",0],\"ActChannelNo\":2,\"ActChannelStatus\":0"), All());
-            Assert.Equal(0, light.Channels[1]);
+            Assert.True(host.WaitUntil(() => light.Channels[1] == 0), All());
             Assert.Null(ErrorShown());
 
             Home();
@@ -150,10 +160,12 @@ namespace JalsaNor.Tests
             Open(socket);
             host.Js("ChangeSocketState", Uid("socket"), "1", "100");
             Assert.True(Called("\"ChannelsStatus\":[100],\"ActChannelNo\":1"));
-            Assert.Equal(100, socket.Channels[0]);
+            Assert.True(host.WaitUntil(() => socket.Channels[0] == 100), All());
 
             Home();
             fixture.Devices.Power(socket, false);
+            // what the socket said before (its copies by the relay too) has arrived
+            host.Wait(1500);
             try
             {
                 Open(socket);
@@ -180,7 +192,7 @@ namespace JalsaNor.Tests
             Assert.True(Called("ChangeValueFromDevice(" + first + ");"), All());
             host.Js("ChangeDimmerState", Uid("dimmer"), "1", "40");
             Assert.True(Called("ChangeValueFromDevice(40);"), All());
-            Assert.Equal(40, dimmer.Channels[0]);
+            Assert.True(host.WaitUntil(() => dimmer.Channels[0] == 40), All());
             Assert.Null(ErrorShown());
         }
 
@@ -207,7 +219,7 @@ namespace JalsaNor.Tests
             Open(blind);
             host.Js("CurtainAction", Uid("curtainswitch"), "0");
             Assert.True(Called("SetProgress(100);"), All());
-            Assert.Equal(100, blind.Channels[0]);
+            Assert.True(host.WaitUntil(() => blind.Channels[0] == 100), All());
         }
 
         [Fact]
@@ -241,7 +253,7 @@ namespace JalsaNor.Tests
             Assert.Null(ErrorShown());
 
             // the mood list of the light's settings opens the editor of a mood
-            host.Start(typeof(Controller.Device.RGBCWDeviceMoodSetting), new[] { "DeviceUID=" + Uid("rgbcw"), "paramitem=2" });
+            Opened(() => host.Start(typeof(Controller.Device.RGBCWDeviceMoodSetting), new[] { "DeviceUID=" + Uid("rgbcw"), "paramitem=2" }));
             Assert.True(Called("DrawAvalible({"), All());
             Assert.Contains("\"FunctionSettingMoodNumber\":2,\"_FunctionSettingTotalColor\":3", Scripts().First(s => s.StartsWith("DrawAvalible(")));
             string items = string.Join(",", Enumerable.Range(0, 10).Select(n => "{\"R\":" + (n < 2 ? 200 : 0) + ",\"G\":0,\"B\":" + (n < 2 ? 50 : 0) + ",\"C\":0,\"W\":0}"));
@@ -323,10 +335,10 @@ namespace JalsaNor.Tests
 
             host.Js("StartScene", "1");
             Assert.True(host.WaitUntil(() => fixture.Devices.Printed.Contains(panel.Uid + " ran the scene All on")), All());
-            Assert.Equal(new[] { 100, 100 }, light.Channels);
+            Assert.True(host.WaitUntil(() => light.Channels.All(c => c == 100)), All());
             host.Js("StartScene", "2");
             Assert.True(host.WaitUntil(() => fixture.Devices.Printed.Contains(panel.Uid + " ran the scene All off")), All());
-            Assert.Equal(new[] { 0, 0 }, light.Channels);
+            Assert.True(host.WaitUntil(() => light.Channels.All(c => c == 0)), All());
 
             host.Js("StartSecActive", "1", "0000");
             Assert.True(Called("ShowPassCodeErrorModal();"), All());
