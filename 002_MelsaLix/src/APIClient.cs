@@ -437,7 +437,7 @@ namespace MelsaLix
         /// <summary>
         /// Add Smart Device To Server
         /// </summary> 
-        public async void AddSmartDeviceToServer(string cellphoneNo, string DeviceUID, string DeviceProductCode, string HWVersion, string HWRevision, string SWVersion, string SWRevision)
+        public async void AddSmartDeviceToServer(string cellphoneNo, string DeviceUID, string DeviceProductCode, string HWVersion, string HWRevision, string SWVersion, string SWRevision, string AdditionalData = null)
         {
             try
             {
@@ -452,6 +452,8 @@ namespace MelsaLix
                 // apart: 1 here, 2 in DeleteSmartDeviceToServer.
                 userModel.SmartDeviceActionType = 1;
                 userModel.SmartDeviceProductCode = DeviceProductCode;
+                // A device taken over by its owner's transfer code carries the code read from it.
+                userModel.AdditionalData = AdditionalData;
                 userModel.DeviceVersion = DeviceInfo.DeviceType + "-" + DeviceInfo.Manufacturer + "-" + DeviceInfo.Model + "-" + DeviceInfo.Name + "-" + DeviceInfo.Platform + "-" + DeviceInfo.VersionString;
                 // Hardware and software fields are joined with "#" in the fixed order HWVersion,
                 // HWRevision, SWVersion, SWRevision. For example, "2", "1", "5", "3" gives

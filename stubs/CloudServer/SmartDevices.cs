@@ -11,8 +11,8 @@ using ApiAction = MelsaLix.Models.CryptoModel.APIActionMode;
 namespace CloudServer
 {
     /// <summary>
-    /// Each device (by uid, any case) has one owner, the account that registered it first, and the accounts it is shared
-    /// with. Answers use the codes the screens switch on (AddDeviceSucessfully, DeviceRegiteredByThisUser,
+    /// Each device (by uid, any case) has one owner, the account that registered it first or took it over with the owner's
+    /// transfer code, and the accounts it is shared with. Answers use the codes the screens switch on (AddDeviceSucessfully, DeviceRegiteredByThisUser,
     /// DeviceRegiteredByAnotherUser …); an add or delete says "Added,uid" / "Deleted,uid" as HomeActivity reads it.
     /// </summary>
     public sealed partial class Accounts
@@ -75,8 +75,14 @@ namespace CloudServer
                         return Say(ServerResponseCode.Fail, "Not a device");
                     if (owner)
                         return Say(ServerResponseCode.DeviceRegiteredByThisUser, "Already Added," + device.Uid);
-                    if (device != null)
+                    if (device != null && !TransferCode(m.AdditionalData, device))
                         return Say(ServerResponseCode.DeviceRegiteredByAnotherUser, "Registered by another user");
+                    if (device != null)
+                    {
+                        device.Owner = phone;
+                        device.Shares.RemoveAll(s => s.F_UserMobileInfo == phone);
+                        return Say(ServerResponseCode.AddDeviceSucessfully, "Added," + device.Uid);
+                    }
                     smartDevices[uid] = new SmartDevice { Uid = uid, ProductCode = m.SmartDeviceProductCode, Owner = phone, Versions = m.SmartDeviceHardwareAndSoftware };
                     return Say(ServerResponseCode.AddDeviceSucessfully, "Added," + uid);
                 case ApiAction.AddDeleteDeviceAddRequest when m.SmartDeviceActionType == 2:
@@ -109,6 +115,14 @@ namespace CloudServer
                 default:
                     return HandleLog(action, m, phone, registered) ?? Say(ServerResponseCode.ActionError, "The cloud stand-in does not serve " + action + " yet");
             }
+        }
+
+        /// <summary>Whether an add request carries the owner's transfer code of this device, as the owner's phone shows it and
+        /// the scanning phone reads it: "product code;uid;0".</summary>
+        static bool TransferCode(string code, SmartDevice device)
+        {
+            string[] parts = (code ?? "").Split(';');
+            return parts.Length == 3 && parts[0] == device.ProductCode && string.Equals(parts[1], device.Uid, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>The firmware file a device fetches: its first line "UAPFW model=… hw=… sw=v.r" (what the device checks and

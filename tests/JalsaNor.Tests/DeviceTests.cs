@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.Host;
@@ -21,7 +22,7 @@ namespace JalsaNor.Tests
     [Collection("Cloud")]
     public class DeviceTests : IDisposable
     {
-        readonly HostDriver host;
+        HostDriver host;
         readonly Devices devices;
         string phone;
 
@@ -166,6 +167,53 @@ namespace JalsaNor.Tests
             Assert.Null(DB_Device.DeviceInfo(device.Uid));
             host.Click("tvDisAgree");
             Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity));
+        }
+
+        [Fact]
+        public void C8_ASecondPhoneScanningTheOwnersCodeTakesTheDeviceOver()
+        {
+            var device = SignInWithADevice(typeof(EditDeviceInfoActivity), "DeviceInfo_Edit");
+            host.Click("ivRight");
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity && host.FindView<ImageView>("ivQrCode").Drawable != null));
+            string picture = Path.Combine(Path.GetTempPath(), "jalsanor-code-" + Guid.NewGuid().ToString("N") + ".png");
+            host.Photo("ivQrCode", picture);
+            host.Dispose();
+            host = new HostDriver { Output = null };
+            Environment.SetEnvironmentVariable("ANDROID_CAMERA_PICTURE", picture);
+            try
+            {
+                SignIn();
+                host.Click("ll_homeAddDevice");
+                host.Click("ivRight");
+                Assert.True(host.WaitUntil(() => host.TopActivity is EditDeviceInfoActivity, 15000), host.Screen());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ANDROID_CAMERA_PICTURE", null);
+                File.Delete(picture);
+            }
+            Assert.Equal(phone, TestCloud.Server.Accounts.OwnerOf(device.Uid));
+            var stored = DB_Device.DeviceInfo(device.Uid);
+            Assert.Equal((device.ProductCode, 1), (stored.F_ProductCode, stored.F_Extra11));
+            Assert.Equal(stored.F_DeviceName, Text("tv_device_name_info"));
+        }
+
+        [Fact]
+        public void C10_YwayOnShowsTheDevicesJoinedThroughItAndOffTurnsItOff()
+        {
+            var device = SignInWithADevice(typeof(EditDeviceInfoActivity), "DeviceInfo_Edit");
+            host.Click("rl_ywaY_setting");
+            Assert.True(host.WaitUntil(() => Text("tvAccessPoint") == String(Resource.String.now_connected_ayway_device) + "HomeWiFi"));
+            Assert.False(host.OnUi(() => host.FindView<Switch>("sYwayState").Checked));
+            host.Check("sYwayState");
+            Assert.True(host.WaitUntil(() => device.YwaveEnabled && Text("tvConnetedDeviceCount") == "0", 15000));
+            devices.Add(new DeviceSpec { Type = "socket", Wifi = device.YwaveSsid });
+            host.Click("ivRight");
+            // The joined device is not one of this phone's, so its row has the placeholder name.
+            Assert.True(host.WaitUntil(() => Text("tvConnetedDeviceCount") == "1" && host.OnUi(() => host.FindView<LinearLayout>("llYwayDeviceList") is var list
+                && list.ChildCount == 1 && list.GetChildAt(0).FindViewById<TextView>(Resource.Id.tvName).Text == String(Resource.String.ywayunknown))));
+            host.Check("sYwayState");
+            Assert.True(host.WaitUntil(() => !device.YwaveEnabled && host.OnUi(() => host.FindView("llYwayStateOff").Visibility) == Android.Views.ViewStates.Gone, 15000));
         }
 
         [Fact]

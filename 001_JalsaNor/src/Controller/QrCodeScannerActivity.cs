@@ -86,7 +86,7 @@ namespace JalsaNor.Controller
                         Warning(Resource.String.str_qrNotDevice, NordaDor.RequestCode.AddDeviceError_DeviceActivtiy);
                         break;
                     }
-                    TakeOver(code[0], code[1]);
+                    TakeOver(code);
                     break;
                 case NordaDor.RequestCode.AddDeviceError_DeviceActivtiy:
                     Finish();
@@ -123,10 +123,12 @@ namespace JalsaNor.Controller
 
         /// <summary>
         /// Looks the device up on the network for its versions (as the pairing screen gets them
-        /// from the device), then registers it to this phone's account.
+        /// from the device), then registers it to this phone's account with the code, so that the
+        /// cloud hands the owner's device over to this account.
         /// </summary>
-        private void TakeOver(string productCode, string uid)
+        private void TakeOver(string[] code)
         {
+            string productCode = code[0], uid = code[1];
             loader.ShowLoader();
             DeviceModel deviceModel = DeviceModelChecker.CheckDeviceModel(ProductionCodeModel.ProductCodeInformation(productCode), this);
             device = DB_Device.DeviceInfo(uid) ?? new T_Device();
@@ -154,7 +156,7 @@ namespace JalsaNor.Controller
                 }
                 APIClient.Instance.ServerAddDeleteSmartDeviceEvent += Instance_ServerAddDeleteSmartDeviceEvent;
                 APIClient.Instance.AddSmartDeviceToServer(HomeActivity.mobile, device.F_DeviceUID, device.F_ProductCode,
-                    device.F_HardwareVersion.ToString(), device.F_HardwareRevision.ToString(), device.F_SoftwareVersion.ToString(), device.F_SoftwareRevision.ToString());
+                    device.F_HardwareVersion.ToString(), device.F_HardwareRevision.ToString(), device.F_SoftwareVersion.ToString(), device.F_SoftwareRevision.ToString(), string.Join(";", code));
             }).Start();
         }
 
