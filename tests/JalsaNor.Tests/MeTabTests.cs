@@ -186,6 +186,7 @@ namespace JalsaNor.Tests
                 host.TapNotification(0);
                 Assert.IsType<JalsaNor.Controller.Device.SensorDevice>(host.TopActivity);
                 Assert.Equal(uid, host.TopActivity.Intent.GetStringExtra("DeviceUID"));
+                Assert.True(host.WaitUntil(() => host.FindView<Android.Webkit.WebView>("webView")?.Scripts.Any(s => s.StartsWith("Init(") && s.Contains(uid)) == true), host.Screen());
                 host.Back();
 
                 var home = host.TopActivity;
