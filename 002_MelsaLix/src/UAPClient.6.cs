@@ -295,9 +295,9 @@ namespace MelsaLix
 					iRDevice.deviceID = UAPDataTools.ByteArrayToString(System.BitConverter.GetBytes(uapgram.src).Reverse<byte>().ToArray<byte>());
 					iRDevice.typeOfSetting = MelsaLix.Models.OperatingModel.IRDeviceModel.TypeOfSetting.Read;
 					if (pac._AdditionalCommand.Substring(2, 2) == "00") {
-						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2));
+						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2), 16);
 					} else if (pac._AdditionalCommand.Substring(2, 2) == "01") {
-						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2));
+						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2), 16);
 						iRDevice.modeOfSetting = MelsaLix.Models.OperatingModel.IRDeviceModel.ModeOfSetting.Parameter;
 						if (pac._AdditionalCommand.Substring(6, 2) == "00")
 							iRDevice.parameterModeType = MelsaLix.Models.OperatingModel.IRDeviceModel.ParameterModeType.Command;
@@ -314,10 +314,10 @@ namespace MelsaLix
 							iRDevice.DbCodeIndex = System.Convert.ToInt32(pac._AdditionalCommand.Substring(10, 4), 16);
 						iRDevice.commandCode = pac._AdditionalCommand.Substring(14);
 					} else if (pac._AdditionalCommand.Substring(2, 2) == "02") {
-						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2));
+						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2), 16);
 						iRDevice.modeOfSetting = MelsaLix.Models.OperatingModel.IRDeviceModel.ModeOfSetting.Emitter;
 					} else if (pac._AdditionalCommand.Substring(2, 2) == "03") {
-						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2));
+						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2), 16);
 						iRDevice.modeOfSetting = MelsaLix.Models.OperatingModel.IRDeviceModel.ModeOfSetting.DIY;
 						iRDevice.subDeviceType = MelsaLix.Models.OperatingModel.IRDeviceModel.SubDeviceType.DIY;
 						if (pac._AdditionalCommand.Substring(6, 2) == "00")
@@ -342,11 +342,11 @@ namespace MelsaLix
 							}
 						}
 						if (pac._AdditionalCommand.Substring(6, 2) == "02") {
-							iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2));
+							iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2), 16);
 							iRDevice.dIYModeType = MelsaLix.Models.OperatingModel.IRDeviceModel.DIYModeType.Format;
 						}
 					} else if (pac._AdditionalCommand.Substring(2, 2) == "04") {
-						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2));
+						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2), 16);
 						iRDevice.modeOfSetting = MelsaLix.Models.OperatingModel.IRDeviceModel.ModeOfSetting.SendRaw;
 					}
 					this.DeviceIRStatusEvent?.Invoke(this, new IROperatingEvent(iRDevice));
@@ -356,7 +356,7 @@ namespace MelsaLix
 					iRDevice.deviceID = UAPDataTools.ByteArrayToString(System.BitConverter.GetBytes(uapgram.src).Reverse<byte>().ToArray<byte>());
 					iRDevice.typeOfSetting = MelsaLix.Models.OperatingModel.IRDeviceModel.TypeOfSetting.Modify;
 					if (pac._AdditionalCommand.Substring(2, 2) == "03") {
-						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2));
+						iRDevice.page = System.Convert.ToInt32(pac._AdditionalCommand.Substring(4, 2), 16);
 						iRDevice.modeOfSetting = MelsaLix.Models.OperatingModel.IRDeviceModel.ModeOfSetting.DIY;
 						iRDevice.subDeviceType = MelsaLix.Models.OperatingModel.IRDeviceModel.SubDeviceType.DIY;
 						if (pac._AdditionalCommand.Substring(6, 2) == "00") {

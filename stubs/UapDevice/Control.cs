@@ -74,6 +74,8 @@ namespace UapDevice
                     "7ffe" when d.Kind == "oven" => DataPoint(d, p),
                     "4012" when d.Kind == "doorlock" || d.Kind == "touchpanel" => AccessControl(d, p),
                     "4100" when d.Kind == "touchpanel" => TouchPanel(d, p),
+                    "4008" when d.Kind == "ir" => InfraRed(d, p),
+                    "4006" when d.Kind == "ir" => IRThermostat(d, p),
                     _ => null
                 };
             }

@@ -386,7 +386,7 @@ namespace JalsaNor.Controller.Device
                 {
                     // Builds the send command for the chosen button. The page passes the button
                     // number as functionType.
-                    var ql = IRDeviceModel.IRCommand(500, 0, IRDeviceModel.SubDeviceType.TV, functionType);
+                    var ql = IRDeviceModel.IRCommand(500, 0, IRDeviceModel.SubDeviceType.Other, functionType);
 
                     IRDeviceModel req = new IRDeviceModel
                     {
