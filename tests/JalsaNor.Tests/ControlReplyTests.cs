@@ -33,6 +33,7 @@ namespace JalsaNor.Tests
             client.DeviceAccessControlEvent += Access;
             client.DeviceRGBStatusEvent += Light;
             client.DeviceTouchPanelEvent += Panel;
+            client.DeviceIRStatusEvent += InfraRed;
             // the phone's port is open once a status is heard
             for (int i = 0; i < 20 && heard.Count == 0; i++)
             {
@@ -51,6 +52,7 @@ namespace JalsaNor.Tests
             client.DeviceAccessControlEvent -= Access;
             client.DeviceRGBStatusEvent -= Light;
             client.DeviceTouchPanelEvent -= Panel;
+            client.DeviceIRStatusEvent -= InfraRed;
             socket.Dispose();
         }
 
@@ -67,6 +69,7 @@ namespace JalsaNor.Tests
         void Access(object s, AccessControlEvent e) => Hear(e.GetInfo().deviceID, e.GetInfo());
         void Light(object s, RGBOperatingEvent e) => Hear(e.GetInfo().deviceID, e.GetInfo());
         void Panel(object s, TouchPanelEvent e) => Hear(e.GetInfo().deviceID, e.GetInfo());
+        void InfraRed(object s, IROperatingEvent e) => Hear(e.GetInfo().deviceID, e.GetInfo());
 
         /// <summary>The device says this to the phone.</summary>
         void Say(string opCode, string payload)
@@ -123,6 +126,24 @@ namespace JalsaNor.Tests
             Assert.True(Reply<TouchpanelModel>("4101", "010103f5").ItemNotExist);
             var schedule = Reply<TouchpanelModel>("4101", "010303f5");
             Assert.Equal((TouchpanelModel.ModeOfSetting.Schedule, true), (schedule.modeOfSetting, schedule.ItemNotExist));
+        }
+
+        [Fact]
+        public void TheIRBlastersRepliesTellItsCodeIndexKeyNamesAndLearnedKeys()
+        {
+            // the TV remote's saved code index, on page 0x0a (pages are hex like every other field)
+            var index = Reply<IRDeviceModel>("4009", "00010a" + "01" + "03" + "0004");
+            Assert.Equal((10, IRDeviceModel.ModeOfSetting.Parameter, IRDeviceModel.ParameterModeType.Label, IRDeviceModel.SubDeviceType.TV, 4),
+                (index.page, index.modeOfSetting, index.parameterModeType, index.subDeviceType, index.DbCodeIndex));
+            // DIY key 3 is named, key 4 is not
+            var name = Reply<IRDeviceModel>("4009", "000300" + "01" + "03" + "0003" + Wire.Ascii("Fan"));
+            Assert.Equal((IRDeviceModel.DIYModeType.Label, 3, "Fan"), (name.dIYModeType, name.DIYCommandID, name.DIYCommandName));
+            Assert.Equal("NO NAME", Reply<IRDeviceModel>("4009", "000300" + "01" + "04" + "f5").DIYCommandName);
+            // a learn request's ack is too short to be a learned key; the key learned later is told
+            Say("4009", "010300" + "00" + "03");
+            var learned = Reply<IRDeviceModel>("4009", "010300" + "00" + "03" + "0003" + "a50301");
+            Assert.Equal((IRDeviceModel.TypeOfSetting.Modify, IRDeviceModel.ModeOfSetting.DIY, IRDeviceModel.DIYModeType.Command, 3, 3),
+                (learned.typeOfSetting, learned.modeOfSetting, learned.dIYModeType, learned.DIYCommandID, learned.PacketLenght));
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using Android.Widget;
 using JalsaNor.Controller;
 using JalsaNor.Controller.Device;
 using JalsaNor.Models;
+using MelsaLix.Models;
 using MelsaLix.Models.DbModel;
 using MelsaLix.Models.OperatingModel;
 using MelsaLix.Models.PropertyModel;
@@ -278,6 +279,80 @@ namespace JalsaNor.Tests
             Assert.Null(IRDBModel.GetBrandCodeInfo(0));
             Assert.Null(IRDBModel.GetTVBrandCodeInfo(0));
             Assert.Empty(IRDBModel.GetTVBrandCode(999));
+        }
+
+        /// <summary>Stands for the scene screen, which starts the IR command list for a result (request 44) and reads what
+        /// comes back.</summary>
+        public class SceneCaller : Android.App.Activity
+        {
+            public Android.Content.Intent Back;
+
+            protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Android.Content.Intent data)
+            {
+                base.OnActivityResult(requestCode, resultCode, data);
+                Back = requestCode == 44 && resultCode == Android.App.Result.Ok ? data : null;
+            }
+        }
+
+        /// <summary>The IR command list opened as the scene screen's TV row opens it; its toolbar's back hands the list back.</summary>
+        T_SceneCommands Commands(T_Device blaster, T_SceneCommands sceneCommand, int lastIndex, Action edit)
+        {
+            var caller = (SceneCaller)host.Start(typeof(SceneCaller));
+            host.OnUi(() => caller.StartActivityForResult(new Android.Content.Intent(caller, typeof(Controller.Scene.AddIRCommandsActivity))
+                .PutExtra("deviceID", blaster.F_ID).PutExtra("sceneCommandListLastIndex", lastIndex).PutExtra("sceneCommand", Newtonsoft.Json.JsonConvert.SerializeObject(sceneCommand)), 44));
+            Assert.True(host.WaitUntil(() => host.TopActivity is Controller.Scene.AddIRCommandsActivity), All());
+            edit();
+            host.Click("ivLeft");
+            Assert.True(host.WaitUntil(() => host.TopActivity == caller && caller.Back != null), All());
+            var back = Newtonsoft.Json.JsonConvert.DeserializeObject<T_SceneCommands>(caller.Back.GetStringExtra("SceneCommand"));
+            Assert.Equal(Newtonsoft.Json.JsonConvert.DeserializeObject<IRCommandModel[]>(back.F_Extra11).Length, caller.Back.GetIntExtra("totalCommands", -1));
+            return back;
+        }
+
+        string[] Rows() => host.OnUi(() =>
+        {
+            var list = host.FindView<ViewGroup>("rvCommands");
+            return Enumerable.Range(0, list.ChildCount).Select(i => list.GetChildAt(i).FindViewById<TextView>(Resource.Id.tvFunctionType).Text + " x"
+                + list.GetChildAt(i).FindViewById<TextView>(Resource.Id.tvRepeat).Text + " " + list.GetChildAt(i).FindViewById<TextView>(Resource.Id.tvDelay).Text + " s").ToArray();
+        });
+
+        [Fact]
+        public void F1_AScenesIRCommandsAreATVKeyAndADIYKeyHandedBackAndOneIsDeletedLater()
+        {
+            OpenCategories();
+            // the DIY page gives the keys their names
+            OpenRemote<IRDiy>("rl_setting_category3", "Init('");
+            var blaster = DB_Device.DeviceInfo(fixture.Blaster.Uid.ToLowerInvariant());
+            string power = String(2131624101);
+            var scene = Commands(blaster, null, 0, () =>
+            {
+                // TV: power, twice, after 1.5 s
+                host.Select("Func_Type", 0);
+                host.Select("Repeat", 1);
+                host.Select("Delay", 3);
+                host.Click("btnAddWifiDevice");
+                // DIY: key 3, once, at once
+                host.Select("tabs", 1);
+                host.Select("Func_Type", 3);
+                host.Click("btnAddWifiDevice");
+                Assert.Equal(new[] { "1. " + power + " x2 1.5 s", "2. NO NAME x1 0 s" }, Rows());
+                Assert.False(host.OnUi(() => host.FindView<View>("viewNoItem").IsShown));
+            });
+            Assert.Equal((blaster.F_DeviceUID, 12, 1, 1), (scene.F_DeviceUID, scene.F_DeviceType, scene.F_Extra1, scene.F_Extra10));
+            // as the scene sends them: a TV key by its TV function, a DIY key by its number
+            Assert.Equal(new[] { (1500, 2, (int)IRDeviceModel.TVFunctions.TV_ONOFF, (int)IRDeviceModel.SubDeviceType.TV), (0, 1, 3, (int)IRDeviceModel.SubDeviceType.DIY) },
+                Newtonsoft.Json.JsonConvert.DeserializeObject<IRCommandModel[]>(scene.F_Extra11).Select(c => (c.F_Delay, c.F_Repeat, c.F_FunctionID, c.F_Mode)));
+
+            // opened again, the list is the scene's; deleting both leaves none
+            scene = Commands(blaster, scene, 1, () =>
+            {
+                Assert.Equal(2, Rows().Length);
+                host.Item("rvCommands", 0, "ivDelete");
+                Assert.Equal(new[] { "1. NO NAME x1 0 s" }, Rows());
+                host.Item("rvCommands", 0, "ivDelete");
+                Assert.True(host.OnUi(() => host.FindView<View>("viewNoItem").IsShown));
+            });
+            Assert.Equal(("[]", 2), (scene.F_Extra11, scene.F_Extra10));
         }
     }
 }
