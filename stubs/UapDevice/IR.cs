@@ -25,7 +25,7 @@ namespace UapDevice
     public sealed partial class Devices
     {
         /// <summary>How long after a learn request the user's remote is pointed at the blaster and its key is learned.</summary>
-        public static TimeSpan LearnAfter = TimeSpan.FromSeconds(2);
+        public static readonly TimeSpan LearnAfter = TimeSpan.FromSeconds(2);
 
         readonly Dictionary<Device, IRState> irStates = new Dictionary<Device, IRState>();
 

@@ -217,16 +217,18 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void D7_ANamedDIYKeyIsLearnedAndSentAndAnEmptyNameIsRefused()
+        public void D7_ANamedDIYKeyIsLearnedAndSentAnEmptyNameIsRefusedAndTheNamesAreReadBack()
         {
             OpenCategories();
             OpenRemote<IRDiy>("rl_setting_category3", "Init('");
             host.Js("DIYEditButtonClicked", "3");
             Assert.True(host.WaitUntil(() => host.TopActivity is DeviceSettingIRActivtiy && Text("editText") == "NO NAME"), All());
+            // the blaster's answer comes by UDP and again by the relay, and each fills the field: the user types after both
+            host.Wait(1500);
 
             host.Type("editText", "");
             host.Click("btnSave");
-            Assert.Equal(String(Resource.String.FillField), host.OnUi(() => host.FindView<EditText>("editText").Hint));
+            Assert.True(host.OnUi(() => host.FindView<EditText>("editText")?.Hint) == String(Resource.String.FillField), All());
             host.Type("editText", "Fan");
             host.Click("btnSave");
             Dialog(String(Resource.String.SaveDone));
@@ -246,6 +248,14 @@ namespace JalsaNor.Tests
             host.Js("DIYButtonClicked", "3");
             Assert.True(Said("sends DIY key 3 (Fan): " + learned), All());
             Assert.True(Called("RemoveFlash();"), All());
+
+            // a phone that doesn't know the keys' names reads them from the blaster (the toolbar's clock, then yes)
+            OpenCategories();
+            OpenRemote<IRDiy>("rl_setting_category3", "Init('" + string.Concat(Enumerable.Repeat("NO NAME;", 30)) + "');");
+            host.Click("ivRight");
+            host.Click("tvAgree");
+            Assert.True(host.WaitUntil(() => host.TopActivity is IRDiy, 25000), All());
+            Assert.True(Called("Init('NO NAME;NO NAME;NO NAME;Fan;NO NAME;"), All());
         }
 
         [Fact]

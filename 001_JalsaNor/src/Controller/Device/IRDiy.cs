@@ -57,11 +57,11 @@ namespace JalsaNor.Controller.Device
         private void Instance_DeviceIRStatusEvent(object source, MelsaLix.IROperatingEvent e)
         {
             var Res = e.GetInfo();
-            // Only DIY name-read replies for this device's TV subtype are collected. Other IR
+            // Only DIY name-read replies for this device are collected. Other IR
             // traffic is ignored.
             if (Res.deviceID == device.F_DeviceUID &&
-                Res.subDeviceType == IRDeviceModel.SubDeviceType.TV &&
-                Res.typeOfSetting == IRDeviceModel.TypeOfSetting.Write &&
+                Res.subDeviceType == IRDeviceModel.SubDeviceType.Other &&
+                Res.typeOfSetting == IRDeviceModel.TypeOfSetting.Read &&
                 Res.modeOfSetting == IRDeviceModel.ModeOfSetting.CommitCommand &&
                 Res.dIYModeType == IRDeviceModel.DIYModeType.Read)
             {
@@ -158,7 +158,7 @@ namespace JalsaNor.Controller.Device
                       
                         req.deviceID = device.F_DeviceUID;
                         req.modeOfSetting = IRDeviceModel.ModeOfSetting.CommitCommand;
-                        req.typeOfSetting = IRDeviceModel.TypeOfSetting.Write;
+                        req.typeOfSetting = IRDeviceModel.TypeOfSetting.Read;
                         req.dIYModeType = IRDeviceModel.DIYModeType.Read;
                         req.DIYCommandID = index;
                         req.subDeviceType = IRDeviceModel.SubDeviceType.TV;
