@@ -74,6 +74,7 @@ namespace UapDevice
                     "7ffe" when d.Kind == "oven" => DataPoint(d, p),
                     "4012" when d.Kind == "doorlock" || d.Kind == "touchpanel" => AccessControl(d, p),
                     "4100" when d.Kind == "touchpanel" => TouchPanel(d, p),
+                    "400c" => DeviceScenes(d, p),
                     _ => null
                 };
             }

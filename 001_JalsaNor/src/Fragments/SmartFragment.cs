@@ -29,8 +29,8 @@ namespace JalsaNor.Fragments
         Android.Support.V7.Widget.Helper.ItemTouchHelper itemTouchHelper;
         SenarioAdapter adapter;
         /// <summary>
-        /// Static, so it outlives each instance: the scene event handler is attached only by the
-        /// first instance ever created, and later instances never subscribe.
+        /// Static, so one instance at a time handles the fast-scene event: the first one created
+        /// subscribes, and once it is destroyed (its home screen gone) the next one does.
         /// </summary>
         public static bool isCreated;
         bool sortMode;
@@ -50,6 +50,13 @@ namespace JalsaNor.Fragments
                 isCreated = true;
                 MelsaLix.UAPClient.Instance.DeviceFastSceneEvent += Instance_DeviceFastSceneEvent;
             }
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            MelsaLix.UAPClient.Instance.DeviceFastSceneEvent -= Instance_DeviceFastSceneEvent;
+            isCreated = false;
         }
 
         /// <summary>

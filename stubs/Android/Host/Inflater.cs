@@ -211,7 +211,7 @@ namespace Android.Host
 
         static ViewStates ParseVisibility(string value) => value == "gone" ? ViewStates.Gone : value == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
 
-        /// <summary>The android: attributes the stand-in keeps: id, visibility, enabled, clickable, tag, text, hint, password, checked, progress, max, src, background, orientation.</summary>
+        /// <summary>The android: attributes the stand-in keeps: id, visibility, enabled, clickable, tag, text, hint, password, right drawable, checked, progress, max, src, background, orientation.</summary>
         static void Apply(View view, XElement e, ResourceTable table, Context context)
         {
             string A(string name) => (string)e.Attribute(AndroidNs + name);
@@ -231,6 +231,7 @@ namespace Android.Host
                 if (A("text") is string t) text.Text = resources.ResolveText(t);
                 if (A("hint") is string hint) text.Hint = resources.ResolveText(hint);
                 if (A("password") == "true" || (A("inputType") ?? "").Contains("Password")) text.TransformationMethod = new PasswordTransformationMethod();
+                if ((A("drawableRight") ?? A("drawableEnd")) is string right) text.SetCompoundDrawablesWithIntrinsicBounds(0, 0, resources.GetIdentifier(right.TrimStart('@'), null, null), 0);
             }
             if (view is CompoundButton button && A("checked") == "true") button.Checked = true;
             if (view is ProgressBar progress)
