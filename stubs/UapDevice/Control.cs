@@ -76,6 +76,7 @@ namespace UapDevice
                     "4100" when d.Kind == "touchpanel" => TouchPanel(d, p),
                     "4008" when d.Kind == "ir" => InfraRed(d, p),
                     "4006" when d.Kind == "ir" => IRThermostat(d, p),
+                    "400c" => DeviceScenes(d, p),
                     _ => null
                 };
             }
