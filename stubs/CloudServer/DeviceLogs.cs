@@ -37,6 +37,7 @@ namespace CloudServer
                     return Enumerable.Empty<string>();
                 var (opCode, payload) = Read(packet);
                 var entry = opCode == "bff7" ? Log(device, payload) : null;
+                LogM(device, opCode, payload);
                 if (entry != null)
                 {
                     if (!logs.TryGetValue(uid, out var log))

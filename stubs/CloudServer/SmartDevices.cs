@@ -107,7 +107,7 @@ namespace CloudServer
                         return Say(ServerResponseCode.ErrorSend, "Your device is up to date");
                     return Say(ServerResponseCode.Ok, baseUrl + "/Firmware/" + release.FileName.Replace("-any-", "-" + model + "-"));
                 default:
-                    return HandleLog(action, m, phone, registered) ?? Say(ServerResponseCode.ActionError, "The cloud stand-in does not serve " + action + " yet");
+                    return HandleLog(action, m, phone, registered) ?? HandleSharing(action, m, phone, registered) ?? Say(ServerResponseCode.ActionError, "The cloud stand-in does not serve " + action + " yet");
             }
         }
 

@@ -74,6 +74,8 @@ namespace UapDevice
                     "7ffe" when d.Kind == "oven" => DataPoint(d, p),
                     "4012" when d.Kind == "doorlock" || d.Kind == "touchpanel" => AccessControl(d, p),
                     "4100" when d.Kind == "touchpanel" => TouchPanel(d, p),
+                    "4002" when HasRelay(d) => Relay(d, p),
+                    "0014" when HasRelay(d) => OtherProtocol(d, p),
                     _ => null
                 };
             }

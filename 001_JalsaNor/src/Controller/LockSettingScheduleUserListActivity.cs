@@ -67,9 +67,9 @@ namespace JalsaNor.Controller
 
             mobile = HomeActivity.mobile;
             deviceUID = Intent.GetStringExtra("DeviceUID");
-            // The back_add toolbar sends its back icon to leftIconClicked and its add icon to
-            // rightIconClicked.
-            toolbar = new CustomToolbar(this, this, NordaDor.toolbarType.back_add, Resource.Drawable.add);
+            // The back_add toolbar sends its back icon to leftIconClicked and its add text to
+            // rightIconClicked. Its last argument is a header string; it has none.
+            toolbar = new CustomToolbar(this, this, NordaDor.toolbarType.back_add);
             loader = new CustomLoader(this);
             FindView();
             Listener();
