@@ -77,6 +77,8 @@ namespace UapDevice
                     "4008" when d.Kind == "ir" => InfraRed(d, p),
                     "4006" when d.Kind == "ir" => IRThermostat(d, p),
                     "400c" => DeviceScenes(d, p),
+                    "4002" when HasRelay(d) => Relay(d, p),
+                    "0014" when HasRelay(d) => OtherProtocol(d, p),
                     _ => null
                 };
             }
