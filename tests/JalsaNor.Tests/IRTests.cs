@@ -291,34 +291,6 @@ namespace JalsaNor.Tests
             Assert.Empty(IRDBModel.GetTVBrandCode(999));
         }
 
-        /// <summary>Stands for the scene screen, which starts the IR command list for a result (request 44) and reads what
-        /// comes back.</summary>
-        public class SceneCaller : Android.App.Activity
-        {
-            public Android.Content.Intent Back;
-
-            protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Android.Content.Intent data)
-            {
-                base.OnActivityResult(requestCode, resultCode, data);
-                Back = requestCode == 44 && resultCode == Android.App.Result.Ok ? data : null;
-            }
-        }
-
-        /// <summary>The IR command list opened as the scene screen's TV row opens it; its toolbar's back hands the list back.</summary>
-        T_SceneCommands Commands(T_Device blaster, T_SceneCommands sceneCommand, int lastIndex, Action edit)
-        {
-            var caller = (SceneCaller)host.Start(typeof(SceneCaller));
-            host.OnUi(() => caller.StartActivityForResult(new Android.Content.Intent(caller, typeof(Controller.Scene.AddIRCommandsActivity))
-                .PutExtra("deviceID", blaster.F_ID).PutExtra("sceneCommandListLastIndex", lastIndex).PutExtra("sceneCommand", Newtonsoft.Json.JsonConvert.SerializeObject(sceneCommand)), 44));
-            Assert.True(host.WaitUntil(() => host.TopActivity is Controller.Scene.AddIRCommandsActivity), All());
-            edit();
-            host.Click("ivLeft");
-            Assert.True(host.WaitUntil(() => host.TopActivity == caller && caller.Back != null), All());
-            var back = Newtonsoft.Json.JsonConvert.DeserializeObject<T_SceneCommands>(caller.Back.GetStringExtra("SceneCommand"));
-            Assert.Equal(Newtonsoft.Json.JsonConvert.DeserializeObject<IRCommandModel[]>(back.F_Extra11).Length, caller.Back.GetIntExtra("totalCommands", -1));
-            return back;
-        }
-
         string[] Rows() => host.OnUi(() =>
         {
             var list = host.FindView<ViewGroup>("rvCommands");
@@ -326,43 +298,74 @@ namespace JalsaNor.Tests
                 + list.GetChildAt(i).FindViewById<TextView>(Resource.Id.tvRepeat).Text + " " + list.GetChildAt(i).FindViewById<TextView>(Resource.Id.tvDelay).Text + " s").ToArray();
         });
 
+        /// <summary>On the scenario screen: the IR category, the blaster's row opened, its TV commands' list.</summary>
+        void OpenIRCommands()
+        {
+            // it opens on its first category (or the scenario's), where the blaster isn't
+            // it has shown its first category: its devices, or none (the blaster is in none but IR)
+            Assert.True(host.WaitUntil(() => host.TopActivity is SenarioActivity && host.OnUi(() =>
+                host.FindView<LinearLayout>("llDeviceList").ChildCount > 0 || host.FindView<ImageView>("v_CustomNoItem_iv").Drawable != null)), All());
+            host.Item("rvDeviceType", 3);
+            Assert.True(host.WaitUntil(() => host.OnUi(() => host.FindView<TextView>("tvDevicename") != null)), All());
+            if (!host.OnUi(() => host.FindView<View>("ivTVAdd")?.IsShown == true))
+                host.Item("llDeviceList", 0, "llParent");
+            Assert.True(host.WaitUntil(() => host.OnUi(() => host.FindView<View>("ivTVAdd")?.IsShown == true)), All());
+            host.Click("ivTVAdd");
+            Assert.True(host.WaitUntil(() => host.TopActivity is Controller.Scene.AddIRCommandsActivity), All());
+        }
+
+        /// <summary>The list's toolbar back hands it to the scenario screen, whose row counts its commands.</summary>
+        void HandBack(int count)
+        {
+            host.Click("ivLeft");
+            Assert.True(host.WaitUntil(() => host.TopActivity is SenarioActivity && Text("tvSceneCount")?.EndsWith(" " + count) == true), All());
+        }
+
+        /// <summary>Saves the scenario under its name; the commands stored for it.</summary>
+        IRCommandModel[] Save(string name)
+        {
+            host.Click("tvRight");
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity), All());
+            host.Type("etName", name);
+            host.Click("tvAgree");
+            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity), All());
+            var stored = DB_SceneCommands.GetSceneCommandsBySceneID(DB_Scene.GetAllScenes().Single(s => s.F_SceneName == name).F_ID).Single();
+            Assert.Equal((fixture.Blaster.Uid.ToLowerInvariant(), 12, 1), (stored.F_DeviceUID, stored.F_DeviceType, stored.F_Extra1));
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<IRCommandModel[]>(stored.F_Extra11);
+        }
+
         [Fact]
-        public void F1_AScenesIRCommandsAreATVKeyAndADIYKeyHandedBackAndOneIsDeletedLater()
+        public void F1_AScenariosTVCommandsAreATVKeyAndADIYKeyAndOneIsDeletedLater()
         {
             OpenCategories();
-            // the DIY page gives the keys their names
-            OpenRemote<IRDiy>("rl_setting_category3", "Init('");
-            var blaster = DB_Device.DeviceInfo(fixture.Blaster.Uid.ToLowerInvariant());
-            string power = String(2131624101);
-            var scene = Commands(blaster, null, 0, () =>
-            {
-                // TV: power, twice, after 1.5 s
-                host.Select("Func_Type", 0);
-                host.Select("Repeat", 1);
-                host.Select("Delay", 3);
-                host.Click("btnAddWifiDevice");
-                // DIY: key 3, once, at once
-                host.Select("tabs", 1);
-                host.Select("Func_Type", 3);
-                host.Click("btnAddWifiDevice");
-                Assert.Equal(new[] { "1. " + power + " x2 1.5 s", "2. NO NAME x1 0 s" }, Rows());
-                Assert.False(host.OnUi(() => host.FindView<View>("viewNoItem").IsShown));
-            });
-            Assert.Equal((blaster.F_DeviceUID, 12, 1, 1), (scene.F_DeviceUID, scene.F_DeviceType, scene.F_Extra1, scene.F_Extra10));
-            // as the scene sends them: a TV key by its TV function, a DIY key by its number
+            host.Back();
+            host.Select("tablayout_homeactivity", 1);
+            host.Click("ll_homeAddDevice");
+            OpenIRCommands();
+            // TV: power, twice, after 1.5 s; DIY: key 3, once, at once
+            host.Select("Func_Type", 0);
+            host.Select("Repeat", 1);
+            host.Select("Delay", 3);
+            host.Click("btnAddWifiDevice");
+            host.Select("tabs", 1);
+            host.Select("Func_Type", 3);
+            host.Click("btnAddWifiDevice");
+            // the DIY keys have no names on this phone yet
+            string key = String(Resource.String.lbl_learning);
+            Assert.Equal(new[] { "1. " + String(2131624101) + " x2 1.5 s", "2. " + key + " x1 0 s" }, Rows());
+            HandBack(2);
+            // as the scenario sends them: a TV key by its TV function, a DIY key by its number
             Assert.Equal(new[] { (1500, 2, (int)IRDeviceModel.TVFunctions.TV_ONOFF, (int)IRDeviceModel.SubDeviceType.TV), (0, 1, 3, (int)IRDeviceModel.SubDeviceType.DIY) },
-                Newtonsoft.Json.JsonConvert.DeserializeObject<IRCommandModel[]>(scene.F_Extra11).Select(c => (c.F_Delay, c.F_Repeat, c.F_FunctionID, c.F_Mode)));
+                Save("TV night").Select(c => (c.F_Delay, c.F_Repeat, c.F_FunctionID, c.F_Mode)));
 
-            // opened again, the list is the scene's; deleting both leaves none
-            scene = Commands(blaster, scene, 1, () =>
-            {
-                Assert.Equal(2, Rows().Length);
-                host.Item("rvCommands", 0, "ivDelete");
-                Assert.Equal(new[] { "1. NO NAME x1 0 s" }, Rows());
-                host.Item("rvCommands", 0, "ivDelete");
-                Assert.True(host.OnUi(() => host.FindView<View>("viewNoItem").IsShown));
-            });
-            Assert.Equal(("[]", 2), (scene.F_Extra11, scene.F_Extra10));
+            // edited: the list is the scenario's, and loses its first command
+            host.Item("rvSenario", 0, "ivSort");
+            OpenIRCommands();
+            Assert.True(host.WaitUntil(() => Rows().Length == 2), All());
+            host.Item("rvCommands", 0, "ivDelete");
+            Assert.Equal(new[] { "1. " + key + " x1 0 s" }, Rows());
+            HandBack(1);
+            Assert.Equal(new[] { 3 }, Save("TV night").Select(c => c.F_FunctionID));
         }
     }
 }
