@@ -12,8 +12,9 @@ namespace CloudServer
 {
     /// <summary>
     /// Each device (by uid, any case) has one owner, the account that registered it first or took it over with the owner's
-    /// transfer code, and the accounts it is shared with. Answers use the codes the screens switch on (AddDeviceSucessfully, DeviceRegiteredByThisUser,
-    /// DeviceRegiteredByAnotherUser …); an add or delete says "Added,uid" / "Deleted,uid" as HomeActivity reads it.
+    /// transfer code, and the accounts it is shared with. Answers use the codes the screens switch on (AddDeviceSucessfully,
+    /// DeviceRegiteredByThisUser, DeviceRegiteredByAnotherUser …); an add or delete says "Added,uid" / "Deleted,uid" as
+    /// HomeActivity reads it.
     /// </summary>
     public sealed partial class Accounts
     {
