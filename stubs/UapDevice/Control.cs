@@ -557,7 +557,7 @@ namespace UapDevice
 
         /// <summary>Something happens at a device: a sensor's "open", "close", "motion", "still", "water", "dry";
         /// "battery=N" (percent); at a lock "ask" (a visitor asks the app to open, for 30 s), "finger", "password",
-        /// "otp", "schedule", "card", "key", "intruder", "bell"; at a touch panel "ring[=caller]" and "hangup".</summary>
+        /// "otp", "schedule", "card", "key", "intruder", "bell"; at a touch panel "ring[=caller]" and "hangup"; at a switch, socket, dimmer or relay "press[=button]".</summary>
         public void Event(Device d, string what)
         {
             var s = State(d);
@@ -623,6 +623,10 @@ namespace UapDevice
                         s.Caller = value ?? "Door";
                         opCode = "4101";
                         payload = "000401" + Utf8("Incoming call from: " + s.Caller);
+                        break;
+                    case (_, "press") when HasSceneButtons(d):
+                        opCode = "bff5";
+                        payload = Press(d, int.Parse(value ?? "1"));
                         break;
                     case ("touchpanel", "hangup"):
                         s.Caller = null;

@@ -329,56 +329,11 @@ namespace UapDevice
                 {
                     reachable = path == Path.Hotspot ? d.Pairing && d.Hotspot : Online(d);
                 }
-                if (!reachable || Copy(d, datagram, dst, path, reply))
+                if (!reachable)
                     continue;
-                var answers = Answer(d, message, path, reply).ToList();
-                lock (gate)
-                    Requests(d).Where(r => r.Datagram == datagram).ToList().ForEach(r => r.Answers = answers);
-                answers.ForEach(reply);
+                foreach (var answer in message.OpCode == "400c" && dst == d.Address ? SceneAnswers(d, message, datagram, path, reply) : Answer(d, message, path, reply))
+                    reply(answer);
             }
-        }
-
-        sealed class Received
-        {
-            public byte[] Datagram;
-            public DateTime At;
-            public Path Path;
-            /// <summary>Its copy by the other path has come.</summary>
-            public bool Copied;
-            public List<byte[]> Answers;
-        }
-
-        /// <summary>Per device, the requests to it in the last 2 s and their answers (null while being answered).</summary>
-        readonly Dictionary<Device, List<Received>> requests = new Dictionary<Device, List<Received>>();
-
-        List<Received> Requests(Device d)
-        {
-            if (!requests.TryGetValue(d, out var list))
-                requests[d] = list = new List<Received>();
-            list.RemoveAll(r => r.At < DateTime.UtcNow.AddSeconds(-2));
-            return list;
-        }
-
-        /// <summary>The app sends a request by UDP and by the relay: the same datagram to the same device by the other path
-        /// within 2 s is that copy, which changes nothing more and gets the same answers (the same sequence numbers, so the
-        /// app takes them once).</summary>
-        bool Copy(Device d, byte[] datagram, long dst, Path path, Action<byte[]> reply)
-        {
-            Received first;
-            lock (gate)
-            {
-                if (dst != d.Address)
-                    return false;
-                first = Requests(d).FirstOrDefault(r => !r.Copied && r.Path != path && r.Datagram.AsSpan().SequenceEqual(datagram));
-                if (first == null)
-                {
-                    Requests(d).Add(new Received { Datagram = datagram, At = DateTime.UtcNow, Path = path });
-                    return false;
-                }
-                first.Copied = true;
-            }
-            first.Answers?.ForEach(reply);
-            return true;
         }
 
         /// <summary>The device's answers to one request (each also its ack: opcode + 1), with the state change it makes.</summary>

@@ -1,9 +1,10 @@
 // The device stand-in: a device's own scenes (ReadModifyDeviceSceneFeatures, opcode 400c): per button the channel type
-// (none, link, scene) and per button and action (off, on) the list of scene items it sends when the button is used, each
+// (none, link, scene) and per button and action (off, on) the list of scene items it sends when the button is pressed, each
 // item the destination device, the UAP code and the payload of one command.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using static MelsaLix.UAPDataTools;
 
 namespace UapDevice
@@ -25,6 +26,56 @@ namespace UapDevice
         }
 
         readonly Dictionary<Device, SceneState> sceneStates = new Dictionary<Device, SceneState>();
+
+        sealed class Received
+        {
+            public byte[] Datagram;
+            public DateTime At;
+            public Path Path;
+            /// <summary>Its copy by the other path has come.</summary>
+            public bool Copied;
+            public readonly TaskCompletionSource<List<byte[]>> Answers = new TaskCompletionSource<List<byte[]>>();
+        }
+
+        /// <summary>Per device, the scene requests to it in the last 2 s and their answers.</summary>
+        readonly Dictionary<Device, List<Received>> sceneRequests = new Dictionary<Device, List<Received>>();
+
+        List<Received> SceneRequests(Device d)
+        {
+            if (!sceneRequests.TryGetValue(d, out var list))
+                sceneRequests[d] = list = new List<Received>();
+            list.RemoveAll(r => r.At < DateTime.UtcNow.AddSeconds(-2));
+            return list;
+        }
+
+        /// <summary>The app sends a request by UDP and by the relay. A scene request's copy (the same datagram by the other
+        /// path within 2 s) changes nothing more and gets the same answers, the same sequence numbers, so the app takes them
+        /// once (a scene list read back opens the app's scenario screen once); the copy may come first, while the request
+        /// is being answered.</summary>
+        IEnumerable<byte[]> SceneAnswers(Device d, Wire.Message message, byte[] datagram, Path path, Action<byte[]> reply)
+        {
+            Received first;
+            lock (gate)
+            {
+                first = SceneRequests(d).FirstOrDefault(r => !r.Copied && r.Path != path && r.Datagram.AsSpan().SequenceEqual(datagram));
+                if (first != null)
+                    first.Copied = true;
+                else
+                    SceneRequests(d).Add(first = new Received { Datagram = datagram, At = DateTime.UtcNow, Path = path });
+            }
+            if (first.Datagram != datagram)
+                return first.Answers.Task.Wait(2000) ? first.Answers.Task.Result : new List<byte[]>();
+            List<byte[]> answers = null;
+            try
+            {
+                answers = Answer(d, message, path, reply).ToList();
+            }
+            finally
+            {
+                first.Answers.TrySetResult(answers ?? new List<byte[]>());
+            }
+            return answers;
+        }
 
         /// <summary>The kinds whose buttons can hold scenes; any other answers f5 (not supported).</summary>
         static bool HasSceneButtons(Device d) => d.Kind.StartsWith("switch") || d.Kind == "socket" || d.Kind == "dimmer" || d.Kind == "relay" || d.Kind == "curtainswitch";
@@ -97,6 +148,34 @@ namespace UapDevice
                     return SceneAnswer(p, "f8");
             }
             return null;
+        }
+
+        /// <summary>Someone presses a button (1-based) on the device: a plain or linked button switches its output, and a
+        /// linked one then sends the items of its action (on or off as the output now is), a scene button those of its off
+        /// action, each to the device it names as that device would take it. Returns the outputs' levels (bff5).</summary>
+        string Press(Device d, int button)
+        {
+            if (button < 1 || button > d.Channels.Length)
+                throw new ArgumentException("a " + d.Kind + " has buttons 1 to " + d.Channels.Length);
+            if (!sceneStates.TryGetValue(d, out var s))
+                sceneStates[d] = s = new SceneState { Types = new byte[d.Channels.Length] };
+            int type = s.Types[button - 1], action = 0;
+            if (type != 2)
+            {
+                d.Channels[button - 1] = d.Channels[button - 1] > 0 ? 0 : 100;
+                action = d.Channels[button - 1] > 0 ? 1 : 0;
+            }
+            if (type != 0)
+            {
+                foreach (string item in s.Of(button - 1, action).Values)
+                {
+                    var target = devices.FirstOrDefault(o => o.Uid.Equals(item.Substring(0, 16), StringComparison.OrdinalIgnoreCase) && Online(o));
+                    var message = new Wire.Message { Envelope = new MelsaLix.Models.UAPModel { src = d.Address, dst = Wire.Address(item.Substring(0, 16)) }, OpCode = item.Substring(16, 4), Payload = item.Substring(22) };
+                    if (target != null)
+                        Answer(target, message, Path.Lan, _ => { }).ToList();
+                }
+            }
+            return X2(d.Channels.Length) + string.Concat(d.Channels.Select(X2));
         }
 
         /// <summary>A modify's answer: what it names (type, mode, button, and for an item its number and action) and the result.</summary>

@@ -305,6 +305,13 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => host.OnUi(() => host.FindView<ImageView>("ivMessage").IsShown), 15000), All());
             Assert.Equal("drawable/avd_check_to_cross", host.OnUi(() => host.FindView<ImageView>("ivMessage").Drawable.ToString()));
             Assert.True(Said(mark, light.Uid + " button 1 on scene item 2: "), All());
+            // the button pressed at the wall: its output goes on and the switch sends Evening's commands
+            if (light.Channels[0] > 0)
+                fixture.Devices.Event(light, "press=1");
+            mark = fixture.Devices.Printed.Count;
+            fixture.Devices.Event(light, "press=1");
+            Assert.True(Said(mark, fixture["dimmer"].Uid + " channel 1 → 40") && Said(mark, fixture["curtain"].Uid + " curtain "), All());
+            Assert.Equal(100, light.Channels[0]);
 
             // read back: the scenario screen opens with the commands the switch holds
             host.Back();
@@ -314,6 +321,15 @@ namespace JalsaNor.Tests
             EditorOpen();
             Assert.Equal(What(Evening().Item2), What(host.OnUi(() => ((SenarioActivity)host.TopActivity).GetFinalCommandList())));
             Assert.True(host.OnUi(() => host.FindView<RadioButton>("rbSwitchSocketOn").Checked), All());
+        }
+
+        [Fact]
+        public void E3_ACurtainMotorHasNoButtonScenes()
+        {
+            SignIn();
+            host.Start(typeof(DeviceSceneSettingActivity), new[] { "DeviceUID=" + Uid("curtain") });
+            Assert.True(host.WaitUntil(() => host.OnUi(() => host.FindView<View>("llError").IsShown && Text("tvError") == String(Resource.String.DeviceNotSupport))), All());
+            Assert.Equal(0, host.OnUi(() => host.FindView<LinearLayout>("ll_switchScene").ChildCount));
         }
     }
 }
