@@ -63,6 +63,10 @@ namespace JalsaNor.Tests
 
         public void Dispose()
         {
+            // the curtain's last move has ended and its report reached the phone (which notes where each device speaks from)
+            string curtain = fixture["curtain"].Uid + " curtain ";
+            host.WaitUntil(() => fixture.Devices.Printed.LastOrDefault(l => l.StartsWith(curtain))?.StartsWith(curtain + "moving ") != true, 15000);
+            host.Wait(500);
             host.Dispose();
             ResetPhone();
         }
