@@ -479,8 +479,15 @@ namespace Android.Support.V7.Widget
             Relist();
         }
 
+        /// <summary>The rows in that range bound again; when the adapter's count has changed meanwhile, the next layout
+        /// shows every row, as a RecyclerView's layout pass reads the count anew.</summary>
         internal void ItemRangeChanged(int start, int count)
         {
+            if (adapter.ItemCount != holders.Count)
+            {
+                DataSetChanged();
+                return;
+            }
             for (int i = start; i < start + count && i < holders.Count && i < adapter.ItemCount; i++) Bind(holders[i], i);
         }
 

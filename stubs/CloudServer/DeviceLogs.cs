@@ -69,7 +69,8 @@ namespace CloudServer
         }
 
         /// <summary>The log entry a status report makes: by the device's model (door, motion and flood sensors, the lock), a
-        /// contact, motion or water state, a battery reading, or how the lock was opened; null for anything else.</summary>
+        /// contact, motion or water state, a battery reading, or how the lock was opened (by a user's code, finger or card: the
+        /// kind the lock's timeline names with the user's number; by a schedule: with its id); null for anything else.</summary>
         SMDLModel Log(SmartDevice device, string payload)
         {
             if (payload.Length < 4)
@@ -83,13 +84,13 @@ namespace CloudServer
                 value = Convert.ToInt32(payload.Substring(2, 8), 16);
                 type = (Access)number switch
                 {
-                    Access.UnlockByFinger => LogType.DoorLockUnlockByFinger,
-                    Access.UnlockByPassword => LogType.DoorLockUnlockByPassCode,
+                    Access.UnlockByFinger => LogType.Trigger_bypassing,
+                    Access.UnlockByPassword => LogType.Trigger_bypassing,
                     Access.UnlockByOTP => LogType.DoorLockUnlockByOTP,
-                    Access.UnlockBySchedule => LogType.DoorLockUnlockBySchedule,
-                    Access.UnlockByCard => LogType.DoorLockUnlockByCard,
+                    Access.UnlockBySchedule => LogType.Pass_Opened,
+                    Access.UnlockByCard => LogType.Trigger_bypassing,
                     Access.UnlockByApp => LogType.DoorLockUnlockByApp,
-                    Access.UnlockAlarmUnknownAttemp => LogType.DoorLockUnknownAttemp,
+                    Access.UnlockAlarmUnknownAttemp => LogType.Pass_Blocked,
                     Access.DoorBell => LogType.DoorLockDoorBell,
                     Access.BatteryLevel => LogType.Battery,
                     _ => null
@@ -118,7 +119,7 @@ namespace CloudServer
                 F_LogType = type.Value,
                 F_BatteryStatus = batteries.TryGetValue(device.Uid, out int battery) ? battery : (int?)null,
                 F_DateTime = DateTime.UtcNow,
-                F_Value = type == LogType.MODUPDATE || type == LogType.Battery ? value : (int?)null
+                F_Value = type == LogType.MODUPDATE || type == LogType.Battery || type == LogType.Trigger_bypassing || type == LogType.Pass_Opened ? value : (int?)null
             };
         }
 

@@ -618,7 +618,8 @@ namespace UapDevice
                             _ => Access.DoorBell
                         };
                         s.Bolted = parts[0] == "intruder" || parts[0] == "bell";
-                        payload = lockEvent(kind, 1);
+                        // the user code, card or schedule that opened it (=N; 1 when not named)
+                        payload = lockEvent(kind, value == null ? 1 : int.Parse(value));
                         break;
                     case ("touchpanel", "ring"):
                         s.Caller = value ?? "Door";

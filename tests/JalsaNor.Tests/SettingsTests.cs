@@ -109,7 +109,11 @@ namespace JalsaNor.Tests
 
         string Text(string id) => host.OnUi(() => host.FindView<TextView>(id)?.Text);
 
-        int Rows(string list) => host.OnUi(() => host.FindView<RecyclerView>(list).GetAdapter()?.ItemCount ?? -1);
+        /// <summary>The list has been filled (its adapter set).</summary>
+        bool Listed(string list) => host.OnUi(() => host.FindView<RecyclerView>(list)?.GetAdapter() != null);
+
+        /// <summary>The rows a list shows.</summary>
+        int Rows(string list) => host.OnUi(() => host.FindView<RecyclerView>(list).ChildCount);
 
         /// <summary>The settings were saved: the success dialog is closed.</summary>
         void Saved(int message)
@@ -263,6 +267,38 @@ namespace JalsaNor.Tests
             host.Js("StartTimeLine", Uid("doorsensor"));
             Assert.True(host.WaitUntil(() => host.TopActivity is TimeLineActivtiy && !Shown("rvTimeLine")), All());
             Assert.Equal(0, Rows("rvTimeLine"));
+
+            // the lock's timeline names its users and schedules (its extras) and lists how it was opened
+            host.Back();
+            host.Back();
+            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity), All());
+            var door2 = fixture["doorlock"];
+            host.Item("recyclerView", Array.IndexOf(Tiles(), Uid("doorlock")));
+            Assert.True(host.WaitUntil(() => host.TopActivity is Controller.Device.SmartLockDevice), All());
+            fixture.Devices.Event(door2, "finger=250");
+            fixture.Devices.Event(door2, "bell");
+            Assert.True(host.WaitUntil(() => fixture.Devices.Printed.Contains(door2.Uid + " doorlock: bell")), All());
+            host.Wait(1000);
+            host.Js("StartTimeLine", Uid("doorlock"));
+            Assert.True(host.WaitUntil(() => host.TopActivity is TimeLineActivtiy && Rows("rvTimeLine") == 2), All());
+            Assert.Contains("#tvStatus \"" + String(Resource.String.userID) + " 250 " + String(Resource.String.opendBy) + "\"", host.Screen());
+
+            // the touch panel's timeline lists its door calls (its own log) and clears them
+            host.Back();
+            host.Back();
+            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity), All());
+            var panel = fixture["touchpanel"];
+            host.Item("recyclerView", Array.IndexOf(Tiles(), Uid("touchpanel")));
+            Assert.True(host.WaitUntil(() => host.TopActivity is Controller.Device.TouchPanelDevice), All());
+            fixture.Devices.Event(panel, "ring=Gate");
+            fixture.Devices.Event(panel, "hangup");
+            host.Wait(1000);
+            host.Js("GetTimeLine");
+            Assert.True(host.WaitUntil(() => host.TopActivity is TimeLineActivtiy && Rows("rvTimeLine") == 1), All());
+            Assert.Contains("#tvStatus \"" + String(Resource.String.Connect) + "\"", host.Screen());
+            host.Click("tvRight");
+            Assert.True(host.WaitUntil(() => !Shown("rvTimeLine") && Rows("rvTimeLine") == 0), All());
+            Assert.Empty(host.Crashes);
         }
 
         void OpenLockSetting(string row)
@@ -278,7 +314,7 @@ namespace JalsaNor.Tests
         public void E7_TheLockTakesUserCode12ForAna()
         {
             OpenLockSetting("rl_lock_users_category");
-            Assert.True(host.WaitUntil(() => host.TopActivity is LockSettingUserLockActivity && Rows("rvUserList") >= 0 && !Loading()), All());
+            Assert.True(host.WaitUntil(() => host.TopActivity is LockSettingUserLockActivity && Listed("rvUserList")), All());
             int before = Rows("rvUserList");
             host.Type("etPassword", "12");
             host.Type("etName", "Ana");
@@ -290,7 +326,7 @@ namespace JalsaNor.Tests
         public void E7_ADuplicateCodeACodeOver300AndAOneLetterNameAreRefused()
         {
             OpenLockSetting("rl_lock_users_category");
-            Assert.True(host.WaitUntil(() => host.TopActivity is LockSettingUserLockActivity && Rows("rvUserList") >= 0 && !Loading()), All());
+            Assert.True(host.WaitUntil(() => host.TopActivity is LockSettingUserLockActivity && Listed("rvUserList")), All());
             int before = Rows("rvUserList");
             host.Type("etPassword", "7");
             host.Type("etName", "Ana");
@@ -319,7 +355,7 @@ namespace JalsaNor.Tests
         {
             var door = fixture["doorlock"];
             OpenLockSetting("rl_schedule_users_category");
-            Assert.True(host.WaitUntil(() => host.TopActivity is LockSettingScheduleUserListActivity && !Loading()), All());
+            Assert.True(host.WaitUntil(() => host.TopActivity is LockSettingScheduleUserListActivity && Listed("rvScheduleUserList")), All());
             fixture.Devices.Power(door, false);
             try
             {

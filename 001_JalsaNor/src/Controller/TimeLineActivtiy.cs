@@ -443,13 +443,16 @@ namespace JalsaNor.Controller
 
         /// <summary>
         /// The right toolbar text is "clear". The list handler then receives the result and empties
-        /// the list.
+        /// the list; a touch panel (type 18) clears the log it lists, the M log.
         /// </summary>
         public void rightIconClicked()
         {
 
             loader.ShowLoader();
-            APIClient.Instance.ClearSmartDeviceLog(HomeActivity.mobile, deviceUID);
+            if (deviceInfo.F_DeviceType == 18)
+                APIClient.Instance.ClearSmartDeviceLogM(HomeActivity.mobile, deviceUID);
+            else
+                APIClient.Instance.ClearSmartDeviceLog(HomeActivity.mobile, deviceUID);
 
         }
 
