@@ -74,6 +74,9 @@ namespace UapDevice
                     "7ffe" when d.Kind == "oven" => DataPoint(d, p),
                     "4012" when d.Kind == "doorlock" || d.Kind == "touchpanel" => AccessControl(d, p),
                     "4100" when d.Kind == "touchpanel" => TouchPanel(d, p),
+                    "4008" when d.Kind == "ir" => InfraRed(d, p),
+                    "4006" when d.Kind == "ir" => IRThermostat(d, p),
+                    "400c" => DeviceScenes(d, p),
                     "4002" when HasRelay(d) => Relay(d, p),
                     "0014" when HasRelay(d) => OtherProtocol(d, p),
                     _ => null
@@ -558,7 +561,7 @@ namespace UapDevice
 
         /// <summary>Something happens at a device: a sensor's "open", "close", "motion", "still", "water", "dry";
         /// "battery=N" (percent); at a lock "ask" (a visitor asks the app to open, for 30 s), "finger", "password",
-        /// "otp", "schedule", "card", "key", "intruder", "bell"; at a touch panel "ring[=caller]" and "hangup".</summary>
+        /// "otp", "schedule", "card", "key", "intruder", "bell"; at a touch panel "ring[=caller]" and "hangup"; at a switch, socket, dimmer or relay "press[=button]".</summary>
         public void Event(Device d, string what)
         {
             var s = State(d);
@@ -625,6 +628,10 @@ namespace UapDevice
                         s.Caller = value ?? "Door";
                         opCode = "4101";
                         payload = "000401" + Utf8("Incoming call from: " + s.Caller);
+                        break;
+                    case (_, "press") when HasSceneButtons(d):
+                        opCode = "bff5";
+                        payload = Press(d, int.Parse(value ?? "1"));
                         break;
                     case ("touchpanel", "hangup"):
                         s.Caller = null;
