@@ -331,7 +331,7 @@ namespace UapDevice
                 }
                 if (!reachable)
                     continue;
-                foreach (var answer in message.OpCode == "400c" && dst == d.Address ? SceneAnswers(d, message, datagram, path, reply) : Answer(d, message, path, reply))
+                foreach (var answer in dst == d.Address ? SceneAnswers(d, message, datagram, path, reply) : Answer(d, message, path, reply))
                     reply(answer);
             }
         }

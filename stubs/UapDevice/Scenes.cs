@@ -37,7 +37,7 @@ namespace UapDevice
             public readonly TaskCompletionSource<List<byte[]>> Answers = new TaskCompletionSource<List<byte[]>>();
         }
 
-        /// <summary>Per device, the scene requests to it in the last 2 s and their answers.</summary>
+        /// <summary>Per device, the requests to it in the last 2 s and their answers.</summary>
         readonly Dictionary<Device, List<Received>> sceneRequests = new Dictionary<Device, List<Received>>();
 
         List<Received> SceneRequests(Device d)
@@ -48,9 +48,9 @@ namespace UapDevice
             return list;
         }
 
-        /// <summary>The app sends a request by UDP and by the relay. A scene request's copy (the same datagram by the other
-        /// path within 2 s) changes nothing more and gets the same answers, the same sequence numbers, so the app takes them
-        /// once (a scene list read back opens the app's scenario screen once); the copy may come first, while the request
+        /// <summary>The app sends a request by UDP and by the relay. A request's copy (the same datagram by the other path
+        /// within 2 s) changes nothing more and gets the same answers, the same sequence numbers, so the app takes them once
+        /// (a scene list read back opens the app's scenario screen once; a command's late copy doesn't undo the next command); the copy may come first, while the request
         /// is being answered.</summary>
         IEnumerable<byte[]> SceneAnswers(Device d, Wire.Message message, byte[] datagram, Path path, Action<byte[]> reply)
         {

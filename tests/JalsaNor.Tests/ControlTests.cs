@@ -120,8 +120,8 @@ namespace JalsaNor.Tests
 
         string[] Scripts() => Page()?.Scripts.ToArray() ?? new string[0];
 
-        // A command reaches a device twice, by UDP and a moment later by the relay (the app sends both), so a state that
-        // a later command changed may flip back and forth for that moment: device states are awaited, not read at once.
+        // A command reaches a device twice, by UDP and by the relay (the app sends both), and the page may hear the answer
+        // before the device stand-in has recorded the change: device states are awaited, not read at once.
 
         /// <summary>The page's script was called with this (JSON that the screen escaped for HTML is read as JSON).</summary>
         bool Called(string script, int timeout = 10000) => host.WaitUntil(() => Scripts().Any(s => s.Replace("\\u0022", "\"").Contains(script)), timeout);

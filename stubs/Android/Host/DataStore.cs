@@ -115,7 +115,10 @@ namespace Android.Host
                     case bool b: root.Add(new XElement("boolean", new XAttribute("name", pair.Key), new XAttribute("value", b ? "true" : "false"))); break;
                 }
             }
-            new XDocument(root).Save(path);
+            // written whole under another name and moved over the file, so that a reader never finds it half written
+            string part = path + "." + Guid.NewGuid().ToString("N");
+            new XDocument(root).Save(part);
+            File.Move(part, path, true);
         }
 
         sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
