@@ -13,14 +13,14 @@ using Xunit;
 
 namespace JalsaNor.Tests
 {
-    /// <summary>One account whose cloud has a device of each kind the control screens drive, all on the home Wi-Fi in the
-    /// device stand-in (at the run's addresses and on the relay).</summary>
-    public sealed class ControlFixture : IDisposable
+    /// <summary>One account whose cloud has a device of each kind given, all on the home Wi-Fi in the device stand-in (at
+    /// the run's addresses and on the relay).</summary>
+    public abstract class DevicesFixture : IDisposable
     {
         public readonly Devices Devices;
         public readonly string Phone;
 
-        public ControlFixture()
+        protected DevicesFixture(params string[] kinds)
         {
             var setup = new Setup
             {
@@ -30,7 +30,7 @@ namespace JalsaNor.Tests
                 Relay = TestCloud.Server.Relay.Address
             };
             setup.Networks.Add(new Network { Ssid = "HomeWiFi", Password = "secret" });
-            foreach (string kind in new[] { "switch2", "socket", "dimmer", "curtain", "curtainswitch", "hvac", "rgbcw", "oven", "doorsensor", "doorlock", "touchpanel" })
+            foreach (string kind in kinds)
                 setup.Devices.Add(new DeviceSpec { Type = kind, Wifi = "HomeWiFi" });
             Devices = Devices.Start(setup, _ => { });
             Phone = TestCloud.Register("secret1");
@@ -44,6 +44,12 @@ namespace JalsaNor.Tests
         {
             Devices.Dispose();
         }
+    }
+
+    /// <summary>A device of each kind the control screens drive.</summary>
+    public sealed class ControlFixture : DevicesFixture
+    {
+        public ControlFixture() : base("switch2", "socket", "dimmer", "curtain", "curtainswitch", "hvac", "rgbcw", "oven", "doorsensor", "doorlock", "touchpanel") { }
     }
 
     /// <summary>
@@ -66,24 +72,15 @@ namespace JalsaNor.Tests
         public void Dispose()
         {
             host.Dispose();
-            ResetPhone();
+            TestCloud.ResetPhone();
         }
 
-        /// <summary>The phone's database back to its seed and no stored sign-in.</summary>
-        static void ResetPhone()
-        {
-            Xamarin.Essentials.SecureStorage.Remove("MobileNumber");
-            Xamarin.Essentials.SecureStorage.Remove("Password");
-            DBContext.forceReplaceDB = true;
-            DBContext.Instance.ReInitilize();
-            DBContext.forceReplaceDB = false;
-        }
 
         /// <summary>The phone signed in to the fixture's account: the app goes from the splash to the home screen, which
         /// syncs the account's devices into its database and shows their tiles.</summary>
         void SignIn()
         {
-            ResetPhone();
+            TestCloud.ResetPhone();
             Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", fixture.Phone).Wait();
             Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1").Wait();
             host.StartMain();

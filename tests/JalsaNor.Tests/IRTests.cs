@@ -17,33 +17,11 @@ using Xunit;
 namespace JalsaNor.Tests
 {
     /// <summary>One account whose cloud has an IR blaster (device type 12), on the home Wi-Fi in the device stand-in.</summary>
-    public sealed class IRFixture : IDisposable
+    public sealed class IRFixture : DevicesFixture
     {
-        public readonly Devices Devices;
-        public readonly Device Blaster;
-        public readonly string Phone;
+        public IRFixture() : base("ir") { }
 
-        public IRFixture()
-        {
-            var setup = new Setup
-            {
-                Lan = Environment.GetEnvironmentVariable("RALRONIA_UAP_BROADCAST"),
-                Hotspot = Environment.GetEnvironmentVariable("RALRONIA_UAP_AP"),
-                Phone = Environment.GetEnvironmentVariable("ANDROID_WIFI_IP"),
-                Relay = TestCloud.Server.Relay.Address
-            };
-            setup.Networks.Add(new Network { Ssid = "HomeWiFi", Password = "secret" });
-            setup.Devices.Add(new DeviceSpec { Type = "ir", Wifi = "HomeWiFi" });
-            Devices = Devices.Start(setup, _ => { });
-            Blaster = Devices.All[0];
-            Phone = TestCloud.Register("secret1");
-            Assert.True(TestCloud.Server.Accounts.RegisterDevice(Phone, Blaster.Uid.ToLowerInvariant(), Blaster.ProductCode));
-        }
-
-        public void Dispose()
-        {
-            Devices.Dispose();
-        }
+        public Device Blaster => Devices.All[0];
     }
 
     /// <summary>
@@ -66,22 +44,14 @@ namespace JalsaNor.Tests
         public void Dispose()
         {
             host.Dispose();
-            ResetPhone();
+            TestCloud.ResetPhone();
         }
 
-        static void ResetPhone()
-        {
-            Xamarin.Essentials.SecureStorage.Remove("MobileNumber");
-            Xamarin.Essentials.SecureStorage.Remove("Password");
-            DBContext.forceReplaceDB = true;
-            DBContext.Instance.ReInitilize();
-            DBContext.forceReplaceDB = false;
-        }
 
         /// <summary>Signed in: the home screen has synced the blaster and shows its tile; the tile opens the category screen.</summary>
         void OpenCategories()
         {
-            ResetPhone();
+            TestCloud.ResetPhone();
             Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", fixture.Phone).Wait();
             Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1").Wait();
             host.StartMain();

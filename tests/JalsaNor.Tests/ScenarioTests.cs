@@ -13,35 +13,9 @@ using Xunit;
 namespace JalsaNor.Tests
 {
     /// <summary>One account whose cloud has a switch, a dimmer and a curtain, on the home Wi-Fi in the device stand-in.</summary>
-    public sealed class ScenarioFixture : IDisposable
+    public sealed class ScenarioFixture : DevicesFixture
     {
-        public readonly Devices Devices;
-        public readonly string Phone;
-
-        public ScenarioFixture()
-        {
-            var setup = new Setup
-            {
-                Lan = Environment.GetEnvironmentVariable("RALRONIA_UAP_BROADCAST"),
-                Hotspot = Environment.GetEnvironmentVariable("RALRONIA_UAP_AP"),
-                Phone = Environment.GetEnvironmentVariable("ANDROID_WIFI_IP"),
-                Relay = TestCloud.Server.Relay.Address
-            };
-            setup.Networks.Add(new Network { Ssid = "HomeWiFi", Password = "secret" });
-            foreach (string kind in new[] { "switch2", "dimmer", "curtain" })
-                setup.Devices.Add(new DeviceSpec { Type = kind, Wifi = "HomeWiFi" });
-            Devices = Devices.Start(setup, _ => { });
-            Phone = TestCloud.Register("secret1");
-            foreach (var d in Devices.All)
-                Assert.True(TestCloud.Server.Accounts.RegisterDevice(Phone, d.Uid.ToLowerInvariant(), d.ProductCode));
-        }
-
-        public Device this[string kind] => Devices.All.First(d => d.Kind == kind);
-
-        public void Dispose()
-        {
-            Devices.Dispose();
-        }
+        public ScenarioFixture() : base("switch2", "dimmer", "curtain") { }
     }
 
     /// <summary>
@@ -68,23 +42,15 @@ namespace JalsaNor.Tests
             host.WaitUntil(() => fixture.Devices.Printed.LastOrDefault(l => l.StartsWith(curtain))?.StartsWith(curtain + "moving ") != true, 15000);
             host.Wait(500);
             host.Dispose();
-            ResetPhone();
+            TestCloud.ResetPhone();
         }
 
-        static void ResetPhone()
-        {
-            Xamarin.Essentials.SecureStorage.Remove("MobileNumber");
-            Xamarin.Essentials.SecureStorage.Remove("Password");
-            DBContext.forceReplaceDB = true;
-            DBContext.Instance.ReInitilize();
-            DBContext.forceReplaceDB = false;
-        }
 
         /// <summary>The phone signed in to the fixture's account with these scenarios stored (name and commands, in
         /// order); the home screen has synced the devices and shows the Smart tab.</summary>
         void SignIn(params (string Name, T_SceneCommands[] Commands)[] scenarios)
         {
-            ResetPhone();
+            TestCloud.ResetPhone();
             Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", fixture.Phone).Wait();
             Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1").Wait();
             int place = StorageHelper.SetSpinnerItemSelected(null).F_ID;

@@ -33,23 +33,15 @@ namespace JalsaNor.Tests
         public void Dispose()
         {
             host.Dispose();
-            ResetPhone();
+            TestCloud.ResetPhone();
         }
 
-        static void ResetPhone()
-        {
-            Xamarin.Essentials.SecureStorage.Remove("MobileNumber");
-            Xamarin.Essentials.SecureStorage.Remove("Password");
-            DBContext.forceReplaceDB = true;
-            DBContext.Instance.ReInitilize();
-            DBContext.forceReplaceDB = false;
-        }
 
         /// <summary>The phone signed in to an account with that many devices: the home screen syncs them and shows their
         /// tiles.</summary>
         void SignIn(string phone, string password, int devices)
         {
-            ResetPhone();
+            TestCloud.ResetPhone();
             Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", phone).Wait();
             Xamarin.Essentials.SecureStorage.SetAsync("Password", password).Wait();
             host.StartMain();

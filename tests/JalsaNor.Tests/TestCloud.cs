@@ -42,6 +42,16 @@ namespace JalsaNor.Tests
             DBContext.dbpath = Path.Combine(Directory.CreateDirectory(Path.Combine(phone, "files")).FullName, "nexiiodb.db");
         }
 
+        /// <summary>The phone's database back to its seed and no stored sign-in.</summary>
+        public static void ResetPhone()
+        {
+            Xamarin.Essentials.SecureStorage.Remove("MobileNumber");
+            Xamarin.Essentials.SecureStorage.Remove("Password");
+            DBContext.forceReplaceDB = true;
+            DBContext.Instance.ReInitilize();
+            DBContext.forceReplaceDB = false;
+        }
+
         /// <summary>
         /// A new phone number signed up with this password the way the app does it, for tests that start signed in.
         /// </summary>
