@@ -957,6 +957,12 @@ namespace JalsaNor
 			public const int continueString = 0x7f0e003b;
 			public const int curtain = 0x7f0e003e;
 			public const int curtainswitch = 0x7f0e003f;
+			public const int custommode1 = 0x7f0e018b;
+			public const int custommode2 = 0x7f0e018c;
+			public const int custommode3 = 0x7f0e018d;
+			public const int custommode4 = 0x7f0e018e;
+			public const int custommode5 = 0x7f0e018f;
+			public const int dancemood = 0x7f0e0188;
 			public const int dataManagement = 0x7f0e0040;
 			public const int delete = 0x7f0e0042;
 			public const int deleteAccount = 0x7f0e0047;
@@ -1067,6 +1073,7 @@ namespace JalsaNor
 			public const int msg_yes = 0x7f0e00aa;
 			public const int music_end_text = 0x7f0e00ac;
 			public const int myEmail = 0x7f0e00ad;
+			public const int nightmood = 0x7f0e0187;
 			public const int noPermissionStorage = 0x7f0e00b5;
 			public const int no_menu = 0x7f0e00b4;
 			public const int notification_center_mark_all_readr = 0x7f0e00b6;
@@ -1080,10 +1087,12 @@ namespace JalsaNor
 			public const int openedByBotton = 0x7f0e00c0;
 			public const int other_methods_header = 0x7f0e00c5;
 			public const int overriddenBy = 0x7f0e00c6;
+			public const int partymood = 0x7f0e0189;
 			public const int password_error_match = 0x7f0e00c9;
 			public const int personalCenter = 0x7f0e00cb;
 			public const int pleaseConfirmPermission = 0x7f0e00cc;
 			public const int privacyPolicyTitle = 0x7f0e00d2;
+			public const int relaxmood = 0x7f0e0185;
 			public const int request_error = 0x7f0e00d8;
 			public const int reset_text = 0x7f0e00d9;
 			public const int rgb_candle_light = 0x7f0e00dc;
@@ -1137,6 +1146,7 @@ namespace JalsaNor
 			public const int str_qrNotDevice = 0x7f0e0120;
 			public const int str_success = 0x7f0e0121;
 			public const int str_timeOut = 0x7f0e0122;
+			public const int studymood = 0x7f0e0186;
 			public const int switch_label1 = 0x7f0e012b;
 			public const int switch_off = 0x7f0e012c;
 			public const int switch_on = 0x7f0e012d;

@@ -278,8 +278,8 @@ namespace UapDevice
 
         // ---- RGB and white light ----
 
-        /// <summary>The current status: how many colours play, the mood (0 none), change type and interval, the levels.</summary>
-        string LightStatus(ControlState s, string page) => "00" + page + "f8" + X2(s.Mood == 0 ? 1 : s.Moods[s.Mood].Total) + X2(s.Mood)
+        /// <summary>The current status: how many colours play, the mood (ff none), change type and interval, the levels.</summary>
+        string LightStatus(ControlState s, string page) => "00" + page + "f8" + X2(s.Mood < 0 ? 1 : s.Moods[s.Mood].Total) + X2(s.Mood)
             + X2(s.ChangeType) + X2(s.Interval) + X2(s.Red) + X2(s.Green) + X2(s.Blue) + X2(s.Cold) + X2(s.Warm);
 
         string Light(Device d, string p)
@@ -305,7 +305,7 @@ namespace UapDevice
                         s.ChangeType = Hex(p, 6);
                         s.Interval = Hex(p, 8);
                         (s.Red, s.Green, s.Blue, s.Cold, s.Warm) = (Hex(p, 10), Hex(p, 12), Hex(p, 14), Hex(p, 16), Hex(p, 18));
-                        s.Mood = 0;
+                        s.Mood = -1;
                         Say(d, "light R" + s.Red + " G" + s.Green + " B" + s.Blue + " cold " + s.Cold + " warm " + s.Warm);
                         return "01" + LightStatus(s, page);
                     case "0101":

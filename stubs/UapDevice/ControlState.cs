@@ -51,12 +51,14 @@ namespace UapDevice
 
         // ---- RGB and white light ----
 
-        public int Red = 255, Green = 255, Blue = 255, Cold, Warm, Mood, ChangeType, Interval;
+        public int Red = 255, Green = 255, Blue = 255, Cold, Warm, ChangeType, Interval;
+        /// <summary>The mood playing, 0-9; -1 none (told as ff).</summary>
+        public int Mood = -1;
         /// <summary>Which outputs the light has (bit 0 RGB, 1 cold white, 2 warm white).</summary>
         public int Outputs = 7;
-        /// <summary>Moods 1-8: how many colours are used, direct (0) or gradient (1), seconds a colour, ten colour slots of
-        /// R, G, B, cold, warm.</summary>
-        public Dictionary<int, (int Total, int Type, int Interval, byte[] Colours)> Moods = Enumerable.Range(1, 8).ToDictionary(n => n, n =>
+        /// <summary>Moods 0-9 (the app's relax, study, night, dance and party moods, then five custom ones): how many
+        /// colours are used, direct (0) or gradient (1), seconds a colour, ten colour slots of R, G, B, cold, warm.</summary>
+        public Dictionary<int, (int Total, int Type, int Interval, byte[] Colours)> Moods = Enumerable.Range(0, 10).ToDictionary(n => n, n =>
         {
             var colours = new byte[50];
             for (int i = 0; i < 3; i++)

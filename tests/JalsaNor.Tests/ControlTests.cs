@@ -245,18 +245,22 @@ namespace JalsaNor.Tests
             Assert.Contains("\"DeviceModeRGBStatus\":true,\"DeviceModeColdLightStatus\":true,\"DeviceModeWarmLightStatus\":true", Scripts().First(s => s.StartsWith("HideExtra(")));
             host.Js("SingleItemChange", "255", "64", "0", "0", "10");
             Assert.True(Called("\"CurrentStatusRed\":255,\"CurrentStatusBlue\":0,\"CurrentStatusGreen\":64,\"CurrentStatusColdLight\":0,\"CurrentStatusWarmLight\":10"), All());
-            host.Js("ChangeMood", "3");
-            Assert.True(Called("\"CurrentStatusMood\":3,"), All());
+            host.Js("ChangeMood", "0");
+            Assert.True(Called("\"CurrentStatusMood\":0,"), All());
             Assert.Null(ErrorShown());
 
-            // the mood list of the light's settings opens the editor of a mood
-            Opened(() => host.Start(typeof(Controller.Device.RGBCWDeviceMoodSetting), new[] { "DeviceUID=" + Uid("rgbcw"), "paramitem=2" }));
+            // the first row of the light's settings' mood list, by its name, opens the editor of mood 0
+            host.Click("ivRight");
+            Assert.True(host.WaitUntil(() => host.TopActivity is EditDeviceInfoActivity), All());
+            host.Click("rl_device_setting");
+            Assert.True(host.WaitUntil(() => host.OnUi(() => host.FindView<TextView>("tvName")?.Text) == "Relax mood"), All());
+            Opened(() => host.Item("rvMoodList", 0));
             Assert.True(Called("DrawAvalible({"), All());
-            Assert.Contains("\"FunctionSettingMoodNumber\":2,\"_FunctionSettingTotalColor\":3", Scripts().First(s => s.StartsWith("DrawAvalible(")));
+            Assert.Contains("\"FunctionSettingMoodNumber\":0,\"_FunctionSettingTotalColor\":3", Scripts().First(s => s.StartsWith("DrawAvalible(")));
             string items = string.Join(",", Enumerable.Range(0, 10).Select(n => "{\"R\":" + (n < 2 ? 200 : 0) + ",\"G\":0,\"B\":" + (n < 2 ? 50 : 0) + ",\"C\":0,\"W\":0}"));
             host.Js("SaveMood", "{\"items\":[" + items + "],\"transitionType\":\"1\",\"transitionTime\":\"4\",\"currenttotal\":\"2\"}");
-            Assert.True(host.WaitUntil(() => host.TopActivity is Controller.Device.RGBCWDevice), All());
-            Assert.Contains(light.Uid + " mood 2 saved: 2 colours, gradient every 4 s", fixture.Devices.Printed);
+            Assert.True(host.WaitUntil(() => host.TopActivity is DeviceSettingActivity), All());
+            Assert.Contains(light.Uid + " mood 0 saved: 2 colours, gradient every 4 s", fixture.Devices.Printed);
         }
 
         [Fact]

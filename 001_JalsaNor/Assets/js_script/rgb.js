@@ -1,17 +1,17 @@
 // The colour light page. RGBCWDevice calls InitRGB, HandleLanguage ("direction;working;reset;user guide;mood settings;
-// warm-cold;" then the eight moods' names), UpdateStatus (its colour, white levels and mood), HideExtra (which outputs it
-// has) and Init (the device). A colour or white level picked is sent whole (SingleItemChange: red, green, blue, cold,
-// warm, 0-255); a mood button plays that mood (ChangeMood 1-8).
+// warm-cold;" then labels this page doesn't show), UpdateStatus (its colour, white levels and mood), HideExtra (which
+// outputs it has) and Init (the device). A colour or white level picked is sent whole (SingleItemChange: red, green,
+// blue, cold, warm, 0-255); a mood button plays that mood (ChangeMood 0-9, the light's ten moods, numbered 1-10 in the
+// order of the settings' mood list).
 var device = null;
-var moodNames = [];
 
 function InitRGB() {
     var moods = document.getElementById('moods');
     moods.innerHTML = '';
-    for (var n = 1; n <= 8; n++) {
+    for (var n = 0; n < 10; n++) {
         var button = document.createElement('button');
         button.id = 'mood' + n;
-        button.textContent = moodNames[n - 1] || n;
+        button.textContent = n + 1;
         button.onclick = JSInvoker.ChangeMood.bind(JSInvoker, n);
         moods.appendChild(button);
     }
@@ -21,8 +21,6 @@ function HandleLanguage(text) {
     var labels = text.split(';');
     document.getElementById('rgbcw').dir = labels[0];
     document.getElementById('moodsTitle').textContent = labels[4];
-    moodNames = labels.slice(6, 14);
-    InitRGB();
 }
 
 function Init(d) {
@@ -37,8 +35,8 @@ function UpdateStatus(model) {
     document.getElementById('colour').value = '#' + Hex(model.CurrentStatusRed) + Hex(model.CurrentStatusGreen) + Hex(model.CurrentStatusBlue);
     document.getElementById('coldLevel').value = model.CurrentStatusColdLight;
     document.getElementById('warmLevel').value = model.CurrentStatusWarmLight;
-    document.getElementById('state').textContent = model.CurrentStatusMood > 0 ? (moodNames[model.CurrentStatusMood - 1] || model.CurrentStatusMood) : '';
-    for (var n = 1; n <= 8; n++) {
+    document.getElementById('state').textContent = model.CurrentStatusMood < 10 ? model.CurrentStatusMood + 1 : '';
+    for (var n = 0; n < 10; n++) {
         var button = document.getElementById('mood' + n);
         if (button)
             button.className = model.CurrentStatusMood == n ? 'chosen' : '';

@@ -1,4 +1,4 @@
-// The mood editor. RGBCWDeviceMoodSetting calls InitRGB, HandleLanguage ("direction;" the eight moods' names, "save;
+// The mood editor. RGBCWDeviceMoodSetting calls InitRGB, HandleLanguage ("direction;" eight labels, "save;
 // mood edit title"), DrawAvalible (the mood as the light keeps it: colours, how many play, direct or gradient, seconds
 // each), HideExtra (which outputs the light has) and Init (the device). A colour picked is shown on the light
 // (SingleItemChange); Save sends the mood as JSON (SaveMood: items[10] of R, G, B, C, W, transitionType, transitionTime,
