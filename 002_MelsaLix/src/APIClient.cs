@@ -1126,8 +1126,8 @@ namespace MelsaLix
 		        if (serverResponse.ApiAction == Models.CryptoModel.APIActionMode.DeviceNotificationAnswer)
 		        {
 			        // The branch is chosen from the type this call set, not from the reply. A read
-			        // parses the list out of Description on success, while a write always reports
-			        // a null list.
+			        // parses the list out of Description on success, while a write reports the list
+			        // it sent.
 			        if (userModel.SmartDeviceActionType == 11)
 			        {
 				        var info = JsonConvert.DeserializeObject<Models.APIModel.ServerMessageModel>(
@@ -1150,7 +1150,7 @@ namespace MelsaLix
 				        var info = JsonConvert.DeserializeObject<Models.APIModel.ServerMessageModel>(
 					        JsonConvert.SerializeObject(serverResponse.ModelValue));
 				        ServerDeviceNotificationListEvent?.Invoke(this,
-					        new ServerSmartDeviceNotificationListResponseEvent(info, null));
+					        new ServerSmartDeviceNotificationListResponseEvent(info, notification));
 			        }
 		        }
 	        }

@@ -224,7 +224,7 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void E5_TheDoorSensorsNotificationsAreTurnedOff()
+        public void E5_TheDoorSensorsNotificationsAreTurnedOffAndItsMessagesSaved()
         {
             SignIn();
             OpenInfo("doorsensor");
@@ -232,11 +232,21 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => host.TopActivity is NotificationSettingActivtiy && Checked("s_notification")), All());
             host.Check("s_notification");
             Assert.False(Checked("s_notification"));
+            // the messages are saved (the first title typed): the cloud's answer shows no error
+            host.Type("editText", "Door opened");
+            var answered = new System.Threading.ManualResetEventSlim();
+            APIClientEvents.APIClientServerNotificationListResponseEvent saved = (s, e) => { if (e.GetInfo().Description == "Notifications saved") answered.Set(); };
+            APIClient.Instance.ServerDeviceNotificationListEvent += saved;
+            host.Click("btn_edit");
+            Assert.True(answered.Wait(10000), All());
+            APIClient.Instance.ServerDeviceNotificationListEvent -= saved;
+            host.WaitIdle();
+            Assert.True(host.TopActivity is NotificationSettingActivtiy, All());
             host.Back();
             Assert.True(host.WaitUntil(() => host.TopActivity is EditDeviceInfoActivity), All());
             host.Click("rl_notification_setting");
             // read again from the cloud, the switch stays off
-            Assert.True(host.WaitUntil(() => host.TopActivity is NotificationSettingActivtiy && !Loading()), All());
+            Assert.True(host.WaitUntil(() => host.TopActivity is NotificationSettingActivtiy && !Loading() && Text("editText") == "Door opened"), All());
             Assert.False(Checked("s_notification"));
         }
 
