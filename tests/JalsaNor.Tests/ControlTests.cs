@@ -300,7 +300,7 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void D11_TheLockMakesAOneTimePasscodeAndARemoteUnlockIsApproved()
+        public void D11_TheLockMakesAOneTimePasscodeAndARemoteUnlockIsApprovedAndAskedAgainAfterADecline()
         {
             SignIn();
             var door = fixture["doorlock"];
@@ -321,6 +321,16 @@ namespace JalsaNor.Tests
             host.Click("tvAgree");
             Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity && host.OnUi(() => host.FindView<TextView>("tvContent").Text) == String(Resource.String.RemoteOpen)), All());
             Assert.Contains(door.Uid + " door opened by the app", fixture.Devices.Printed);
+
+            // that told, the next ask is declined, and the one after it prompts again
+            host.Click("tvDisAgree");
+            for (int ask = 0; ask < 2; ask++)
+            {
+                Assert.True(host.WaitUntil(() => host.TopActivity is Controller.Device.SmartLockDevice), All());
+                fixture.Devices.Event(door, "ask");
+                Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity && host.OnUi(() => host.FindView<TextView>("tvContent").Text) == String(Resource.String.RemoteOpenDialogContent)), All());
+                host.Click("tvDisAgree");
+            }
         }
 
         [Fact]

@@ -139,7 +139,8 @@ namespace JalsaNor.Controller.Device
             {
                 Console.WriteLine(e.GetInfo().SecondsLeft);
                 // remoteUnlockPrompt lets only one confirmation dialog open per request. It is
-                // cleared again only when the lock reports that the bolt was operated remotely.
+                // cleared again when the dialog returns and when the lock reports that the bolt
+                // was operated remotely.
                 if (remoteUnlockPrompt == false)
                 {
                     
@@ -340,8 +341,9 @@ namespace JalsaNor.Controller.Device
             {
                 case NordaDor.RequestCode.RmeoteUnlockRequest:
                     {
-                        // Only a confirmed dialog sends the command. A cancel sends nothing and
-                        // leaves remoteUnlockPrompt set.
+                        // Only a confirmed dialog sends the command. A cancel sends nothing; either
+                        // way the next request prompts again.
+                        remoteUnlockPrompt = false;
                         if ((int)resultCode == (int)Result.Ok)
                         {
                             loader.ShowLoader();
