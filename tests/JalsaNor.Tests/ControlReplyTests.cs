@@ -109,7 +109,7 @@ namespace JalsaNor.Tests
             // a visitor asks the app to open the lock within 30 s
             var ask = Reply<AccessControlModel>("4013", "0001" + "0000001e");
             Assert.Equal((AccessControlModel.TypeOfSetting.Read, AccessControlModel.ModeOfSetting.Unlock, 30), (ask.typeOfSetting, ask.modeOfSetting, ask.SecondsLeft));
-            // the light's current status: one colour, no mood, red 255 and warm 10
+            // the light's current status: one colour, mood 0, red 255 and warm 10
             var light = Reply<RGBModel>("4011", "000000f8" + "01" + "00" + "00" + "00" + "ff0000000a");
             Assert.Equal((RGBModel.ModeOfSetting.CurrentStatus, 255, 0, 10), (light.modeOfSetting, light.CurrentStatusRed, light.CurrentStatusMood, light.CurrentStatusWarmLight));
         }
