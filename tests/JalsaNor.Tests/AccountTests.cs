@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using Android.Host;
-using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using JalsaNor.Controller;
@@ -127,14 +126,15 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void A2_SignInOpensHomeAndKeepsTheCredentials()
+        public void A2_SignInWithATrailingSpaceOpensHomeAndKeepsTheTrimmedCredentialsForTheNextStart()
         {
             string phone = TestCloud.Register("secret1");
             OpenLogin("tVlogin");
-            SignIn(phone, "secret1");
+            SignIn(phone, "secret1 ");
             Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity && Stored("Password") == "secret1"));
             Assert.Equal(phone, Stored("MobileNumber"));
             Assert.Single(host.Activities);
+            RestartSignedIn();
         }
 
         [Fact]
@@ -142,8 +142,7 @@ namespace JalsaNor.Tests
         {
             string phone = TestCloud.Register("secret1");
             StoreCredentials(phone, "secret1");
-            SecureStorage.Remove("UAPCode");
-            OpenAppUntil(() => host.TopActivity is HomeActivity && Stored("UAPCode") != null);
+            RestartSignedIn();
             Assert.Equal(Stored("UAPCode"), UAPClient.UAPCodeString);
 
             SetPasswordElsewhere(phone, "secret2");
@@ -152,21 +151,20 @@ namespace JalsaNor.Tests
             WaitForDialCode();
         }
 
-        /// <summary>
-        /// Opens the app until the silent sign-in's answer has shown. HomeActivity sends the sign-in in
-        /// OnCreate but takes its answer from OnStart on, so an answer that comes sooner is lost (the
-        /// app's own race); the user then opens the app again.
-        /// </summary>
+        /// <summary>Opens the app anew, once, until the silent sign-in's answer has shown.</summary>
         void OpenAppUntil(Func<bool> answered)
         {
-            for (int i = 0; i < 5; i++)
-            {
-                host = new HostDriver { Output = null };
-                host.StartMain();
-                if (host.WaitUntil(answered, 3000))
-                    return;
-            }
-            Assert.Fail("the silent sign-in's answer never reached the home screen");
+            host.Dispose();
+            host = new HostDriver { Output = null };
+            host.StartMain();
+            Assert.True(host.WaitUntil(answered));
+        }
+
+        /// <summary>The app opened anew signs in silently with the stored credentials: home, with the UAP code fetched.</summary>
+        void RestartSignedIn()
+        {
+            SecureStorage.Remove("UAPCode");
+            OpenAppUntil(() => host.TopActivity is HomeActivity && Stored("UAPCode") != null);
         }
 
         [Fact]
@@ -187,17 +185,18 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void A5_ChangePasswordFromAccountSettingsStoresTheNewOne()
+        public void A5_ChangePasswordFromAccountSettingsStoresTheNewOneTrimmedSoTheNextStartSignsIn()
         {
             string phone = TestCloud.Register("secret1");
             StoreCredentials(phone, "secret1");
             OpenAccountSettings();
             host.Click("rl4");
             EnterTextedCode(phone);
-            SetPassword("secret2", "secret2");
+            SetPassword("secret2 ", "secret2 ");
             Assert.True(host.WaitUntil(() => host.TopActivity is PersonalCenterActivity && Stored("Password") == "secret2"));
             Assert.Equal(Str(Resource.String.accountSetting), Text("tvToolbarHeader"));
             Assert.Equal(ServerResponseCode.Succeed, Elsewhere(ApiAction.SignInRequest, new AppUserModel { CellPhoneNumber = phone, HashsPassword = RalroNiaCrypto.GetHashString("secret2") }));
+            RestartSignedIn();
         }
 
         [Fact]
@@ -261,7 +260,8 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => host.TopActivity is ValidateCodeActivity && TestCloud.Server.Accounts.SentCode(phone) != null));
             string code = TestCloud.Server.Accounts.SentCode(phone);
             host.Type("etpin", ((int.Parse(code) + 1) % 1000000).ToString("D6"));
-            Assert.True(host.WaitUntil(() => host.FindView<TextView>("tvError").Visibility == ViewStates.Visible));
+            Assert.True(host.WaitUntil(() => Text("etpin") == ""));
+            Assert.IsType<ValidateCodeActivity>(host.TopActivity);
 
             host.Type("etpin", code);
             Assert.True(host.WaitUntil(() => host.TopActivity is PasswordActivity));

@@ -246,7 +246,6 @@ namespace JalsaNor.Controller
         void FillSecureStorage()
         {
             SecureStorage.SetAsync("MobileNumber", PhonenumberFinalVal);
-            // Stores the trimmed password, while the sign-in request sends the untrimmed text.
             SecureStorage.SetAsync("Password", etPassword.Text.Trim().ToString());
         }
 
@@ -414,7 +413,7 @@ namespace JalsaNor.Controller
                             // and hides the loader.
                             System.Threading.Thread thread = new System.Threading.Thread(() =>
                             {
-                                APIClient.Instance.SignInRequest(PhonenumberFinalVal, etPassword.Text.ToString());
+                                APIClient.Instance.SignInRequest(PhonenumberFinalVal, etPassword.Text.Trim().ToString());
                             });
                             thread.Start();
                             break;

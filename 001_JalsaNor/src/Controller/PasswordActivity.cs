@@ -63,7 +63,7 @@ namespace JalsaNor.Controller {
                         StartActivity(it);
                         // The write is started without awaiting it, so the new activity may
                         // already be showing before the password is stored.
-                        Xamarin.Essentials.SecureStorage.SetAsync("Password", etPass.Text);
+                        Xamarin.Essentials.SecureStorage.SetAsync("Password", etPass.Text.Trim().ToString());
                     }
                     else
                     {
