@@ -402,19 +402,23 @@ namespace Android.Host
         }
 
         /// <summary>Prints what the outside app would show; the camera (ACTION_IMAGE_CAPTURE) answers with the picture in the
-        /// file that setting ANDROID_CAMERA_PICTURE names, as the "data" extra (none there: cancelled).</summary>
+        /// file that setting ANDROID_CAMERA_PICTURE names, as the "data" extra, and the gallery's pick of an image
+        /// (ACTION_PICK image/*) with that file's uri (none there: cancelled).</summary>
         Intent StartOutside(Intent intent)
         {
             string data = intent.Data?.ToString();
+            bool gallery = intent.Action == Intent.ActionPick && intent.Type == "image/*";
             switch (intent.Action)
             {
                 case Android.Provider.MediaStore.ActionImageCapture:
+                case Intent.ActionPick when gallery:
                     string picture = Environment.GetEnvironmentVariable("ANDROID_CAMERA_PICTURE");
                     var bitmap = picture == null ? null : Android.Graphics.BitmapFactory.DecodeFile(picture);
-                    Print("[camera] " + (bitmap == null ? "no picture" : picture));
+                    Print((gallery ? "[gallery] " : "[camera] ") + (bitmap == null ? "no picture" : picture));
                     if (bitmap == null) return null;
                     var answer = new Intent();
-                    answer.Bag.Map["data"] = bitmap;
+                    if (gallery) answer.SetData(Android.Net.Uri.FromFile(new Java.IO.File(picture)));
+                    else answer.Bag.Map["data"] = bitmap;
                     return answer;
                 case Intent.ActionView when intent.Type == null:
                     Print("[open] " + data);
