@@ -66,7 +66,9 @@ namespace JalsaNor.Controller
         }
 
         /// <summary>
-        /// Shows the stored profile. With no stored birth date the picker starts at today; with no
+        /// Shows the stored profile. The stored birth date is read in the calendar it was stored in
+        /// (the language's at the last fetch or save: Persian yyyy/MM/dd…, Gregorian MM/dd/yyyy), which
+        /// may not be the language's now. With no stored birth date the picker starts at today; with no
         /// stored city the first one is selected.
         /// </summary>
         private void Init()
@@ -74,18 +76,19 @@ namespace JalsaNor.Controller
             profile = StorageHelper.GetProfileInfo() ?? new ProfileModel();
             etFirstName.Text = profile.F_FirstName;
             etLastName.Text = profile.F_LastName;
+            DateTime birth = profile.F_BirthDate == null ? DateTime.Today
+                : profile.F_BirthDate[4] == '/' ? PersianDateConverter.ToEnglishDate1(profile.F_BirthDate)
+                : DateTime.ParseExact(profile.F_BirthDate, "MM/dd/yyyy", null);
 
             if (language == "fa")
             {
                 gregorianDatePicker.Visibility = ViewStates.Gone;
-                DateTime birth = profile.F_BirthDate == null ? DateTime.Today : PersianDateConverter.ToEnglishDate1(profile.F_BirthDate);
                 var calendar = new System.Globalization.PersianCalendar();
                 persianDatePicker.fillwithspesialDate(calendar.GetYear(birth), calendar.GetMonth(birth), calendar.GetDayOfMonth(birth));
             }
             else
             {
                 persianDatePicker.Visibility = ViewStates.Gone;
-                DateTime birth = profile.F_BirthDate == null ? DateTime.Today : DateTime.ParseExact(profile.F_BirthDate, "MM/dd/yyyy", null);
                 gregorianDatePicker.fillwithspesialDate(birth.Year, birth.Month, birth.Day);
             }
 
