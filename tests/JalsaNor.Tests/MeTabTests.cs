@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
+using Android.Graphics;
 using Android.Host;
 using Android.Views;
 using Android.Widget;
@@ -72,8 +74,18 @@ namespace JalsaNor.Tests
 
         int Picked(string id) => host.FindView<NumberPicker>(id).Value;
 
+        /// <summary>Signed in on a phone with no profile kept: the Me tab fetches it, then its profile row opens.</summary>
+        void SignInToProfile()
+        {
+            StorageHelper.DeleteLocalStorage("ProfileInfo");
+            SignIn();
+            OpenMeTab();
+            Assert.True(host.WaitUntil(() => StorageHelper.GetProfileInfo() != null));
+            host.Click("rlProfile");
+        }
+
         [Fact]
-        public void G1_G3_TheProfileSetOnItsScreenComesBackFromTheCloudAfterARestart()
+        public void G1_G3_TheProfileSetOnItsScreenComesBackFromTheCloudAfterARestartAndOpensInPersianWithoutTheCloud()
         {
             SignIn();
             OpenMeTab();
@@ -104,6 +116,61 @@ namespace JalsaNor.Tests
             Assert.Equal(("Sara", "Ahmadi"), (Text("etFirstName"), Text("etLastName")));
             Assert.Equal((1990, 2, 28), (Picked("yearNumberPicker"), Picked("monthNumberPicker"), Picked("dayNumberPicker")));
             Assert.Equal("Tehran", host.FindView<Spinner>("spCity").SelectedItem.ToString());
+
+            // Persian chosen while the cloud can't be reached: no fetch stores the birthday again, it stays Gregorian.
+            host.Back();
+            StorageHelper.SetLanguage("fa");
+            host.Click("rl2");
+            Assert.IsType<ProfileSettingActivity>(host.TopActivity);
+            Assert.Equal((1368, 12, 9), (Picked("yearNumberPicker"), Picked("monthNumberPicker"), Picked("dayNumberPicker")));
+        }
+
+        [Fact]
+        public void G2_APictureFromTheCameraThenOneFromTheGalleryBecomesTheProfilePicture()
+        {
+            string Picture(int width, int height)
+            {
+                string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jalsanor-picture-" + Guid.NewGuid().ToString("N") + ".png");
+                using (var stream = File.Create(file))
+                    Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888).Compress(Bitmap.CompressFormat.Png, 100, stream);
+                return file;
+            }
+            Bitmap Shown(string id) => (host.FindView<ImageView>(id).Drawable as Android.Graphics.Drawables.BitmapDrawable)?.Bitmap;
+            string wide = Picture(60, 30), tall = Picture(30, 60);
+            try
+            {
+                SignInToProfile();
+                Environment.SetEnvironmentVariable("ANDROID_CAMERA_PICTURE", wide);
+                host.Click("rl1");
+                host.Click("btn_delete");
+                Assert.True(host.WaitUntil(() => Shown("ivProfileImg")?.Width > Shown("ivProfileImg").Height));
+                Environment.SetEnvironmentVariable("ANDROID_CAMERA_PICTURE", tall);
+                host.Click("rl1");
+                host.Click("btnGallery");
+                Assert.True(host.WaitUntil(() => Shown("ivProfileImg")?.Width < Shown("ivProfileImg").Height));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ANDROID_CAMERA_PICTURE", null);
+                File.Delete(wide);
+                File.Delete(tall);
+            }
+            // The Me tab shows the picture kept on the phone.
+            host.Back();
+            Assert.True(host.WaitUntil(() => Shown("ivImage")?.Width < Shown("ivImage").Height));
+        }
+
+        [Fact]
+        public void G4_TheEMailSetInTheAccountSettingsGoesToTheCloudAndIsShown()
+        {
+            SignInToProfile();
+            host.Click("rl3");
+            host.Click("rl2");
+            Assert.IsType<AddRoomActivity>(host.TopActivity);
+            host.Type("etRoomName", "sara@example.com");
+            host.Click("tvRight");
+            Assert.True(host.WaitUntil(() => host.TopActivity is PersonalCenterActivity && Text("tvValue2") == "sara@example.com"));
+            Assert.Equal("sara@example.com", StorageHelper.GetProfileInfo().F_Email);
         }
 
         void ChooseLanguage(int row)
