@@ -307,12 +307,13 @@ namespace Android.Graphics
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
         {
             var result = new Bitmap(dstWidth, dstHeight);
-            if (src.Pixels != null)
+            var pixels = src.Pixels ?? (src.Encoded != null ? Png.Read(src.Encoded) : null);
+            if (pixels != null)
             {
                 result.Pixels = new int[dstWidth * dstHeight];
                 for (int i = 0; i < result.Pixels.Length; i++)
                 {
-                    result.Pixels[i] = src.Pixels[(i / dstWidth) * src.Height / dstHeight * src.Width + (i % dstWidth) * src.Width / dstWidth];
+                    result.Pixels[i] = pixels[(i / dstWidth) * src.Height / dstHeight * src.Width + (i % dstWidth) * src.Width / dstWidth];
                 }
             }
             else if (dstWidth == src.Width && dstHeight == src.Height) result.Encoded = src.Encoded;
