@@ -25,6 +25,7 @@ namespace JalsaNor.Tests
         HostDriver host;
         readonly Devices devices;
         string phone;
+        string picture;
 
         public DeviceTests()
         {
@@ -45,7 +46,24 @@ namespace JalsaNor.Tests
             host.Dispose();
             devices.Dispose();
             ResetDatabase();
+            if (picture != null)
+            {
+                Environment.SetEnvironmentVariable("ANDROID_CAMERA_PICTURE", null);
+                File.Delete(picture);
+            }
         }
+
+        /// <summary>What the phone's camera takes from now on: a square picture, black where the pixel is dark, else white.</summary>
+        void CameraSees(int size, Func<int, int, bool> dark)
+        {
+            var bitmap = Android.Graphics.Bitmap.CreateBitmap(size, size, Android.Graphics.Bitmap.Config.Argb8888);
+            bitmap.SetPixels(Enumerable.Range(0, size * size).Select(i => dark(i % size, i / size) ? Black : -1).ToArray(), 0, size, 0, 0, size, size);
+            picture = Path.Combine(Path.GetTempPath(), "jalsanor-camera-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var file = File.Create(picture)) bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
+            Environment.SetEnvironmentVariable("ANDROID_CAMERA_PICTURE", picture);
+        }
+
+        const int Black = unchecked((int)0xff000000);
 
         /// <summary>The phone's database back to its seed and no stored sign-in, as signing out leaves them.</summary>
         static void ResetDatabase()
@@ -124,6 +142,23 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
+        public void C2_ANewDeviceIsAddedByScanningTheCodeOnItsLabel()
+        {
+            var device = devices.Add(new DeviceSpec { Type = "switch2", Wifi = "HomeWiFi" });
+            // The label carries the device's code as the app reads it: "product code;uid;0", encrypted, as a QR code.
+            var code = new ZXing.MultiFormatWriter().encode(Helpers.EncryptDecryptSetting.Encrypt(device.ProductCode + ";" + device.Uid + ";0"), ZXing.BarcodeFormat.QR_CODE, 300, 300);
+            CameraSees(300, (x, y) => code[x, y]);
+            SignIn();
+            host.Click("ll_homeAddDevice");
+            host.Click("ivRight");
+            Assert.True(host.WaitUntil(() => host.TopActivity is EditDeviceInfoActivity, 15000), host.Screen());
+            Assert.Equal(phone, TestCloud.Server.Accounts.OwnerOf(device.Uid));
+            var stored = DB_Device.DeviceInfo(device.Uid);
+            Assert.Equal((device.ProductCode, 1), (stored.F_ProductCode, stored.F_Extra11));
+            Assert.Equal(stored.F_DeviceName, Text("tv_device_name_info"));
+        }
+
+        [Fact]
         public void C3_SignInAndRefreshBringTheAccountsDevicesAndTheirOnlineState()
         {
             var on = devices.Add(new DeviceSpec { Type = "switch1", Wifi = "HomeWiFi" });
@@ -154,6 +189,37 @@ namespace JalsaNor.Tests
             host.Click("tvDisAgree");
             host.Start(screen, new[] { extra + "=" + JsonConvert.SerializeObject(DB_Device.DeviceInfo(device.Uid)) });
             return device;
+        }
+
+        [Fact]
+        public void C6_ADeviceIsRenamedGivenAPhotoAsItsIconAndMovedToARoomOfAnotherHome()
+        {
+            var device = SignInWithADevice(typeof(EditDeviceInfoActivity), "DeviceInfo_Edit");
+            // The sign-in's search has stored the device's online state (it writes the whole row), before the edits.
+            Assert.True(host.WaitUntil(() => DB_Device.DeviceInfo(device.Uid).F_Extra12 == 4));
+            CameraSees(48, (x, y) => x < 24);
+            host.Click("rl_device_edit");
+            host.Click("rl_activity_edit_device_detail_device_name");
+            host.Type("etRoomName", "Desk lamp");
+            host.Click("tvRight");
+            host.Click("rl_activity_edit_device_detail_icon");
+            host.Click("btn_delete");
+            host.Click("rl_activity_edit_device_detail_device_location");
+            // the seed's second home, Villa, and its room
+            host.Item("ll_home_list", DB_Place.GetAllPlaces().FindIndex(p => p.F_Name == "Villa"));
+            host.Item("rvRooms", 0);
+            Assert.IsType<EditDeviceDetailActivity>(host.TopActivity);
+            Assert.Equal(("Desk lamp", "Villa - Living room"), (Text("tv_activity_edit_device_deatail_device_name"), Text("tv_activity_edit_device_detail_place_name")));
+
+            host.Back();
+            Assert.Equal(("Desk lamp", "Villa", "Living room"), (Text("tv_device_name_info"), Text("tv_place_name"), Text("tv_room_name")));
+            // the photo, left half dark, is the icon shown and stored
+            var icon = host.OnUi(() => ((Android.Graphics.Drawables.BitmapDrawable)host.FindView<ImageView>("iv_device_image").Drawable).Bitmap);
+            int[] row = new int[icon.Width];
+            icon.GetPixels(row, 0, icon.Width, 0, 0, icon.Width, 1);
+            Assert.Equal((Black, -1), (row[0], row[icon.Width - 1]));
+            var stored = DB_Device.DeviceInfo(device.Uid);
+            Assert.Equal(("Desk lamp", 13, 3, 0), (stored.F_DeviceName, stored.F_PlaceID, stored.F_RoomID, stored.F_ImageFromResource));
         }
 
         [Fact]

@@ -11,8 +11,8 @@ using Xunit;
 namespace JalsaNor.Tests
 {
     /// <summary>
-    /// Homes and rooms through their screens (home management, adding a home with its rooms, a home's
-    /// settings, room management), and the database's backup to the cloud and back from the data
+    /// Homes and rooms through their screens (the home screen's home picker, home management, adding a home
+    /// with its rooms, a home's settings, room management), and the database's backup to the cloud and back from the data
     /// management screen. A device that a refusal needs is put in the database as pairing would leave it.
     /// </summary>
     [Collection("Cloud")]
@@ -43,12 +43,37 @@ namespace JalsaNor.Tests
             return home;
         }
 
+        /// <summary>Signed in to a new account: the app starts, and the home screen's silent sign-in fetches the UAP code.</summary>
+        void SignIn()
+        {
+            Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", TestCloud.Register("secret1"));
+            Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1");
+            Xamarin.Essentials.SecureStorage.Remove("UAPCode");
+            UAPClient.UAPCodeString = null;
+            host.StartMain();
+            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity && UAPClient.UAPCodeString != null));
+        }
+
         static T_Device NewLamp(int placeId, int roomId)
         {
             var lamp = new T_Device { F_PlaceID = placeId, F_RoomID = roomId, F_DeviceType = 1, F_DeviceCategory = 1, F_DeviceName = "Lamp",
                 F_DeviceUID = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant(), F_ImageFromResource = 1, F_ImageResourceID = "WifiSwitch1G" };
             DB_Device.AddOrUpdate(lamp);
             return lamp;
+        }
+
+        [Fact]
+        public void B1_TheHomePickedFromTheToolbarBecomesCurrentWithItsRoomsAsTabs()
+        {
+            T_Place home = NewHome("Lake house", "Dock", "Sauna");
+            SignIn();
+            host.Click("tv_homeplaceName");
+            host.Item("lvSpinnerItem", Array.IndexOf(Rows("lvSpinnerItem", "tvSpinner"), "Lake house"));
+
+            Assert.IsType<HomeActivity>(host.TopActivity);
+            Assert.Equal("Lake house", Text("tv_homeplaceName"));
+            Assert.Equal(new[] { Say(Resource.String.home_t), "Dock", "Sauna" }, Rows("tabLayout", "tab_name"));
+            Assert.Equal(home.F_ID, Helpers.StorageHelper.SetSpinnerItemSelected(null).F_ID);
         }
 
         [Fact]
@@ -85,6 +110,29 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
+        public void B3_AHomeIsRenamedButNotToAnEmptyName()
+        {
+            T_Place home = NewHome("Old barn");
+            host.Start(typeof(HomeManagementController));
+            host.Item("ll_home_list", Array.IndexOf(Rows("ll_home_list", "tvHomeName"), "Old barn"));
+            host.Click("rl_name_user");
+            Assert.Equal("Old barn", Text("etRoomName"));
+            host.Click("ivRemove");
+            host.Click("tvRight");
+            Assert.IsType<AddRoomActivity>(host.TopActivity);
+            Assert.Equal(Say(Resource.String.toastErrorEmpty), host.FindView<EditText>("etRoomName").Hint);
+            Assert.Equal("Old barn", DB_Place.PlaceInfo(home.F_ID).F_Name);
+
+            host.Type("etRoomName", "Red barn");
+            host.Click("tvRight");
+            Assert.IsType<HomeSettingController>(host.TopActivity);
+            Assert.Equal("Red barn", Text("tv_user_name_mobile"));
+            Assert.Equal("Red barn", DB_Place.PlaceInfo(home.F_ID).F_Name);
+            host.Back();
+            Assert.Contains("Red barn", Rows("ll_home_list", "tvHomeName"));
+        }
+
+        [Fact]
         public void B4_AHomeIsDeletedButNotOneWithDevicesNorTheOnlyOne()
         {
             T_Place full = NewHome("Full house", "Hall");
@@ -116,6 +164,22 @@ namespace JalsaNor.Tests
             {
                 DB_Device.DeleteDevice(lamp.F_ID);
             }
+        }
+
+        [Fact]
+        public void B5_ARoomIsAddedButNotWithAnEmptyName()
+        {
+            T_Place home = NewHome("Room house", "Hall");
+            host.Start(typeof(RoomManagementController), new[] { "CurrentPlaceID:int=" + home.F_ID });
+            host.Click("tvAddRoom");
+            host.Click("tvRight");
+            Assert.IsType<AddRoomActivity>(host.TopActivity);
+            Assert.Equal(Say(Resource.String.toastErrorEmpty), host.FindView<EditText>("etRoomName").Hint);
+
+            host.Type("etRoomName", "Pantry");
+            host.Click("tvRight");
+            Assert.Equal(new[] { "Hall", "Pantry" }, Rows("rvRooms", "tvName"));
+            Assert.Equal(new[] { ("Hall", 0), ("Pantry", 1) }, DB_Room.GetRoomByPlace(home.F_ID).Select(r => (r.F_Name, r.F_SortIndex)));
         }
 
         [Fact]
@@ -178,17 +242,12 @@ namespace JalsaNor.Tests
         [Fact]
         public void G6_TheDatabaseIsBackedUpChangedAndRestoredFromTheMeTab()
         {
-            Xamarin.Essentials.SecureStorage.SetAsync("MobileNumber", TestCloud.Register("secret1"));
-            Xamarin.Essentials.SecureStorage.SetAsync("Password", "secret1");
-            Xamarin.Essentials.SecureStorage.Remove("UAPCode");
-            UAPClient.UAPCodeString = null;
             T_Place home = NewHome("Backed up");
             var said = new BlockingCollection<string>();
             DBContextDatabaseCloudEvent heard = (s, e) => said.Add(e.GetInfo());
-            host.StartMain();
             // The home screen's silent sign-in fetches the UAP code that the backup is kept under,
             // while the Me tab asks for the profile.
-            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity && UAPClient.UAPCodeString != null));
+            SignIn();
             host.Select("tablayout_homeactivity", 2);
             host.Click("rlData");
             DBContext.Instance.DbBackUpRestoreCloudEvent += heard;
