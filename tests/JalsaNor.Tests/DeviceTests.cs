@@ -154,7 +154,7 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => host.TopActivity is EditDeviceInfoActivity, 15000), host.Screen());
             Assert.Equal(phone, TestCloud.Server.Accounts.OwnerOf(device.Uid));
             var stored = DB_Device.DeviceInfo(device.Uid);
-            Assert.Equal((device.ProductCode, 1), (stored.F_ProductCode, stored.F_Extra11));
+            Assert.Equal((device.ProductCode, 1, device.SoftwareVersion), (stored.F_ProductCode, stored.F_Extra11, stored.F_SoftwareVersion));
             Assert.Equal(stored.F_DeviceName, Text("tv_device_name_info"));
         }
 

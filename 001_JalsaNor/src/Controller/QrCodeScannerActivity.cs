@@ -39,6 +39,7 @@ namespace JalsaNor.Controller
         CustomLoader loader;
         T_Device device;
         OnlineDevicesModel online;
+        readonly ManualResetEventSlim searchAnswered = new ManualResetEventSlim();
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -144,7 +145,9 @@ namespace JalsaNor.Controller
             new Thread(() =>
             {
                 UAPClient.Instance.SearchOnlineEvent += Instance_SearchOnlineEvent;
-                UAPClient.Instance.SearchForOnlineDevices(device.F_DeviceUID, false);
+                // The ack is taken before the answer is handed to the event, so its answer is waited for.
+                if (UAPClient.Instance.SearchForOnlineDevices(device.F_DeviceUID, false) == 1)
+                    searchAnswered.Wait(2000);
                 UAPClient.Instance.SearchOnlineEvent -= Instance_SearchOnlineEvent;
                 if (online != null)
                 {
@@ -163,7 +166,10 @@ namespace JalsaNor.Controller
         private void Instance_SearchOnlineEvent(object source, SearchOnlineDeviceEvent e)
         {
             if (e.GetInfo().deviceID?.ToLower() == device.F_DeviceUID)
+            {
                 online = e.GetInfo();
+                searchAnswered.Set();
+            }
         }
 
         /// <summary>
