@@ -127,7 +127,7 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void E1_ASwitchBecomesACurtainOf20SecondsAndTheCurtainSwitchRuns45SecondsBothReadBack()
+        public void E1_ASwitchBecomesACurtainOf20SecondsTheCurtainSwitchRuns45SecondsTheDimmersMinimumIs25AllReadBack()
         {
             SignIn();
             OpenInfo("switch2");
@@ -143,10 +143,7 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => Checked("rbMotor") && Progress("seekBar") == 20), All());
             Assert.True(Shown("llFunction") && Shown("llOperator") && Shown("tvCompatible"), All());
 
-            host.Back();
-            host.Back();
-            host.Back();
-            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity), All());
+            Home();
             OpenInfo("curtainswitch");
             OpenSettings();
             Assert.True(host.WaitUntil(() => Progress("seekBar") == 30 && Checked("rbStandard")), All());
@@ -156,6 +153,28 @@ namespace JalsaNor.Tests
             BackToInfo();
             OpenSettings();
             Assert.True(host.WaitUntil(() => Progress("seekBar") == 45), All());
+
+            // the owner reads and writes the dimmer's minimum
+            Home();
+            OpenInfo("dimmer");
+            OpenSettings();
+            Assert.True(host.WaitUntil(() => Progress("seekerBar_dimmerSetting") == 10), All());
+            host.Seek("seekerBar_dimmerSetting", 25);
+            host.Click("btnUpdateDeviceName");
+            Saved(Resource.String.devicUpdated_dialog_text);
+            Assert.Contains(fixture["dimmer"].Uid + " minimum dimming 25%, keeps its last level: True", fixture.Devices.Printed);
+            BackToInfo();
+            OpenSettings();
+            Assert.True(host.WaitUntil(() => Progress("seekerBar_dimmerSetting") == 25 && Text("tvSeekbarVal_DimmerSetting") == "25 %"), All());
+        }
+
+        /// <summary>Back from the settings to the home screen.</summary>
+        void Home()
+        {
+            host.Back();
+            host.Back();
+            host.Back();
+            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity), All());
         }
 
         [Fact]

@@ -149,12 +149,11 @@ namespace JalsaNor.Objects.DeviceSetting
         {
             ServerMessageModel msg = e.GetInfo();
 
-            // A share-list reply of Unsuccessful is taken as "nobody shares this device", so the
-            // user is treated as owner and the read starts at once; Successful and
-            // ServerNoResponse defer to F_Extra11, where -1 marks the device as the user's own.
+            // A share-list reply of Successful marks the user as owner and the read starts at once;
+            // Unsuccessful and ServerNoResponse defer to F_Extra11, where -1 marks the device as the user's own.
             switch (msg.ResponseCode)
             {
-                case ServerMessageModel.ServerResponseCode.Unsuccessful:
+                case ServerMessageModel.ServerResponseCode.Successful:
 
                     userIsOwner = true;
 
@@ -162,7 +161,7 @@ namespace JalsaNor.Objects.DeviceSetting
 
                     break;
 
-                case ServerMessageModel.ServerResponseCode.Successful:
+                case ServerMessageModel.ServerResponseCode.Unsuccessful:
 
 
                     if (device.F_Extra11 == -1)
