@@ -52,6 +52,9 @@ namespace UapDevice
         /// <summary>A 16-bit value low byte first, as the thermostat frames carry them.</summary>
         static string Le(int n) => X2(n) + X2(n >> 8);
 
+        /// <summary>Tenths of a degree as the thermostat's display shows them (225: "22.5").</summary>
+        static string Degrees(int tenths) => (tenths / 10.0).ToString(System.Globalization.CultureInfo.InvariantCulture);
+
         static int Hex(string p, int at, int length = 2) => Convert.ToInt32(p.Substring(at, length), 16);
 
         static string Utf8(string text) => ByteArrayToString(Encoding.UTF8.GetBytes(text ?? ""));
@@ -218,12 +221,13 @@ namespace UapDevice
 
         // ---- thermostat ----
 
-        /// <summary>The status page: power, mode and unit; fan; the set point and the room's temperature (low byte first);
-        /// frost protection. The room moves a degree toward the set point at each look while the unit runs.</summary>
+        /// <summary>The status page: power, mode and unit; fan; the set point and the room's temperature (tenths of a degree,
+        /// low byte first); frost protection. The room moves up to a degree toward the set point at each look while the unit
+        /// runs.</summary>
         string ThermostatStatus(ControlState s)
         {
             if (s.Power && (s.Mode == 0 ? s.Room > s.SetPoint : s.Mode == 1 && s.Room < s.SetPoint))
-                s.Room += s.Mode == 0 ? -1 : 1;
+                s.Room += Math.Max(-10, Math.Min(10, s.SetPoint - s.Room));
             int first = (s.Power ? 1 : 0) | (s.Mode == 1 ? 2 : s.Mode == 2 ? 4 : 0) | (s.Unit == 1 ? 32 : 0);
             int fan = s.Fan == 1 ? 1 : s.Fan == 2 ? 2 : s.Fan == 3 ? 3 : 0;
             return X2(first) + X2(fan) + "00" + Le(s.SetPoint) + Le(s.Room) + X2(s.Frost) + "00";
@@ -256,7 +260,7 @@ namespace UapDevice
                         s.SetPoint = Math.Max(s.LimitDown, Math.Min(s.LimitUp, Hex(p, 14) * 256 + Hex(p, 12)));
                         s.Frost = Hex(p, 20) & 1;
                         Say(d, "thermostat " + (s.Power ? "on" : "off") + ", " + new[] { "cool", "heat", "dry" }[s.Mode] + " "
-                            + s.SetPoint + "°, fan " + new[] { "low", "medium", "high", "auto" }[s.Fan]);
+                            + Degrees(s.SetPoint) + "°, fan " + new[] { "low", "medium", "high", "auto" }[s.Fan]);
                         return head + ThermostatStatus(s);
                     case "0101":
                         int flags = Hex(p, 6);
@@ -269,7 +273,7 @@ namespace UapDevice
                         s.Threshold = (short)(Hex(p, 22) * 256 + Hex(p, 20));
                         s.Frost = Hex(p, 24) & 1;
                         s.FunctionMode = (Hex(p, 24) & 2) != 0 ? 1 : 0;
-                        Say(d, "thermostat set: " + s.LimitDown + "-" + s.LimitUp + "°, " + (s.FunctionMode == 1 ? "floor heating" : "HVAC"));
+                        Say(d, "thermostat set: " + Degrees(s.LimitDown) + "-" + Degrees(s.LimitUp) + "°, " + (s.FunctionMode == 1 ? "floor heating" : "HVAC"));
                         return head + ThermostatSetting(s);
                 }
             }

@@ -42,11 +42,11 @@ namespace UapDevice
         /// <summary>A curtain switch: the relay it last closed (0 toward one end, 2 toward the other, 1 none).</summary>
         public int SwitchCode = 1;
 
-        // ---- thermostat ----
+        // ---- thermostat: temperatures in tenths of a degree (240 is 24°) ----
 
         public bool Power;
         public int Mode, Fan, Unit, Frost;
-        public int SetPoint = 24, Room = 27, LimitUp = 30, LimitDown = 16, Calibration, Threshold = 1;
+        public int SetPoint = 240, Room = 270, LimitUp = 300, LimitDown = 160, Calibration, Threshold = 10;
         public int ChildLock, PowerMode = 2, FunctionMode;
 
         // ---- RGB and white light ----

@@ -224,13 +224,15 @@ namespace JalsaNor.Tests
         {
             SignIn();
             Open(fixture["hvac"]);
-            Assert.True(Called("SetMaxTemp(30);") && Called("SetMinTemp(16);"), All());
+            // the thermostat's temperatures are in tenths of a degree (the page shows them / 10): 16°–30°, set 24°, room 27°
+            Assert.True(Called("SetMaxTemp(300);") && Called("SetMinTemp(160);"), All());
             Assert.True(Called("RangeInit({"), All());
-            Assert.Contains("\"DevicePower\":0", Scripts().First(s => s.StartsWith("RangeInit(")));
-            // cool (0), on (1), Celsius (0), fan low (0), 22°, the room's 27°
-            host.Js("ModifyThermostat", Uid("hvac"), "0", "1", "0", "0", "22", "27");
+            string init = Scripts().First(s => s.StartsWith("RangeInit("));
+            Assert.True(init.Contains("\"DevicePower\":0") && init.Contains("\"SetPointTemp\":240,\"RoomTemp\":270}"), init);
+            // cool (0), on (1), Celsius (0), fan low (0), 22°, the room's 27° (the page sends them × 10)
+            host.Js("ModifyThermostat", Uid("hvac"), "0", "1", "0", "0", "220", "270");
             Assert.True(Called("\"ModeOfSetting\":1,\"Page\":0,\"DevicePower\":1,\"DeviceMode\":0,\"DeviceTempUnit\":0,\"DevieFan\":0,"), All());
-            Assert.Contains("\"SetPointTemp\":22", Scripts().Last(s => s.StartsWith("RefreshUi(") && s.Contains("\"ModeOfSetting\":1")));
+            Assert.Contains("\"SetPointTemp\":220,", Scripts().Last(s => s.StartsWith("RefreshUi(") && s.Contains("\"ModeOfSetting\":1")));
             Assert.Contains(fixture["hvac"].Uid + " thermostat on, cool 22°, fan low", fixture.Devices.Printed);
             Assert.Null(ErrorShown());
         }

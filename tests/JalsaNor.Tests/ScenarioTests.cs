@@ -12,10 +12,10 @@ using Xunit;
 
 namespace JalsaNor.Tests
 {
-    /// <summary>One account whose cloud has a switch, a dimmer and a curtain, on the home Wi-Fi in the device stand-in.</summary>
+    /// <summary>One account whose cloud has a switch, a dimmer, a curtain and an AC, on the home Wi-Fi in the device stand-in.</summary>
     public sealed class ScenarioFixture : DevicesFixture
     {
-        public ScenarioFixture() : base("switch2", "dimmer", "curtain") { }
+        public ScenarioFixture() : base("switch2", "dimmer", "curtain", "hvac") { }
     }
 
     /// <summary>
@@ -68,7 +68,7 @@ namespace JalsaNor.Tests
             // the sync says how many devices it added
             Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity, 20000), host.Screen());
             host.Click("tvDisAgree");
-            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity && DB_Device.GetAllDevices().Count == 3), host.Screen());
+            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity && DB_Device.GetAllDevices().Count == fixture.Devices.All.Count), host.Screen());
             host.Select("tablayout_homeactivity", 1);
         }
 
@@ -78,6 +78,10 @@ namespace JalsaNor.Tests
         T_SceneCommands Dimmer(int level) => new T_SceneCommands { F_DeviceUID = Uid("dimmer"), F_DeviceType = 8, F_Extra1 = 1, F_Extra2 = level };
         /// <summary>The curtain's action: 0 open, 2 close.</summary>
         T_SceneCommands Curtain(int action) => new T_SceneCommands { F_DeviceUID = Uid("curtain"), F_DeviceType = 9, F_Extra3 = action };
+
+        /// <summary>The AC's action: on, cool, the set point in tenths of a degree (as the scene's AC panel keeps it).</summary>
+        T_SceneCommands AC(int setPoint) => new T_SceneCommands { F_DeviceUID = Uid("hvac"), F_DeviceType = 10, F_Extra11 = Newtonsoft.Json.JsonConvert.SerializeObject(
+            new MelsaLix.Models.PropertyModel.ThermostatStatusModel { deviceID = Uid("hvac"), DevicePower = MelsaLix.Models.PropertyModel.ThermostatStatusModel.Power.ON, SetPointTemp = setPoint }) };
 
         (string, T_SceneCommands[]) Evening() => ("Evening", new[] { Switch(1, 100), Dimmer(40), Curtain(2) });
         (string, T_SceneCommands[]) Morning() => ("Morning", new[] { Switch(1, 0), Dimmer(0), Curtain(0) });
@@ -192,7 +196,7 @@ namespace JalsaNor.Tests
         [Fact]
         public void F2_EveningRunsOnEveryDeviceAndMorningRunsFast()
         {
-            SignIn(Morning(), Evening());
+            SignIn(Morning(), ("Evening", Evening().Item2.Append(AC(230)).ToArray()));
             var light = fixture["switch2"];
             var dimmer = fixture["dimmer"];
             string curtain = fixture["curtain"].Uid + " curtain moving ";
@@ -208,6 +212,7 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity, 20000), All());
             Assert.Equal(String(Resource.String.sceneDoneMessage), Text("tvContent"));
             Assert.Equal((100, 0, 40), (light.Channels[0], light.Channels[1], dimmer.Channels[0]));
+            Assert.True(Said(mark, fixture["hvac"].Uid + " thermostat on, cool 23°, fan low"), All());
             Assert.True(host.WaitUntil(() => fixture.Devices.Printed.Skip(mark).Any(l => l.StartsWith(curtain) && l.EndsWith("→ 100"))), All());
             host.Click("tvDisAgree");
 

@@ -127,7 +127,7 @@ namespace JalsaNor.Tests
         }
 
         [Fact]
-        public void E1_ASwitchBecomesACurtainOf20SecondsTheCurtainSwitchRuns45SecondsTheDimmersMinimumIs25AllReadBack()
+        public void E1_ASwitchBecomesACurtainOf20SecondsTheCurtainSwitchRuns45SecondsTheDimmersMinimumIs25AndTheACsLimits16To28AllReadBack()
         {
             SignIn();
             OpenInfo("switch2");
@@ -166,6 +166,23 @@ namespace JalsaNor.Tests
             BackToInfo();
             OpenSettings();
             Assert.True(host.WaitUntil(() => Progress("seekerBar_dimmerSetting") == 25 && Text("tvSeekbarVal_DimmerSetting") == "25 %"), All());
+
+            // the thermostat keeps its limits in tenths of a degree, the screen shows degrees; the AC's screen has put them
+            // in the phone's record of it (which the settings show first) before the user goes on to its info
+            Home();
+            host.Item("recyclerView", Array.IndexOf(Tiles(), Uid("hvac")));
+            Assert.True(host.WaitUntil(() => DB_Device.DeviceInfo(Uid("hvac")).F_Extra14 == 160), All());
+            host.Click("ivRight");
+            Assert.True(host.WaitUntil(() => host.TopActivity is EditDeviceInfoActivity), All());
+            OpenSettings();
+            Assert.True(host.WaitUntil(() => Limits() == (16f, 30f)), All());
+            host.Seek("rangeSlider", 28);
+            host.Click("btnUpdateDeviceName");
+            Saved(Resource.String.device_setting_operation_successfull);
+            Assert.Contains(fixture["hvac"].Uid + " thermostat set: 16-28°, HVAC", fixture.Devices.Printed);
+            BackToInfo();
+            OpenSettings();
+            Assert.True(host.WaitUntil(() => Limits() == (16f, 28f)), All());
         }
 
         /// <summary>Back from the settings to the home screen.</summary>
@@ -176,6 +193,13 @@ namespace JalsaNor.Tests
             host.Back();
             Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity), All());
         }
+
+        /// <summary>The thermostat's limits as its settings show them.</summary>
+        (float, float) Limits() => host.OnUi(() =>
+        {
+            var range = host.FindView<Xamarin.RangeSlider.RangeSliderControl>("rangeSlider");
+            return (range.GetSelectedMinValue(), range.GetSelectedMaxValue());
+        });
 
         [Fact]
         public void E2_TheSwitchJoinsSbusAsSubnet12Device34()

@@ -2,9 +2,11 @@
 // SetMaxTemp/SetMinTemp and ReInitTemperatureGrades (the set point's limits), RangeInit then RefreshUi (the thermostat's
 // status; the IR AC's RangeIRInit and RefreshIRUi likewise) and Init (the device). Each change sends the whole status
 // (ModifyThermostat: mode 0 cool 1 heat 2 dry, power 0/1, unit, fan 0 low 1 medium 2 high 3 auto, set point, room).
+// Temperatures come and go in tenths of a degree, as the thermostat keeps them; the page shows them / 10 and steps whole
+// degrees (10).
 var device = null;
-var status = { DeviceMode: 0, DevicePower: 0, DeviceTempUnit: 0, DevieFan: 0, SetPointTemp: 24, RoomTemp: 0 };
-var minTemp = 16, maxTemp = 30;
+var status = { DeviceMode: 0, DevicePower: 0, DeviceTempUnit: 0, DevieFan: 0, SetPointTemp: 240, RoomTemp: 0 };
+var minTemp = 160, maxTemp = 300;
 
 function HandleLanguage(text) {
     var labels = text.split(';');
@@ -28,7 +30,7 @@ function SetMaxTemp(value) { maxTemp = value; }
 function SetMinTemp(value) { minTemp = value; }
 
 function ReInitTemperatureGrades() {
-    document.getElementById('limits').textContent = minTemp + '\u00B0 \u2013 ' + maxTemp + '\u00B0';
+    document.getElementById('limits').textContent = minTemp / 10 + '\u00B0 \u2013 ' + maxTemp / 10 + '\u00B0';
 }
 
 function RangeInit(s) {
@@ -38,8 +40,8 @@ function RangeInit(s) {
 
 function RefreshUi(s) {
     status = s;
-    document.getElementById('room').textContent = s.RoomTemp + '\u00B0';
-    document.getElementById('setPoint').textContent = s.SetPointTemp + '\u00B0';
+    document.getElementById('room').textContent = s.RoomTemp / 10 + '\u00B0';
+    document.getElementById('setPoint').textContent = s.SetPointTemp / 10 + '\u00B0';
     document.getElementById('power').textContent = s.DevicePower == 1 ? 'ON' : 'OFF';
     for (var i = 0; i < 4; i++) {
         if (i < 3)
@@ -63,6 +65,6 @@ function SetMode(mode) { status.DeviceMode = mode; Send(); }
 function SetFan(fan) { status.DevieFan = fan; Send(); }
 
 function ChangeSetPoint(step) {
-    status.SetPointTemp = Math.max(minTemp, Math.min(maxTemp, status.SetPointTemp + step));
+    status.SetPointTemp = Math.max(minTemp, Math.min(maxTemp, status.SetPointTemp + step * 10));
     Send();
 }

@@ -1,8 +1,8 @@
 // The floor-heating page (the thermostat in floor-heating mode): the same calls as the AC page, with power and the set
-// point only; it heats (mode 1) at the lowest fan.
+// point only; it heats (mode 1) at the lowest fan. Temperatures in tenths of a degree, shown / 10, stepped by whole degrees.
 var device = null;
-var status = { DeviceMode: 1, DevicePower: 0, DeviceTempUnit: 0, DevieFan: 0, SetPointTemp: 24, RoomTemp: 0 };
-var minTemp = 16, maxTemp = 30;
+var status = { DeviceMode: 1, DevicePower: 0, DeviceTempUnit: 0, DevieFan: 0, SetPointTemp: 240, RoomTemp: 0 };
+var minTemp = 160, maxTemp = 300;
 
 function HandleLanguage(text) {
     var labels = text.split(';');
@@ -20,7 +20,7 @@ function SetMaxTemp(value) { maxTemp = value; }
 function SetMinTemp(value) { minTemp = value; }
 
 function ReInitTemperatureGrades() {
-    document.getElementById('limits').textContent = minTemp + '\u00B0 \u2013 ' + maxTemp + '\u00B0';
+    document.getElementById('limits').textContent = minTemp / 10 + '\u00B0 \u2013 ' + maxTemp / 10 + '\u00B0';
 }
 
 function RangeInit(s) {
@@ -30,8 +30,8 @@ function RangeInit(s) {
 
 function RefreshUi(s) {
     status = s;
-    document.getElementById('room').textContent = s.RoomTemp + '\u00B0';
-    document.getElementById('setPoint').textContent = s.SetPointTemp + '\u00B0';
+    document.getElementById('room').textContent = s.RoomTemp / 10 + '\u00B0';
+    document.getElementById('setPoint').textContent = s.SetPointTemp / 10 + '\u00B0';
     document.getElementById('power').textContent = s.DevicePower == 1 ? 'ON' : 'OFF';
 }
 
@@ -46,6 +46,6 @@ function Send() {
 function TogglePower() { status.DevicePower = status.DevicePower == 1 ? 0 : 1; Send(); }
 
 function ChangeSetPoint(step) {
-    status.SetPointTemp = Math.max(minTemp, Math.min(maxTemp, status.SetPointTemp + step));
+    status.SetPointTemp = Math.max(minTemp, Math.min(maxTemp, status.SetPointTemp + step * 10));
     Send();
 }
