@@ -208,9 +208,8 @@ namespace MelsaLix
             {
                 while (true)
                 {
-                    // The clear is not locked here, so any thread reading or adding to
-                    // RecievedObject at the same moment races with it.
-                    RecievedObject.Clear();
+                    lock (RecievedObject)
+                        RecievedObject.Clear();
                     Thread.Sleep(3000);
                 }
             });

@@ -497,11 +497,16 @@ namespace MelsaLix
                     // repeat, for example the same answer arriving by both local UDP and the cloud
                     // relay. The ack is still cleared above, but handlers do not run twice.
                     // Entries are never removed, so the search grows with every unique packet.
-                    if (RecievedObject.Where(e => (e.seq == uapgram.seq && e.src == uapgram.src && e.dst == uapgram.dst)).SingleOrDefault() != null)
+                    // The two copies come on two threads (UDP and relay): the look-up and the push
+                    // are one step under the stack's lock, which StackClearance's clear takes too.
+                    lock (RecievedObject)
                     {
-                        return;
+                        if (RecievedObject.Where(e => (e.seq == uapgram.seq && e.src == uapgram.src && e.dst == uapgram.dst)).SingleOrDefault() != null)
+                        {
+                            return;
+                        }
+                        else RecievedObject.Push(uapgram);
                     }
-                    else RecievedObject.Push(uapgram);
                     // With filtering on, only packets addressed to this client or to the broadcast
                     // address reach the handlers.
                     if (FilterMyPacket)
