@@ -206,7 +206,10 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => Text("tvAccessPoint") == String(Resource.String.now_connected_ayway_device) + "HomeWiFi"));
             Assert.False(host.OnUi(() => host.FindView<Switch>("sYwayState").Checked));
             host.Check("sYwayState");
-            Assert.True(host.WaitUntil(() => device.YwaveEnabled && Text("tvConnetedDeviceCount") == "0", 15000));
+            // the screen has read the Y-way back (its panel shown) and its search has found the Wi-Fi the device itself is on
+            var own = typeof(DeviceYwaySettingActivity).GetField("ywayconnectedssid", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(host.WaitUntil(() => device.YwaveEnabled && host.OnUi(() => host.FindView("llYwayStateOff").Visibility == Android.Views.ViewStates.Visible
+                && host.FindView<TextView>("tvConnetedDeviceCount").Text == "0" && (string)own.GetValue(host.TopActivity) == "HomeWiFi"), 15000));
             devices.Add(new DeviceSpec { Type = "socket", Wifi = device.YwaveSsid });
             host.Click("ivRight");
             // The joined device is not one of this phone's, so its row has the placeholder name.
