@@ -389,6 +389,8 @@ namespace Android.Support.V7.Widget
     /// <summary>A list: the adapter's ItemCount rows are made (OnCreateViewHolder) and bound (OnBindViewHolder) as its children; Notify* binds again.</summary>
     public class RecyclerView : ViewGroup
     {
+        public const int NoPosition = -1;
+
         Adapter adapter;
         LayoutManager layoutManager;
         readonly List<ViewHolder> holders = new List<ViewHolder>();
@@ -532,8 +534,6 @@ namespace Android.Support.V7.Widget
 
         public abstract class ViewHolder : Java.Lang.Object
         {
-            public const int NoPosition = -1;
-
             internal RecyclerView Owner;
             internal int BoundPosition = NoPosition;
 

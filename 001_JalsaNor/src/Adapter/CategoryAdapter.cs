@@ -45,14 +45,6 @@ namespace JalsaNor.Adapter
             viewHolder.textView.Typeface = TypefaceUtil.GetTypeFace(viewHolder.textView.Text);
                        
 
-            // A new handler is added on every bind, so recycled rows pile up handlers. The ID
-            // comes from the bound position, while the highlight follows AdapterPosition.
-            viewHolder.linearLayout.Click += (s, e) =>
-            {
-                SelectIndex(viewHolder.AdapterPosition, list[position].F_ID);
-             
-            };
-
             if (row_index == position)
             {
 
@@ -82,6 +74,14 @@ namespace JalsaNor.Adapter
         {
             View view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.temperature_model, parent, false);
             CustomViewHolder viewHolder = new CustomViewHolder(view, mContext);
+
+            // One handler per holder; the ID and the highlight both follow AdapterPosition.
+            viewHolder.linearLayout.Click += (s, e) =>
+            {
+                int pos = viewHolder.AdapterPosition;
+                if (pos != RecyclerView.NoPosition)
+                    SelectIndex(pos, list[pos].F_ID);
+            };
 
             return viewHolder;
         }

@@ -56,9 +56,6 @@ namespace JalsaNor.Adapter
 
             deviceHolder.textView.Typeface = TypefaceUtil.GetTypeFace(deviceHolder.textView.Text);
             deviceHolder.imageView.SetBackgroundResource(Handlers.GetResourceIDByName.GetResource(list[position].F_ImageResourceID));
-            // A handler is added on every bind, so a recycled cell fires once for each earlier
-            // bind, and the lambda reads position when clicked.
-            deviceHolder.linearLayout.Click += delegate { DeviceClicked(list[position].F_ID); };
         }
         void DeviceClicked(int deviceTypeID)
         {
@@ -99,6 +96,8 @@ namespace JalsaNor.Adapter
         {
             View view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.device_grid_item_layout, parent, false);
             DeviceCustomViewHolder myViewHolder = new DeviceCustomViewHolder(view, mContext);
+            // One handler per cell; the tapped type follows the cell's current position.
+            myViewHolder.linearLayout.Click += delegate { DeviceClicked(list[myViewHolder.AdapterPosition].F_ID); };
 
             return myViewHolder;
         }
