@@ -42,9 +42,10 @@ namespace JalsaNor.Adapter
             viewHolder.textView.Typeface = TypefaceUtil.GetTypeFace(viewHolder.textView.Text);
 
 
-            // The handler is added on every bind, and recycled holders keep their older handlers.
-            // One tap can then open dialogs for several users.
-            viewHolder.llIcon.Click += (sender, e) =>
+            // The handler from an earlier bind is removed, so a recycled holder keeps only one.
+            if (viewHolder.clickHandler != null)
+                viewHolder.llIcon.Click -= viewHolder.clickHandler;
+            viewHolder.clickHandler = (sender, e) =>
             {
                 Intent intent = new Intent(activity, typeof(DialogActivity));
                 DialogModel dialogModel = new DialogModel()
@@ -63,6 +64,7 @@ namespace JalsaNor.Adapter
                 // F_ItemID carries the mobile info that identifies which user to remove.
                 activity.StartActivityForResult(intent, 14);
             };
+            viewHolder.llIcon.Click += viewHolder.clickHandler;
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
@@ -77,6 +79,7 @@ namespace JalsaNor.Adapter
         {
             public TextView textView;
             public LinearLayout llIcon;
+            public EventHandler clickHandler;
             public ViewHolder(View itemView, Context context) : base(itemView)
             {
                 textView = itemView.FindViewById<TextView>(Resource.Id.tv_shared_name);
