@@ -55,12 +55,8 @@ namespace JalsaNor.Adapter
             }
 
             
-            // The listener must be set before the first tap, or item is null. Handlers stack on
-            // reused holders, as in the other adapters.
-            viewHolder.llparent.Click += (s, e) =>
-            {
-                item.rvIItemClicked(position);
-            };
+            // The listener must be set before the first tap, or item is null. The click handler
+            // is attached once per holder in OnCreateViewHolder.
             
         }
 
@@ -68,6 +64,13 @@ namespace JalsaNor.Adapter
         {
             View view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.drop_down_menu_listview, parent, false);
             MenuViewHolder vh = new MenuViewHolder(view);
+            vh.llparent.Click += (s, e) =>
+            {
+                if (vh.AdapterPosition != RecyclerView.NoPosition)
+                {
+                    item.rvIItemClicked(vh.AdapterPosition);
+                }
+            };
 
 
             return vh;
