@@ -54,10 +54,11 @@ namespace JalsaNor.Adapter
             //for bind lists of senarios
             vh.bind(list[position]);
 
-            // A scene with no name shows a hint, but a recycled holder can still hold the previous
-            // scene's Text, which hides the hint.
+            // A scene with no name shows a hint; the previous scene's Text of a recycled holder is
+            // cleared, as it would hide the hint.
             if (list[position].F_SceneName == null)
             {
+                vh.tvName.Text = "";
                 vh.tvName.Hint = activity.Resources.GetString(Resource.String.title);
             }
             else
@@ -651,10 +652,9 @@ namespace JalsaNor.Adapter
             
             this.list = newList;
 
-            // Only existing rows are notified as changed, with no insert or remove notice; when
-            // the new list is longer or shorter than the old one, RecyclerView's item count can
-            // fall out of step.
-            NotifyItemRangeChanged(0, list.Count);
+            // The whole data set is notified, since the new list can be longer or shorter than
+            // the old one.
+            NotifyDataSetChanged();
         }
 
         public void UpdateListForDoorLock(List<SMDLModel> list, List<AccessControlScheduleUsersModel> susers, List<AccessControlLockUsersModel> lusers)
@@ -669,7 +669,7 @@ namespace JalsaNor.Adapter
 
             this.list = newList;
 
-            NotifyItemRangeChanged(0, list.Count);
+            NotifyDataSetChanged();
         }
 
         /// <summary>
