@@ -184,7 +184,8 @@ namespace JalsaNor.Controller
         private void FindView()
         {
             llToolbar = FindViewById<LinearLayout>(Resource.Id.llToolbar);
-            llToolbar.AddView(toolbar);
+            if (toolbar != null)
+                llToolbar.AddView(toolbar);
             ivRemove = FindViewById<ImageView>(Resource.Id.ivRemove);
             tvNameTitle = FindViewById<TextView>(Resource.Id.tvNameTitle);
             llLoader = FindViewById<LinearLayout>(Resource.Id.llLoader);
