@@ -215,12 +215,18 @@ namespace JalsaNor.Controller
                 // The spinner position is cast straight to the brand enum, for example position 2
                 // becomes brand value 2.
                 model.SBUS_Brand = (OtherProtocolSettingModel.SBUSBrands) spinner.SelectedItemPosition;
-                // Convert.ToInt32 throws a FormatException on an empty field, so a blank device
-                // ID, port or subnet ID fails here before anything is sent.
-                model.SBUS_DeviceID = Convert.ToInt32(etDeviceID.Text);
-                model.SBUS_PORT = Convert.ToInt32(etPort.Text);
+                // A blank device ID, port or subnet ID shows a message and keeps the screen open
+                // before anything is sent.
+                int parsedDeviceID, parsedPort, parsedSubnetID;
+                if (!int.TryParse(etDeviceID.Text, out parsedDeviceID) || !int.TryParse(etPort.Text, out parsedPort) || !int.TryParse(etSubnetID.Text, out parsedSubnetID))
+                {
+                    Toast.MakeText(this, Resources.GetString(Resource.String.FillField), ToastLength.Short).Show();
+                    return;
+                }
+                model.SBUS_DeviceID = parsedDeviceID;
+                model.SBUS_PORT = parsedPort;
                 model.SBUS_Remark = etComment.Text;
-                model.SBUS_SubnetID = Convert.ToInt32(etSubnetID.Text);
+                model.SBUS_SubnetID = parsedSubnetID;
                 model.deviceID = device.F_DeviceUID;
 
                 UAPClient.Instance.ModifyOtherProtocolSettings(model);
