@@ -40,6 +40,11 @@ namespace JalsaNor.Controller.Device
         int maxTemp;
         int minTemp;
 
+        /// <summary>
+        /// True after OnPause has dropped the handlers, until OnResume subscribes them again.
+        /// </summary>
+        bool eventsDismissed;
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -62,6 +67,7 @@ namespace JalsaNor.Controller.Device
         protected override void OnPause()
         {
             DismissEvent();
+            eventsDismissed = true;
             base.OnPause();
         }
         private void Instance_DeviceHVACSettingEvent(object source, HVACSettingOperatingEvent e)
@@ -272,11 +278,11 @@ namespace JalsaNor.Controller.Device
             // The record is reloaded because the setting handler may have changed F_Extra15 while
             // this screen was away.
             device = MelsaLix.Models.DbModel.DB_Device.DeviceInfo(device.F_ID);
-            // The flag is false only after a status reached the page, meaning the screen was shown
-            // before and OnPause dropped the handlers.
-            if (!flag)
+            // The handlers are subscribed again whenever OnPause dropped them.
+            if (eventsDismissed)
             {
                 SetEvent();
+                eventsDismissed = false;
             }
             // Function mode 1 loads the floor-heating page; every other value loads the standard
             // AC page.
