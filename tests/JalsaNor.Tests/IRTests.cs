@@ -226,6 +226,17 @@ namespace JalsaNor.Tests
             host.Click("tvAgree");
             Assert.True(host.WaitUntil(() => host.TopActivity is IRDiy, 25000), All());
             Assert.True(Called("Init('NO NAME;NO NAME;NO NAME;Fan;NO NAME;"), All());
+
+            // a name with an apostrophe reaches the page inside its quoted text
+            host.Js("DIYEditButtonClicked", "4");
+            Assert.True(host.WaitUntil(() => host.TopActivity is DeviceSettingIRActivtiy && Text("editText") == "NO NAME"), All());
+            host.Wait(1500);
+            host.Type("editText", "Mom's TV");
+            host.Click("btnSave");
+            Dialog(String(Resource.String.SaveDone));
+            host.Back();
+            Assert.True(host.WaitUntil(() => host.TopActivity is IRDiy), All());
+            Assert.True(Called("Init('NO NAME;NO NAME;NO NAME;Fan;Mom\\'s TV;NO NAME;"), All());
         }
 
         [Fact]

@@ -184,6 +184,13 @@ namespace JalsaNor.Controller.Device
                             // Waits one more time so the reply to the last read can arrive before
                             // the list is saved.
                             System.Threading.Thread.Sleep(500);
+                            for (int j = 0; j < 30; j++)
+                            {
+                                if (!DIYNameModel.Any(item => item.Index == j))
+                                {
+                                    DIYNameModel.Add(new JalsaNor.Models.DIYNameModel { Page = 0, Name = "NO NAME", Index = j });
+                                }
+                            }
                             var gg = Newtonsoft.Json.JsonConvert.SerializeObject(DIYNameModel);
                             // The record is reloaded before F_Extra1 is set, so that only the
                             // names field changes from this screen's copy.
@@ -292,7 +299,7 @@ namespace JalsaNor.Controller.Device
                     {
                         foreach (var item in ggg.OrderBy(o => o.Index))
                         {
-                            str += item.Name + ";";
+                            str += EscapeForScript(item.Name) + ";";
                         }
                     }
                 }
@@ -333,6 +340,11 @@ namespace JalsaNor.Controller.Device
                 MelsaLix.Models.DbModel.DB_Device.Update(device);
             }
             return str;
+        }
+        private static string EscapeForScript(string s)
+        {
+            var quoted = JsonConvert.ToString(s, '\'');
+            return quoted.Substring(1, quoted.Length - 2);
         }
         public override void rightIconClicked()
         {
