@@ -761,7 +761,7 @@ namespace JalsaNor.Controller
 
                     WifiManager manager = (WifiManager)this.GetSystemService(Context.WifiService);
                     WifiInfo wifiInfo = manager.ConnectionInfo;
-                    SmartJoin.Instance.SSID = wifiInfo.SSID;
+                    SmartJoin.Instance.SSID = wifiInfo.SSID != null && wifiInfo.SSID.Length >= 2 && wifiInfo.SSID.StartsWith("\"") && wifiInfo.SSID.EndsWith("\"") ? wifiInfo.SSID.Substring(1, wifiInfo.SSID.Length - 2) : wifiInfo.SSID;
                     // The SSID is saved on SmartJoin first. The hotspot path later sends it to the
                     // device as the station network.
                     myWebViewClient.Jsfunction("SetWifiName(" + WifiNameLiteral(SmartJoin.Instance.SSID) + ")");
@@ -1057,8 +1057,8 @@ namespace JalsaNor.Controller
                 dialogModel.F_Content = this.Resources.GetString(Resource.String.exit_pairingDevice);
                 dialogModel.F_FloatingMode = true;
                 DBContext.SetObjectKeeper(dialogModel);
-                // The dialog result comes back as DeviceActivtiy_CloseAlert.
-                this.StartActivityForResult(dialog, (int)RequestCode.DeviceActivtiy_CloseAlert);
+                // The dialog result comes back as DeviceActivity_CloseProgressPage.
+                this.StartActivityForResult(dialog, (int)RequestCode.DeviceActivity_CloseProgressPage);
             }
             else
             {

@@ -176,11 +176,10 @@ namespace JalsaNor.Helpers
             RmeoteUnlockRequest,
 
             CountrySelection,
-            // The pairing screen's names for three codes above, which its OnActivityResult
+            // The pairing screen's names for two codes above, which its OnActivityResult
             // handles.
             AddDeviceError_MyWebViewClient = AddDeviceError_DeviceActivtiy,
-            DeviceActivity_SendLanguge = ChangeLanguage_deviceActivtiy,
-            DeviceActivtiy_CloseAlert = DeviceActivity_CloseProgressPage
+            DeviceActivity_SendLanguge = ChangeLanguage_deviceActivtiy
         }
 
         /// <summary>
