@@ -262,6 +262,15 @@ namespace JalsaNor.Controller
         private void Instance_ServerSmartDeviceShareListEvent(object source, ServerSmartDeviceShareListResponseEvent e)
         {
             ServerMessageModel message = e.GetInfo();
+
+            if (deviceInfo == null)
+            {
+                RunOnUiThread(() =>
+                {
+                    loader.ShowError(NordaDor.ErrorType.ServerError);
+                });
+                return;
+            }
             
             switch (message.ResponseCode)
             {
@@ -300,12 +309,13 @@ namespace JalsaNor.Controller
             RunOnUiThread(() =>
             {
                 //UI
-                deviceInfo = e.GetInfo();
+                OnlineDevicesModel info = e.GetInfo();
 
                 // Search events may be for other devices. Only a matching ID, compared without
                 // case, fills the fields, but the loader is hidden either way.
-                if (deviceInfo.deviceID.ToLower() == device.F_DeviceUID.ToLower())
+                if (info.deviceID.ToLower() == device.F_DeviceUID.ToLower())
                 {
+                    deviceInfo = info;
                     tvID.Text = deviceInfo.deviceID.ToUpper();
                     // Shown as version.revision; for example, version 2 and revision 5 give "2.5".
                     tvHardware.Text = deviceInfo.HardwareVersion.ToString() + "." + deviceInfo.HardwareRevision.ToString();
@@ -384,6 +394,7 @@ namespace JalsaNor.Controller
         private void UpdateFailCounter()
         {
             checkFailed = true;
+            failCount = 0;
             while (checkFailed)
             {
                 failCount++;
