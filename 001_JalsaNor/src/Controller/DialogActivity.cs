@@ -66,10 +66,10 @@ namespace JalsaNor.Controller
             if (dialog == null)
             {
                 var objects = DBContext.GetObjectKeeper<List<object>>();
-                int itemNum = 0;
+                int itemNum = -1;
                 // Each item is cast in turn and a failed cast is swallowed, so the last item that
-                // casts to DialogModel wins and its index is kept. If none casts, itemNum stays 0
-                // and the first item is still removed.
+                // casts to DialogModel wins and its index is kept. If none casts, itemNum stays -1
+                // and nothing is removed.
                 for (int i = 0; i < objects.Count; i++)
                 {
                     try
@@ -83,8 +83,11 @@ namespace JalsaNor.Controller
                 }
                 // Removing the consumed item keeps the next dialog from picking up the same model;
                 // the shortened list is written back to the keeper.
-                objects.RemoveAt(itemNum);
-                DBContext.SetObjectKeeper(objects);
+                if (itemNum >= 0)
+                {
+                    objects.RemoveAt(itemNum);
+                    DBContext.SetObjectKeeper(objects);
+                }
             }
             // With no model found, no layout is set and the activity stays up empty.
             if (dialog != null)
@@ -541,13 +544,24 @@ namespace JalsaNor.Controller
         /// </summary>
         void StartTimer()
         {
-            // The handler is added each time a progress dialog starts and is not removed in the
-            // shown code.
+            // The handler is added each time a progress dialog starts and is removed when the
+            // activity is destroyed.
             EventPooler.Instance.PoolMakerEvent += Instance_PoolMakerEvent;
             time = new System.Timers.Timer();
             time.Interval = 600;
             time.Elapsed += Time_Elapsed;
             time.Start();
+        }
+
+        protected override void OnDestroy()
+        {
+            EventPooler.Instance.PoolMakerEvent -= Instance_PoolMakerEvent;
+            if (time != null)
+            {
+                time.Stop();
+                time.Dispose();
+            }
+            base.OnDestroy();
         }
 
         private void Instance_PoolMakerEvent(object source, PoolerEvent e)
