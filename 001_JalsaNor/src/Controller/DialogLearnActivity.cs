@@ -37,11 +37,11 @@ namespace JalsaNor.Controller
             dialog = MelsaLix.Models.DbModel.DBContext.GetObjectKeeper<DialogModel>();
             // Fallback used when the keeper holds a list rather than a single model. The last
             // element that casts to DialogModel is used and then removed from the list. If no
-            // element casts, index 0 is still removed. A null list would throw.
+            // element casts, nothing is removed. A null list would throw.
             if (dialog == null)
             {
                 List<object> objectLst = MelsaLix.Models.DbModel.DBContext.GetObjectKeeper<List<object>>();
-                int thisIndex = 0;
+                int thisIndex = -1;
                 for (int i = 0; i < objectLst.Count; i++)
                 {
                     try
@@ -51,7 +51,8 @@ namespace JalsaNor.Controller
                     }
                     catch (System.Exception) { }
                 }
-                objectLst.RemoveAt(thisIndex);
+                if (thisIndex >= 0)
+                    objectLst.RemoveAt(thisIndex);
                 MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(objectLst);
             }
             // With no model, no layout is set, so the activity shows nothing.
