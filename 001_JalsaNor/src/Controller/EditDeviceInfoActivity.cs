@@ -306,11 +306,15 @@ namespace JalsaNor.Controller
             base.OnStart();
             if (shouldExcuteOnResume)
             {
-                device = DB_Device.DeviceInfo(device.F_ID);
-                // deviceJson is rebuilt so that the edit and hardware-info screens receive the
-                // reloaded device, not the copy from the original intent.
-                deviceJson = JsonConvert.SerializeObject(device);
-                Init();
+                T_Device reloaded = DB_Device.DeviceInfo(device.F_ID);
+                if (reloaded != null)
+                {
+                    device = reloaded;
+                    // deviceJson is rebuilt so that the edit and hardware-info screens receive the
+                    // reloaded device, not the copy from the original intent.
+                    deviceJson = JsonConvert.SerializeObject(device);
+                    Init();
+                }
             }
             else
             {
