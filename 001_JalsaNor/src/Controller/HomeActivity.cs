@@ -120,6 +120,12 @@ namespace JalsaNor.Controller
             APIClient.Instance.ServerSignInResponseEvent += Instance_ServerSignInResponseEvent;
             new Thread(new ThreadStart(delegate
             {
+                try
+                {
+                    mobile = SecureStorage.GetAsync("MobileNumber").Result;
+                    password = SecureStorage.GetAsync("Password").Result;
+                }
+                catch (Exception) { }
                 APIClient.Instance.SignInRequest(mobile, password);
             })).Start();
 
@@ -348,14 +354,14 @@ namespace JalsaNor.Controller
                         CheckOnlineDevice(false);
                     }
                     timeOutSync = true;
+                    addDeviceToServerFlag = false;
                     return;
             }
 
             CheckOnlineDevice(false);
 
-            // The flag is cleared only after a sync that did not time out. After a timeout it
-            // stays true, so the next refresh does not start a sync by itself when no device is
-            // unsynced.
+            // The flag is cleared after every sync reply, including a timeout, so the next refresh
+            // starts a sync by itself when no device is unsynced.
             addDeviceToServerFlag = false;
         }
 
@@ -520,8 +526,8 @@ namespace JalsaNor.Controller
         }
 
         /// <summary>
-        /// This is async void, so OnCreate does not wait for it. The sign-in thread may therefore
-        /// start before mobile and password are set. Any storage failure is ignored, and both
+        /// This is async void, so OnCreate does not wait for it. The sign-in thread therefore
+        /// reads both values again itself before signing in. Any storage failure is ignored, and both
         /// values are left as they were.
         /// </summary>
         public async void GetSecureStorageValue()
@@ -953,7 +959,7 @@ namespace JalsaNor.Controller
             base.OnStart();
             // These handlers are subscribed in OnStart and removed in OnStop, so server replies
             // that arrive while the activity is hidden are not handled here. The search and update
-            // handlers are subscribed in OnCreate and are never removed in the code shown.
+            // handlers are subscribed in OnCreate and removed in OnDestroy.
             APIClient.Instance.ServerSmartDeviceSyncEvent += Instance_ServerSmartDeviceSyncEvent;
             APIClient.Instance.ServerSignInResponseEvent -= Instance_ServerSignInResponseEvent;
             APIClient.Instance.ServerSignInResponseEvent += Instance_ServerSignInResponseEvent;
@@ -976,6 +982,9 @@ namespace JalsaNor.Controller
         protected override void OnDestroy()
         {
             base.OnDestroy();
+
+            UAPClient.Instance.SearchOnlineEvent -= Instance_SearchOnlineEvent;
+            AppUpdateChecker.Instance.OnUpdateResponse -= Instance_OnUpdateResponse;
 
             NotificationManager nManager = (NotificationManager)GetSystemService(Context.NotificationService);
             // Closing this screen clears every notification the app has posted.
