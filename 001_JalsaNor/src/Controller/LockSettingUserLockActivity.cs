@@ -124,16 +124,16 @@ namespace JalsaNor.Controller
                     {
                         try
                         {
-                            LockUsers = new List<AccessControlLockUsersModel>();
+                            List<AccessControlLockUsersModel> users = new List<AccessControlLockUsersModel>();
                             
-                            LockUsers = JsonConvert.DeserializeObject<List<AccessControlLockUsersModel>>(message.Description);
+                            users = JsonConvert.DeserializeObject<List<AccessControlLockUsersModel>>(message.Description);
                             // A description of "null" deserializes to null; an empty list keeps
                             // later Add and Where calls from throwing.
-                            if (LockUsers == null)
-                                LockUsers = new List<AccessControlLockUsersModel>();
+                            if (users == null)
+                                users = new List<AccessControlLockUsersModel>();
                             // Sorted by code so the list shows codes in ascending order regardless
                             // of the order the server stored them.
-                            LockUsers = LockUsers.OrderBy(x => x.ID).ToList();
+                            LockUsers = users.OrderBy(x => x.ID).ToList();
                             RunOnUiThread(() =>
                             {
                                 FillRecyclerList(LockUsers);
@@ -141,6 +141,10 @@ namespace JalsaNor.Controller
                         }
                         catch(Exception)
                         {
+                            RunOnUiThread(() =>
+                            {
+                                loader.ShowError(Helpers.NordaDor.ErrorType.ServerError);
+                            });
                         }
                     }
                     else
