@@ -373,7 +373,7 @@ namespace JalsaNor.Controller
                             // "+98091212345678" style input (14 chars) just drops "+98"; a bare
                             // 11-char "09…" is kept as is. Any other shape hides the loader and
                             // disables the button without sending a request.
-                            if (selectedCountry.dial_code == "+98")
+                            if (selectedCountry?.dial_code == "+98")
                             {
                                 if (etEmail.Text.StartsWith("+989") && etEmail.Text.Length == 13)
                                 {
@@ -394,7 +394,7 @@ namespace JalsaNor.Controller
                                     break;
                                 }
                             }
-                            else if (etEmail.Text.StartsWith(selectedCountry.dial_code) && etEmail.Text != "+111111111111")
+                            else if (selectedCountry != null && etEmail.Text.StartsWith(selectedCountry.dial_code) && etEmail.Text != "+111111111111")
                             {
                                 PhonenumberFinalVal = etEmail.Text.Replace("+", "00");
                             }
@@ -696,18 +696,27 @@ namespace JalsaNor.Controller
         {
             base.OnStart();
             // target is read in OnCreate, which runs before OnStart, so the handler matching the
-            // mode is subscribed here. Sign-in unsubscribes in OnPause, the other modes in OnStop;
-            // each must stay paired with this subscription or replies are handled twice.
+            // mode is subscribed here. Sign-in subscribes in OnResume and unsubscribes in OnPause,
+            // the other modes unsubscribe in OnStop; each must stay paired with its subscription or
+            // replies are handled twice.
             switch (target)
             {
-                case 0:
-                    APIClient.Instance.ServerSignInResponseEvent += SignIn_ServerSignInResponseEvent;
-                    break;
                 case 1:
                     APIClient.Instance.ServerCheckUserExistEvent += ForgetPassword_ServerCheckUserExistEvent;
                     break;
                 case 2:
                     APIClient.Instance.ServerSignUpResponseEvent += SignUp_ServerSignUpResponseEvent;
+                    break;
+            }
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            switch (target)
+            {
+                case 0:
+                    APIClient.Instance.ServerSignInResponseEvent += SignIn_ServerSignInResponseEvent;
                     break;
             }
         }
