@@ -161,13 +161,16 @@ namespace JalsaNor.Controller
                     {
                         // Indexes 0 to 2 are read without a count check, so the list must hold at
                         // least three entries in message order 1, 2, 3, or this throws.
-                        etTitleState1.SetEditTextVal(list[0].F_NotificationTitle);
-                        etTitleState2.SetEditTextVal(list[1].F_NotificationTitle);
-                        etTitleState3.SetEditTextVal(list[2].F_NotificationTitle);
+                        RunOnUiThread(() =>
+                        {
+                            etTitleState1.SetEditTextVal(list[0].F_NotificationTitle);
+                            etTitleState2.SetEditTextVal(list[1].F_NotificationTitle);
+                            etTitleState3.SetEditTextVal(list[2].F_NotificationTitle);
 
-                        etBodyState1.SetEditTextVal(list[0].F_NotificationBody);
-                        etBodyState2.SetEditTextVal(list[1].F_NotificationBody);
-                        etBodyState3.SetEditTextVal(list[2].F_NotificationBody);
+                            etBodyState1.SetEditTextVal(list[0].F_NotificationBody);
+                            etBodyState2.SetEditTextVal(list[1].F_NotificationBody);
+                            etBodyState3.SetEditTextVal(list[2].F_NotificationBody);
+                        });
                     }
                     break;
                 case ServerMessageModel.ServerResponseCode.Invalid:
