@@ -151,6 +151,10 @@ namespace JalsaNor.Controller
             try
             {
                 mobile = await SecureStorage.GetAsync("MobileNumber");
+                if (target == 1 && tvValue1 != null && profileModel != null)
+                {
+                    tvValue1.Text = mobile;
+                }
             }
             catch (Exception ex)
             {
