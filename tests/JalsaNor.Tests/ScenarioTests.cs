@@ -278,7 +278,7 @@ namespace JalsaNor.Tests
             host.Item("rvScenes", 0);
             host.Click("btnBackOrChooseScene");
             Assert.True(host.WaitUntil(() => host.OnUi(() => host.FindView<ImageView>("ivMessage").IsShown), 15000), All());
-            Assert.Equal("drawable/avd_check_to_cross", host.OnUi(() => host.FindView<ImageView>("ivMessage").Drawable.ToString()));
+            Assert.Equal("drawable/avd_cross_to_check", host.OnUi(() => host.FindView<ImageView>("ivMessage").Drawable.ToString()));
             Assert.True(Said(mark, light.Uid + " button 1 on scene item 2: "), All());
             // the button pressed at the wall: its output goes on and the switch sends Evening's commands
             if (light.Channels[0] > 0)

@@ -28,7 +28,7 @@ namespace JalsaNor.Controller
     /// Handles orientation changes itself, so rotating does not recreate the activity and the
     /// worker threads keep writing to the same views and fields.
     /// </summary>
-    [Activity(Label = "ScenarioActionPickerActivity", Theme = "@style/FloatingModalTheme", LaunchMode = Android.Content.PM.LaunchMode.SingleTask, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation)]
+    [Activity(Label = "ScenarioActionPickerActivity", Theme = "@style/FloatingModalTheme", LaunchMode = Android.Content.PM.LaunchMode.SingleTask, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
     public class ScenarioActionPickerActivity : BaseActivity, View.IOnClickListener, IOnListItemSelected
     {
         ImageView ivIcon, ivMessage;
@@ -136,6 +136,7 @@ namespace JalsaNor.Controller
                     // to the device. Without a pick it only returns to the button list.
                     if (SceneSelected)
                     {
+                            errorsending = false;
                             // Device calls block and are spaced by sleeps, so they run off the UI
                             // thread. Every view change goes through RunOnUiThread.
                             new Thread(new ThreadStart(delegate {
@@ -488,7 +489,7 @@ namespace JalsaNor.Controller
 
 
 
-            if (model.SceneIds != null)
+            if (model.SceneIds != null && model.SceneIds.Count > 0)
             {
 
 
@@ -746,20 +747,20 @@ namespace JalsaNor.Controller
            DismissEvent();
         }
         /// <summary>
-        /// true plays avd_check_to_cross and false plays avd_cross_to_check. A new drawable is
+        /// true plays avd_cross_to_check and false plays avd_check_to_cross. A new drawable is
         /// fetched each time so the animation starts from its first frame.
         /// </summary>
         void SetCheckSymbol(ImageView iv, bool check)
         {
             if (check)
             {
-                var checkToCross = (AnimatedVectorDrawable)GetDrawable(Resource.Drawable.avd_check_to_cross);
+                var checkToCross = (AnimatedVectorDrawable)GetDrawable(Resource.Drawable.avd_cross_to_check);
                 iv.SetImageDrawable(checkToCross);
                 checkToCross.Start();
             }
             else
             {
-                var avd_check_to_cross_animation = (AnimatedVectorDrawable)GetDrawable(Resource.Drawable.avd_cross_to_check);
+                var avd_check_to_cross_animation = (AnimatedVectorDrawable)GetDrawable(Resource.Drawable.avd_check_to_cross);
                 iv.SetImageDrawable(avd_check_to_cross_animation);
                 avd_check_to_cross_animation.Start();
             }
