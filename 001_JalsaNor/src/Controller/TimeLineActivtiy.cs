@@ -280,7 +280,7 @@ namespace JalsaNor.Controller
                             if (logList == null)
                                 logList = new System.Collections.Generic.List<SMDLModel>();
                             logList.Clear();
-                            adapter.ClearList(logList);
+                            adapter?.ClearList(logList);
                         });
                         break;
                     case ServerMessageModel.ServerResponseCode.Fail:
