@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Android.App;
 using Android.Content;
@@ -132,14 +133,14 @@ namespace JalsaNor.Fragments
 
         /// <summary>
         /// Delay is converted from seconds to milliseconds, so "2.5" becomes 2500. float.Parse uses
-        /// the current culture, where a comma decimal separator would misread "0.5". The pickers'
+        /// the invariant culture, so the dot is always read as the decimal separator. The pickers'
         /// positions index the lists directly, so their order must match.
         /// </summary>
         public IRCommandModel GetData()
         {
             commandModel = new IRCommandModel
             {
-                F_Delay = (int)(float.Parse(listDelay[wpDelay.getCurrentItemPosition()]) * 1000),
+                F_Delay = (int)(float.Parse(listDelay[wpDelay.getCurrentItemPosition()], CultureInfo.InvariantCulture) * 1000),
                 F_Repeat = int.Parse(listRepeat[wpRepeat.getCurrentItemPosition()]),
                 F_FunctionID = funcTypeList[wpFuncType.getCurrentItemPosition()].F_ID,
                 F_Mode = (int)iRCategory
