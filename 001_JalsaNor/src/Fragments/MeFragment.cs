@@ -133,14 +133,18 @@ namespace JalsaNor.Fragments
                 }
                 else
                 {
-                    if (profile.F_Image != null)
+                    var image = profile.F_Image;
+                    mActivity.RunOnUiThread(() =>
                     {
-                        ivImage.SetImageBitmap(BitmapFactory.DecodeByteArray(profile.F_Image, 0, profile.F_Image.Length));
-                    }
-                    else
-                    {
-                        ivImage.SetImageResource(Resource.Drawable.mpv_profile_img);
-                    }
+                        if (image != null)
+                        {
+                            ivImage.SetImageBitmap(BitmapFactory.DecodeByteArray(image, 0, image.Length));
+                        }
+                        else
+                        {
+                            ivImage.SetImageResource(Resource.Drawable.mpv_profile_img);
+                        }
+                    });
                     if (_profile.BirthDate != null)
                     {
                         if (language == "fa")
