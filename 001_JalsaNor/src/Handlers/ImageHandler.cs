@@ -59,11 +59,16 @@ namespace JalsaNor.Handlers
             }
             else
             {
-                cursor.MoveToFirst();
-                int idx = cursor
-                    .GetColumnIndex("_data");
-                result = cursor.GetString(idx);
-                cursor.Close();
+                try
+                {
+                    int idx = cursor
+                        .GetColumnIndex("_data");
+                    result = (idx >= 0 && cursor.MoveToFirst()) ? cursor.GetString(idx) : contentURI.Path;
+                }
+                finally
+                {
+                    cursor.Close();
+                }
             }
             return result;
         }
