@@ -143,8 +143,11 @@ namespace JalsaNor.Controller
                     || !string.IsNullOrWhiteSpace(deviceNotiType) || !string.IsNullOrEmpty(deviceNotiType))
             {
                 Intent intent = NotificationClicked.Notification(this, deviceNotiUID, deviceNotiType);
-                intent.AddFlags(ActivityFlags.ClearTop);
-                StartActivity(intent);
+                if (intent != null)
+                {
+                    intent.AddFlags(ActivityFlags.ClearTop);
+                    StartActivity(intent);
+                }
                
             }
            

@@ -12,7 +12,7 @@ namespace JalsaNor.Handlers
     {
         /// <summary>
         /// Only "Sharing" and "SensorAlert" produce an intent. Any other type, or a SensorAlert for
-        /// a device type not listed below, leaves intent null, and PutExtra then throws.
+        /// a device type not listed below, gives null.
         /// </summary>
         public static Intent Notification(Context context, string uid, string type)
         {
@@ -77,6 +77,8 @@ namespace JalsaNor.Handlers
                 }
             }
 
+            if (intent == null)
+                return null;
             // Every target screen reads the device through the "DeviceUID" extra. ClearTop reuses
             // an existing instance on the back stack instead of stacking another.
             intent.PutExtra("DeviceUID", uid);
