@@ -18,7 +18,9 @@ namespace JalsaNor.Helpers
         {
             try
             {
-                int input = Java.Lang.Integer.ParseInt(dest.ToString() + source.ToString());
+                string d = dest.ToString();
+                string s = source.ToString().Substring(start, end - start);
+                int input = Java.Lang.Integer.ParseInt(d.Substring(0, dstart) + s + d.Substring(dend));
                 if (isInRange(min, max, input))
                     return null;
             }
