@@ -41,7 +41,7 @@ namespace JalsaNor.Helpers
         }
         public override void OnSwiped(RecyclerView.ViewHolder viewHolder, int direction)
         {
-
+            adapter.NotifyItemChanged(viewHolder.AdapterPosition);
         }
     }
 }
