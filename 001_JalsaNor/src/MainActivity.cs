@@ -76,9 +76,7 @@ namespace JalsaNor
             {
                 SetContentView(Resource.Layout.activity_main);
 
-                // This is async void and is not awaited. mobile and password can still be null
-                // when the check further down runs, so a returning user may be shown the sign-in
-                // screen.
+                // This reads mobile and password before the check further down runs.
                 GetSecureStorageValue();
             }
             catch (Exception ex)
@@ -177,12 +175,12 @@ namespace JalsaNor
             flParent = FindViewById<FrameLayout>(Resource.Id.flParent);
         }
 
-        public async void GetSecureStorageValue()
+        public void GetSecureStorageValue()
         {
             try
             {
-                mobile = await SecureStorage.GetAsync("MobileNumber");
-                password = await SecureStorage.GetAsync("Password");
+                mobile = SecureStorage.GetAsync("MobileNumber").GetAwaiter().GetResult();
+                password = SecureStorage.GetAsync("Password").GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
