@@ -27,7 +27,7 @@ namespace JalsaNor.Models
             }
             else
             {
-                return GetAllDIYFunctionType(device).Where(x => x.F_ID == id).FirstOrDefault().F_Name;
+                return GetAllDIYFunctionType(device).Where(x => x.F_ID == id).FirstOrDefault()?.F_Name;
             }
 
         }
