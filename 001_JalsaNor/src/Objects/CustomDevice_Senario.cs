@@ -167,13 +167,16 @@ namespace JalsaNor.Objects
 
         #region function
         /// <summary>
-        /// Inflates with attachToRoot true, so each call adds another copy of the layout to this
-        /// view; FindView then resolves ids against this view and finds the first match.
+        /// Inflates with attachToRoot true on the first call only, so later calls reuse the same
+        /// layout; FindView then resolves ids against this view and finds the first match.
         /// </summary>
         private void Init()
         {
-            view = LayoutInflater.From(activity).Inflate(Resource.Layout.item_device_scene_senario, this, true);
-            FindView(view);
+            if (view == null)
+            {
+                view = LayoutInflater.From(activity).Inflate(Resource.Layout.item_device_scene_senario, this, true);
+                FindView(view);
+            }
 
             // A value of 1 means the picture comes from a named resource; anything else decodes
             // F_ImageBlob, which must then be non-null.
