@@ -48,12 +48,12 @@ namespace JalsaNor.Objects
         private void LayoutInit(Context context, IAttributeSet attrs)
         {
             View view = LayoutInflater.FromContext(context).Inflate(Resource.Layout.CustomNoItem, this);
-            // XML attributes replace the icon and text. The icon is read as an integer with 0 as
+            // XML attributes replace the icon and text. The icon is read as a resource id with 0 as
             // the default.
             if (attrs != null)
             {
                 TypedArray a = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomNoItem);
-                IconResID = a.GetInteger(Resource.Styleable.CustomNoItem_NoItemIcon,0);
+                IconResID = a.GetResourceId(Resource.Styleable.CustomNoItem_NoItemIcon,0);
                 text = a.GetString(Resource.Styleable.CustomNoItem_NoItemText);
             }
 
