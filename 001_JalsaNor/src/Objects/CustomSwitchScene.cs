@@ -290,6 +290,10 @@ namespace JalsaNor.Objects
                 }
                 catch (Exception)
                 {
+                    mActivity.RunOnUiThread(() =>
+                    {
+                        ((DeviceSceneSettingActivity)mActivity).loader.ShowError(NordaDor.ErrorType.DevicNotResponse);
+                    });
                 }
 
             })).Start();
