@@ -50,6 +50,8 @@ namespace JalsaNor.Objects
             secondNumberPicker.MaxValue = 59;
             minuteNumberPicker.SetFormatter(this);
             secondNumberPicker.SetFormatter(this);
+            minuteNumberPicker.SetOnValueChangedListener(this);
+            secondNumberPicker.SetOnValueChangedListener(this);
 
         }
 
