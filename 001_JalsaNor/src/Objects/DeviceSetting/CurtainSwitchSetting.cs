@@ -145,7 +145,7 @@ namespace JalsaNor.Objects.DeviceSetting
         }
 
         /// <summary>
-        /// Runs on the caller's thread, unlike CurtainSetting. Direction is sent first, and the
+        /// Sends on a background thread. Direction is sent first, and the
         /// travel time goes out only if the device accepted the direction.
         /// </summary>
         public override void ModifySetting() {
@@ -160,25 +160,28 @@ namespace JalsaNor.Objects.DeviceSetting
             else if (rbStandard.Checked) {
                 model.DirectionMode = CurtainMotorModel.Direction._2Way;
             }
-            if (UAPClient.Instance.ReadModifyCurtainMotorItems(model) == 1) {
-                DigitalOutputRelaySetting setting = new DigitalOutputRelaySetting();
-                setting.deviceID = device.F_DeviceUID;
-                setting.TypeOfSetting = DigitalOutputRelaySetting.DigitalOutputTypeOfSetting.Modify;
-                setting.ModeOfSetting = DigitalOutputRelaySetting.DigitalOutputModeOfSetting.CurtainTime;
-                // The seek bar position is sent as the curtain time, as a raw progress value.
-                setting.CurtainTime = seekBar.Progress;
-                // A return of 0 means the device did not respond. Anything else is treated as
-                // success and saved locally.
-                if (UAPClient.Instance.ReadModifyDigitalOutputRelay(setting) == 0) {
-                    ((DeviceSettingActivity)activity).loader.ShowError(NordaDor.ErrorType.DevicNotResponse);
+            int curtainTime = seekBar.Progress;
+            new Thread(() => {
+                if (UAPClient.Instance.ReadModifyCurtainMotorItems(model) == 1) {
+                    DigitalOutputRelaySetting setting = new DigitalOutputRelaySetting();
+                    setting.deviceID = device.F_DeviceUID;
+                    setting.TypeOfSetting = DigitalOutputRelaySetting.DigitalOutputTypeOfSetting.Modify;
+                    setting.ModeOfSetting = DigitalOutputRelaySetting.DigitalOutputModeOfSetting.CurtainTime;
+                    // The seek bar position is sent as the curtain time, as a raw progress value.
+                    setting.CurtainTime = curtainTime;
+                    // A return of 0 means the device did not respond. Anything else is treated as
+                    // success and saved locally.
+                    if (UAPClient.Instance.ReadModifyDigitalOutputRelay(setting) == 0) {
+                        ((DeviceSettingActivity)activity).loader.ShowError(NordaDor.ErrorType.DevicNotResponse);
+                    }
+                    else {
+                        Update();
+                    }
                 }
                 else {
-                    Update();
+                    ((DeviceSettingActivity)activity).loader.ShowError(NordaDor.ErrorType.DevicNotResponse);
                 }
-            }
-            else {
-                ((DeviceSettingActivity)activity).loader.ShowError(NordaDor.ErrorType.DevicNotResponse);
-            }
+            }).Start();
         }
 
         public override void ModifyValue() {
@@ -216,7 +219,7 @@ namespace JalsaNor.Objects.DeviceSetting
         }
 
         /// <summary>
-        /// Non-owners are ignored; for an owner, ModifySetting runs synchronously right after the
+        /// Non-owners are ignored; for an owner, ModifySetting starts right after the
         /// loader is shown.
         /// </summary>
         public override void EditButtonClicked() {
