@@ -137,6 +137,12 @@ namespace JalsaNor.Objects.DeviceSetting
                 }
                 catch (Exception)
                 {
+                    activity.RunOnUiThread(() =>
+                    {
+                        ((DeviceSettingActivity)activity).loader.HideLoaderOrError();
+
+                        ((DeviceSettingActivity)activity).loader.ShowError(NordaDor.ErrorType.DevicNotResponse);
+                    });
                 }
 
 
