@@ -362,6 +362,8 @@ namespace JalsaNor.Objects.DeviceSetting
                     }
                     break;
                 case Resource.Id.btnSave:
+                    if (CurrentACCodes == null || currentCodeIndex < 0 || currentCodeIndex >= CurrentACCodes.Count)
+                        break;
                     ((DeviceSettingIRActivtiy)activity).loader.ShowLoader();
 
                     try
@@ -552,8 +554,12 @@ namespace JalsaNor.Objects.DeviceSetting
                         Page = 0
                     };
                     // This reads the owner's list and index from a background thread. An empty
-                    // list, or an index of -1, throws here.
-                    var acDevice = IRDBModel.GetACCode(context.CurrentACCodes[context.currentCodeIndex].F_CodeID);
+                    // list, or an index of -1, sends nothing.
+                    var codes = context.CurrentACCodes;
+                    var index = context.currentCodeIndex;
+                    if (codes == null || index < 0 || index >= codes.Count)
+                        return;
+                    var acDevice = IRDBModel.GetACCode(codes[index].F_CodeID);
                     string code = IRDeviceModel.CommandMakerForACTest(acDevice.F_Code, acStatus);
                     var irInfo = new IRDeviceModel
                     {
