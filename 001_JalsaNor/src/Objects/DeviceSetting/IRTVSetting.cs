@@ -257,6 +257,8 @@ namespace JalsaNor.Objects.DeviceSetting
                     }
                     break;
                 case Resource.Id.btnSave:
+                    if (CurrentTVCodes == null || currentCodeIndex < 0 || currentCodeIndex >= CurrentTVCodes.Count)
+                        break;
                     ((DeviceSettingIRActivtiy)activity).loader.ShowLoader();
                     try
                     {
@@ -396,7 +398,11 @@ namespace JalsaNor.Objects.DeviceSetting
                 {
                     // Uses whichever code is current when the button is tapped. This sends a test
                     // key only and does not save anything to the device.
-                    T_TVALL tTVALL = IRDBModel.GetTVCode(context.CurrentTVCodes[context.currentCodeIndex].F_CodeID);
+                    List<T_TVBrandCode> codes = context.CurrentTVCodes;
+                    int index = context.currentCodeIndex;
+                    if (codes == null || index < 0 || index >= codes.Count)
+                        return;
+                    T_TVALL tTVALL = IRDBModel.GetTVCode(codes[index].F_CodeID);
 
                     string command = IRDeviceModel.CommandMakerForTVTest(tTVALL.F_Code, tTVALL.F_DecodeType, (IRDeviceModel.TVFunctions)functionType);
                     IRDeviceModel irDeviceModel = new IRDeviceModel
