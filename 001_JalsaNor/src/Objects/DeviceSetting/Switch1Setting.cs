@@ -156,8 +156,8 @@ namespace JalsaNor.Objects.DeviceSetting
             }
             writeActionButtonInterfaceModeModel.ButtonModes = buttonModes;
 
-            // When the button write fails, nothing happens afterwards, and the loader shown by
-            // EditButtonClicked is not hidden.
+            // When the button write fails, the loader shown by EditButtonClicked is hidden and a
+            // server error is shown.
             if (UAPClient.Instance.ReadModifyActionButtonInterface(writeActionButtonInterfaceModeModel) == 1)
             {
                 DigitalOutputRelaySetting writeDigitalOutputRelaySetting = new DigitalOutputRelaySetting();
@@ -211,6 +211,11 @@ namespace JalsaNor.Objects.DeviceSetting
                         ((DeviceSettingActivity)activity).loader.HideLoaderOrError();
                     }
                 }
+            }
+            else
+            {
+                ((DeviceSettingActivity)activity).loader.HideLoaderOrError();
+                ((DeviceSettingActivity)activity).loader.ShowError(NordaDor.ErrorType.ServerError);
             }
         }
 
