@@ -191,24 +191,8 @@ namespace JalsaNor.Objects.DeviceSetting
                     }
                     else
                     {
-                        // Update already opens a success or error dialog, and a second success
-                        // dialog is opened right after it.
+                        // Update opens the success or error dialog.
                         Update();
-                        Intent intent = new Intent(activity, typeof(DialogActivity));
-
-                        DialogModel dialogModel = new DialogModel
-                        {
-                            F_DialogPosition = NordaDor.DialogPosition.centerDialog,
-                            F_ButtonType = NordaDor.ButtonType.Ok,
-                            F_Content = Resources.GetString(Resource.String.Setting_Successfully),
-                        };
-
-                        // The dialog contents are handed to DialogActivity through
-                        // DBContext.SetObjectKeeper before the activity starts, not through intent
-                        // extras.
-                        DBContext.SetObjectKeeper(dialogModel);
-                        activity.StartActivity(intent);
-                        ((DeviceSettingActivity)activity).loader.HideLoaderOrError();
                     }
                 }
             }

@@ -185,18 +185,6 @@ namespace JalsaNor.Objects.DeviceSetting
                     else
                     {
                         Update();
-
-                        Intent intent = new Intent(activity, typeof(DialogActivity));
-                        DialogModel model = new DialogModel()
-                        {
-                            F_DialogPosition = NordaDor.DialogPosition.centerDialog,
-                            F_ButtonType = NordaDor.ButtonType.Ok,
-                            F_Content = Resources.GetString(Resource.String.confirm_setting_edit_success),
-                        };
-                        DBContext.SetObjectKeeper(model);
-                        activity.StartActivity(intent);
-
-                        ((DeviceSettingActivity)activity).loader.HideLoaderOrError();
                     }
                 }
 

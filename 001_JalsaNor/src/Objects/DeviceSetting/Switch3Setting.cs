@@ -341,21 +341,6 @@ namespace JalsaNor.Objects.DeviceSetting
                         // With the panels hidden, the relay settings were never shown, so the gang
                         // names are still saved locally.
                         Update();
-
-                        Intent intent = new Intent(activity, typeof(DialogActivity));
-                        DialogModel dialogModel = new DialogModel
-                        {
-                            F_DialogPosition = NordaDor.DialogPosition.centerDialog,
-                            F_ButtonType = NordaDor.ButtonType.Ok,
-                            F_Content = Resources.GetString(Resource.String.message_save_change),
-                        };
-                        DBContext.SetObjectKeeper(dialogModel);
-
-                        activity.StartActivity(intent);
-                        activity.RunOnUiThread(() =>
-                        {
-                            ((DeviceSettingActivity)this.activity).loader.HideLoaderOrError();
-                        });
                     }
                 }
 

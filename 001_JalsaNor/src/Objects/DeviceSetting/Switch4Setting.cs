@@ -224,20 +224,9 @@ namespace JalsaNor.Objects.DeviceSetting
                 }
                 else
                 {
-                    // If the panels are hidden, a failed write still saves the names. This path
-                    // opens the success dialog a second time, after the one Update already
-                    // started.
+                    // If the panels are hidden, a failed write still saves the names; Update
+                    // opens the dialog.
                     Update();
-                    Intent intent = new Intent(activity, typeof(DialogActivity));
-                    DialogModel model = new DialogModel
-                    {
-                        F_DialogPosition = NordaDor.DialogPosition.centerDialog,
-                        F_ButtonType = NordaDor.ButtonType.Ok,
-                        F_Content = Resources.GetString(Resource.String.SETTING_SUCCESSFUL)
-                    };
-                    MelsaLix.Models.DbModel.DBContext.SetObjectKeeper(model);
-                    activity.StartActivity(intent);
-                    ((DeviceSettingActivity) activity).loader.HideLoaderOrError();
                 }
                
             });
