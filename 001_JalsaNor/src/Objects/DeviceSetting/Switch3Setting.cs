@@ -301,6 +301,8 @@ namespace JalsaNor.Objects.DeviceSetting
 
                 if (UAPClient.Instance.ReadModifyDigitalOutputRelay(setting) == 1)
                 {
+                    writeFlag = 1;
+
                     setting.ModeOfSetting = DigitalOutputRelaySetting.DigitalOutputModeOfSetting.SpecialOperation;
 
                     if (rbMotor3Speed.Checked)
