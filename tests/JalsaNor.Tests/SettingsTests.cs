@@ -185,6 +185,29 @@ namespace JalsaNor.Tests
             Assert.True(host.WaitUntil(() => Limits() == (16f, 28f)), All());
         }
 
+        [Fact]
+        public void E1_AnOwnerWhoseSwitchDidNotAnswerTheReadSavesItsNameAndLeavesItsRelayAsItWas()
+        {
+            SignIn();
+            OpenInfo("switch2");
+            var light = fixture["switch2"];
+            fixture.Devices.Power(light, false);
+            try
+            {
+                host.Click("rl_device_setting");
+                Assert.True(host.WaitUntil(() => host.TopActivity is DeviceSettingActivity && !Loading() && !Shown("llFunction"), 30000), All());
+            }
+            finally
+            {
+                fixture.Devices.Power(light, true);
+            }
+            int mark = fixture.Devices.Printed.Count;
+            host.Click("btnUpdateDeviceName");
+            Saved(Resource.String.confirm_setting_edit_success);
+            host.Wait(1000);
+            Assert.DoesNotContain(fixture.Devices.Printed.Skip(mark), l => l.StartsWith(light.Uid + " relay"));
+        }
+
         /// <summary>Back from the settings to the home screen.</summary>
         void Home()
         {

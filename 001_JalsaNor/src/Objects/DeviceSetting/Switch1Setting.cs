@@ -98,6 +98,7 @@ namespace JalsaNor.Objects.DeviceSetting
                 {
                     // Does not return, so the loader is still hidden below after the option rows
                     // are collapsed.
+                    userIsOwner = false;
                     UserNoOwnerOrServerNoReponse();
                 }
                 activity.RunOnUiThread(() =>

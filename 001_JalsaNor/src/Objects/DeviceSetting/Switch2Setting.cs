@@ -322,6 +322,7 @@ namespace JalsaNor.Objects.DeviceSetting
                 // shown as device state.
                 if (readFlag == 0)
                 {
+                    userIsOwner = false;
                     UserNoOwnerOrServerNoReponse();
                 }
                 activity.RunOnUiThread(() =>

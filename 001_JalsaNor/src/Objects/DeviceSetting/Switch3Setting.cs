@@ -162,6 +162,7 @@ namespace JalsaNor.Objects.DeviceSetting
                 // On failure the relay panels are hidden, so the user can only rename the gangs.
                 if (readFlag == 0)
                 {
+                    userIsOwner = false;
                     UserNoOwnerOrServerNoReponse();
                 }
 

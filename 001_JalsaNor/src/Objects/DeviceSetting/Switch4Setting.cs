@@ -364,6 +364,7 @@ namespace JalsaNor.Objects.DeviceSetting
                 // On failure the user is treated like a non-owner and only renaming is shown.
                 if (readFlag == 0)
                 {
+                    userIsOwner = false;
                     UserNoOwnerOrServerNoReponse();
                 }
                 activity.RunOnUiThread(() =>
