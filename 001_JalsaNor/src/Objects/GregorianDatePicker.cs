@@ -43,6 +43,8 @@ namespace JalsaNor.Objects
         public GregorianDatePicker(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
 
+            LayoutInit(context);
+
         }
 
         protected GregorianDatePicker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
