@@ -155,7 +155,7 @@ namespace JalsaNor.Objects
                 day = 30;
 
             }
-            else
+            else if (month == 12)
             {
 
                 bool isLeap = PersianCalendarUtils.isPersianLeapYear(year);
