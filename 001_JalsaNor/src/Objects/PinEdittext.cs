@@ -40,12 +40,12 @@ namespace JalsaNor.Objects
         private ColorStateList mColorStates;
 
         /// <summary>
-        /// This overload skips init, so the paint, colour states and pixel scaling are never set up
-        /// and OnDraw needs the attrs constructors.
+        /// This overload runs init without attrs, so the slot count falls back to the default.
         /// </summary>
         public PinEdittext(Context context) : base(context)
         {
             mcontext = context;
+            init(context, null);
         }
 
         public PinEdittext(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -95,7 +95,7 @@ namespace JalsaNor.Objects
             mSpace = multi * mSpace;
             mLineSpacing = multi * mLineSpacing;
             // Falls back to 6 slots when the layout sets no maxLength.
-            mMaxLength = attrs.GetAttributeIntValue(XML_NAMESPACE_ANDROID, "maxLength", 6);
+            mMaxLength = attrs == null ? 6 : attrs.GetAttributeIntValue(XML_NAMESPACE_ANDROID, "maxLength", 6);
             mNumChars = mMaxLength;
         }
 
