@@ -200,8 +200,9 @@ namespace JalsaNor.Objects.Scene
                     case Resource.Id.rb_on:
                         // Turning power on or off fills in a default fan and mode so the saved
                         // command is never missing them.
-                        if (!rbLow.Checked && !rbMed.Checked && !rbHigh.Checked)
+                        if (ac.DevieFan == FAN.Auto || (!rbLow.Checked && !rbMed.Checked && !rbHigh.Checked))
                         {
+                            rgSpeed.ClearCheck();
                             rbLow.Checked = true;
                         }
                         if (!rbHeat.Checked && !rbCool.Checked && !rbDry.Checked)
@@ -219,8 +220,9 @@ namespace JalsaNor.Objects.Scene
                         break;
                     case Resource.Id.rb_off:
                         //OFF
-                        if (!rbLow.Checked && !rbMed.Checked && !rbHigh.Checked)
+                        if (ac.DevieFan == FAN.Auto || (!rbLow.Checked && !rbMed.Checked && !rbHigh.Checked))
                         {
+                            rgSpeed.ClearCheck();
                             rbLow.Checked = true;
                         }
                         if (!rbHeat.Checked && !rbCool.Checked && !rbDry.Checked)
