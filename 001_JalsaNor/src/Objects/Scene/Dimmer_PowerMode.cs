@@ -197,9 +197,9 @@ namespace JalsaNor.Objects.Scene
 
         public void OnStopTrackingTouch(SeekBar seekBar)
         {
-            // This always passes channel 1, whereas the timer handlers pass the channel field that
-            // was restored in PartialInit.
-            AddItem(1, power, delayOn, delayOff);
+            // Like the timer handlers, this passes the channel field, which may have been restored
+            // in PartialInit.
+            AddItem(channel, power, delayOn, delayOff);
             listener.CheckBoxChecked(true);
         }
 
