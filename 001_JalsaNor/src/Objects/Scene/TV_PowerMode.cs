@@ -86,7 +86,7 @@ namespace JalsaNor.Objects.Scene
         {
             command = sceneCommand;
             // F_Extra11 holds the saved IR commands as a JSON list.
-            List<IRCommandModel> list = JsonConvert.DeserializeObject<List<IRCommandModel>>(sceneCommand.F_Extra11);
+            List<IRCommandModel> list = sceneCommand.F_Extra11 == null ? new List<IRCommandModel>() : JsonConvert.DeserializeObject<List<IRCommandModel>>(sceneCommand.F_Extra11);
 
             UpdateTotalCount(list.Count);
 
