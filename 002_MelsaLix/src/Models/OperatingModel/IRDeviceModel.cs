@@ -249,9 +249,10 @@ namespace MelsaLix.Models.OperatingModel
                 case PropertyModel.ThermostatStatusModel.Mode.Dry:
                     result += "04";
                     break;
-                // Modes other than Cool, Heat and Dry append nothing, so the tail from offset 20
-                // moves two characters to the left.
+                // Modes other than Cool, Heat and Dry keep the template's mode byte, so the tail
+                // from offset 20 stays in place.
                 default:
+                    result += commandCode.Substring(18, 2);
                     break;
             }
             result += commandCode.Substring(20);
