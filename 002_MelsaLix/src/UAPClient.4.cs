@@ -391,11 +391,14 @@ namespace MelsaLix
             }
         }
 
+        private int heartBeatGeneration;
+
         public void SendHeartBeat()
         {
+            int generation = Interlocked.Increment(ref heartBeatGeneration);
             new Thread(() =>
             {
-                while (true)
+                while (CloudEnable && generation == Volatile.Read(ref heartBeatGeneration))
                 {
                     Thread.Sleep(10000);
                     try
