@@ -86,10 +86,8 @@ namespace MelsaLix
                                 // The BSSID is kept as its raw hex text. The last byte is the user
                                 // count.
                                 networkSettingModel.YwaveBSSID = _resultBSSID.Substring(0, _resultBSSID.Length - 2);
-                                // Convert.ToInt32 with no base reads the last two characters as
-                                // decimal, not hex. A hex digit from a to f therefore throws, and
-                                // the catch leaves the count at its default.
-                                networkSettingModel.YwaveConnectedUserCount = Convert.ToInt32(_resultBSSID.Substring(_resultBSSID.Length - 2));
+                                // The last two characters are read as one hex byte.
+                                networkSettingModel.YwaveConnectedUserCount = Convert.ToInt32(_resultBSSID.Substring(_resultBSSID.Length - 2), 16);
                             }
                             else
                             {
@@ -414,7 +412,10 @@ namespace MelsaLix
                         // Every write to the shared list takes a lock on it.
                         Thread FasDeviceConnectionThread = new Thread(() =>
                         {
-                            if (AnalyzeSceneCommand(item))
+                            bool done;
+                            try { done = AnalyzeSceneCommand(item); }
+                            catch (Exception) { done = false; }
+                            if (done)
                             {
                                 SceneResultModel result = new SceneResultModel();
                                 result.deviceID = item.F_DeviceUID;
@@ -439,7 +440,10 @@ namespace MelsaLix
                     // The event fires after a fixed 3 s wait, not when the workers finish. Any
                     // command that takes longer is left out of the results passed to the event.
                     Thread.Sleep(3000);
-                    DeviceFastSceneEvent?.Invoke(this, new FastSceneEvent(_result));
+                    List<SceneResultModel> snapshot;
+                    lock (_result)
+                        snapshot = new List<SceneResultModel>(_result);
+                    DeviceFastSceneEvent?.Invoke(this, new FastSceneEvent(snapshot));
                 });
                 TheDeviceConnectionThread.Start();
             }
