@@ -198,12 +198,15 @@ namespace MelsaLix
             return commands;
         }
         /// <summary>
-        /// Starts a foreground thread that never ends. It empties RecievedObject every 3 seconds,
-        /// so a packet stays visible for at most about 3 seconds. Calling this more than once
-        /// starts extra threads.
+        /// Starts a background thread that runs for the life of the process. It empties
+        /// RecievedObject every 3 seconds, so a packet stays visible for at most about 3 seconds.
+        /// Later calls do not start another thread.
         /// </summary>
+        private int stackClearanceStarted;
         private void StackClearance()
         {
+            if (Interlocked.Exchange(ref stackClearanceStarted, 1) == 1)
+                return;
             Thread thread = new Thread(() =>
             {
                 while (true)
@@ -213,6 +216,7 @@ namespace MelsaLix
                     Thread.Sleep(3000);
                 }
             });
+            thread.IsBackground = true;
             thread.Start();
         }
         /// <summary>
