@@ -98,6 +98,7 @@ namespace JalsaNor.Objects.DeviceSetting
                 {
                     // Does not return, so the loader is still hidden below after the option rows
                     // are collapsed.
+                    userIsOwner = false;
                     UserNoOwnerOrServerNoReponse();
                 }
                 activity.RunOnUiThread(() =>
@@ -156,8 +157,8 @@ namespace JalsaNor.Objects.DeviceSetting
             }
             writeActionButtonInterfaceModeModel.ButtonModes = buttonModes;
 
-            // When the button write fails, nothing happens afterwards, and the loader shown by
-            // EditButtonClicked is not hidden.
+            // When the button write fails, the loader shown by EditButtonClicked is hidden and a
+            // server error is shown.
             if (UAPClient.Instance.ReadModifyActionButtonInterface(writeActionButtonInterfaceModeModel) == 1)
             {
                 DigitalOutputRelaySetting writeDigitalOutputRelaySetting = new DigitalOutputRelaySetting();
@@ -191,26 +192,15 @@ namespace JalsaNor.Objects.DeviceSetting
                     }
                     else
                     {
-                        // Update already opens a success or error dialog, and a second success
-                        // dialog is opened right after it.
+                        // Update opens the success or error dialog.
                         Update();
-                        Intent intent = new Intent(activity, typeof(DialogActivity));
-
-                        DialogModel dialogModel = new DialogModel
-                        {
-                            F_DialogPosition = NordaDor.DialogPosition.centerDialog,
-                            F_ButtonType = NordaDor.ButtonType.Ok,
-                            F_Content = Resources.GetString(Resource.String.Setting_Successfully),
-                        };
-
-                        // The dialog contents are handed to DialogActivity through
-                        // DBContext.SetObjectKeeper before the activity starts, not through intent
-                        // extras.
-                        DBContext.SetObjectKeeper(dialogModel);
-                        activity.StartActivity(intent);
-                        ((DeviceSettingActivity)activity).loader.HideLoaderOrError();
                     }
                 }
+            }
+            else
+            {
+                ((DeviceSettingActivity)activity).loader.HideLoaderOrError();
+                ((DeviceSettingActivity)activity).loader.ShowError(NordaDor.ErrorType.ServerError);
             }
         }
 

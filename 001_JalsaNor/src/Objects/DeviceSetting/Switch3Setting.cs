@@ -162,6 +162,7 @@ namespace JalsaNor.Objects.DeviceSetting
                 // On failure the relay panels are hidden, so the user can only rename the gangs.
                 if (readFlag == 0)
                 {
+                    userIsOwner = false;
                     UserNoOwnerOrServerNoReponse();
                 }
 
@@ -301,6 +302,8 @@ namespace JalsaNor.Objects.DeviceSetting
 
                 if (UAPClient.Instance.ReadModifyDigitalOutputRelay(setting) == 1)
                 {
+                    writeFlag = 1;
+
                     setting.ModeOfSetting = DigitalOutputRelaySetting.DigitalOutputModeOfSetting.SpecialOperation;
 
                     if (rbMotor3Speed.Checked)
@@ -341,21 +344,6 @@ namespace JalsaNor.Objects.DeviceSetting
                         // With the panels hidden, the relay settings were never shown, so the gang
                         // names are still saved locally.
                         Update();
-
-                        Intent intent = new Intent(activity, typeof(DialogActivity));
-                        DialogModel dialogModel = new DialogModel
-                        {
-                            F_DialogPosition = NordaDor.DialogPosition.centerDialog,
-                            F_ButtonType = NordaDor.ButtonType.Ok,
-                            F_Content = Resources.GetString(Resource.String.message_save_change),
-                        };
-                        DBContext.SetObjectKeeper(dialogModel);
-
-                        activity.StartActivity(intent);
-                        activity.RunOnUiThread(() =>
-                        {
-                            ((DeviceSettingActivity)this.activity).loader.HideLoaderOrError();
-                        });
                     }
                 }
 
