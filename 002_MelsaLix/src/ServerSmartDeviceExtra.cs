@@ -8,6 +8,6 @@ namespace MelsaLix.NordaDor
     public enum ServerSmartDeviceExtra
     {
         load_custom_list = 10,
-        load_custom_schedule_list = (int)APIClient.MessageExtraType.Schedule
+        load_custom_schedule_list = APIClient.MessageExtraType.Schedule
     }
 }

@@ -78,7 +78,7 @@ namespace MelsaLix
                                         packetSend._AdditionalCommand += ((int)Convert.ToInt16(item.EndTime.ToString("HH", CultureInfo.InvariantCulture))).ToString("x2");
                                         packetSend._AdditionalCommand += ((int)Convert.ToInt16(item.EndTime.ToString("mm", CultureInfo.InvariantCulture))).ToString("x2");
                                         packetSend._AdditionalCommand += ((int)Convert.ToInt16(item.EndTime.ToString("ss", CultureInfo.InvariantCulture))).ToString("x2");
-                                        packetSend._AdditionalCommand += ((int)item.Day).ToString("x2");
+                                        packetSend._AdditionalCommand += item.Day.ToString("x2");
                                         packetSend._AdditionalCommand += ByteArrayToString((ASCIIEncoding.ASCII.GetBytes(item.Password)));
 
                                         PassowrdId += 1;

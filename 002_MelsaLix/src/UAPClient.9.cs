@@ -98,7 +98,7 @@ namespace MelsaLix
                                 else
                                 {
                                     scenecommand.F_Extra2 = Convert.ToInt32(CurtainMotorModel.CurtainModeType.PercentageAction);
-                                    scenecommand.F_Extra3 = (int)curtainOperation.Percentage;
+                                    scenecommand.F_Extra3 = curtainOperation.Percentage;
                                     // BLDC motors count position the other way round, so 30
                                     // becomes 70.
                                     if (scenecommand.F_Extra1 == 0)

@@ -186,7 +186,7 @@ namespace MelsaLix
             byte[] CrcArray = new byte[] { tempArray[1], tempArray[0] };
             // Sized from len. This equals the checksummed bytes plus 2 only when the op code is
             // exactly two bytes.
-            byte[] endPacket = new byte[(int)len];
+            byte[] endPacket = new byte[len];
             System.Buffer.BlockCopy(PacketBeforCRC, 0, endPacket, 0, PacketBeforCRC.Length);
             System.Buffer.BlockCopy(CrcArray, 0, endPacket, PacketBeforCRC.Length, CrcArray.Length);
 

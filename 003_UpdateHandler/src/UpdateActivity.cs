@@ -42,8 +42,8 @@ namespace UpdateHandler
             
             // Ids are looked up by name at run time, so both layouts must contain views named
             // updateinfo_tv and updateimage_iv.
-            this.updateinfotv = FindViewById<TextView>(((Context)Application).Resources.GetIdentifier("updateinfo_tv", "id", ((Context)this).PackageName));
-            this.updateImage = FindViewById<ImageView>(((Context)Application).Resources.GetIdentifier("updateimage_iv", "id", ((Context)this).PackageName));  
+            this.updateinfotv = FindViewById<TextView>(Application.Resources.GetIdentifier("updateinfo_tv", "id", this.PackageName));
+            this.updateImage = FindViewById<ImageView>(Application.Resources.GetIdentifier("updateimage_iv", "id", this.PackageName));  
             // The request runs off the UI thread; its events arrive on a worker thread, hence
             // RunOnUiThread in the handlers.
             new Thread(() => {

@@ -633,7 +633,7 @@ namespace JalsaNor.Adapter
             vh.tvDatetime.Typeface = TypefaceUtil.GetTypeFace(vh.tvDatetime.Text);
 
             //bind timeLine circle
-            vh.ivCircle.SetImageDrawable(new JalsaNor.Objects.CircleDrawable((int)vh.ivCircleRadius, "#ff7752"));
+            vh.ivCircle.SetImageDrawable(new JalsaNor.Objects.CircleDrawable(vh.ivCircleRadius, "#ff7752"));
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)

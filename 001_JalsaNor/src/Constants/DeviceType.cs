@@ -10,12 +10,12 @@ namespace JalsaNor.Constants
     /// </summary>
     public enum DeviceType
     {
-        kDeviceTypeUvFan = (int)NordaDor.DeviceType.OneCHRelay,
-        kDeviceTypeRGBStrip = (int)NordaDor.DeviceType.Dimmer,
-        kDeviceTypeLock = (int)NordaDor.DeviceType.Switch4,
-        kDeviceTypeDCCurtain = (int)NordaDor.DeviceType.Curtain,
-        kDeviceTypeTwoWayCurtain = (int)NordaDor.DeviceType.CurtainSwitch,
-        kDeviceTypeIRBlaster = (int)NordaDor.DeviceType.IREmitterReceiver,
-        AC_NFC = (int)NordaDor.DeviceType.AC
+        kDeviceTypeUvFan = NordaDor.DeviceType.OneCHRelay,
+        kDeviceTypeRGBStrip = NordaDor.DeviceType.Dimmer,
+        kDeviceTypeLock = NordaDor.DeviceType.Switch4,
+        kDeviceTypeDCCurtain = NordaDor.DeviceType.Curtain,
+        kDeviceTypeTwoWayCurtain = NordaDor.DeviceType.CurtainSwitch,
+        kDeviceTypeIRBlaster = NordaDor.DeviceType.IREmitterReceiver,
+        AC_NFC = NordaDor.DeviceType.AC
     }
 }

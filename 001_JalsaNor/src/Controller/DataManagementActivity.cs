@@ -231,7 +231,7 @@ namespace JalsaNor.Controller
                     // example, "backup@uploadpercent@42" gives 42. A string with fewer than three
                     // fields throws an index exception. A value that is not a number or lies
                     // outside the Int16 range throws too.
-                    objInfo.Value = (int)Convert.ToInt16(e.GetInfo().Split('@')[2]);
+                    objInfo.Value = Convert.ToInt16(e.GetInfo().Split('@')[2]);
                     EventPooler.Instance.InvokeEvent(objInfo);
                     // Returns immediately because a progress tick must not also be read as a fail
                     // or success message.
@@ -288,7 +288,7 @@ namespace JalsaNor.Controller
                     {
                         PoolerEventInfo objInfo = new PoolerEventInfo();
                         EventPooler.Instance.EventIdentifier = "UpdateProgress";
-                        objInfo.Value = (int)Convert.ToInt16(e.GetInfo().Split('@')[2]);
+                        objInfo.Value = Convert.ToInt16(e.GetInfo().Split('@')[2]);
                         EventPooler.Instance.InvokeEvent(objInfo);
                     });
                     return;

@@ -101,7 +101,7 @@ namespace JalsaNor.Controller
                 {
                     // The request is made only when both fine and coarse location are denied.
                     // Having either one granted skips it.
-                    if ((int)BaseContext.CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) != (int)Permission.Granted && (int)BaseContext.CheckSelfPermission(Android.Manifest.Permission.AccessCoarseLocation) != (int)Permission.Granted)
+                    if (BaseContext.CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) != Permission.Granted && BaseContext.CheckSelfPermission(Android.Manifest.Permission.AccessCoarseLocation) != Permission.Granted)
                     {
                         // The request code 7 must match the check in OnRequestPermissionsResult.
                         RequestPermissions(new string[] { Android.Manifest.Permission.AccessFineLocation }, 7);

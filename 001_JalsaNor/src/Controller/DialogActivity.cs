@@ -578,8 +578,8 @@ namespace JalsaNor.Controller
                     {
                         // Errors while showing the event value are swallowed, so a bad update
                         // leaves the last shown value.
-                        progress.SetDuration((int)info.Value);
-                        tvProgress.Text = ((int)info.Value).ToString() + "%";
+                        progress.SetDuration(info.Value);
+                        tvProgress.Text = info.Value.ToString() + "%";
                     }
                     catch (Exception)
                     {

@@ -136,7 +136,7 @@ namespace JalsaNor.Controller
             });
             // The loader is hidden on the UI thread because this handler can be raised off it; the
             // intents below are started from the same thread the event fires on.
-            ServerMessageModel serverMessageModel = (ServerMessageModel)e.GetInfo();
+            ServerMessageModel serverMessageModel = e.GetInfo();
             switch (serverMessageModel.ResponseCode)
             {
                 case ServerMessageModel.ServerResponseCode.Succeed:
@@ -177,7 +177,7 @@ namespace JalsaNor.Controller
             {
                 loader.HideLoaderOrError();
             });
-            ServerMessageModel serverMessageModel = (ServerMessageModel)e.GetInfo();
+            ServerMessageModel serverMessageModel = e.GetInfo();
             switch (serverMessageModel.ResponseCode)
             {
                 case ServerMessageModel.ServerResponseCode.Succeed:
@@ -215,7 +215,7 @@ namespace JalsaNor.Controller
             {
                 loader.HideLoaderOrError();
             });
-            ServerMessageModel serverMessageModel = (ServerMessageModel)e.GetInfo();
+            ServerMessageModel serverMessageModel = e.GetInfo();
             switch (serverMessageModel.ResponseCode)
             {
                 case ServerMessageModel.ServerResponseCode.Succeed:

@@ -8,10 +8,10 @@ namespace JalsaNor.Helpers
     /// </summary>
     public enum DialogEnum
     {
-        switch_scene = (int)NordaDor.RequestCode.SetSenarioName_SenarioActivtiy,
-        bottom_delete = (int)NordaDor.RequestCode.DeleteScene_SenarioActivtiy,
-        switchDialogAddSceneDevice = (int)NordaDor.RequestCode.SceneCount_tvPowerMode_SenarioActivity,
-        deviceScene = (int)NordaDor.RequestCode.DeviceSceneEditSave_ScenarioAcivity
+        switch_scene = NordaDor.RequestCode.SetSenarioName_SenarioActivtiy,
+        bottom_delete = NordaDor.RequestCode.DeleteScene_SenarioActivtiy,
+        switchDialogAddSceneDevice = NordaDor.RequestCode.SceneCount_tvPowerMode_SenarioActivity,
+        deviceScene = NordaDor.RequestCode.DeviceSceneEditSave_ScenarioAcivity
     }
 
     /// <summary>
@@ -20,9 +20,9 @@ namespace JalsaNor.Helpers
     /// </summary>
     public enum ActivityResultEnum
     {
-        RemoveRoom = (int)NordaDor.RequestCode.RoomManagement_DeleteRoom,
-        DeleteLockUser = (int)NordaDor.RequestCode.DeleteLockUser,
-        DeleteScheduleUser = (int)NordaDor.RequestCode.DeleteScheduleUser
+        RemoveRoom = NordaDor.RequestCode.RoomManagement_DeleteRoom,
+        DeleteLockUser = NordaDor.RequestCode.DeleteLockUser,
+        DeleteScheduleUser = NordaDor.RequestCode.DeleteScheduleUser
     }
 
     /// <summary>
@@ -41,8 +41,8 @@ namespace JalsaNor.Helpers
     /// </summary>
     public enum CurtainMode
     {
-        OnOff = (int)CurtainMotorModel.CurtainModeType.Action,
-        Precent = (int)CurtainMotorModel.CurtainModeType.PercentageAction
+        OnOff = CurtainMotorModel.CurtainModeType.Action,
+        Precent = CurtainMotorModel.CurtainModeType.PercentageAction
     }
 
     /// <summary>
@@ -50,9 +50,9 @@ namespace JalsaNor.Helpers
     /// </summary>
     public enum CurtainOnOff
     {
-        Open = (int)CurtainMotorModel.MotorStatus.Open,
-        Stop = (int)CurtainMotorModel.MotorStatus.Stop,
-        Close = (int)CurtainMotorModel.MotorStatus.Close
+        Open = CurtainMotorModel.MotorStatus.Open,
+        Stop = CurtainMotorModel.MotorStatus.Stop,
+        Close = CurtainMotorModel.MotorStatus.Close
     }
 
     /// <summary>
@@ -60,7 +60,7 @@ namespace JalsaNor.Helpers
     /// </summary>
     public enum LoginPage
     {
-        SignIn = (int)NordaDor.TargetKey.Login,
-        Register = (int)NordaDor.TargetKey.Register
+        SignIn = NordaDor.TargetKey.Login,
+        Register = NordaDor.TargetKey.Register
     }
 }

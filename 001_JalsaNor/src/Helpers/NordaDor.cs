@@ -187,7 +187,7 @@ namespace JalsaNor.Helpers
         /// </summary>
         public enum Login
         {
-            ChangePassword = (int)TargetKey.Login
+            ChangePassword = TargetKey.Login
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace JalsaNor.Helpers
         /// </summary>
         public enum PersonalCenter
         {
-            ChangePassword = (int)PersonalCenterTargetKey.Security
+            ChangePassword = PersonalCenterTargetKey.Security
         }
 
         /// <summary>

@@ -44,9 +44,9 @@ namespace JalsaNor.Helpers
                     // Button and EditText both derive from TextView, so the first branch already
                     // covers them and these reset the same font again.
                     if (child is Button)
-                        ((TextView)(Button)child).SetTypeface(GetTypeFace(((TextView)(Button)child).Text), TypefaceStyle.Normal);
+                        ((Button)child).SetTypeface(GetTypeFace(((Button)child).Text), TypefaceStyle.Normal);
                     if (child is EditText)
-                        ((TextView)(EditText)child).SetTypeface(GetTypeFace(((TextView)(EditText)child).Text), TypefaceStyle.Normal);
+                        ((EditText)child).SetTypeface(GetTypeFace(((EditText)child).Text), TypefaceStyle.Normal);
                     if (child is ViewGroup)
                         traverseView(child);
                 }

@@ -42,10 +42,10 @@ namespace JalsaNor.Objects
             var a = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomToolbar, 0, 0);
             leftText = a.GetString(Resource.Styleable.CustomToolbar_CustomToolbar_LeftText);
             rightText = a.GetString(Resource.Styleable.CustomToolbar_CustomToolbar_RightText);
-            leftIconResID = (int)a.GetResourceId(Resource.Styleable.CustomToolbar_CustomToolbar_LeftICon, 0);
-            rightIconResID = (int)a.GetResourceId(Resource.Styleable.CustomToolbar_CustomToolbar_RightICon, 0);
+            leftIconResID = a.GetResourceId(Resource.Styleable.CustomToolbar_CustomToolbar_LeftICon, 0);
+            rightIconResID = a.GetResourceId(Resource.Styleable.CustomToolbar_CustomToolbar_RightICon, 0);
             header = a.GetString(Resource.Styleable.CustomToolbar_CustomToolbar_Header);
-            transparentBackground = (bool)a.GetBoolean(Resource.Styleable.CustomToolbar_CustomToolbar_TransparentBackground, false);
+            transparentBackground = a.GetBoolean(Resource.Styleable.CustomToolbar_CustomToolbar_TransparentBackground, false);
             Init();
         }
 
@@ -55,10 +55,10 @@ namespace JalsaNor.Objects
             var a = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomToolbar, 0, 0);
             leftText = a.GetString(Resource.Styleable.CustomToolbar_CustomToolbar_LeftText);
             rightText = a.GetString(Resource.Styleable.CustomToolbar_CustomToolbar_RightText);
-            leftIconResID = (int)a.GetResourceId(Resource.Styleable.CustomToolbar_CustomToolbar_LeftICon, 0);
-            rightIconResID = (int)a.GetResourceId(Resource.Styleable.CustomToolbar_CustomToolbar_RightICon, 0);
+            leftIconResID = a.GetResourceId(Resource.Styleable.CustomToolbar_CustomToolbar_LeftICon, 0);
+            rightIconResID = a.GetResourceId(Resource.Styleable.CustomToolbar_CustomToolbar_RightICon, 0);
             header = a.GetString(Resource.Styleable.CustomToolbar_CustomToolbar_Header);
-            transparentBackground = (bool)a.GetBoolean(Resource.Styleable.CustomToolbar_CustomToolbar_TransparentBackground, false);
+            transparentBackground = a.GetBoolean(Resource.Styleable.CustomToolbar_CustomToolbar_TransparentBackground, false);
             Init();
         }
 

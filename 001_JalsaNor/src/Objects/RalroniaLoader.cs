@@ -124,7 +124,7 @@ namespace JalsaNor.Objects
 
                 translateAnim.RepeatCount = -1;
 
-                translateAnim.StartDelay = (long)delays[i];
+                translateAnim.StartDelay = delays[i];
 
                 AddUpdateListener(translateAnim, this);
 

@@ -403,7 +403,7 @@ namespace JalsaNor.Controller.Base
             Android.Util.Log.Error("**************************************OnCreateBaseWebActivity", "Errrrrrrrrrrrrrrrrrrrrrrrrrr");
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.DeviceActivity);
-            String deviceUID = Intent.GetStringExtra("DeviceUID") as string;
+            String deviceUID = Intent.GetStringExtra("DeviceUID");
             Android.Util.Log.Error("**************************************OnCreateBaseWebActivity22", "Errrrrrrrrrrrrrrrrrrrrrrrrrr");
             // If no device matches the UID, device is null and the toolbar line below throws.
             device = DB_Device.DeviceInfo(deviceUID);

@@ -58,7 +58,7 @@ namespace JalsaNor.Controller.Device
         {
             // GetInfo is read as a list whose first two items are passed to the status parser; the
             // packet is for every device, so it is filtered by UID next.
-            GeneralOvenModel model = GeneralOvenModel.AnalyzeStatusPacket(((List<object>)e.GetInfo())[0], ((List<object>)e.GetInfo())[1]);
+            GeneralOvenModel model = GeneralOvenModel.AnalyzeStatusPacket(e.GetInfo()[0], e.GetInfo()[1]);
             // Case is ignored because the packet UID and the stored UID may differ only in letter
             // case.
             if (model.deviceID.ToLower() == device.F_DeviceUID.ToLower())

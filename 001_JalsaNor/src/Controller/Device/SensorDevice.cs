@@ -253,7 +253,7 @@ namespace JalsaNor.Controller.Device
                         myWebViewClient.Jsfunction("ChangeTime( '" + ((DateTime)lastStatus.F_DateTime).ToLocalTime() + "');");
                      }
 
-                     switch ((SMDLModel.LogType)lastStatus.F_LogType)
+                     switch (lastStatus.F_LogType)
                         {
                             case SMDLModel.LogType.DISCONNECTDOORSENSOR:
                                 myWebViewClient.Jsfunction("ChangeSensorStatus( 'Door-Sensor_disconnect.png');");

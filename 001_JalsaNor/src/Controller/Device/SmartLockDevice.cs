@@ -195,9 +195,9 @@ namespace JalsaNor.Controller.Device
                                 DialogModel dialogModel = new DialogModel();
                                 dialogModel.F_ButtonType = NordaDor.ButtonType.Ok;
                                 dialogModel.F_DialogPosition = NordaDor.DialogPosition.centerDialog;
-                                dialogModel.F_Content = ((Context)this).Resources.GetString(Resource.String.RemoteOpen);
+                                dialogModel.F_Content = this.Resources.GetString(Resource.String.RemoteOpen);
                                 DBContext.SetObjectKeeper(dialogModel);
-                                ((Context)this).StartActivity(dialogIntent);
+                                this.StartActivity(dialogIntent);
                                 remoteUnlockPrompt = false;
                             });
                         }

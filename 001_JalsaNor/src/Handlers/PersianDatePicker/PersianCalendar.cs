@@ -33,7 +33,7 @@ namespace JalsaNor.Handlers.PersianDatePicker
         {
             // Whole days since the Julian epoch. The cast to long happens before dividing, so the
             // division truncates toward zero.
-            var gregorianDate = (long)Java.Lang.Math.Floor((double)(this.TimeInMillis - PersianCalendarConstants.MILLIS_JULIAN_EPOCH)) / PersianCalendarConstants.MILLIS_OF_A_DAY;
+            var gregorianDate = (long)Java.Lang.Math.Floor(this.TimeInMillis - PersianCalendarConstants.MILLIS_JULIAN_EPOCH) / PersianCalendarConstants.MILLIS_OF_A_DAY;
             var persian = PersianCalendarUtils.julianToPersian(gregorianDate);
             // The packed value is year<<16 | month<<8 | day, and the month is 0-based.
             var yearPart = persian >> 16;

@@ -72,7 +72,7 @@ namespace JalsaNor.Objects.Scene
                 command = ((SenarioActivity)activity).sceneItems.OrderByDescending(x => x.F_Extra10).Where(x => x.F_Extra1 == 1 && x.F_DeviceUID == device.F_DeviceUID).FirstOrDefault();
                 intent.PutExtra("sceneCommand", JsonConvert.SerializeObject(command));
 
-                ((Activity)activity).StartActivityForResult(intent, 44);
+                activity.StartActivityForResult(intent, 44);
             }
         }
 

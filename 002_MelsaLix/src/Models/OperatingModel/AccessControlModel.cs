@@ -161,7 +161,7 @@ namespace MelsaLix.Models.OperatingModel
                     var ba = new System.Collections.BitArray(new byte[] { bytes[3] });
                     bool bit = ba[0];
                     password >>= 1;
-                    password = bit ? password | unchecked((int)0x80000000) : password & (int)(0x7fffffff);
+                    password = bit ? password | unchecked((int)0x80000000) : password & 0x7fffffff;
                 }
 
                 for (UInt16 i = 0; i < fake2; i++)
