@@ -605,9 +605,8 @@ namespace MelsaLix
                     }
                 }
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string b = exp.ToString();
             }
         }
 
@@ -632,9 +631,8 @@ namespace MelsaLix
                 digitalOut.totalChannels = totalChannels;
                 DeviceDigitalOutputFeedbackEvent?.Invoke(this, new DigitalOuputFeedbackEvent(digitalOut));
             }
-            catch (Exception b)
+            catch (Exception)
             {
-                string a = b.ToString();
             }
         }
         #endregion

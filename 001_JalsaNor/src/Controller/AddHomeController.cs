@@ -168,7 +168,7 @@ namespace JalsaNor.Controller
             }
             else
             {
-                FieldErrorNotification notification = new FieldErrorNotification(etHomeName, Resources.GetString(Resource.String.Home_Name_Error), this);
+                new FieldErrorNotification(etHomeName, Resources.GetString(Resource.String.Home_Name_Error), this);
             }
 
 

@@ -85,7 +85,6 @@ namespace JalsaNor.Controller
         }
         public void Init()
         {
-            bool ttt = dialogShow;
         }
         public void OnClick(View v)
         {

@@ -851,7 +851,6 @@ namespace JalsaNor.Controller
 
                         #region Wifi Checking
                         case "Finish Loading Wifi Check":
-                            var deviceSmartJoinType = SmartJoin.Instance.DeviceSmartJoinType;
                             // Validation runs in the page script, and it receives the join type by
                             // its enum name.
                             myWebViewClient.Jsfunction("CheckValidation('" + SmartJoin.Instance.DeviceSmartJoinType.ToString() + "')");

@@ -530,7 +530,6 @@ namespace JalsaNor.Controller
         #endregion
         public async void OnClick(View v)
         {
-            Intent intent = new Intent();
             switch (v.Id)
             {
 

@@ -203,7 +203,6 @@ namespace JalsaNor.Controller
                                 }
                                 else
                                 {
-                                    var pk = PackageManager;
                                     if (PackageManager.HasSystemFeature(PackageManager.FeatureCamera))
                                     {
                                         var intent = new Intent(MediaStore.ActionImageCapture);
@@ -319,7 +318,6 @@ namespace JalsaNor.Controller
                     // A camera denial is silent, unlike a gallery denial, which shows a message.
                     if ((grantResults.Length > 0) && (grantResults[0] == Permission.Granted))
                     {
-                        var pm = PackageManager;
                         if (PackageManager.HasSystemFeature(PackageManager.FeatureCamera))
                         {
                             var intent = new Intent(MediaStore.ActionImageCapture);

@@ -73,16 +73,14 @@ namespace JalsaNor.Controller
             switch (id)
             {
                 case Resource.Id.rl_lock_users_category:
-                    Intent intent = null;                        
-                    intent = new Intent(this, typeof(LockSettingUserLockActivity));                        
+                    Intent intent = new Intent(this, typeof(LockSettingUserLockActivity));                        
                     intent.PutExtra("DeviceUID", device.F_DeviceUID);
                     StartActivity(intent);
 
                     break;
 
                 case Resource.Id.rl_schedule_users_category:
-                    Intent intent2 = null;
-                    intent2 = new Intent(this, typeof(LockSettingScheduleUserListActivity));
+                    Intent intent2 = new Intent(this, typeof(LockSettingScheduleUserListActivity));
                     intent2.PutExtra("DeviceUID", device.F_DeviceUID);
                     StartActivity(intent2);
                     break;

@@ -124,9 +124,7 @@ namespace JalsaNor.Controller
                     {
                         try
                         {
-                            List<AccessControlLockUsersModel> users = new List<AccessControlLockUsersModel>();
-                            
-                            users = JsonConvert.DeserializeObject<List<AccessControlLockUsersModel>>(message.Description);
+                            List<AccessControlLockUsersModel> users = JsonConvert.DeserializeObject<List<AccessControlLockUsersModel>>(message.Description);
                             // A description of "null" deserializes to null; an empty list keeps
                             // later Add and Where calls from throwing.
                             if (users == null)

@@ -410,7 +410,6 @@ namespace JalsaNor.Controller
                                         (int)NordaDor.RequestCode.CameraPermission);
                                 else
                                 {
-                                    var pm = PackageManager;
                                     if (PackageManager.HasSystemFeature(PackageManager.FeatureCamera))
                                     {
                                         Intent intent = new Intent(Android.Provider.MediaStore.ActionImageCapture);
@@ -464,7 +463,6 @@ namespace JalsaNor.Controller
                 case ((int) NordaDor.RequestCode.CameraPermission):
                     if (grantResults.Length > 0 && grantResults[0] == Permission.Granted)
                     {
-                        var pm = PackageManager;
                         if (PackageManager.HasSystemFeature(PackageManager.FeatureCamera))
                         {
                             Intent intent = new Intent(Android.Provider.MediaStore.ActionImageCapture);

@@ -190,8 +190,7 @@ namespace JalsaNor.Fragments
             // Old fragments are dropped so pages from the previous place are not shown again.
             FragmentManager.Fragments.Clear();
             adapter = new RoomAdapter(FragmentManager, activity);
-            List<T_Room> t_Room = new List<T_Room>();
-            t_Room = DB_Room.GetRoomByPlace((int)placeID);
+            List<T_Room> t_Room = DB_Room.GetRoomByPlace((int)placeID);
             // The home page is inserted at index 0, so it is always the first tab.
             t_Room.Insert(0, homeRoom);
             if (t_Room != null)
@@ -206,11 +205,10 @@ namespace JalsaNor.Fragments
                     else
                     {
                         RoomFragmnet roomFragmnet = new RoomFragmnet(activity, DB_Device.GetDevicesByRoom(item.F_ID), item.F_ID);
-                        string text = "";
                         // Room names are used as resource keys in lower case without spaces, e.g.
                         // "Living Room" becomes "livingroom"; with no match the stored name is
                         // shown.
-                        text = Helpers.ResourceManager.getTextViewStringFromResources(item.F_Name.ToLower().Replace(" ", string.Empty), activity, StorageHelper.GetLanguage());
+                        string text = Helpers.ResourceManager.getTextViewStringFromResources(item.F_Name.ToLower().Replace(" ", string.Empty), activity, StorageHelper.GetLanguage());
                         if (string.IsNullOrEmpty(text) || string.IsNullOrWhiteSpace(text))
                         {
                             adapter.AddFragmnet(roomFragmnet, item.F_Name);

@@ -27,8 +27,6 @@ namespace JalsaNor.Helpers
                 context = context.CreateConfigurationContext(configuration);
             }
 
-            LayoutDirection layout = configuration.LayoutDirection;
-
             resources.UpdateConfiguration(configuration, resources.DisplayMetrics);
 
             return context;

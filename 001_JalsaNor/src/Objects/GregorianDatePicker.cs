@@ -92,8 +92,6 @@ namespace JalsaNor.Objects
 
             int month = monthNumberPicker.Value;
 
-            int day = dayNumberPicker.Value;
-
 
             switch (month)
             {
