@@ -52,8 +52,8 @@ namespace JalsaNor.Objects
         private void LayoutInit()
         {
             View view = LayoutInflater.From(Context).Inflate(Resource.Layout.CustomLoader, this);
-            // -1 and -2 are MatchParent and WrapContent: full width, height fitted to the content.
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-1, -2);
+            // Full width, height fitted to the content.
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
             view.LayoutParameters = layoutParams;
             FindView(view);
         }
