@@ -20,7 +20,7 @@ namespace MelsaLix
                 {
                     int typeSetting = (int)model.typeOfSetting;
                     int commandMode = (int)model.CommandMode;
-                    packet._AdditionalCommand = typeSetting.ToString("x2").ToString() + commandMode.ToString("x2").ToString() + model.page.ToString("x2").ToString();
+                    packet._AdditionalCommand = typeSetting.ToString("x2") + commandMode.ToString("x2") + model.page.ToString("x2");
                     packet._OperationCode = "4004";
 
                     return SendCommand(packet, model.deviceID, true);
@@ -33,7 +33,7 @@ namespace MelsaLix
                     int typeSetting = (int)model.typeOfSetting;
                     int commandMode = (int)model.CommandMode;
 
-                    packet._AdditionalCommand = typeSetting.ToString("x2").ToString() + commandMode.ToString("x2").ToString() + model.page.ToString("x2").ToString();
+                    packet._AdditionalCommand = typeSetting.ToString("x2") + commandMode.ToString("x2") + model.page.ToString("x2");
 
 
                     if (model.CommandMode == CurtainMotorModel.CommandModeType.status)

@@ -246,7 +246,7 @@ namespace JalsaNor.Controller
         void FillSecureStorage()
         {
             SecureStorage.SetAsync("MobileNumber", PhonenumberFinalVal);
-            SecureStorage.SetAsync("Password", etPassword.Text.Trim().ToString());
+            SecureStorage.SetAsync("Password", etPassword.Text.Trim());
         }
 
         void ChangeViewByTarget()
@@ -413,7 +413,7 @@ namespace JalsaNor.Controller
                             // and hides the loader.
                             System.Threading.Thread thread = new System.Threading.Thread(() =>
                             {
-                                APIClient.Instance.SignInRequest(PhonenumberFinalVal, etPassword.Text.Trim().ToString());
+                                APIClient.Instance.SignInRequest(PhonenumberFinalVal, etPassword.Text.Trim());
                             });
                             thread.Start();
                             break;
@@ -589,7 +589,7 @@ namespace JalsaNor.Controller
             }
             else
             {
-                if (isChecked && !string.IsNullOrEmpty(etPassword.Text.Trim().ToString()) && !string.IsNullOrWhiteSpace(etPassword.Text.Trim().ToString()) && etEmail.Text.Trim().Length >= 11 && etPassword.Text.Trim().Length >= 6)
+                if (isChecked && !string.IsNullOrEmpty(etPassword.Text.Trim()) && !string.IsNullOrWhiteSpace(etPassword.Text.Trim()) && etEmail.Text.Trim().Length >= 11 && etPassword.Text.Trim().Length >= 6)
                 {
                     btnLogin.Enabled = true;
                 }
@@ -628,7 +628,7 @@ namespace JalsaNor.Controller
                     }
                 }
 
-                if (!string.IsNullOrEmpty(etEmail.Text.Trim().ToString()) && !string.IsNullOrWhiteSpace(etEmail.Text.Trim().ToString()))
+                if (!string.IsNullOrEmpty(etEmail.Text.Trim()) && !string.IsNullOrWhiteSpace(etEmail.Text.Trim()))
                 {
                     ivRemoveEmail.Visibility = ViewStates.Visible;
                 }
@@ -641,7 +641,7 @@ namespace JalsaNor.Controller
             }
             else
             {
-                if (cbAgree.Checked && !string.IsNullOrEmpty(etPassword.Text.Trim().ToString()) && !string.IsNullOrWhiteSpace(etPassword.Text.Trim().ToString()) && etEmail.Text.Trim().Length >= 11 && etPassword.Text.Trim().Length >= 6)
+                if (cbAgree.Checked && !string.IsNullOrEmpty(etPassword.Text.Trim()) && !string.IsNullOrWhiteSpace(etPassword.Text.Trim()) && etEmail.Text.Trim().Length >= 11 && etPassword.Text.Trim().Length >= 6)
                 {
                     btnLogin.Enabled = true;
                 }
@@ -650,7 +650,7 @@ namespace JalsaNor.Controller
                     btnLogin.Enabled = false;
                 }
 
-                if (!string.IsNullOrEmpty(etEmail.Text.Trim().ToString()) && !string.IsNullOrWhiteSpace(etEmail.Text.Trim().ToString()))
+                if (!string.IsNullOrEmpty(etEmail.Text.Trim()) && !string.IsNullOrWhiteSpace(etEmail.Text.Trim()))
                 {
                     ivRemoveEmail.Visibility = ViewStates.Visible;
                 }
@@ -659,7 +659,7 @@ namespace JalsaNor.Controller
                     ivRemoveEmail.Visibility = ViewStates.Invisible;
                 }
                 etEmail.SetSelection(etEmail.Text.Length);
-                if (!string.IsNullOrEmpty(etPassword.Text.Trim().ToString()) && !string.IsNullOrWhiteSpace(etPassword.Text.Trim().ToString()))
+                if (!string.IsNullOrEmpty(etPassword.Text.Trim()) && !string.IsNullOrWhiteSpace(etPassword.Text.Trim()))
                 {
                     ivRemovePassword.Visibility = ViewStates.Visible;
                     ivEye.Visibility = ViewStates.Visible;

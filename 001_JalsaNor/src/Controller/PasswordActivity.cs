@@ -63,7 +63,7 @@ namespace JalsaNor.Controller {
                         StartActivity(it);
                         // The write is started without awaiting it, so the new activity may
                         // already be showing before the password is stored.
-                        Xamarin.Essentials.SecureStorage.SetAsync("Password", etPass.Text.Trim().ToString());
+                        Xamarin.Essentials.SecureStorage.SetAsync("Password", etPass.Text.Trim());
                     }
                     else
                     {
@@ -106,7 +106,7 @@ namespace JalsaNor.Controller {
                 tvError.Visibility = ViewStates.Invisible;
             }
             // The clear buttons show only when their box has text other than spaces.
-            if(etPass.Text.Trim().ToString()!="")
+            if(etPass.Text.Trim()!="")
             {
                 llRemovePassword.Visibility = ViewStates.Visible;
             }
@@ -114,7 +114,7 @@ namespace JalsaNor.Controller {
             {
                 llRemovePassword.Visibility = ViewStates.Invisible;
             }
-            if (etRepass.Text.Trim().ToString() != "")
+            if (etRepass.Text.Trim() != "")
             {
                 llRemoveRepass.Visibility = ViewStates.Visible;
             }
@@ -132,9 +132,9 @@ namespace JalsaNor.Controller {
                 case Resource.Id.btn_setPassword: 
                     // Both entries are trimmed before comparing, and the trimmed value is sent, so
                     // leading and trailing spaces are never part of the password.
-                    if(etPass.Text.Trim().ToString().Equals(etRepass.Text.Trim().ToString()))
+                    if(etPass.Text.Trim().Equals(etRepass.Text.Trim()))
                     {
-                        APIClient.Instance.SetPasswordRequest(mobile, etPass.Text.Trim().ToString());
+                        APIClient.Instance.SetPasswordRequest(mobile, etPass.Text.Trim());
                     }
                     else
                     {

@@ -310,7 +310,7 @@ namespace JalsaNor.Controller
 			// resets the error display.
 			if (etpin.Text.Length == 6)
 			{
-                MelsaLix.APIClient.Instance.CheckVerificationCodeRequest(mobile, etpin.Text.ToString());
+                MelsaLix.APIClient.Instance.CheckVerificationCodeRequest(mobile, etpin.Text);
 			} else
 			{
 				if(etpin.Text.Length == 0)
