@@ -191,11 +191,11 @@ namespace JalsaNor.Controller.Device
                                     DIYNameModel.Add(new JalsaNor.Models.DIYNameModel { Page = 0, Name = "NO NAME", Index = j });
                                 }
                             }
-                            var gg = Newtonsoft.Json.JsonConvert.SerializeObject(DIYNameModel);
+                            var namesJson = Newtonsoft.Json.JsonConvert.SerializeObject(DIYNameModel);
                             // The record is reloaded before F_Extra1 is set, so that only the
                             // names field changes from this screen's copy.
                             device = MelsaLix.Models.DbModel.DB_Device.DeviceInfo(device.F_ID);
-                            device.F_Extra1 = gg;
+                            device.F_Extra1 = namesJson;
 
                             MelsaLix.Models.DbModel.DB_Device.Update(device);
                             var str = PrepareNameForDIYInit();
@@ -290,14 +290,14 @@ namespace JalsaNor.Controller.Device
             {
                 // Deserializing an empty F_Extra1 gives null, which takes the default branch
                 // below. Text that is not valid JSON throws, which takes the catch branch.
-                var ggg = JsonConvert.DeserializeObject<List<DIYNameModel>>(device.F_Extra1);
-                if (ggg != null)
+                var storedNames = JsonConvert.DeserializeObject<List<DIYNameModel>>(device.F_Extra1);
+                if (storedNames != null)
                 {
                     // A stored list that does not have exactly 30 entries gives an empty string
                     // and is left unchanged.
-                    if (ggg.Count == 30)
+                    if (storedNames.Count == 30)
                     {
-                        foreach (var item in ggg.OrderBy(o => o.Index))
+                        foreach (var item in storedNames.OrderBy(o => o.Index))
                         {
                             str += EscapeForScript(item.Name) + ";";
                         }
@@ -315,9 +315,9 @@ namespace JalsaNor.Controller.Device
                         DIYNameModel.Add(itm);
                         str += "NO NAME;";
                     }
-                    var gg = Newtonsoft.Json.JsonConvert.SerializeObject(DIYNameModel);
+                    var namesJson = Newtonsoft.Json.JsonConvert.SerializeObject(DIYNameModel);
                     device = MelsaLix.Models.DbModel.DB_Device.DeviceInfo(device.F_ID);
-                    device.F_Extra1 = gg;
+                    device.F_Extra1 = namesJson;
                     MelsaLix.Models.DbModel.DB_Device.Update(device);
                 }
             }
@@ -334,9 +334,9 @@ namespace JalsaNor.Controller.Device
                     DIYNameModel.Add(itm);
                     str += "NO NAME;";
                 }
-                var gg = Newtonsoft.Json.JsonConvert.SerializeObject(DIYNameModel);
+                var namesJson = Newtonsoft.Json.JsonConvert.SerializeObject(DIYNameModel);
                 device = MelsaLix.Models.DbModel.DB_Device.DeviceInfo(device.F_ID);
-                device.F_Extra1 = gg;
+                device.F_Extra1 = namesJson;
                 MelsaLix.Models.DbModel.DB_Device.Update(device);
             }
             return str;
