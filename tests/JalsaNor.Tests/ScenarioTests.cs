@@ -225,6 +225,16 @@ namespace JalsaNor.Tests
             Assert.Contains(fixture.Devices.Printed.Skip(mark), l => l.StartsWith(curtain) && l.EndsWith("→ 0"));
             host.Click("tvDisAgree");
             Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity), All());
+
+            // a second home screen over the first (as a tapped notification opens one) gets its own fast run's result
+            var first = host.TopActivity;
+            host.Start(typeof(HomeActivity));
+            host.Select("tablayout_homeactivity", 1);
+            host.Wait(3000); // its own start (sign-in, sync, online check) is over
+            host.Item("rvSenario", 0, "ivFast");
+            Assert.True(host.WaitUntil(() => host.TopActivity is DialogActivity, 20000), All());
+            host.Click("tvDisAgree");
+            Assert.True(host.WaitUntil(() => host.TopActivity is HomeActivity home && home != first && host.OnUi(() => !home.FindViewById<RelativeLayout>(Resource.Id.llLoader).IsShown)), All());
         }
 
         [Fact]

@@ -28,11 +28,6 @@ namespace JalsaNor.Fragments
         MyItemTouchHelper_Scene myItemTouchHelper;
         Android.Support.V7.Widget.Helper.ItemTouchHelper itemTouchHelper;
         SenarioAdapter adapter;
-        /// <summary>
-        /// Static, so one instance at a time handles the fast-scene event: the first one created
-        /// subscribes, and once it is destroyed (its home screen gone) the next one does.
-        /// </summary>
-        public static bool isCreated;
         bool sortMode;
 
         public SmartFragment(Android.App.Activity mActivtiy)
@@ -44,19 +39,22 @@ namespace JalsaNor.Fragments
         {
             base.OnCreate(savedInstanceState);
             senarioList = new List<T_Scene>();
-
-            if (!isCreated)
-            {
-                isCreated = true;
-                MelsaLix.UAPClient.Instance.DeviceFastSceneEvent += Instance_DeviceFastSceneEvent;
-            }
         }
 
-        public override void OnDestroy()
+        /// <summary>
+        /// Each instance handles the fast-scene event while its home screen is started, so a
+        /// scene's result reaches the home screen it was run from, not an older one behind it.
+        /// </summary>
+        public override void OnStart()
         {
-            base.OnDestroy();
+            base.OnStart();
+            MelsaLix.UAPClient.Instance.DeviceFastSceneEvent += Instance_DeviceFastSceneEvent;
+        }
+
+        public override void OnStop()
+        {
+            base.OnStop();
             MelsaLix.UAPClient.Instance.DeviceFastSceneEvent -= Instance_DeviceFastSceneEvent;
-            isCreated = false;
         }
 
         /// <summary>
