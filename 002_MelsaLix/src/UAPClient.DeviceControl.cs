@@ -66,17 +66,11 @@ namespace MelsaLix
                             packet._AdditionalCommand += ConvertToByte(byteBit).ToString("x2");
 
                             // In forward direction the percentage is sent inverted (100 - value),
-                            // so 30 becomes 70; 255 is passed through unchanged. This writes back
-                            // into model.Percentage, so building the packet twice from the same
-                            // model flips the value back.
-                            if (model.Percentage != 255)
-                            {
-                                model.Percentage = (100 - model.Percentage);
-                            }
-
+                            // so 30 becomes 70; 255 is passed through unchanged. The caller's
+                            // model keeps its value, so sending it again sends the same.
                             // "x2" gives two hex digits only for values up to 255; anything larger
                             // widens the field and shifts every later byte in the packet.
-                            packet._AdditionalCommand += model.Percentage.ToString("x2");
+                            packet._AdditionalCommand += (model.Percentage != 255 ? 100 - model.Percentage : model.Percentage).ToString("x2");
                         }
                         else if (model.DirectionMode == CurtainMotorModel.Direction.Reverse)
                         {
@@ -341,8 +335,8 @@ namespace MelsaLix
                 packet._AdditionalCommand += model.LimitDown.ToString("x4").Substring(2, 2) + model.LimitDown.ToString("x4").Substring(0, 2);
 
 
-                // A negative calibration formats as eight hex digits, so these substrings take
-                // bytes from the upper half rather than the low word.
+                // TempCalibration is a short, so a negative one formats as its own four hex
+                // digits (-2 gives fffe).
                 packet._AdditionalCommand += model.TempCalibration.ToString("x4").Substring(2, 2) + model.TempCalibration.ToString("x4").Substring(0, 2);
 
 

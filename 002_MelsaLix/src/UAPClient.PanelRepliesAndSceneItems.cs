@@ -508,14 +508,8 @@ namespace MelsaLix
                         _sceneItem.Payload = _sceneItem.Payload + UAPDataTools.ConvertToByte(bitsModelStatus).ToString("x2");
 
                         // The value 255 passes through unchanged; any other value is inverted to
-                        // 100 minus itself, so 30 becomes 70. This also overwrites
-                        // model.Percentage on the caller's object, so calling this twice with the
-                        // same model flips the value back.
-                        if (!(model.Percentage == 255))
-                        {
-                            model.Percentage = 100 - model.Percentage;
-                        }
-                        _sceneItem.Payload = _sceneItem.Payload + model.Percentage.ToString("x2");
+                        // 100 minus itself, so 30 becomes 70. The caller's model keeps its value.
+                        _sceneItem.Payload = _sceneItem.Payload + (!(model.Percentage == 255) ? 100 - model.Percentage : model.Percentage).ToString("x2");
                         //send inverted percentage
                     }
                     else if (model.DirectionMode == CurtainMotorModel.Direction.Reverse)
