@@ -268,6 +268,7 @@ namespace MelsaLix
                     }
                     catch (Exception ex)
                     {
+                        bContinueCapturing = false;
                         Android.Util.Log.Debug("Smarty", "Probelm opening port");
                     }
                 }
@@ -742,6 +743,7 @@ namespace MelsaLix
                     }
                     catch (Exception ex)
                     {
+                        bContinueCapturing = false;
                         Android.Util.Log.Debug("RalroNia", "Probelm opening port");
                     }
                 }
